@@ -1,0 +1,17 @@
+using Microsoft.Windows.Foundation.UndockedRegFreeWinRTCS;
+using System.Runtime.CompilerServices;
+
+namespace Microsoft.Windows.ApplicationModel.WindowsAppRuntime.Common;
+
+/// <summary>
+/// Global AutoInitializer.
+/// </summary>
+internal class AutoInitialize
+{
+    /// <summary>
+    /// Runs when the module loads, before any WinRT type is touched, so the Windows App SDK runtime
+    /// is found first.
+    /// </summary>
+    [ModuleInitializer]
+    internal static void InitializeWindowsAppSDK() => AutoInitializeCS.AutoInitialize.AccessWindowsAppSDK();
+}

@@ -1,0 +1,136 @@
+using CommunityToolkit.WinUI.Lottie;
+using Microsoft.UI.Dispatching;
+using Microsoft.UI.Xaml;
+using Microsoft.UI.Xaml.Controls;
+using Microsoft.WindowsAPICodePack.Taskbar;
+using System;
+using System.IO;
+
+namespace PridaRo.Dialogs;
+
+public sealed partial class dlgWait : ContentDialog
+{
+    /// <summary>
+    /// Guards the Loaded handler so the Lottie source is built only once; Loaded can fire again
+    /// when the dialog is re-shown.
+    /// </summary>
+    private bool animationLoaded = false;
+    public bool IsIndeterminate { get; set; }
+    public string ProgressText { get; set; }
+    public string TitleText { get; set; }
+
+    private async void ContentDialog_Loaded(object sender, RoutedEventArgs e)
+    {
+        if (animationLoaded) return;
+        animationLoaded = true;
+
+        try
+        {
+            var src = new LottieVisualSource();
+            src.Options = LottieVisualOptions.Optimize | LottieVisualOptions.IncludeDiagnostics;
+            waitAnimation.Source = src;
+
+            var f = await Windows.Storage.StorageFile.GetFileFromPathAsync(
+                Path.Combine(AppContext.BaseDirectory, "Assets", "json", "zgpulse.json"));
+
+            await src.SetSourceAsync(f);
+        }
+        catch (Exception ex)
+        {
+            // Cleared on failure so a later Loaded retries loading the animation; the dialog still
+            // works without it.
+            animationLoaded = false;
+        }
+    }
+
+    public dlgWait()
+    {
+        this.InitializeComponent();
+        // Taskbar starts indeterminate to match the XAML progress bar, which is declared
+        // IsIndeterminate="True".
+        ShowIndeterminateProgressInTaskbar();
+    }
+
+    public void SetTitleMsg(string msg)
+    {
+        this.DispatcherQueue.TryEnqueue(() =>
+        {
+            dlgWaitMessage.Text = msg;
+        });
+    }
+
+    public void SetProgress(double pMax, bool IsIndeterminate = false)
+    {
+        this.DispatcherQueue.TryEnqueue(() =>
+        {
+            dlgProgress1.Maximum = pMax;
+            dlgProgress1.IsIndeterminate = IsIndeterminate;
+            // Taskbar progress follows the dialog bar's mode so both show the same state.
+            if (IsIndeterminate) ShowIndeterminateProgressInTaskbar();
+            else ShowProgressInTaskbar(pMax);
+        });
+    }
+
+    public void SetMessage(string msgText)
+    {
+        this.DispatcherQueue.TryEnqueue(() =>
+        {
+            dlgWaitProgressText.Text = msgText;
+        });
+    }
+
+    public void UpdateValue(double pValue)
+    {
+        this.DispatcherQueue.TryEnqueue(() =>
+        {
+            dlgProgress1.Value = pValue;
+            ShowProgressInTaskbar(pValue);
+
+            // Default text is the raw value with a percent sign, e.g. 42.5 gives "42.5%".
+            string txt = $"{pValue}%";
+            if (ProgressText != null)
+            {
+                // A template with only {0} gets the value; one with {0} and {1} also gets the
+                // bar's Maximum. A template with neither keeps the default text.
+                if (ProgressText.Contains("{0}") && !ProgressText.Contains("{1}"))
+                {
+                    // 🔹 Solo percentuale
+                    txt = string.Format(ProgressText, pValue);
+                }
+                else if (ProgressText.Contains("{0}") && ProgressText.Contains("{1}"))
+                {
+                    // 🔹 Percentuale + valore corrente + massimo
+                    txt = string.Format(ProgressText, pValue, dlgProgress1.Maximum);
+                }
+            }
+
+            dlgWaitProgressText.Text = txt;
+        });
+    }
+
+    public void ShowProgressInTaskbar(double progressValue)
+    {
+        // The taskbar always uses a 0–100 scale, so values are treated as percentages whatever
+        // Maximum is; Convert.ToInt32 rounds to nearest even, so 42.5 becomes 42.
+        TaskbarManager.Instance.SetProgressValue(
+            Convert.ToInt32(progressValue), 100);
+    }
+
+    public void ShowIndeterminateProgressInTaskbar()
+    {
+        TaskbarManager.Instance.SetProgressState(TaskbarProgressBarState.Indeterminate);
+    }
+
+    public void ShowStopProgressInTaskbar()
+    {
+        TaskbarManager.Instance.SetProgressState(TaskbarProgressBarState.NoProgress);
+    }
+
+    private void ContentDialog_Unloaded(object sender, RoutedEventArgs e)
+    {
+        // Stop or release your animation
+        waitAnimation.Stop(); // if you want to stop playback
+        // Clears taskbar progress on close so the indicator does not outlive the dialog.
+        ShowStopProgressInTaskbar();
+    }
+}
