@@ -27,15 +27,14 @@ public static class AdminPolicyService
     public static string? ActivePolicyPath { get; private set; }
 
     /// <summary>
-    /// Replaces the cache under the lock with an empty ordinal dictionary and marks it loaded, so
-    /// no policy entries are present after this runs.
+    /// Reloads the cache under the lock from the first admin-policy.json found and marks it loaded.
     /// </summary>
     public static void Refresh()
     {
         lock (SyncRoot)
         {
-            settings = new Dictionary<string, AdminPolicySetting>(StringComparer.Ordinal);
-            ActivePolicyPath = null;
+            settings = LoadPolicy(out string? activePolicyPath);
+            ActivePolicyPath = activePolicyPath;
             isLoaded = true;
         }
     }

@@ -18,6 +18,7 @@ public class ComprEnums
         Relative,
         FullPath,
         NoPath,
+        AbsolutePath,
     }
 
     public enum sevenZipComprMethod { LZMA, LZMA2, PPMd, BZip2, Deflate, Deflate64, Copy }

@@ -56,7 +56,7 @@ internal static partial class FileUtils {
 		string                            suggestedFileName   = null,
 		string                            defaultFileExtension = null,
 		string                            commitButtonText    = null) {
-		var hWnd = App.MWindow;
+		var hWnd = OperationEnvironment.Window();
 
 		// Convert PickerLocationId from Windows.Storage to Microsoft.Windows.Storage
 		var convertedLocationId = ConvertPickerLocationId(idLocation);

@@ -476,7 +476,7 @@ namespace PridaRo.Utils
                     {
                         // Get the FileInfo object
                         aFchr = dirInfo.GetFiles("ompicon64.bmp")
-                            .FirstOrDefault(a => a.FullName.EndsWith(Path.Combine(target1, "ompicon64." + sPath.EXT_BMP)));
+                            .FirstOrDefault(a => a.FullName.EndsWith(Path.Combine(target1, "ompicon64.bmp")));
                         if (aFchr != null)
                             aFchr.CopyTo(Path.Combine(dirInfo.FullName, diskTmb), true);
                     }
@@ -492,7 +492,7 @@ namespace PridaRo.Utils
                         // Get the FileInfo object
                         dFchr = dirInfo.GetFiles(diskTmb)
                             .FirstOrDefault(a => a.FullName.EndsWith(Path.Combine(target1, diskTmb)));
-                        iconTmb = await GetThumbnail(new Uri(dFchr.FullName));
+                        iconTmb = await (await StorageFile.GetFileFromPathAsync(dFchr.FullName)).GetThumbnailAsync(ThumbnailMode.SingleItem);
                     }
                 }
             });
@@ -788,14 +788,13 @@ namespace PridaRo.Utils
         {
             // Get the file from the URI provided by BitmapImage
             var uri = bitmapImage.UriSource;
-            var source = new DownloadHelper();
             var streamRef = RandomAccessStreamReference.CreateFromUri(uri);
             using var bmpStream = await streamRef.OpenReadAsync();
             var stream = bmpStream.AsStreamForRead();
             var cName = uri.AbsolutePath.Split('/');
             // Le nom de cache doit permettre la comparaison lors
             // de la lecture du cache avec ces propres métadonnées
-            var cacheName = Path.Combine(source.GetTempFilePath(),
+            var cacheName = Path.Combine(GetZGTempFolder(),
                 (cName.Length - 1) switch
                 {
                     0 => cName[0],
@@ -825,7 +824,6 @@ namespace PridaRo.Utils
             {
                 // Get the file from the URI provided by BitmapImage
                 var uri = inBmp.UriSource;
-                var source = new DownloadHelper();
                 var streamRef = RandomAccessStreamReference.CreateFromUri(uri);
                 var bmpStream = await streamRef.OpenReadAsync();
                 if (bmpStream.Size == null)
@@ -884,13 +882,13 @@ namespace PridaRo.Utils
             var filePicker = new FileOpenPicker();
             filePicker.ViewMode = vMode;
             filePicker.SuggestedStartLocation = idLocation;
-            var win = App.m_window;
-            win.Title = AppUtils.AppTitle;
+            var win = OperationEnvironment.Window();
+            win.Title = ReleaseChannel.ProductName;
             // Retrieve the window handle (HWND) of the current WinUI 3 window.
             IntPtr hWND = WinRT.Interop.WindowNative.GetWindowHandle(win);
             // Initialize the folder picker with the window handle (HWND).
             WinRT.Interop.InitializeWithWindow.Initialize(filePicker, hWND);
-            filePicker.CommitButtonText = Localization.GetString("FolderPicker_RtBtn");
+            filePicker.CommitButtonText = StringUtils.GetResString("FolderPicker_RtBtn");
             // Set filters
             foreach (var fExt in tFilters)
                 filePicker.FileTypeFilter.Add(fExt);
@@ -910,13 +908,13 @@ namespace PridaRo.Utils
             var filePicker = new FileOpenPicker();
             filePicker.ViewMode = vMode;
             filePicker.SuggestedStartLocation = idLocation;
-            var win = App.m_window;
-            win.Title = AppUtils.AppTitle;
+            var win = OperationEnvironment.Window();
+            win.Title = ReleaseChannel.ProductName;
             // Retrieve the window handle (HWND) of the current WinUI 3 window.
             IntPtr hWND = WinRT.Interop.WindowNative.GetWindowHandle(win);
             // Initialize the folder picker with the window handle (HWND).
             WinRT.Interop.InitializeWithWindow.Initialize(filePicker, hWND);
-            filePicker.CommitButtonText = Localization.GetString("FolderPicker_RtBtn");
+            filePicker.CommitButtonText = StringUtils.GetResString("FolderPicker_RtBtn");
             // Set filters
             foreach (var fExt in tFilters)
                 filePicker.FileTypeFilter.Add(fExt);
@@ -931,7 +929,7 @@ namespace PridaRo.Utils
             PickerLocationId idLocation = PickerLocationId.Downloads,
             PickerViewMode vMode = PickerViewMode.List)
         {
-            var tFilters = ArchiveFormat.XArchiveFormatExt.Split(';', StringSplitOptions.RemoveEmptyEntries);
+            var tFilters = OpenFileFilters;
             return await OpenFiles(tFilters, idLocation, vMode) ?? [];
         }
         public static async Task<List<string>> OpenFilePaths(string[] tFilters, PickerLocationId idLocation = PickerLocationId.Downloads, PickerViewMode vMode = PickerViewMode.List)
@@ -953,13 +951,13 @@ namespace PridaRo.Utils
         {
             var filePicker = new FileSavePicker();
             filePicker.SuggestedStartLocation = idLocation;
-            var win = App.m_window;
-            win.Title = AppUtils.AppTitle;
+            var win = OperationEnvironment.Window();
+            win.Title = ReleaseChannel.ProductName;
             // Retrieve the window handle (HWND) of the current WinUI 3 window.
             IntPtr hWND = WinRT.Interop.WindowNative.GetWindowHandle(win);
             // Initialize the folder picker with the window handle (HWND).
             WinRT.Interop.InitializeWithWindow.Initialize(filePicker, hWND);
-            filePicker.CommitButtonText = Localization.GetString("FolderPicker_RtBtn");
+            filePicker.CommitButtonText = StringUtils.GetResString("FolderPicker_RtBtn");
             // Set filters
             foreach (var tFilter in tFilters)
                 filePicker.FileTypeChoices.Add(tFilter.Item1, tFilter.Item2);
@@ -972,25 +970,14 @@ namespace PridaRo.Utils
         {
             var folderPicker = new FolderPicker();
             folderPicker.SuggestedStartLocation = idLocation;
-            var win = App.m_window;
-            win.Title = AppUtils.AppTitle;
+            var win = OperationEnvironment.Window();
+            win.Title = ReleaseChannel.ProductName;
             // Retrieve the window handle (HWND) of the current WinUI 3 window.
             IntPtr hWND = WinRT.Interop.WindowNative.GetWindowHandle(win);
             // Initialize the folder picker with the window handle (HWND).
             WinRT.Interop.InitializeWithWindow.Initialize(folderPicker, hWND);
-            folderPicker.CommitButtonText = Localization.GetString("FolderPicker_RtBtn");
+            folderPicker.CommitButtonText = StringUtils.GetResString("FolderPicker_RtBtn");
             return await folderPicker.PickSingleFolderAsync();
-        }
-        public static async Task<List<string>> PickFolderPaths(PickerLocationId idLocation = PickerLocationId.Downloads, PickerViewMode vMode = PickerViewMode.List,
-            Window owner = null)
-        {
-            var lstFolders = new List<string>();
-            var mForlders = await PickFolders(idLocation, vMode, owner);
-            foreach (var fDir in mForlders)
-            {
-                lstFolders.Add(fDir.Path);
-            }
-            return lstFolders;
         }
         /// <summary>
         /// Returns null when the user cancels.
@@ -1016,12 +1003,12 @@ namespace PridaRo.Utils
                 var filePicker = new FolderPicker();
                 filePicker.ViewMode = vMode;
                 filePicker.SuggestedStartLocation = idLocation;
-                var window = App.m_window;
-                window.Title = AppUtils.AppTitle;
+                var window = OperationEnvironment.Window();
+                window.Title = ReleaseChannel.ProductName;
                 IntPtr hWND = WinRT.Interop.WindowNative.GetWindowHandle(window);
                 // Initialize the folder picker with the window handle (HWND).
                 WinRT.Interop.InitializeWithWindow.Initialize(filePicker, hWND);
-                filePicker.CommitButtonText = Localization.GetString("FolderPicker_MulBtn");
+                filePicker.CommitButtonText = StringUtils.GetResString("FolderPicker_MulBtn");
                 return [await filePicker.PickSingleFolderAsync()];
             }
 

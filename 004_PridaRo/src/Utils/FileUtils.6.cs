@@ -15,11 +15,8 @@ using System.Xml.Serialization;
 using Windows.Storage;
 using Windows.Storage.Streams;
 using Windows.UI.Notifications;
-using PridaRo.Core.Archives.CAB;
 using PridaRo.Dialogs;
-using PridaRo.Interfaces;
 using PridaRo.Models;
-using PridaRo.Receivers;
 
 namespace PridaRo.Utils
 {

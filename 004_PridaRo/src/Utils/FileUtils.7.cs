@@ -166,8 +166,8 @@ static partial class FileUtils
 
     /// <summary>
     /// Shared limits for one nested-archive scan: at most 512 archives, 256 MiB inspected and 5
-    /// seconds. Cache is keyed by ordinal string and stores a computed size and child-archive
-    /// count.
+    /// seconds. Cache is keyed by ordinal string and stores a computed payload size and the depth
+    /// relative to the cached archive.
     /// </summary>
     private sealed class NestedZipScanContext
     {
@@ -176,7 +176,7 @@ static partial class FileUtils
         private static readonly TimeSpan MaximumScanDuration = TimeSpan.FromSeconds(5);
         private readonly Stopwatch stopwatch = Stopwatch.StartNew();
 
-        public Dictionary<string, (BigInteger Size, int ChildArchives)> Cache { get; } = new(StringComparer.Ordinal);
+        public Dictionary<string, (BigInteger payloadSize, int depthCount)> Cache { get; } = new(StringComparer.Ordinal);
         private int archiveNodes;
         private long inspectedBytes;
 
@@ -243,7 +243,7 @@ static partial class FileUtils
         // An icon-type thumbnail is a generic shell icon, so the bundled disk image is used; only
         // a real image is turned into a data URL.
         IconPath = (iconTmb == null || iconTmb.Type == ThumbnailType.Icon) ?
-                   DefaultDiskIcon: await FileUtils.StreamToDataUrlAsync(iconTmb, null);
+                   DefaultDiskIcon: "data:image/png;base64," + Convert.ToBase64String(await ConvertRandomStream(iconTmb));
 
         return IconPath;
     }
@@ -307,37 +307,6 @@ static partial class FileUtils
     }
 
 
-    private static async Task<byte[]> ConvertRandomStream(IRandomAccessStream s)
-    {
-        DataReader reader = new DataReader(s.GetInputStreamAt(0));
-        byte[] buffer = new byte[s.Size];
-        // The cast to uint limits a single load to 4 GiB.
-        await reader.LoadAsync((uint)s.Size);
-        reader.ReadBytes(buffer);
-        return buffer;
-    }
-
-
-    public static string GetDownloadsPath()
-    {
-        IntPtr pPath;
-        string downloads = "";
-
-        Vanara.PInvoke.Shell32.SHGetKnownFolderPath(FolderDownloads, 0, IntPtr.Zero, out pPath);
-        // pPath is an IntPtr, a value type, so this comparison with null is never true.
-        if (pPath == null)
-        {
-            downloads = Path.Combine(GetFolderPath(Environment.SpecialFolder.UserProfile), "Downloads");
-        }
-        else
-        {
-            downloads = Marshal.PtrToStringUni(pPath);
-            // The shell allocates the path string with the COM task allocator, so it is freed here
-            // after it has been copied.
-            Marshal.FreeCoTaskMem(pPath);
-        }
-        return downloads;
-    }
 
     public static string SafeFileName(string fileNameCandidate, string defaultValue = "Wim_Image")
     {
@@ -365,7 +334,7 @@ static partial class FileUtils
 
     public static string PathHash(string FolderPath)
     {
-        return PathEncode(HashPath(FolderPath));
+        return CryptoUtils.Sha256ByteHash(System.Text.Encoding.UTF8.GetBytes(FolderPath));
     }
 
     public static async Task<long> GetFileSize(string FilePath)
@@ -416,34 +385,25 @@ static partial class FileUtils
 
     public static async Task ShowWarning(WarningType warningType, string FileName)
     {
-        PridaRo.Dialogs.dlgZipBombAlert alert =
-                     new PridaRo.Dialogs.dlgZipBombAlert(
-                   warningType == WarningType.ZIP_BOMB ? StringUtils.GetResString("dlgFsBombDetectTitle") : StringUtils.GetResString("dlgFsOverwriteDetectTitle"),
-                   warningType == WarningType.ZIP_BOMB ? StringUtils.GetResString("dlgFsBombDetectMess") : StringUtils.GetResString("dlgFsOverwriteDetectMess"),
-                   StringUtils.GetResString("dlgFsBombDetectDetail") + " " +
-                  FileName + Environment.NewLine + Environment.NewLine +
-                   StringUtils.GetResString("dlgFsBombDetectHelp"),
-                   globals.ZG_OPERATION != globals.OP_PROTECT ? false : globals.HelpConf.ShowZipBombAlert);
-        // In CLI mode the alert is shown in a frame on the progress bar's UI thread and is not
-        // awaited.
-        if (OperationEnvironment.IsCLI())
-            OperationEnvironment.ProgressBarZG.DispatcherQueue.TryEnqueue(() => {   LoadFrame.Navigate(typeof(ucZipBombAlert), alert); });
-        else
-            if (OperationEnvironment.ShowZipBombAlert is not null)
-              await OperationEnvironment.ShowZipBombAlert(alert);
-        else
+        PridaRo.Dialogs.dlgZipBombAlert alert = new PridaRo.Dialogs.dlgZipBombAlert
         {
-            // fallback to legacy dialog if no handler is defined
-            if (OperationEnvironment.Window.Invoke() is WinUIEx.WindowEx window)
-            {
-                // The window is restored and brought forward before the dialog is shown over it.
-                window.Restore();
-                window.BringToFront();
-                window.Activate();
-            }
-            await alert.ShowAsync();
+            Title = warningType == WarningType.ZIP_BOMB ? StringUtils.GetResString("dlgFsBombDetectTitle") : StringUtils.GetResString("dlgFsOverwriteDetectTitle"),
+            msgDecision = warningType == WarningType.ZIP_BOMB ? StringUtils.GetResString("dlgFsBombDetectMess") : StringUtils.GetResString("dlgFsOverwriteDetectMess"),
+            msgReport = StringUtils.GetResString("dlgFsBombDetectDetail") + " " +
+                  FileName + Environment.NewLine + Environment.NewLine +
+                   StringUtils.GetResString("dlgFsBombDetectHelp")
+        };
+        if (OperationEnvironment.Window.Invoke() is WinUIEx.WindowEx window)
+        {
+            // The window is restored and brought forward before the dialog is shown over it.
+            window.Restore();
+            window.BringToFront();
+            window.Activate();
         }
+        await alert.ShowAsync();
     }
+
+    public enum WarningType { ZIP_BOMB, OVERWRITE }
 
     public static bool IsItRarOrRarP(String fileName)
     {
@@ -454,11 +414,8 @@ static partial class FileUtils
         // LastIndexOf return -1, and Substring throws.
         rarName = fileName.Substring(0, fileName.LastIndexOf(" ")) + ".rar";
         rarpName = fileName.Substring(0, fileName.LastIndexOf(" ")) + ".rarp";
-        // Returns true only when both the .rar and .rarp files exist in the current folder,
-        // compared by exact, case-sensitive name.
-        ret = (MainWindow.CurrentFolder.Files.Where(f => f.Name == rarName).FirstOrDefault() != null &&
-               MainWindow.CurrentFolder.Files.Where(f => f.Name == rarpName).FirstOrDefault() != null
-               );
+        // Returns true only when both the .rar and .rarp files exist next to the given file.
+        ret = File.Exists(rarName) && File.Exists(rarpName);
         return ret;
     }
     #endregion

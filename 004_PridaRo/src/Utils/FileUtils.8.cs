@@ -63,7 +63,7 @@ internal static partial class FileUtils
         // The Windows App SDK picker takes the main window's AppWindow.Id instead of an HWND; if
         // the current application is not App or its window is not MainWindow, this throws
         // NullReferenceException.
-        Microsoft.Windows.Storage.Pickers.FileOpenPicker openPicker = new(((Microsoft.UI.Xaml.Application.Current as App)?.m_window as MainWindow).AppWindow.Id)
+        Microsoft.Windows.Storage.Pickers.FileOpenPicker openPicker = new(OperationEnvironment.Window().AppWindow.Id)
         {
             SuggestedStartLocation = FileUtils.ConvertPickerLocationId(idLocation),
             ViewMode = FileUtils.ConvertPickerViewMode(vMode)
@@ -114,10 +114,7 @@ internal static partial class FileUtils
         // window handle before it is shown, or showing it fails.
         if (Microsoft.UI.Xaml.Window.Current == null)
         {
-            WinUIConversionUtil.IInitializeWithWindow initializeWithWindow = openPicker.As<WinUIConversionUtil.IInitializeWithWindow>();
-            nint activeWindow = WinUIConversionUtil.GetActiveWindow();
-
-            initializeWithWindow.Initialize(activeWindow);
+            WinRT.Interop.InitializeWithWindow.Initialize(openPicker, WinRT.Interop.WindowNative.GetWindowHandle(OperationEnvironment.Window()));
         }
 
         return await openPicker.PickSingleFileAsync();
@@ -125,7 +122,7 @@ internal static partial class FileUtils
 
     public static async Task<string?> OpenFileDialogWinUI3(PickerLocationId idLocation, PickerViewMode vMode, string[]? tFilters)
     {
-        Microsoft.Windows.Storage.Pickers.FileOpenPicker openPicker = new(((Microsoft.UI.Xaml.Application.Current as App)?.m_window as MainWindow).AppWindow.Id)
+        Microsoft.Windows.Storage.Pickers.FileOpenPicker openPicker = new(OperationEnvironment.Window().AppWindow.Id)
         {
             SuggestedStartLocation = FileUtils.ConvertPickerLocationId(idLocation),
             ViewMode = FileUtils.ConvertPickerViewMode(vMode)
@@ -144,7 +141,7 @@ internal static partial class FileUtils
                                                     PickerViewMode vMode,
                                                     string[]? tFilters)
     {
-        Microsoft.Windows.Storage.Pickers.FileOpenPicker openPicker = new(((Microsoft.UI.Xaml.Application.Current as App)?.m_window as MainWindow).AppWindow.Id)
+        Microsoft.Windows.Storage.Pickers.FileOpenPicker openPicker = new(OperationEnvironment.Window().AppWindow.Id)
         {
             SuggestedStartLocation = FileUtils.ConvertPickerLocationId(idLocation),
             ViewMode = FileUtils.ConvertPickerViewMode(vMode)
@@ -165,7 +162,7 @@ internal static partial class FileUtils
 
     public static async Task<string?> OpenFolderDialogWinUI3(PickerLocationId idLocation, PickerViewMode vMode)
     {
-        Microsoft.Windows.Storage.Pickers.FolderPicker selFolderPicker = new(((Microsoft.UI.Xaml.Application.Current as App)?.m_window as MainWindow).AppWindow.Id)
+        Microsoft.Windows.Storage.Pickers.FolderPicker selFolderPicker = new(OperationEnvironment.Window().AppWindow.Id)
         {
             SuggestedStartLocation = FileUtils.ConvertPickerLocationId(idLocation),
             ViewMode = FileUtils.ConvertPickerViewMode(vMode)

@@ -14,7 +14,6 @@ using static Microsoft.UI.Xaml.Application;
 using static System.Environment;
 using static Vanara.PInvoke.User32;
 using static PridaRo.Utils.FileUtils;
-using static PridaRo.Utils.WindowsUtils;
 namespace PridaRo.Utils
 {
     internal static partial class FileUtils
@@ -74,7 +73,7 @@ namespace PridaRo.Utils
         {
             // An explicit owner takes precedence; otherwise the picker is parented to the app's
             // m_window.
-            Microsoft.UI.Xaml.Window? resolvedOwner = owner ?? (Current as App)?.m_window;
+            Microsoft.UI.Xaml.Window? resolvedOwner = owner ?? OperationEnvironment.Window();
 
             System.Collections.Generic.IReadOnlyList<Microsoft.Windows.Storage.Pickers.PickFolderResult> results =
                 await new Microsoft.Windows.Storage.Pickers.FolderPicker(resolvedOwner.AppWindow.Id)

@@ -217,7 +217,7 @@ namespace PridaRo.Utils
         /// <summary>
         /// Lets the backdrop fall back to its inactive look while the window is deactivated.
         /// </summary>
-        private static void Window_Activated(object sender, WindowActivatedEventArgs args)
+        private static void Window_Activated(object sender, Microsoft.UI.Xaml.WindowActivatedEventArgs args)
         {
             m_configurationSource.IsInputActive = args.WindowActivationState != WindowActivationState.Deactivated;
         }
