@@ -6,6 +6,7 @@ using PridaRo.Dialogs;
 using PridaRo.Models;
 using PridaRo.Utils;
 using Microsoft.UI.Xaml.Controls;
+using WinUIEx;
 
 #nullable enable
 

@@ -16,7 +16,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using WinRT;
 using WinUIEx;
-using WinUIEx.Messaging;
 using Windows.Graphics.Imaging;
 using Windows.Graphics;
 using Windows.Storage;

@@ -51,7 +51,6 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using WinUIEx;
-using WinUIEx.Messaging;
 using static Vanara.PInvoke.ComCtl32;
 using Vanara.PInvoke;
 using static System.Net.Mime.MediaTypeNames;

@@ -28,6 +28,7 @@ using PridaRo.Presets;
 using PridaRo.Resources;
 using PridaRo.ViewModels;
 using Path = System.IO.Path;
+using WinUIEx;
 
 
 namespace PridaRo.Utils

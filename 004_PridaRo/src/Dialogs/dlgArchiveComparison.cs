@@ -30,7 +30,6 @@ using Microsoft.UI.Text;
 using Windows.UI;
 using CommunityToolkit.WinUI.Controls;
 using WinUIEx;
-using WinUIEx.Messaging;
 using System.IO;
 using Microsoft.Data.Sqlite;
 using System.Text.Json;

@@ -16,6 +16,7 @@ using ICSharpCode.SharpZipLib.GZip;
 using Windows.Storage;
 using PridaRo.Utils;
 using DiscUtils.Iso9660;
+using WinUIEx;
 
 namespace PridaRo.Dialogs;
 

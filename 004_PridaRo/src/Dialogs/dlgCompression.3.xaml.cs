@@ -29,7 +29,6 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
 using WinUIEx;
-using WinUIEx.Messaging;
 using CommunityToolkit.WinUI.Helpers;
 using Windows.ApplicationModel;
 using Windows.ApplicationModel.DataTransfer;

@@ -19,6 +19,7 @@ using PridaRo.Utils;
 using PridaRo.ZGeniusX.Dialogs;
 using static PridaRo.Utils.IconUtils;
 using static PridaRo.Utils.ModalWindowUtils;
+using WinUIEx;
 
 namespace PridaRo.Dialogs
 {

@@ -19,6 +19,7 @@ using Windows.Storage.Streams;
 using Windows.System;
 using PridaRo;
 using PridaRo.Utils;
+using WinUIEx;
 
 namespace PridaRo.Dialogs
 {

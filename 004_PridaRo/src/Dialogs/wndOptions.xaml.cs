@@ -1,5 +1,6 @@
 using System.IO;
 using CommunityToolkit.WinUI.Helpers;
+using WinUIEx;
 using Microsoft.UI;
 using Microsoft.UI.Windowing;
 using Microsoft.UI.Xaml;

@@ -15,6 +15,7 @@ using WinRT.Interop;
 
 using PridaRo.Dialogs;
 using static System.Environment;
+using WinUIEx;
 #endregion
 
 namespace PridaRo.Utils;
