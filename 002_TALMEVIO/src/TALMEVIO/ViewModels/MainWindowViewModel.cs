@@ -91,6 +91,7 @@ namespace TALMEVIO.ViewModels
         {
             _iconProvider = iconProvider;
             _dispatcher = dispatcher;
+            AppConfigs = configs;
         }
     }
 }
