@@ -15,7 +15,6 @@ using Microsoft.UI.Xaml.Media;
 using Microsoft.Win32;
 using ProDotNetZip;
 using ProDotNetZip.Tar;
-using SevenZipExtractor;
 using ProDotNetZip.Iso9660;
 using SharpCompress;
 using System;
