@@ -48,7 +48,6 @@ using PridaRo.Dialogs;
 using System.Security.Principal;
 using Microsoft.Deployment.Compression.Cab;
 using Microsoft.Deployment.Compression;
-using Microsoft.Deployment.Compression.Chm;
 
 #pragma warning disable CA1416
 
