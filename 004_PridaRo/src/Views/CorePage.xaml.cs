@@ -15,7 +15,6 @@ using Microsoft.UI.Xaml.Media;
 using Microsoft.Win32;
 using ProDotNetZip;
 using ProDotNetZip.Tar;
-using SevenZipExtractor;
 using ProDotNetZip.Iso9660;
 using SharpCompress;
 using System;
@@ -49,7 +48,6 @@ using PridaRo.Dialogs;
 using System.Security.Principal;
 using Microsoft.Deployment.Compression.Cab;
 using Microsoft.Deployment.Compression;
-using Microsoft.Deployment.Compression.Chm;
 
 #pragma warning disable CA1416
 
