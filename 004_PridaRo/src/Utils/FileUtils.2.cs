@@ -18,6 +18,7 @@ using System.Text;
 using System.Threading.Tasks;
 using Windows.Storage;
 using Windows.Storage.Pickers;
+using FileAttributes = System.IO.FileAttributes;
 
 namespace PridaRo.Utils;
 

@@ -1,5 +1,3 @@
-using CommunityToolkit.WinUI.Helpers;
-using DiscUtils.Wim;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,7 +10,6 @@ using Windows.Storage.Pickers;
 using WinRT.Interop;
 using static Microsoft.UI.Xaml.Application;
 using static System.Environment;
-using static Vanara.PInvoke.User32;
 using static PridaRo.Utils.FileUtils;
 namespace PridaRo.Utils
 {

@@ -7,6 +7,7 @@ using DiscUtils.Iso9660;
 using DiscUtils.Udf;
 using DiscUtils.Streams;
 using Windows.Storage;
+using FileAttributes = System.IO.FileAttributes;
 
 namespace PridaRo.Utils;
 

@@ -110,7 +110,7 @@ namespace PridaRo.Utils
                     archiveStream = null;
                 }
 
-                IArchive result = ArchiveFactory.OpenArchive(tarStream, new ReaderOptions());
+                IArchive result = ArchiveFactory.Open(tarStream, new ReaderOptions());
                 // Ownership has passed to the returned archive, so the catch block must not close
                 // the file.
                 archiveStream = null;
@@ -228,7 +228,7 @@ namespace PridaRo.Utils
                         // using, which lets the file be complete before it is compressed.
                         tar.IsStreamOwner = false;
 
-                        using (IArchive sourceArchive = ArchiveFactory.OpenArchive(File.OpenRead(sourceTarPath), new ReaderOptions()))
+                        using (IArchive sourceArchive = ArchiveFactory.Open(File.OpenRead(sourceTarPath), new ReaderOptions()))
                         {
                             foreach (IArchiveEntry entry in sourceArchive.Entries)
                             {
