@@ -11,7 +11,6 @@ using U = TALMEVIO.Services.Utils;
 using RCS = TALMEVIO.Services.RowCountSignal;
 using TALMEVIO.Services;
 using System.Text.Json;
-using TALMEVIO.Controls;
 
 namespace TALMEVIO.Views
 {

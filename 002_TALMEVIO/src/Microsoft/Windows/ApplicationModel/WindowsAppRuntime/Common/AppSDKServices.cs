@@ -11,7 +11,7 @@ namespace Microsoft.Windows.ApplicationModel.WindowsAppRuntime.Common
     {
         // 在模块加载时执行自定义操作
         // Custom actions to be executed when the module is loaded.
-        [System.Runtime.CompilerServices.ModuleInitializer]
+        [global::System.Runtime.CompilerServices.ModuleInitializer]
         internal static void InitializeWindowsAppSDK()
         {
             // A module initializer runs before any other code in this assembly, including the App
