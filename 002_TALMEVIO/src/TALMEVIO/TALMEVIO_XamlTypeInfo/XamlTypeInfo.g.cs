@@ -1279,7 +1279,7 @@ namespace TALMEVIO.TALMEVIO_XamlTypeInfo
             if (CreateFromStringMethod != null)
                 return CreateFromStringMethod(input);
             if (UnderlyingType.IsEnum)
-                return global::System.Enum.Parse(UnderlyingType, input.Replace(' ', ','), false);
+                return global::System.Enum.Parse(UnderlyingType, input, false);
             throw new global::System.ArgumentException(input, FullName);
         }
 
