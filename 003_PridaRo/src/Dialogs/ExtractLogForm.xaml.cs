@@ -4,7 +4,6 @@ using Microsoft.UI.Xaml.Controls;
 using Org.BouncyCastle.Asn1;
 using Windows.Foundation;
 using Windows.Foundation.Collections;
-using PridaRo.Services;
 using MimeTypes;
 
 namespace PridaRo.Dialogs

@@ -321,7 +321,7 @@ namespace PridaRo.Utils {
             finally
             {
                 if (zip != null)
-                    zip.Dispose();
+                    ((IDisposable)zip).Dispose();
             }
         }
 

@@ -24,9 +24,6 @@ using System.Security.Principal;
 using System.Threading.Tasks;
 using Windows.Storage;
 using PridaRo.Dialogs;
-using PridaRo.Presets;
-using PridaRo.Resources;
-using PridaRo.ViewModels;
 using Path = System.IO.Path;
 
 

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Text.Json;
 using static IniParser.Model.IniData;
-using static InstallerUtils;
 
 namespace PridaRo.Utils
 {

@@ -13,9 +13,9 @@ internal class AutoInitialize
     {
         // Both variables must be set before the runtime is loaded, which reads them to locate its
         // files beside this executable.
-        System.Environment.SetEnvironmentVariable("MICROSOFT_WINDOWSAPPRUNTIME_BASE_DIRECTORY", System.AppContext.BaseDirectory);
+        global::System.Environment.SetEnvironmentVariable("MICROSOFT_WINDOWSAPPRUNTIME_BASE_DIRECTORY", global::System.AppContext.BaseDirectory);
         // The process id ties the base directory setting to this process.
-        System.Environment.SetEnvironmentVariable("MICROSOFT_WINDOWSAPPRUNTIME_BASE_DIRECTORY_PID", System.Environment.ProcessId.ToString(CultureInfo.InvariantCulture));
+        global::System.Environment.SetEnvironmentVariable("MICROSOFT_WINDOWSAPPRUNTIME_BASE_DIRECTORY_PID", global::System.Environment.ProcessId.ToString(CultureInfo.InvariantCulture));
         NativeMethods.WindowsAppRuntime_EnsureIsLoaded();
     }
 }

@@ -13,5 +13,5 @@ internal class AutoInitialize
     /// is found first.
     /// </summary>
     [ModuleInitializer]
-    internal static void InitializeWindowsAppSDK() => AutoInitializeCS.AutoInitialize.AccessWindowsAppSDK();
+    internal static void InitializeWindowsAppSDK() => global::Microsoft.Windows.Foundation.UndockedRegFreeWinRTCS.AutoInitialize.AccessWindowsAppSDK();
 }
