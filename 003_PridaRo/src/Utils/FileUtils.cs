@@ -25,6 +25,7 @@ using System.Threading.Tasks;
 using Windows.Storage;
 using PridaRo.Dialogs;
 using Path = System.IO.Path;
+using WinUIEx;
 
 
 namespace PridaRo.Utils
