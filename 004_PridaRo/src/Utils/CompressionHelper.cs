@@ -47,9 +47,15 @@ public class ComprEnums
         Slower = 5,
         Good = 7,
         Best = 9,
-        Brutal = 10
+        Brutal = 10,
+        // The top entry of the level list: dlgCompression stores it as Insane for CAB/SQX and
+        // Perfect for the others, and the callers test Brutal for it (UPX packing).
+        Insane = Brutal,
+        Perfect = Brutal
     }
     public enum zipSignatureMode { NoSignature, vCard, ZGSign }
+    /// <summary>The archive families dlgCompression checks its drop limits for.</summary>
+    public enum CompressionMethods { Other, Cab, Sqx }
 
     /// <summary>
     /// The label is shown to the user, and the tuple carries the exact byte count and the 7-Zip

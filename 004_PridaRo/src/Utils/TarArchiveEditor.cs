@@ -412,7 +412,7 @@ namespace PridaRo.Utils
         /// the output is larger than the input. The header is the two magic bytes plus a flags byte
         /// of 0x80 | 16, which marks block mode with a 16-bit maximum width.
         /// </summary>
-        private static void WriteUnixCompressArchive(string sourcePath, string archivePath)
+        internal static void WriteUnixCompressArchive(string sourcePath, string archivePath)
         {
             const int maxBits = 16;
             const int firstAssignedCode = 256;
