@@ -542,7 +542,8 @@ internal sealed class ArchiveCompressionService
         IsoBuildPlan plan = IsoCreationHelper.CreateBuildPlan(isoParcel, out List<string> duplicates);
         if (duplicates.Count > 0)
             ui.Notify(StringUtils.GetResString("isoCreationErrorTitle"), string.Join("\n", duplicates), CompressionNoticeKind.Warning);
-        IsoBootHelper.Validate(isoParcel.BootOptions);
+        if (isoParcel.BootOptions != null)
+            IsoBootHelper.Validate(isoParcel.BootOptions);
         string label = IsoCreationHelper.NormalizeVolumeIdentifier(isoParcel.VolumeIdentifier);
 
         if (isoParcel.FileSystemKind == IsoFileSystemKind.Udf)
