@@ -507,6 +507,11 @@ namespace PridaRo.Dialogs
                 if (!isCab && !isSqx && !isLinuxPackage && !isSingleFileStreamArchive && tbReadMe.Text != string.Empty)
                 {
                     compParcel.cZipReadmePath = await WriteReadMeToTemp();
+                }
+                if (!isCab && !isSqx && !isLinuxPackage && !isSingleFileStreamArchive && rgbNoSign.IsChecked != true)
+                {
+                    ZgSignJsonFile = rgbZgSign.IsChecked == true ? await CreateSignAsync() : rgbVcfSign.IsChecked == true ? await CreateVcardStorageFileAsync() : null;
+                    compParcel.cZipSignPath = ZgSignJsonFile?.Path;
                 }     
             }
             catch (Exception ex)
@@ -627,7 +632,7 @@ namespace PridaRo.Dialogs
             var files = await FileUtils.OpenFiles(FileUtils.AllFileFilters, PickerLocationId.Desktop, PickerViewMode.List);
             if (files == null) return;
 
-            var selectionResult = await DoAddFiles(files);
+            var selectionResult = await AddStorageItemsToCompressionListAsync(files);
             ShowAddRejectionInfobar(selectionResult);
         }
 

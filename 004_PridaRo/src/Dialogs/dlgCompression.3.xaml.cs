@@ -238,23 +238,6 @@ namespace PridaRo.Dialogs
         }
 
         /// <summary>
-        /// Depth-first walk that appends every file to fileList and every subfolder, at any depth,
-        /// to folderList. The starting folder itself is not added.
-        /// </summary>
-        private async Task EnumerateFilesRecursively(StorageFolder folder, List<StorageFile> fileList, List<StorageFolder> folderList)
-        {
-            var files = await folder.GetFilesAsync();
-            fileList.AddRange(files);
-
-            var subfolders = await folder.GetFoldersAsync();
-            foreach (var subfolder in subfolders)
-            {
-                folderList.Add(subfolder);
-                await EnumerateFilesRecursively(subfolder, fileList, folderList);
-            }
-        }
-
-        /// <summary>
         /// When a parameter is given, this removes only the entry whose aHashCode matches it.
         /// Otherwise it removes every selected row.
         /// </summary>

@@ -621,7 +621,7 @@ namespace PridaRo.Dialogs
                     if (CompressionMethodSelected == ComprEnums.CompressionMethods.Cab
                         && !isOtherItemDrop)
                     {
-                        cabOverflowExceeds = !TryValidateCabFolderLimits(
+                        cabOverflowExceeds = !TryValidateCabFolderFileCount(
                             candidatePath,
                             out string validationMessage);
 
@@ -723,7 +723,7 @@ namespace PridaRo.Dialogs
                 StorageFile jsFile = await ApplicationData.Current.LocalCacheFolder.CreateFileAsync("user.json", CreationCollisionOption.ReplaceExisting);
 
                 // Create Json structure
-                ZgSignInfo jsonUser = new ZgSignInfo(1, prefs.UserName, txtUserEmail.Text, prefs.UserProfession, prefs.UserCompany, prefs.UserProfilePicture);
+                ZgSignInfo jsonUser = new ZgSignInfo(1, prefs.UserDisplayName, signEmail.Text, prefs.UserProfileTitle, prefs.UserProfileCompany, prefs.UserProfilePicture);
 
                 ZgSignJsonSerializerContext zgSignJsonSerializerContext = new(new JsonSerializerOptions() { WriteIndented = true });
                 JsonTypeInfo jsonTypeInfo = zgSignJsonSerializerContext.GetTypeInfo(typeof(ZgSignInfo)) ?? throw new InvalidOperationException();
@@ -749,25 +749,25 @@ namespace PridaRo.Dialogs
                 .Append("BEGIN:VCARD\r\n")
                 .Append("VERSION:2.1\r\n")
                 .Append("N;CHARSET=ISO-8859-1:")
-                .Append(txtUserEmail.Text)
+                .Append(signEmail.Text)
                 .Append("\r\n")
                 .Append("TITLE:")
-                .Append(prefs.UserProfession)
+                .Append(prefs.UserProfileTitle)
                 .Append("\r\n")
                 .Append("X-MICROSOFT-JOBTITLE:")
-                .Append(prefs.UserProfession)
+                .Append(prefs.UserProfileTitle)
                 .Append("\r\n")
                 .Append("EMAIL:")
-                .Append(txtUserEmail.Text)
+                .Append(signEmail.Text)
                 .Append("\r\n")
                 .Append("TEL:")
-                .Append(prefs.UserPhone)
+                .Append(prefs.UserProfileTelePhone)
                 .Append("\r\n")
                 .Append("ORG;CHARSET=ISO-8859-1:")
-                .Append(prefs.UserCompany)
+                .Append(prefs.UserProfileCompany)
                 .Append("\r\n")
                 .Append("URL:")
-                .Append(prefs.UserWebSite)
+                .Append(prefs.UserProfileWeb)
                 .Append("\r\n")
                 .Append("END:VCARD\r\n");
 

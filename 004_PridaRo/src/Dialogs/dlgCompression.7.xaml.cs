@@ -156,8 +156,8 @@ namespace PridaRo.Dialogs
         /// <summary>
         /// Creates every control and hooks its handlers in code rather than from markup. It must
         /// run before any handler or other code reads these fields, since each field stays null
-        /// until its line here has run. The controls are only created here; none is placed inside
-        /// rootGrid, so only rootGrid becomes the window content.
+        /// until its line here has run. PlaceControls then arranges them inside rootGrid, which
+        /// becomes the window content.
         /// </summary>
         private void BuildLayout()
         {
@@ -405,6 +405,8 @@ namespace PridaRo.Dialogs
 
             dlgComprArcIcon = new Image();
             dlgComprArcName = new TextBlock();
+
+            PlaceControls(rootGrid);
 
             // Setting Content comes last so the window shows the root grid only after every field
             // has been created and every handler attached.

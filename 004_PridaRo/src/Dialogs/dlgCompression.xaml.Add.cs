@@ -26,6 +26,21 @@ namespace PridaRo.Dialogs
             public List<string> Duplicates { get; } = new();
             public List<string> CabOversizedFiles { get; } = new();
             public List<string> SqxOversizedFiles { get; } = new();
+            public List<string> CabFileCountErrors { get; } = new();
+            public List<string> SqxLimitErrors { get; } = new();
+
+            public bool HasRejectedItems =>
+                Duplicates.Count + CabOversizedFiles.Count + SqxOversizedFiles.Count + CabFileCountErrors.Count + SqxLimitErrors.Count > 0;
+
+            public void Merge(CompressionAddResult other)
+            {
+                if (other == null) return;
+                Duplicates.AddRange(other.Duplicates);
+                CabOversizedFiles.AddRange(other.CabOversizedFiles);
+                SqxOversizedFiles.AddRange(other.SqxOversizedFiles);
+                CabFileCountErrors.AddRange(other.CabFileCountErrors);
+                SqxLimitErrors.AddRange(other.SqxLimitErrors);
+            }
         }
 
         /// <summary>

@@ -339,7 +339,7 @@ namespace PridaRo.Dialogs
 
             foreach (Windows.Storage.IStorageItem item in storageItems)
             {
-                // Anything that is not a file is treated as a folder. DoAddFiles is awaited before
+                // Anything that is not a file is treated as a folder. The files are added before
                 // DoAddFolder.
                 if (item.IsOfType(Windows.Storage.StorageItemTypes.File))
                     fList.Add(item as Windows.Storage.StorageFile);
@@ -347,7 +347,7 @@ namespace PridaRo.Dialogs
                     dList.Add(item as Windows.Storage.StorageFolder);
             }
 
-            var fileRejected = await DoAddFiles(fList);
+            var fileRejected = await AddStorageItemsToCompressionListAsync(fList);
             var folderRejected = await DoAddFolder(dList);
 
             // Rejections from both passes are combined so a single info bar reports them all.
