@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using Vanara.PInvoke;
 using WinUIEx;
 using PridaRo.Utils;
-using PridaRo.Utils.helpers;
 using Windows.Storage;
 using Windows.Storage.Pickers;
 

@@ -15,7 +15,6 @@ using ICSharpCode.SharpZipLib.Lzw;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.Advanced;
-using Settings = PridaRo.Models.Settings;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -44,14 +43,9 @@ using PridaRo;
 using PridaRo.Models;
 using PridaRo.Utils;
 using static PridaRo.Utils.ComprEnums;
-using PridaRo.Interfaces;
-using PridaRo.Converters;
 using PridaRo.Views;
-using static PridaRo.CommonData;
 using static PridaRo.Utils.FileUtils;
 using static PridaRo.Utils.StringUtils;
-using static PridaRo.Utils.ArchiveOperations;
-using KnownColor = PridaRo.Utils.ColorUtils.KnownColor;
 
 namespace PridaRo.Dialogs
 {
@@ -285,12 +279,8 @@ namespace PridaRo.Dialogs
                         // null), goes to the file branch and is cast to StorageFile.
                         if (item.aStorageItem?.IsOfType(StorageItemTypes.Folder) == true)
                         {
-                            // Open a folder
-                            var launcherOptions = new Windows.System.LauncherOptions
-                            {
-                                DisplayApplicationPicker = false,
-                                TreatAsUntrusted = false
-                            };
+                            // Open a folder (LaunchFolderAsync takes folder launcher options)
+                            var launcherOptions = new Windows.System.FolderLauncherOptions();
 
                             await Windows.System.Launcher.LaunchFolderAsync((StorageFolder)item.aStorageItem, launcherOptions);
                         }

@@ -22,6 +22,7 @@ using Windows.Storage;
 using Windows.UI.Popups;
 using PridaRo.Models;
 using PridaRo.Utils;
+using PridaRo.Code;
 using Windows.Storage.Pickers;
 using Windows.System;
 

@@ -31,12 +31,9 @@ using WinRT;
 using WinUIEx;
 using PridaRo.Dialogs;
 using PridaRo.Utils;
-using static Vanara.PInvoke.ComCtl32;
+using PridaRo.Code;
 using static PridaRo.Dialogs.dlgCompression;
 using static PridaRo.Utils.FileUtils;
-using static PridaRo.Utils.ZoomableImage;
-using static PridaRo.Utils.ZoomableImage.CropTool;
-using static PridaRo.Utils.ZoomableImage.Selector;
 using FileAttributes = System.IO.FileAttributes;
 
 namespace PridaRo.Dialogs

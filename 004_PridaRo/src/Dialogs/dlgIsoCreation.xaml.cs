@@ -1,5 +1,4 @@
 using Microsoft.UI;
-using Microsoft.UI.Hosting;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media;
