@@ -94,7 +94,7 @@ namespace PridaRo.Dialogs
         /// callers read DoContinue and compParcel after the await. The owner is disabled while this
         /// runs and re-enabled in finally, even if the wait throws.
         /// </summary>
-        public async Task ShowModalAsync(Window owner)
+        public async Task ShowModalAsync(Window owner = null)
         {
             // RunContinuationsAsynchronously keeps the caller's continuation from running inline
             // inside the Closed handler that completes the task.
