@@ -41,7 +41,7 @@ namespace PridaRo.Dialogs
                 try
                 {
                     var value = await dialog.RequestExtractionPasswordAsync(entry, applyToAll, firstTry);
-                    result.TrySetResult(new ExtractionPasswordResult(value.Ok, value.Cancelled, value.Password, value.ApplyAll));
+                    result.TrySetResult(new ExtractionPasswordResult(value.Cancel, value.Skip, value.Password, value.ApplyAll));
                 }
                 catch (Exception ex)
                 {
