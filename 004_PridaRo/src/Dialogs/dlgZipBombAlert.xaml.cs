@@ -15,6 +15,20 @@ public sealed partial class dlgZipBombAlert : ContentDialog
         InitializeComponent();
     }
 
+    /// <summary>
+    /// An alert with a title and texts instead of a scan score: the score line is hidden and
+    /// showWarning alone decides whether the warning line shows.
+    /// </summary>
+    public dlgZipBombAlert(string title, string message, string detail, bool showWarning) : this()
+    {
+        Title = title;
+        msgDecision = message;
+        msgReport = detail;
+        forcedWarning = showWarning;
+    }
+
+    private bool? forcedWarning;
+
     private void DlgZipBombAlert_Opened(ContentDialog sender, ContentDialogOpenedEventArgs args)
     {
         PopulateAlert();
@@ -59,6 +73,12 @@ public sealed partial class dlgZipBombAlert : ContentDialog
 
         txtDecision.Text = msgDecision;
         txtReport.Text = msgReport;
+
+        if (forcedWarning is bool showWarning)
+        {
+            txtScore.Visibility = Microsoft.UI.Xaml.Visibility.Collapsed;
+            txtWarning.Visibility = showWarning ? Microsoft.UI.Xaml.Visibility.Visible : Microsoft.UI.Xaml.Visibility.Collapsed;
+        }
     }
 
     private void ContentDialog_PrimaryButtonClick(ContentDialog sender, ContentDialogButtonClickEventArgs args)
