@@ -2,7 +2,7 @@ using CommunityToolkit.WinUI.Lottie;
 using Microsoft.UI.Dispatching;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
-using Microsoft.WindowsAPICodePack.Taskbar;
+using PridaRo.Utils;
 using System;
 using System.IO;
 
@@ -112,19 +112,31 @@ public sealed partial class dlgWait : ContentDialog
     {
         // The taskbar always uses a 0–100 scale, so values are treated as percentages whatever
         // Maximum is; Convert.ToInt32 rounds to nearest even, so 42.5 becomes 42.
-        TaskbarManager.Instance.SetProgressValue(
-            Convert.ToInt32(progressValue), 100);
+        Taskbar?.SetValue(Convert.ToInt32(progressValue));
     }
 
     public void ShowIndeterminateProgressInTaskbar()
     {
-        TaskbarManager.Instance.SetProgressState(TaskbarProgressBarState.Indeterminate);
+        Taskbar?.SetState(TaskbarIndeterminate);
     }
 
     public void ShowStopProgressInTaskbar()
     {
-        TaskbarManager.Instance.SetProgressState(TaskbarProgressBarState.NoProgress);
+        Taskbar?.SetState(TaskbarNoProgress);
     }
+
+    // ITaskbarList3 TBPF_NOPROGRESS and TBPF_INDETERMINATE.
+    private const uint TaskbarNoProgress = 0, TaskbarIndeterminate = 1;
+    private WindowTaskbarProgress? taskbar;
+
+    /// <summary>
+    /// The taskbar button of the window the dialog is shown in; null until the dialog has a
+    /// XamlRoot, so calls made before that change nothing.
+    /// </summary>
+    private WindowTaskbarProgress? Taskbar =>
+        taskbar ??= XamlRoot?.ContentIslandEnvironment is { } island
+            ? new WindowTaskbarProgress(Microsoft.UI.Win32Interop.GetWindowFromWindowId(island.AppWindowId))
+            : null;
 
     private void ContentDialog_Unloaded(object sender, RoutedEventArgs e)
     {
