@@ -44,7 +44,10 @@ namespace PridaRo.Dialogs
         public bool DoExportLog { get; set; }
         public bool Crc32CheckRequested { get; set; }
         public bool ApplyToAll { get; set; }
-        /// <summary>FileUtils.OverwriteMode values: -1 ask, 0 overwrite, 1 overwrite if newer, 2 keep a copy, 3 skip.</summary>
+        /// <summary>
+        /// As dlgExtraction.dlgExtrOverWrite: -1 ask, 0 skip, 1 overwrite; an "apply to all" answer
+        /// can also leave 2 keep both, 3 overwrite if newer.
+        /// </summary>
         public int OverWriteMode { get; set; }
         public bool FirstTry { get; set; }
         public string dPassword { get; set; }
@@ -71,8 +74,6 @@ namespace PridaRo.Dialogs
         private readonly ObservableCollection<string> logEntries = new();
         private readonly TaskCompletionSource loaded = new(TaskCreationOptions.RunContinuationsAsynchronously);
         private TaskCompletionSource? passwordAnswer;
-        private TaskCompletionSource<int>? overwriteAnswer;
-        private int overwriteChoice;
 
         public dlgExtrProgress()
         {
@@ -301,23 +302,30 @@ namespace PridaRo.Dialogs
             if (mode == -1)
             {
                 int choice = await AskOnUiAsync(() => AskOverwriteAsync(target));
-                // Choices as in dlgOverWritePrompt: 1 overwrite, 2 skip, 3 keep both, 4 overwrite
-                // if newer, 99 cancel.
+                // dlgOverWritePrompt's choices: 1 overwrite, 2 skip, 3 rename, 4 overwrite if
+                // newer, 99 cancel.
                 if (choice == 99) return null;
-                mode = choice switch { 1 => 0, 2 => 3, 3 => 2, _ => 1 };
+                mode = choice switch { 1 => 1, 2 => 0, 3 => 2, _ => 3 };
                 if (ApplyOverwriteModeToAll) OverWriteMode = mode;
             }
-            string source = Path.Combine(stage, Path.GetRelativePath(destination, target));
+            return ResolveOverwrite(mode, Path.Combine(stage, Path.GetRelativePath(destination, target)), target);
+        }
+
+        /// <summary>
+        /// true replaces target with the staged source, false keeps it; keep both (2) writes the
+        /// source beside it under a free name first.
+        /// </summary>
+        internal static bool ResolveOverwrite(int mode, string source, string target)
+        {
             switch (mode)
             {
-                case 0:
-                    return true;
                 case 1:
-                    return File.GetLastWriteTimeUtc(source) > File.GetLastWriteTimeUtc(target);
+                    return true;
                 case 2:
-                    // The new file is written beside the existing one under a free name.
                     File.Copy(source, FreeCopyName(target));
                     return false;
+                case 3:
+                    return File.GetLastWriteTimeUtc(source) > File.GetLastWriteTimeUtc(target);
                 default:
                     return false;
             }
@@ -350,29 +358,18 @@ namespace PridaRo.Dialogs
             return result.Task;
         }
 
+        /// <summary>Asks through dlgOverWritePrompt, whose content this dialog hosts meanwhile.</summary>
         private async Task<int> AskOverwriteAsync(string target)
         {
             ovFilename = target;
-            ovHeadFile.Text = target;
-            ovApplyToAll.IsChecked = false;
-            ovBtnAccept.IsEnabled = false;
-            foreach (var radio in pnlOverwrite.Children.OfType<RadioButton>()) radio.IsChecked = false;
-            overwriteAnswer = new TaskCompletionSource<int>();
-            int choice = await ShowQuestionAsync(pnlOverwrite, overwriteAnswer.Task);
-            ApplyOverwriteModeToAll = choice != 99 && ovApplyToAll.IsChecked == true;
+            var prompt = new dlgOverWritePrompt { ovFilename = target };
+            pnlOverwrite.Content = prompt.TakeStandaloneContent(out var answered);
+            int choice = await ShowQuestionAsync(pnlOverwrite, answered);
+            pnlOverwrite.Content = null;
+            ApplyOverwriteModeToAll = choice != 99 && prompt.ApplyToAll;
             ApplyToAll = ApplyOverwriteModeToAll;
             return choice;
         }
-
-        private void OverwriteChoice_Checked(object sender, RoutedEventArgs e)
-        {
-            overwriteChoice = Convert.ToInt32(((RadioButton)sender).Tag);
-            ovBtnAccept.IsEnabled = true;
-        }
-
-        private void ovBtnAccept_Click(object sender, RoutedEventArgs e) => overwriteAnswer?.TrySetResult(overwriteChoice);
-
-        private void ovBtnCancel_Click(object sender, RoutedEventArgs e) => overwriteAnswer?.TrySetResult(99);
 
         #endregion
 
@@ -418,13 +415,13 @@ namespace PridaRo.Dialogs
         }
 
         /// <summary>Shows a question panel in place of the progress and stops the clock meanwhile.</summary>
-        private async Task<T> ShowQuestionAsync<T>(StackPanel panel, Task<T> answer)
+        private async Task<T> ShowQuestionAsync<T>(FrameworkElement panel, Task<T> answer)
         {
             await ShowQuestionAsync(panel, (Task)answer);
             return answer.Result;
         }
 
-        private async Task ShowQuestionAsync(StackPanel panel, Task answer)
+        private async Task ShowQuestionAsync(FrameworkElement panel, Task answer)
         {
             bool running = swatch.IsRunning;
             swatch.Stop();
@@ -547,15 +544,7 @@ namespace PridaRo.Dialogs
         [GeneratedCode("Microsoft.UI.Xaml.Markup.Compiler", " 3.0.0.2609")]
         private Button pswBtnCancel;
         [GeneratedCode("Microsoft.UI.Xaml.Markup.Compiler", " 3.0.0.2609")]
-        private StackPanel pnlOverwrite;
-        [GeneratedCode("Microsoft.UI.Xaml.Markup.Compiler", " 3.0.0.2609")]
-        private Microsoft.UI.Xaml.Documents.Run ovHeadFile;
-        [GeneratedCode("Microsoft.UI.Xaml.Markup.Compiler", " 3.0.0.2609")]
-        private CheckBox ovApplyToAll;
-        [GeneratedCode("Microsoft.UI.Xaml.Markup.Compiler", " 3.0.0.2609")]
-        private Button ovBtnAccept;
-        [GeneratedCode("Microsoft.UI.Xaml.Markup.Compiler", " 3.0.0.2609")]
-        private Button ovBtnCancel;
+        private ContentControl pnlOverwrite;
         [GeneratedCode("Microsoft.UI.Xaml.Markup.Compiler", " 3.0.0.2609")]
         private bool _contentLoaded;
 
@@ -630,23 +619,7 @@ namespace PridaRo.Dialogs
                     pswBtnCancel = target.As<Button>();
                     pswBtnCancel.Click += pswBtnCancel_Click;
                     break;
-                case 25: pnlOverwrite = target.As<StackPanel>(); break;
-                case 26: ovHeadFile = target.As<Microsoft.UI.Xaml.Documents.Run>(); break;
-                case 27:
-                case 28:
-                case 29:
-                case 30:
-                    target.As<RadioButton>().Checked += OverwriteChoice_Checked;
-                    break;
-                case 31: ovApplyToAll = target.As<CheckBox>(); break;
-                case 32:
-                    ovBtnAccept = target.As<Button>();
-                    ovBtnAccept.Click += ovBtnAccept_Click;
-                    break;
-                case 33:
-                    ovBtnCancel = target.As<Button>();
-                    ovBtnCancel.Click += ovBtnCancel_Click;
-                    break;
+                case 25: pnlOverwrite = target.As<ContentControl>(); break;
             }
             _contentLoaded = true;
         }

@@ -67,6 +67,7 @@ public sealed partial class dlgOverWritePrompt : ContentDialog
     // choice.
     ChoiceMode = 99;
     this.Hide();
+    standaloneAnswer?.TrySetResult(ChoiceMode);
   }
 
   private void btnDlgAccept_Click(object sender, RoutedEventArgs e)
@@ -74,5 +75,23 @@ public sealed partial class dlgOverWritePrompt : ContentDialog
     // The cast assumes the checkbox is two-state; a null IsChecked would throw here.
     ApplyToAll = (bool)cbApplyToAll.IsChecked;
     this.Hide();
+    standaloneAnswer?.TrySetResult(ChoiceMode);
+  }
+
+  private TaskCompletionSource<int>? standaloneAnswer;
+
+  /// <summary>
+  /// For a dialog that is already open (only one ContentDialog can be): fills the controls as an
+  /// opening would, then detaches the content so the open dialog can host it. answered completes
+  /// with ChoiceMode when OK or Cancel is pressed.
+  /// </summary>
+  internal FrameworkElement TakeStandaloneContent(out Task<int> answered)
+  {
+    ContentDialog_Opened(this, null);
+    standaloneAnswer = new TaskCompletionSource<int>();
+    answered = standaloneAnswer.Task;
+    var content = (FrameworkElement)Content;
+    Content = null;
+    return content;
   }
 }
