@@ -79,7 +79,7 @@ namespace PridaRo
             {
                 using (ICSharpCode.SharpZipLib.Zip.ZipFile zip = new(ActiveFile.Path))
                 {
-                    if (!await EnsureZipPasswordAsync(zip, fPath))
+                    if (!await EnsurePasswordAcquired(zip, fPath))
                         return outputPath;
 
                     string entryPath = fPath;
@@ -124,7 +124,7 @@ namespace PridaRo
             {
                 // Sqx archive entry: extract the whole archive to the session
                 // temp folder and return the path matching fPath.
-                if (!await EnsureSqxPasswordAsync(fPath, null))
+                if (!await PrepareInlineArchiveOpenerPasswordAsync(null, fPath))
                     return outputPath;
 
                 // Sqx entries cannot be read one at a time here, so the whole archive is unpacked

@@ -957,6 +957,8 @@ namespace PridaRo
                 if (cExtrMode == cpExtractionMode.cExModeSelectedItems && extractionItems.Count == 0)
                     return;
 
+                await ExtractZipToShowDialogAsync(cExtrMode, cFolderPath, DoShowDialog, cRestoreFolders, cDestFolder);
+
                 this.ShowInfoBar(
                     StringUtils.GetResString("localizedMessage296D0F932667"),
                     string.Format(

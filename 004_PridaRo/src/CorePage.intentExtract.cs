@@ -18,7 +18,7 @@ public sealed partial class CorePage
     /// Optionally shows the extraction options dialog, then extracts the archive
     /// while a progress dialog is displayed.
     /// </summary>
-    private async void ExtractZipToShowDialogAsync(cpExtractionMode cExtrMode, string cFolderPath, bool DoShowDialog, bool cRestoreFolders, string cDestFolder)
+    private async Task ExtractZipToShowDialogAsync(cpExtractionMode cExtrMode, string cFolderPath, bool DoShowDialog, bool cRestoreFolders, string cDestFolder)
     {
         // A zip-bomb flag blocks every extraction path, including the no-dialog one, before any
         // options are shown.
@@ -195,5 +195,18 @@ public sealed partial class CorePage
         }
 
         await showTask;
+    }
+
+    /// <summary>
+    /// What BeginExtraction extracts. The values are dlgExtraction's "What to extract" choices
+    /// (All files, Selected files, Files in a folder, last entry), which dlgExtractionMode carries
+    /// as an int both ways.
+    /// </summary>
+    public enum cpExtractionMode
+    {
+        cExModeAll = 0,
+        cExModeSelected = 1,
+        cExModeFolder = 2,
+        cExModeSelectedItems = 3
     }
 }

@@ -658,7 +658,7 @@ namespace PridaRo
 
                 // A password is requested only when at least one entry is encrypted.
                 if (ArcEntries.Any(entry => entry.HasPassword))
-                    await EnsureSqxPasswordAsync(Path.GetFileName(archivePath));
+                    await PrepareInlineArchiveOpenerPasswordAsync(null, Path.GetFileName(archivePath));
 
                 tv1.RootNodes.Clear();
                 rootNode = new TreeViewNode { Content = Path.GetFileName(ActiveFile.Path) };
