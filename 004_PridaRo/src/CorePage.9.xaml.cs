@@ -891,7 +891,7 @@ namespace PridaRo
                     // ArchiveName is empty.
                     if (string.IsNullOrEmpty(item.ArchiveName)
                         && IgnoreMacOsMetadata
-                        && PridaRo.Utils.ArchiveMetadataPaths.IsHiddenMacOsMetadata(item.FilePath))
+                        && IsMacOsMetadataEntry(item.FilePath))
                     {
                         continue;
                     }
