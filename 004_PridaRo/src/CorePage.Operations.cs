@@ -462,12 +462,11 @@ public sealed partial class CorePage
         // to a caller that may be on a worker thread.
         DispatcherQueue.TryEnqueue(async () => {
             try {
-                CheckPwd dialog = new(
-                    entryName,
-                    !applyPasswordToAll,
-                    applyPasswordToAll,
-                    string.Empty,
-                    string.Empty);
+                PridaRo.Dialogs.dlgAskPassword dialog = new() {
+                    XamlRoot = Content.XamlRoot,
+                    aFile = entryName,
+                    InitialApplyPasswordToAll = applyPasswordToAll
+                };
 
                 // In apply-to-all mode an empty password shows the dialog again. Otherwise it
                 // counts as cancellation.
