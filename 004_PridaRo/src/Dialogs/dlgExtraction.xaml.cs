@@ -16,8 +16,6 @@ using Windows.Foundation;
 using Windows.Foundation.Collections;
 using Windows.Storage.Pickers;
 using PridaRo.Utils;
-using PridaRo.ZGeniusX.Dialogs;
-using static PridaRo.Utils.IconUtils;
 using static PridaRo.Utils.ModalWindowUtils;
 using WinUIEx;
 
