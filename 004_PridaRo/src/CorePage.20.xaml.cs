@@ -177,15 +177,20 @@ namespace PridaRo {
             // method and the queued work run.
             _ = moProgress.ShowAsync();
 
-            // Queued to the dispatcher so the multi-open dialog is shown again only after the
-            // progress dialog has started opening; the progress dialog is hidden once that dialog
-            // returns.
-            DispatcherQueue.TryEnqueue(async () => {
-                ContentDialogResult cdr = await dlgMO.ShowAsync();
-                if (moProgress is not null) {
-                    moProgress.Hide();
-                }
-            });
+            // Queued to the dispatcher so the copy starts only after the progress dialog has
+            // started opening; the copy closes the progress dialog when it ends.
+            DispatcherQueue.TryEnqueue(new MultiCopyState {
+                dlgMO = dlgMO,
+                moProgress = moProgress,
+                selItems = selItems,
+                sArc = sArc,
+                cSession = cSession,
+                page = this
+            }.RunCopyAsync);
+        }
+
+        private async void mnuCopyToArchive_Click(object sender, RoutedEventArgs e) {
+            await OpenMultipleArchiveExtract();
         }
 
         /// <summary>
