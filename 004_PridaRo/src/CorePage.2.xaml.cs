@@ -331,7 +331,7 @@ namespace PridaRo
       dialog.InitializeOperationLog();
       // The dialog is shown without awaiting it, so extraction runs while it is open; the finally
       // block awaits it after hiding it.
-      Task shown = showProgress?.Invoke(dialog) ?? ConfigureDialogASync();
+      Task shown = showProgress?.Invoke(dialog) ?? dialog.ShowAsync().AsTask();
 
       try
       {
