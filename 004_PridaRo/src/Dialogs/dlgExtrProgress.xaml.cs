@@ -228,7 +228,8 @@ namespace PridaRo.Dialogs
                 dlgProgrTot.Value = snapshot.Percent;
                 dlgProgrTotPercentage.Text = snapshot.Percent + "%";
             }
-            dlgProgrTot.IsIndeterminate = IsIndeterminate && (progressState.IsPreparing || snapshot.Percent == 0);
+            // While a staged extraction prepares, only the commit step reports a percentage.
+            dlgProgrTot.IsIndeterminate = progressState.IsPreparing || (IsIndeterminate && snapshot.Percent == 0);
             dlgProgrTotPercentage.Visibility = dlgProgrTot.IsIndeterminate ? Visibility.Collapsed : Visibility.Visible;
             if (!string.IsNullOrEmpty(snapshot.Name))
                 dlgProgrEntry.Text = snapshot.Name;
