@@ -1,60 +1,51 @@
-// Generated side of the .xaml (what the XAML compiler would write): fields, InitializeComponent, Connect.
-namespace PridaRo.Dialogs
+// What the XAML compiler would generate for dlgZipBombAlert.xaml (it cannot run on Linux):
+// the named elements, InitializeComponent and Connect, in the first commit's own convention.
+using Microsoft.UI.Xaml.Markup;
+using WinRT;
+
+namespace PridaRo.Dialogs;
+
+public sealed partial class dlgZipBombAlert : IComponentConnector
 {
-    partial class dlgZipBombAlert : global::Microsoft.UI.Xaml.Markup.IComponentConnector
+    private Microsoft.UI.Xaml.Controls.TextBlock txtScore;
+    private Microsoft.UI.Xaml.Controls.TextBlock txtWarning;
+    private Microsoft.UI.Xaml.Controls.TextBlock txtDecision;
+    private Microsoft.UI.Xaml.Controls.TextBlock txtReport;
+    private bool _contentLoaded;
+
+    public void InitializeComponent()
     {
-        [global::System.CodeDom.Compiler.GeneratedCode("Microsoft.UI.Xaml.Markup.Compiler", " 3.0.0.2609")]
-        private global::Microsoft.UI.Xaml.Controls.TextBlock txtScore;
-        [global::System.CodeDom.Compiler.GeneratedCode("Microsoft.UI.Xaml.Markup.Compiler", " 3.0.0.2609")]
-        private global::Microsoft.UI.Xaml.Controls.TextBlock txtWarning;
-        [global::System.CodeDom.Compiler.GeneratedCode("Microsoft.UI.Xaml.Markup.Compiler", " 3.0.0.2609")]
-        private global::Microsoft.UI.Xaml.Controls.TextBlock txtDecision;
-        [global::System.CodeDom.Compiler.GeneratedCode("Microsoft.UI.Xaml.Markup.Compiler", " 3.0.0.2609")]
-        private global::Microsoft.UI.Xaml.Controls.TextBlock txtReport;
-        [global::System.CodeDom.Compiler.GeneratedCode("Microsoft.UI.Xaml.Markup.Compiler", " 3.0.0.2609")]
-        private bool _contentLoaded;
-
-        [global::System.CodeDom.Compiler.GeneratedCode("Microsoft.UI.Xaml.Markup.Compiler", " 3.0.0.2609")]
-        [global::System.Diagnostics.DebuggerNonUserCode]
-        public void InitializeComponent()
-        {
-            if (_contentLoaded)
-                return;
-
-            _contentLoaded = true;
-
-            global::System.Uri resourceLocator = new global::System.Uri("ms-appx:///Dialogs/dlgZipBombAlert.xaml");
-            global::Microsoft.UI.Xaml.Application.LoadComponent(this, resourceLocator, global::Microsoft.UI.Xaml.Controls.Primitives.ComponentResourceLocation.Application);
-        }
-
-        [global::System.CodeDom.Compiler.GeneratedCode("Microsoft.UI.Xaml.Markup.Compiler", " 3.0.0.2609")]
-        [global::System.Diagnostics.DebuggerNonUserCode]
-        public void Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    ((global::WinRT.CastExtensions.As<global::Microsoft.UI.Xaml.Controls.ContentDialog>(target))).Opened += DlgZipBombAlert_Opened;
-                    ((global::WinRT.CastExtensions.As<global::Microsoft.UI.Xaml.Controls.ContentDialog>(target))).PrimaryButtonClick += ContentDialog_PrimaryButtonClick;
-                    break;
-                case 2:
-                    this.txtScore = global::WinRT.CastExtensions.As<global::Microsoft.UI.Xaml.Controls.TextBlock>(target);
-                    break;
-                case 3:
-                    this.txtWarning = global::WinRT.CastExtensions.As<global::Microsoft.UI.Xaml.Controls.TextBlock>(target);
-                    break;
-                case 4:
-                    this.txtDecision = global::WinRT.CastExtensions.As<global::Microsoft.UI.Xaml.Controls.TextBlock>(target);
-                    break;
-                case 5:
-                    this.txtReport = global::WinRT.CastExtensions.As<global::Microsoft.UI.Xaml.Controls.TextBlock>(target);
-                    break;
-            }
-            _contentLoaded = true;
-        }
-
-        [global::System.CodeDom.Compiler.GeneratedCode("Microsoft.UI.Xaml.Markup.Compiler", " 3.0.0.2609")]
-        [global::System.Diagnostics.DebuggerNonUserCode]
-        public global::Microsoft.UI.Xaml.Markup.IComponentConnector GetBindingConnector(int connectionId, object target) => null;
+        if (_contentLoaded)
+            return;
+        _contentLoaded = true;
+        global::Microsoft.UI.Xaml.Application.LoadComponent(this, new global::System.Uri("ms-appx:///Dialogs/dlgZipBombAlert.xaml"),
+            global::Microsoft.UI.Xaml.Controls.Primitives.ComponentResourceLocation.Application);
     }
+
+    public void Connect(int connectionId, object target)
+    {
+        switch (connectionId)
+        {
+            case 1:
+                var dialog = target.As<global::Microsoft.UI.Xaml.Controls.ContentDialog>();
+                dialog.Opened += DlgZipBombAlert_Opened;
+                dialog.PrimaryButtonClick += ContentDialog_PrimaryButtonClick;
+                break;
+            case 2:
+                txtScore = target.As<global::Microsoft.UI.Xaml.Controls.TextBlock>();
+                break;
+            case 3:
+                txtWarning = target.As<global::Microsoft.UI.Xaml.Controls.TextBlock>();
+                break;
+            case 4:
+                txtDecision = target.As<global::Microsoft.UI.Xaml.Controls.TextBlock>();
+                break;
+            case 5:
+                txtReport = target.As<global::Microsoft.UI.Xaml.Controls.TextBlock>();
+                break;
+        }
+        _contentLoaded = true;
+    }
+
+    public IComponentConnector GetBindingConnector(int connectionId, object target) => null;
 }
