@@ -11,9 +11,9 @@ using System.Runtime.InteropServices;
 using Windows.ApplicationModel.DataTransfer;
 using Windows.Media.Core;
 using Windows.Storage;
+using Windows.Storage.AccessCache;
 using Windows.Storage.Streams;
 using WinUIEx;
-using PridaRo.Helpers;
 using PridaRo.Models;
 using PridaRo.Utils;
 using FileUtils = PridaRo.Utils.FileUtils;
@@ -484,12 +484,12 @@ namespace PridaRo.Dialogs
 
         private async void dlgOptAdvClearMruFilesList_Click(object sender, RoutedEventArgs e)
         {
-            // Clears both the stored string and the in-memory list, then the system list of recent
-            // files.
-            prefs.MRUFilesList = string.Empty;
-            prefs.MRUFilesStrList.Clear();
+            // Clears the app's list of recent archives (MruManager's mru.json), then the system list
+            // of recent files.
+            var mru = new MruManager("ElmeNex");
+            foreach (var item in mru.GetMruItems().ToList()) mru.RemoveItem(item.Path);
 
-            await StorageApplicationPermissions.MostRecentlyUsedList.ClearEntriesAsync();
+            StorageApplicationPermissions.MostRecentlyUsedList.Clear();
         }
 
         private void dlgOptAdvResetAllWarnings_Click(object sender, RoutedEventArgs e)

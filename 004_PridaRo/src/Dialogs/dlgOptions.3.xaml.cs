@@ -462,7 +462,7 @@ public sealed partial class dlgOptions
         UpdateFileItemBorderControls(isEnabled: false, updateThickness: true);
     }
 
-    private void UpdateFileItemBorderControls(bool isEnabled, bool updateThickness)
+    private void UpdateFileItemBorderControls(bool isEnabled, bool updateThickness = false)
     {
         // The checkbox can raise its events while the page is still being built, before these
         // sliders exist. In that case nothing is changed.

@@ -27,8 +27,6 @@ using WinUIEx;
 using Microsoft.Graphics.Canvas.Text;
 using Microsoft.UI.Xaml.Controls.Primitives;
 using Microsoft.UI.Xaml.Documents;
-using CommunityToolkit.WinUI.Controls;
-using PridaRo.Settings;
 using System.Security.Principal;
 using Microsoft.Win32;
 using Microsoft.Windows.AppLifecycle;
@@ -356,7 +354,7 @@ namespace PridaRo.Dialogs
             //Carico i dati relativi all'utente
             if (prefs.UserProfilePicture == "---SYSTEM---")
             {
-                var globalPicture = await UserUtils.GetUserSystemPicture(forceRefresh: false);
+                var globalPicture = await UserUtils.GetUserSystemPicture(false);
                 HomeUserPic.ProfilePicture = globalPicture;
             }
             else

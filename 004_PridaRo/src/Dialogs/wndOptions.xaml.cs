@@ -1,5 +1,4 @@
 using System.IO;
-using CommunityToolkit.WinUI.Helpers;
 using Microsoft.UI;
 using Microsoft.UI.Windowing;
 using Microsoft.UI.Xaml;
@@ -13,10 +12,9 @@ using Windows.Storage.Pickers;
 using Windows.Storage.Streams;
 using Windows.UI.Popups;
 using Windows.UI.Text;
+using WinUIEx;
 using PridaRo.Models;
-using PridaRo.UI_Models;
 using PridaRo.Utils;
-using PridaRo.ViewModels;
 using IOPath = System.IO.Path;
 
 namespace PridaRo.Dialogs;
@@ -147,14 +145,6 @@ public sealed partial class dlgOptions : WindowEx
       dialog.CancelCommandIndex = 1;
 
       await dialog.ShowAsync();
-    }
-
-    private struct RECT
-    {
-      public int Left;
-      public int Top;
-      public int Right;
-      public int Bottom;
     }
 }
 

@@ -1,0 +1,227 @@
+// Generated side of Dialogs/dlgOptions.xaml (what the XAML compiler would emit; see BUILD.md).
+using Microsoft.UI.Xaml.Markup;
+using WinRT;
+
+namespace PridaRo.Dialogs
+{
+    partial class dlgOptions : IComponentConnector
+    {
+        private global::Microsoft.UI.Xaml.Controls.InfoBar dlgOptInfoBar;
+        private global::Microsoft.UI.Xaml.Controls.TabView dlgOptTabs;
+        private global::Microsoft.UI.Xaml.Controls.TabViewItem dlgOptTabMain;
+        private global::Microsoft.UI.Xaml.Controls.ComboBox dlgOptApplicationLanguage;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptMainStartUpModeHeader;
+        private global::Microsoft.UI.Xaml.Controls.Grid dlgOptMainStartupGrid;
+        private global::Microsoft.UI.Xaml.Controls.RadioButtons dlgOptMainStartupMode;
+        private global::Microsoft.UI.Xaml.Controls.ContentControl dlgOptMainHomePanelStack;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptMainHomePanelOptions;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlOptMainShowCustomMessage;
+        private global::Microsoft.UI.Xaml.Controls.RadioButtons dlgOptRbHomeLogo;
+        private global::Microsoft.UI.Xaml.Controls.Image dlgOptLogoSample;
+        private global::Microsoft.UI.Xaml.Controls.StackPanel dlgOptMainLogoButtons;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptBtnLoadCustomLogo;
+        private global::Microsoft.UI.Xaml.Controls.TabViewItem dlgOptTabAppearance;
+        private global::Microsoft.UI.Xaml.Controls.ScrollViewer dlgOptAppearanceScrollViewer;
+        private global::Microsoft.UI.Xaml.Controls.Grid dlgOptAppearanceGrid;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptAppearanceWindowBackground;
+        private global::Microsoft.UI.Xaml.Controls.RadioButtons dlgOptAppearanceBWindowBg;
+        private global::Microsoft.UI.Xaml.Controls.RadioButton rbMica;
+        private global::Microsoft.UI.Xaml.Controls.RadioButton rbMicaAlt;
+        private global::Microsoft.UI.Xaml.Controls.RadioButton rbAcrylic;
+        private global::Microsoft.UI.Xaml.Controls.RadioButton rbFlat;
+        private global::Microsoft.UI.Xaml.Controls.Image imgBackdropPreview;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock WindowPatternHeader;
+        private global::Microsoft.UI.Xaml.Controls.ComboBox WindowPatternSelector;
+        private global::Microsoft.UI.Xaml.Controls.Slider WindowPatternOpacity;
+        private global::Microsoft.UI.Xaml.Controls.RadioButtons dlgOptAppearanceViewMode;
+        private global::Microsoft.UI.Xaml.Controls.Image imgViewModePreview;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptAppearanceHideIcons;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptAppearanceToolbarHeader;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptAppearanceToolbarAcrylic;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptAppearanceToolbarIcons;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptAppearanceToolbarLabel;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptAppearanceToolbarNoOverflow;
+        private global::Microsoft.UI.Xaml.Controls.Border dlgOptTbPreviewFrame;
+        private global::Microsoft.UI.Xaml.Controls.Grid dlgOptAppearanceToolbarPreview;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptTbPreviewNew;
+        private global::Microsoft.UI.Xaml.Controls.Image dlgOptTbPreviewNewImage;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptTbPreviewNewText;
+        private global::Microsoft.UI.Xaml.Controls.SplitButton dlgOptTbPreviewOpen;
+        private global::Microsoft.UI.Xaml.Controls.Image dlgOptTbPreviewOpenImage;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptTbPreviewOpenText;
+        private global::Microsoft.UI.Xaml.Controls.SplitButton dlgOptTbPreviewExtract;
+        private global::Microsoft.UI.Xaml.Controls.Image dlgOptTbPreviewExtractImage;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptTbPreviewExtractText;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptTbPreviewSettings;
+        private global::Microsoft.UI.Xaml.Controls.Image dlgOptTbPreviewSettingsImage;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptTbPreviewSettingsText;
+        private global::Microsoft.UI.Xaml.Controls.DropDownButton dlgOptTbPreviewOverflow;
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem dlgOptTbPreviewMnuExtract;
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem dlgOptTbPreviewMnuSettings;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptAppearanceFontHeader;
+        private global::Microsoft.UI.Xaml.Controls.StackPanel dlgOptAppearanceModernFontSettings;
+        private global::Microsoft.UI.Xaml.Controls.ComboBox dlgOptAppearanceFontList;
+        private global::Microsoft.UI.Xaml.Controls.StackPanel dlgOptAppearanceResetFontDefault;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptAppearanceFontReset;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptAppearanceFilenameBold;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptAppearanceFileNameItalic;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptAppearanceFilenameUnderline;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptAppearanceFilenameFontSizeMinus;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptAppearanceFilenameFontSizeValue;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptAppearanceFilenameFontSizePlus;
+        private global::Microsoft.UI.Xaml.Controls.Image dlgOptAppearanceFileDetailsFontSizeWarning;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptAppearanceDetailsHeaderBold;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptAppearanceDetailsHeaderItalic;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptAppearanceDetailsHeaderUnderline;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptAppearanceDetailsValueBold;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptAppearanceDetailsValueItalic;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptAppearanceDetailsFontSizeMinus;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptAppearanceDetailsFontSizeValue;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptAppearanceDetailsFontSizePlus;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptAppearanceShowHorizLine;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptAppearanceFileItemBorders;
+        private global::Microsoft.UI.Xaml.Controls.Slider dlgOptAppearanceFileItemBorderThickness;
+        private global::Microsoft.UI.Xaml.Controls.Slider dlgOptAppearanceFileItemBorderRadius;
+        private global::Microsoft.UI.Xaml.Controls.Slider dlgOptAppearanceItemsSpacingInListView;
+        private global::Microsoft.UI.Xaml.Controls.StackPanel dlgOptAppearanceClassicFontSettings;
+        private global::Microsoft.UI.Xaml.Controls.ComboBox dlgOptAppearanceClassicFontList;
+        private global::Microsoft.UI.Xaml.Controls.Primitives.ToggleButton dlgOptAppearanceClassicFontBold;
+        private global::Microsoft.UI.Xaml.Controls.Primitives.ToggleButton dlgOptAppearanceClassicFontItalic;
+        private global::Microsoft.UI.Xaml.Controls.Primitives.ToggleButton dlgOptAppearanceClassicFontUnderline;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptAppearanceClassicFontSizeMinus;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptAppearanceClassicFontSizeValue;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptAppearanceClassicFontSizePlus;
+        private global::Microsoft.UI.Xaml.Controls.Grid dlgOptAppearanceFolderItemGrid;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock ucFolderItemName;
+        private global::Microsoft.UI.Xaml.Controls.Grid dlgOptAppearanceFileItemGrid;
+        private global::Microsoft.UI.Xaml.Controls.StackPanel dlgOptAppearanceFilenamePanel;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptAppearanceFilenameSampleText;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptAppearanceDetailsSampleHeaderPath;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptAppearanceDetailsSampleValuePath;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptAppearanceDetailsSampleHeaderCompressedSize;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptAppearanceDetailsSampleValueCompressedSize;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptAppearanceDetailsSampleHeaderOriginalSize;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptAppearanceDetailsSampleValueOriginalSize;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptAppearanceDetailsSampleHeaderFileType;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptAppearanceDetailsSampleValueFileType;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptAppearanceDetailsSampleHeaderDateTime;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptAppearanceDetailsSampleValueDateTime;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptAppearanceDetailsColumnsHeader;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptAppearanceDetailsCbDateTime;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptAppearanceDetailsCbOrigSize;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptAppearanceDetailsCbPackedSize;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptAppearanceDetailsCbRatio;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptAppearanceDetailsCbCrc32;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptAppearanceDetailsCbAttributes;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptAppearanceDetailsCbPath;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptAppearanceDetailsCbMethod;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptAppearanceDetailsCbHostOs;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptAppearanceDetailsCbComment;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptAppearanceDetailsCbFileType;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptAppearanceBtnResetDetauils;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptSecEnableZipBombCheck;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptObfuscationHeader;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptObfuscationHelp;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptSecAlwaysObfuscate;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptSecStrictObfuscation;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptSecExportObfuscatedList;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptSecAskForDeObfuscationFile;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptHistorySecHeader;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptHistorySecHelp;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptSecEnableHistoryEncryption;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptSecAntivirusHeader;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptSecAntivirusHelp;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptSecAntivirusEnable;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptSecAntivirusPathBrowse;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptSecFileMarkerHeader;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptDangerousFileMarkerHelp;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptSecSuspiciousMarkerEnable;
+        private global::Microsoft.UI.Xaml.Controls.ContentControl dlgOptSecSuspiciousMarkerPanel;
+        private global::Microsoft.UI.Xaml.Controls.ListView dlgOptSecSuspiciousMarkerList;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptSecSuspiciousMarkerAdd;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptSecSuspiciousMarkerDelete;
+        private global::Microsoft.UI.Xaml.Controls.TextBox dlgOptSecSuspiciousMarkerName;
+        private global::Microsoft.UI.Xaml.Controls.TextBox dlgOptSecSuspiciousMarkerPattern;
+        private global::Microsoft.UI.Xaml.Controls.ComboBox dlgOptSecSuspiciousMarkerMatchType;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptSecSuspiciousMarkerItemEnable;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptSecSuspiciousMarkerBackgroundButton;
+        private global::Microsoft.UI.Xaml.Controls.Border dlgOptSecSuspiciousMarkerBackgroundPreview;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptSecSuspiciousMarkerBackgroundColorValue;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptSecSuspiciousMarkerForegroundButton;
+        private global::Microsoft.UI.Xaml.Controls.Border dlgOptSecSuspiciousMarkerForegroundPreview;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptSecSuspiciousMarkerForegroundColorValue;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptSecSuspiciousMarkerPreview;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptAdvLoggingHeader;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptAdvEnableLogging;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptAdvVisualHeader;
+        private global::Microsoft.UI.Xaml.Controls.NumberBox dlgOptAppearanceMruPathsRows;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptAdvClearMruFilesList;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptAdvResetAllWarnings;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptAdvPerfHeader;
+        private global::Microsoft.UI.Xaml.Controls.Slider dlgOptAdvancedLoadingDialogCutoffSlider;
+        private global::Microsoft.UI.Xaml.Controls.TextBox dlgOptAdvancedLodingDialogCutoffTextbox;
+        private global::Microsoft.UI.Xaml.Controls.ComboBox DlgOptionsAdvBufferSizeCb;
+        private global::Microsoft.UI.Xaml.Controls.Button DlgOptionsAdvBufferSizeTipBtn;
+        private global::Microsoft.UI.Xaml.Controls.TextBox dlgOptAdvancedUpxPath;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptAdvancedUpxPathBrowse;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptAdvancedUpxPathClear;
+        private global::Microsoft.UI.Xaml.Controls.CheckBox dlgOptProxyEnabled;
+        private global::Microsoft.UI.Xaml.Controls.TextBox dlgOptProxyAddress;
+        private global::Microsoft.UI.Xaml.Controls.NumberBox dlgOptProxyPort;
+        private global::Microsoft.UI.Xaml.Controls.TextBox dlgOptProxyUserName;
+        private global::Microsoft.UI.Xaml.Controls.PasswordBox dlgOptProxyPassword;
+        private global::Microsoft.UI.Xaml.Controls.StackPanel ContextMenuCommandsPanel;
+        private global::Microsoft.UI.Xaml.Controls.PersonPicture HomeUserPic;
+        private global::Microsoft.UI.Xaml.Controls.TextBox HomeUserDisplayNameTxt;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptUsrDetailsReset;
+        private global::Microsoft.UI.Xaml.Controls.Grid dlgOptUserScrollDetails;
+        private global::Microsoft.UI.Xaml.Controls.TextBox dlgOptUserFirstName;
+        private global::Microsoft.UI.Xaml.Controls.TextBox dlgOptUserLastName;
+        private global::Microsoft.UI.Xaml.Controls.TextBox dlgOptUserMail;
+        private global::Microsoft.UI.Xaml.Controls.TextBox dlgOptUserWeb;
+        private global::Microsoft.UI.Xaml.Controls.TextBox dlgOptUserCompany;
+        private global::Microsoft.UI.Xaml.Controls.TextBox dlgOptUserTitle;
+        private global::Microsoft.UI.Xaml.Controls.TextBox dlgOptUserAddress;
+        private global::Microsoft.UI.Xaml.Controls.TextBox dlgOptUserCity;
+        private global::Microsoft.UI.Xaml.Controls.TextBox dlgOptUserZipCode;
+        private global::Microsoft.UI.Xaml.Controls.TextBox dlgOptUserStateRegion;
+        private global::Microsoft.UI.Xaml.Controls.TextBox dlgOptUserCountry;
+        private global::Microsoft.UI.Xaml.Controls.TextBox dlgOptUserCellPhone;
+        private global::Microsoft.UI.Xaml.Controls.TextBox dlgOptUserTelePhone;
+        private global::Microsoft.UI.Xaml.Controls.TextBox dlgOptUserFax;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptUserExportVcf;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptUserClearDetails;
+        private global::Microsoft.UI.Xaml.Controls.TextBlock dlgOptUserVCardMemo;
+        private global::Microsoft.UI.Xaml.Controls.Grid FileAssociationsPanel;
+        private global::Microsoft.UI.Xaml.Controls.InfoBar FileAssociationError;
+        private global::Microsoft.UI.Xaml.Controls.Grid FileAssociationExtensionGrid;
+        private global::Microsoft.UI.Xaml.Controls.Button dlOptButtonRevertToDefault;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptButtonImport;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptButtonExport;
+        private global::Microsoft.UI.Xaml.Controls.Button dlgOptButtonClose;
+        private global::Microsoft.UI.Xaml.Controls.TeachingTip DlgOptionsAdvBufferSizeTip;
+        private global::Microsoft.UI.Xaml.Controls.TeachingTip DlgOptionsSecObfuscationTip;
+        private global::Microsoft.UI.Xaml.Controls.TeachingTip ttDetailsSizeWarning;
+        private global::Microsoft.UI.Xaml.Controls.TeachingTip dlgOptUserVCardInfoBtnTip;
+        private bool _contentLoaded;
+
+        public void InitializeComponent()
+        {
+            if (_contentLoaded)
+                return;
+
+            _contentLoaded = true;
+
+            global::System.Uri resourceLocator = new global::System.Uri("ms-appx:///Dialogs/dlgOptions.xaml");
+            global::Microsoft.UI.Xaml.Application.LoadComponent(this, resourceLocator, global::Microsoft.UI.Xaml.Controls.Primitives.ComponentResourceLocation.Application);
+            // {x:Bind prefs.X} is written {Binding X}: the content binds to prefs once it starts loading,
+            // where the compiler's Bindings.Initialize ran.
+            ((global::Microsoft.UI.Xaml.FrameworkElement)Content).Loading += (sender, _) => sender.DataContext = prefs;
+        }
+
+        public IComponentConnector GetBindingConnector(int connectionId, object target)
+        {
+            return null;
+        }
+    }
+}
