@@ -15,7 +15,7 @@ namespace PridaRo;
 
 public sealed partial class CorePage : Page
 {
-    private async void AboutButton_Click1(object sender, RoutedEventArgs e)
+    internal async void btnShowProperties_Click(object sender, RoutedEventArgs e)
     {
         // The finally block opens the properties dialog even if stats collection throws. The
         // exception still propagates once the dialog closes.

@@ -13,10 +13,7 @@ using System.Threading.Tasks;
 using Windows.Storage;
 using Windows.Storage.Pickers;
 using ElmeNex.BetterProgressBar;
-using PridaRo.Classes;
-using PridaRo.Helpers;
 using PridaRo.Models;
-using PridaRo.Services;
 using PridaRo.Utils;
 
 namespace PridaRo.Dialogs
@@ -248,7 +245,7 @@ namespace PridaRo.Dialogs
             if (lExt?.Count > 0)
                 return false;
 
-            MessageDialog messageDialog = new MessageDialog("dlgArcPropGenericPdfNotePrompt");
+            WindowMessageBox messageDialog = new WindowMessageBox(StringUtils.GetResString("dlgArcPropGenericPdfNotePrompt"));
             messageDialog.AddButton(new Button() { Content = StringUtils.GetResString("localizedMessage1619F1317D3C"), Tag = "calculated" });
             messageDialog.AddButton(new Button() { Content = StringUtils.GetResString("localizedMessage0D05083EC388"), Tag = "notcalculated" });
             messageDialog.AddButton(new Button() { Content = StringUtils.GetResString("localizedMessage07520A3AFC26"), Tag = "cancelled" });
@@ -606,7 +603,7 @@ namespace PridaRo.Dialogs
 
             try
             {
-                return await CryptoUtils.CalcHashByAlgoName(3, ActiveFile);
+                return await CryptoUtils.CalcHashByAlgoName(3, ActiveFile, false);
             }
             finally
             {
@@ -617,7 +614,7 @@ namespace PridaRo.Dialogs
         private async void ContentDialog_Closed(ContentDialog sender, ContentDialogClosedEventArgs args)
         {
             // The count timer is stopped whichever button closed the dialog.
-            dlgCountTimer.IsEnabled = false;
+            dlgCountTimer.Stop();
 
             if (args.Result != ContentDialogResult.Primary)
                 return;
@@ -626,13 +623,13 @@ namespace PridaRo.Dialogs
             if (updateTimer != null)
                 updateTimer.Change(Timeout.Infinite, Timeout.Infinite);
 
-            string newFullPath = Path.Combine(ActiveFile.Path, ActiveFile.Name + "." + dlgArcPropExt.Text);
+            string newFullPath = Path.Combine(Path.GetDirectoryName(ActiveFile.Path), dlgArcPropFileName.Text + Path.GetExtension(ActiveFile.Name));
             // Paths are compared case-insensitively, so a change in case alone counts as no
             // change.
-            if (string.Equals(aPathNameExtAndDir, newFullPath, StringComparison.OrdinalIgnoreCase))
+            if (string.Equals(aDisplayFilePath, newFullPath, StringComparison.OrdinalIgnoreCase))
                 return; // Nothing changed
 
-            ActiveFile.Name = dlgArcPropFileName.Text;
+            await ActiveFile.RenameAsync(dlgArcPropFileName.Text + Path.GetExtension(ActiveFile.Name));
 
             if (updateTimer != null)
                 updateTimer.Change(500, 500);
@@ -650,10 +647,10 @@ namespace PridaRo.Dialogs
         private async void dlgArcPropRenBtn_Click(object sender, RoutedEventArgs e)
         {
             string newName = dlgArcPropFileName.Text;
-            if (newName.Equals(aPathName))
+            if (newName.Equals(aDisplayNameNoExt))
                 return; // Nothing changed
 
-            var tDestFile = await ArchiveService.RenameArchiveFile(aPathNameExtAndDir, dlgArcPropFileName.Text, Path.GetExtension(aPathNameExt));
+            var tDestFile = await ArchiveService.RenameArchiveFile(aDisplayFilePath, dlgArcPropFileName.Text, Path.GetExtension(aDisplayName));
             if (tDestFile != null)
             {
                 // The current dialog is reached through the XamlRoot's content, and its contents

@@ -1,6 +1,3 @@
-using BetterBreadcrumbBar.WinUI3;
-using BetterProgressBar.WinUI3;
-using CommunityToolkit.WinUI.Helpers;
 using Microsoft.UI.Text;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
@@ -21,24 +18,15 @@ using Windows.Storage.Streams;
 using Windows.UI.Popups;
 using WinUIEx;
 using PridaRo.Models;
-using static PridaRo.Global.Var;
-using static PridaRo.Global.Win32Res;
+using PridaRo.Utils;
 using static PridaRo.Utils.CryptoUtils;
 using static PridaRo.Utils.FileUtils;
-using static PridaRo.Utils.InfoBarUtils;
-using static PridaRo.Utils.SimpleSDK;
 using static PridaRo.Utils.StringUtils;
-using static PridaRo.Utils.TabUtils;
-using static PridaRo.Utils.TitleBarUtils;
-using static PridaRo.Utils.WinUtils;
 
 namespace PridaRo.Dialogs
 {
     public partial class dlgArcProperties : ContentDialog
     {
-        bool HashGenerated = false;
-        List<HashEntries> hEntries;
-        bool StopEverything = false;
 
         private async void dlgArcPropHashExportBtn_Click(object sender, RoutedEventArgs e)
         {
@@ -201,7 +189,7 @@ namespace PridaRo.Dialogs
                     // h and entry refer to the same object, so the hash set through h is the one
                     // read from entry below.
                     HashEntries h = entry;
-                    string ActiveFileHash = await CalcHashByAlgoName(nIndex, ActiveFile);
+                    string ActiveFileHash = await CalcHashByAlgoName(nIndex, ActiveFile, false);
                     h.AlgoHash = ActiveFileHash;
 
                     // The QR image is loaded from a generated file, and the same file path is used
@@ -214,7 +202,7 @@ namespace PridaRo.Dialogs
                         await bmp.SetSourceAsync(stream);
                         entry.AlgoQr = bmp;
                     }
-                    AlgoB64 = Convert.ToBase64String(await BitmapImageToBytes(entry.AlgoQr, file.Path));
+                    AlgoB64 = Convert.ToBase64String(await BitmapImageToBytes((BitmapImage)entry.AlgoQr, file.Path));
                     entry.AlgoBase64 = AlgoB64;
                     hEntries.Add(entry);
                     nIndex++;
@@ -278,7 +266,7 @@ namespace PridaRo.Dialogs
             try
             {
                 HashEntries h = entry;
-                string ActiveFileHash = await CalcHashByAlgoName(nIndex, ActiveFile);
+                string ActiveFileHash = await CalcHashByAlgoName(nIndex, ActiveFile, false);
                 h.AlgoHash = ActiveFileHash;
 
                 StorageFile file = await GenerateQrCode(entry.AlgoHash, 100, 100, 3);
@@ -289,7 +277,7 @@ namespace PridaRo.Dialogs
                     await bmp.SetSourceAsync(stream);
                     entry.AlgoQr = bmp;
                 }
-                AlgoB64 = Convert.ToBase64String(await BitmapImageToBytes(entry.AlgoQr, file.Path));
+                AlgoB64 = Convert.ToBase64String(await BitmapImageToBytes((BitmapImage)entry.AlgoQr, file.Path));
                 entry.AlgoBase64 = AlgoB64;
                 hEntries.Add(entry);
             }

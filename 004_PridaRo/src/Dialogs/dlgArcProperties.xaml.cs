@@ -9,9 +9,7 @@ using Microsoft.UI.Xaml.Data;
 using Microsoft.UI.Xaml.Navigation;
 using PridaRo.Models;
 using System.Linq;
-using PridaRo.Core.Calculations;
 using PridaRo.Utils;
-using PridaRo.Commands;
 using WinRT.Interop;
 using static PridaRo.Utils.FileUtils;
 using Microsoft.UI.Input;
@@ -22,10 +20,8 @@ using Windows.Storage.Pickers;
 using DiscUtils.Iso9660;
 using DiscUtils;
 using DiscUtils.Udf;
-using DiscUtils.HfsPlus;
 using System.Collections.ObjectModel;
 using System.Security.Cryptography;
-using SevenZip;
 
 namespace PridaRo.Dialogs
 {

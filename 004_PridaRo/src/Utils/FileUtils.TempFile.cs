@@ -1,0 +1,16 @@
+using Windows.Storage.Pickers;
+
+namespace PridaRo.Utils;
+
+internal static partial class FileUtils
+{
+    /// <summary>
+    /// A path for a temporary file in the app's temp folder (for an image made to be attached or shown).
+    /// With <paramref name="unique"/> every call gets a new name. The picker location is not used by a plain path.
+    /// </summary>
+    public static Task<string> TempFileFolderName(PickerLocationId location, bool unique)
+    {
+        string name = unique ? Guid.NewGuid().ToString("N") + ".png" : "temp.png";
+        return Task.FromResult(Path.Combine(GetZGTempFolder(), name));
+    }
+}
