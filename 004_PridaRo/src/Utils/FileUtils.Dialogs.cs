@@ -2,6 +2,7 @@ using Windows.Storage.Pickers;
 
 namespace PridaRo.Utils;
 
+// FileUtils members the dialogs call (issue 8).
 internal static partial class FileUtils
 {
     /// <summary>
@@ -13,4 +14,9 @@ internal static partial class FileUtils
         string name = unique ? Guid.NewGuid().ToString("N") + ".png" : "temp.png";
         return Task.FromResult(Path.Combine(GetZGTempFolder(), name));
     }
+
+    /// <summary>
+    /// A size as text ("1.5 KB"); the unit names are the fixed ones FormatSize writes.
+    /// </summary>
+    public static string FormatSize(long fileSize) => FormatSize(fileSize, null, null);
 }
