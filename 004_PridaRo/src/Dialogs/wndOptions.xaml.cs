@@ -1,4 +1,5 @@
 using System.IO;
+using WinUIEx;
 using Microsoft.UI;
 using Microsoft.UI.Windowing;
 using Microsoft.UI.Xaml;
@@ -12,7 +13,6 @@ using Windows.Storage.Pickers;
 using Windows.Storage.Streams;
 using Windows.UI.Popups;
 using Windows.UI.Text;
-using WinUIEx;
 using PridaRo.Models;
 using PridaRo.Utils;
 using IOPath = System.IO.Path;
