@@ -221,7 +221,7 @@ namespace PridaRo.Dialogs
 
             // Both ';' and ',' separate patterns, and an entry matching any one of them is kept.
             var patterns = patternText
-                .Split([';', ','], StringSplitOptions.TrimEntries | StringSplitOptions.RemoveEmptyEntries)
+                .Split(new[] { ';', ',' }, StringSplitOptions.TrimEntries | StringSplitOptions.RemoveEmptyEntries)
                 .Where(pattern => !string.IsNullOrWhiteSpace(pattern))
                 .ToArray();
 
