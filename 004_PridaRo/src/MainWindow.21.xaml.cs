@@ -225,7 +225,7 @@ public sealed partial class MainWindow : WinUIEx.WindowEx
         R("imapBackupApplicationName"),
         async (progress) =>
         {
-          await FileUtils.CreateProtectedProfileBackupAsync(destination.Path, options, progress)
+          await ImapBackupService.CreateBackupAsync(options, destination.Path, progress)
                          .ConfigureAwait(false);
         });
 
