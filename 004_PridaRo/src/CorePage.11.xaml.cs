@@ -154,7 +154,7 @@ namespace PridaRo
 
         private async void btnInstallFonts_Click(object sender, RoutedEventArgs e)
         {
-            await ShowFontInstallerAsync();
+            await InstallArchiveFonts();
         }
 
         /// <summary>

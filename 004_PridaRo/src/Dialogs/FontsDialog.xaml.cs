@@ -20,15 +20,11 @@ using WinRT;
 using static System.Net.Mime.MediaTypeNames;
 using DiscUtils.Iso9660;
 
-using static PridaRo.easyLISTVIEW;
-using static PridaRo.System;
-using static PridaRo.MainWindow;
 
 using SharpCompress.Archives;
 using SharpCompress.Common;
 using SharpCompress.Readers;
 using CompressWriter = SharpCompress.Writers.WriterOptions;
-using static PridaRo.Dialogs.FontsDialog.ArchiveItem;
 
 // To learn more about WinUI, the WinUI project structure,
 // and more about our project templates, see: http://aka.ms/winui-project-info.
