@@ -1,8 +1,6 @@
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using System;
-using PridaRo.Common;
-using PridaRo.Service;
 using Microsoft.UI.Xaml.Controls.Primitives;
 using Microsoft.UI.Xaml.Data;
 using Microsoft.UI.Xaml.Markup;
@@ -21,7 +19,6 @@ using WinRT.Interop;
 namespace PridaRo.Dialogs
 {
     [global::WinRT.WinRTRuntimeClassName("Microsoft.UI.Xaml.IUIElementOverrides")]
-    [global::WinRT.WinRTExposedType(typeof(global::WinRT.PridaRoVtableClasses.PridaRo_Dialogs_dlgComprProgressWinRTTypeDetails))]
     public sealed partial class dlgAskDeobfuscation : ContentDialog, IComponentConnector
     {
 
