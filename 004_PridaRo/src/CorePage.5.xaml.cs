@@ -458,12 +458,7 @@ namespace PridaRo
             {
                 // Failures while building the tree or showing the dialog are reported in an error
                 // dialog instead of escaping the async handler.
-                var dialog = new NestedArchivesDialog(GetNestedArchiveTree(), szpsw)
-                {
-                    XamlRoot = this.XamlRoot
-                };
-
-                await dialog.ShowAsync();
+                await ShowNestedArchives();
             }
             catch (Exception ex)
             {

@@ -625,8 +625,7 @@ namespace PridaRo
 
         private async void mnuAbout_Click(object sender, RoutedEventArgs e)
         {
-            Window aboutwin = new frmAbout();
-            aboutwin.Activate();
+            DoHelpAbout();
         }
 
         /// <summary>
