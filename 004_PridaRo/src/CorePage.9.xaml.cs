@@ -891,7 +891,7 @@ namespace PridaRo
                     // ArchiveName is empty.
                     if (string.IsNullOrEmpty(item.ArchiveName)
                         && IgnoreMacOsMetadata
-                        && PridaRo.Utils.ArchiveMetadataPaths.IsHiddenMacOsMetadata(item.FilePath))
+                        && IsMacOsMetadataEntry(item.FilePath))
                     {
                         continue;
                     }
@@ -956,6 +956,8 @@ namespace PridaRo
                 // Selected-items mode with nothing selected ends silently.
                 if (cExtrMode == cpExtractionMode.cExModeSelectedItems && extractionItems.Count == 0)
                     return;
+
+                await ExtractZipToShowDialogAsync(cExtrMode, cFolderPath, DoShowDialog, cRestoreFolders, cDestFolder);
 
                 this.ShowInfoBar(
                     StringUtils.GetResString("localizedMessage296D0F932667"),

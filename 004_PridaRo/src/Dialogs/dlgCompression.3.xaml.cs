@@ -15,7 +15,6 @@ using ICSharpCode.SharpZipLib.Lzw;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.Advanced;
-using Settings = PridaRo.Models.Settings;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -44,14 +43,9 @@ using PridaRo;
 using PridaRo.Models;
 using PridaRo.Utils;
 using static PridaRo.Utils.ComprEnums;
-using PridaRo.Interfaces;
-using PridaRo.Converters;
 using PridaRo.Views;
-using static PridaRo.CommonData;
 using static PridaRo.Utils.FileUtils;
 using static PridaRo.Utils.StringUtils;
-using static PridaRo.Utils.ArchiveOperations;
-using KnownColor = PridaRo.Utils.ColorUtils.KnownColor;
 
 namespace PridaRo.Dialogs
 {
@@ -238,23 +232,6 @@ namespace PridaRo.Dialogs
         }
 
         /// <summary>
-        /// Depth-first walk that appends every file to fileList and every subfolder, at any depth,
-        /// to folderList. The starting folder itself is not added.
-        /// </summary>
-        private async Task EnumerateFilesRecursively(StorageFolder folder, List<StorageFile> fileList, List<StorageFolder> folderList)
-        {
-            var files = await folder.GetFilesAsync();
-            fileList.AddRange(files);
-
-            var subfolders = await folder.GetFoldersAsync();
-            foreach (var subfolder in subfolders)
-            {
-                folderList.Add(subfolder);
-                await EnumerateFilesRecursively(subfolder, fileList, folderList);
-            }
-        }
-
-        /// <summary>
         /// When a parameter is given, this removes only the entry whose aHashCode matches it.
         /// Otherwise it removes every selected row.
         /// </summary>
@@ -302,12 +279,8 @@ namespace PridaRo.Dialogs
                         // null), goes to the file branch and is cast to StorageFile.
                         if (item.aStorageItem?.IsOfType(StorageItemTypes.Folder) == true)
                         {
-                            // Open a folder
-                            var launcherOptions = new Windows.System.LauncherOptions
-                            {
-                                DisplayApplicationPicker = false,
-                                TreatAsUntrusted = false
-                            };
+                            // Open a folder (LaunchFolderAsync takes folder launcher options)
+                            var launcherOptions = new Windows.System.FolderLauncherOptions();
 
                             await Windows.System.Launcher.LaunchFolderAsync((StorageFolder)item.aStorageItem, launcherOptions);
                         }
