@@ -1203,7 +1203,7 @@ namespace PridaRo.Utils {
                     file = null;
                 }
 
-                var archive = ArchiveFactory.OpenArchive(tarSource, new ReaderOptions());
+                var archive = ArchiveFactory.Open(tarSource, new ReaderOptions());
                 // Once the archive is open it owns the source stream; clearing the file reference
                 // keeps a later failure path from closing it.
                 file = null;
