@@ -1,5 +1,4 @@
 using CommunityToolkit.WinUI.Controls;
-using CommunityToolkit.WinUI.Controls.Primitives;
 using ICSharpCode.SharpZipLib.Core;
 using ICSharpCode.SharpZipLib.Lzw;
 using ICSharpCode.SharpZipLib.Tar;

@@ -30,7 +30,6 @@ using PridaRo.Utils;
 using UtilityKit.DiskWin32;
 using Microsoft.Deployment.Compression;
 using Microsoft.Deployment.Compression.Cab;
-using CommunityToolkit.WinUI.Notifications;
 using Windows.System;
 using PridaRo.Extensions;
 using System.ComponentModel.Design;
