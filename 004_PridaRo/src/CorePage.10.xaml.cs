@@ -1,4 +1,3 @@
-using BetterBreadcrumbBarControl;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media.Imaging;
 using System;

@@ -69,7 +69,6 @@ using Ude;
 using CommunityToolkit.WinUI.Controls;
 
 using Microsoft.Deployment.Compression.Cab;
-using BetterProgressBar.WinUI3;
 
 
 

@@ -1,5 +1,3 @@
-using BetterBreadcrumbBar.WinUI3;
-using BetterProgressBar.WinUI3;
 using CommunityToolkit.WinUI.Helpers;
 using Microsoft.UI.Text;
 using Microsoft.UI.Xaml;

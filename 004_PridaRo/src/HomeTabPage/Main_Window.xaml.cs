@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using BetterBreadcrumbBar.WinUI3;
 using CommunityToolkit.WinUI.Controls;
 using Microsoft.UI;
 using Microsoft.UI.Input;
