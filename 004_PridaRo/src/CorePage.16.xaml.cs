@@ -32,14 +32,10 @@ using Windows.Security.DataProtection;
 using Windows.Security.Cryptography;
 using System.Runtime.InteropServices.WindowsRuntime;
 using Vanara.PInvoke;
-using static Vanara.PInvoke.Shell32.SHARD;
-using static Vanara.PInvoke.User32;
-using static Vanara.PInvoke.Shell32;
 
 using Vanara.Extensions;
 using IoPath = System.IO.Path;
 using Vanara.PInvoke;
-using static Vanara.PInvoke.ComCtl32;
 
 using Vanara.Windows.Shell;
 using Windows.Storage.Pickers;

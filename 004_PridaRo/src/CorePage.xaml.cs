@@ -34,8 +34,6 @@ namespace PridaRo
     using WinRT.Interop;
     using System.Runtime.InteropServices.ComTypes;
     using Vanara.PInvoke;
-    using static Vanara.PInvoke.User32;
-    using static Vanara.PInvoke.Shell32;
     using System.Threading;
     using System.Text.Json;
     using DiscUtils.Iso9660;

@@ -38,7 +38,6 @@ using PridaRo.Controls;
 using PridaRo.Dialogs;
 using PridaRo.Pages;
 using PridaRo.Utils;
-using FILEOPERATIONFLAGS = Vanara.PInvoke.Shell32.FILEOPERATIONFLAGS;
 
 namespace PridaRo
 {

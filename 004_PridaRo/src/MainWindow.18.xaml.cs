@@ -18,7 +18,6 @@ using Windows.UI;
 using PridaRo.Models;
 using PridaRo.Utils;
 using static Vanara.PInvoke.Kernel32;
-using static Vanara.PInvoke.User32;
 using Button = Microsoft.UI.Xaml.Controls.Button;
 using CheckBox = Microsoft.UI.Xaml.Controls.CheckBox;
 using ComboBox = Microsoft.UI.Xaml.Controls.ComboBox;

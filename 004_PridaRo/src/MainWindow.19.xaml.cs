@@ -17,7 +17,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Resources;
 using Vanara.PInvoke;
-using Vanara.PInvoke.Shell32;
 using Windows.ApplicationModel;
 using Windows.Foundation;
 using Windows.Foundation.Collections;
@@ -35,7 +34,6 @@ using WinFormsNotifyIcon = System.Windows.Forms.NotifyIcon;
 using WinFormsToolStripMenuItem = System.Windows.Forms.ToolStripMenuItem;
 using WinFormsToolStripSeparator = System.Windows.Forms.ToolStripSeparator;
 using static Vanara.PInvoke.Kernel32;
-using static Vanara.PInvoke.User32;
 
 namespace PridaRo
 {

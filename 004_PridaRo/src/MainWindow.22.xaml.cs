@@ -12,7 +12,6 @@ using PridaRo.Utils;
 using WinUIEx;
 using System.Runtime.InteropServices;
 using System.Diagnostics.Eventing.Reader;
-using static Vanara.PInvoke.User32;
 
 namespace PridaRo
 {

@@ -34,7 +34,6 @@ using WinRT;
 using WinRT.Interop;
 using WinUIEx;
 using PridaRo.Utils;
-using static Vanara.PInvoke.User32;
 using static PridaRo.Utils.CommonUtils;
 using static PridaRo.Utils.FileUtils;
 using static PridaRo.Utils.FileUtils.JobUtils;
@@ -438,13 +437,13 @@ namespace PridaRo
             {
                 // Redundant restore and raise calls through Win32 improve the chance of reaching
                 // the foreground when the window lost focus to another application.
-                ShowWindow(hwnd, ShowWindowCommand.SW_RESTORE);
+                ShowWindow(hwnd, SW_RESTORE);
                 BringWindowToTop(hwnd);
                 SetForegroundWindow(hwnd);
                 // Briefly making the window topmost and then not topmost lifts it above other
                 // windows without leaving it pinned on top.
-                SetWindowPos(hwnd, HWND_TOPMOST, 0, 0, 0, 0, SetWindowPosFlags.SWP_NOSIZE | SetWindowPosFlags.SWP_NOMOVE | SetWindowPosFlags.SWP_SHOWWINDOW);
-                SetWindowPos(hwnd, HWND_NOTOPMOST, 0, 0, 0, 0, SetWindowPosFlags.SWP_NOSIZE | SetWindowPosFlags.SWP_NOMOVE | SetWindowPosFlags.SWP_SHOWWINDOW);
+                SetWindowPos(hwnd, HWND_TOPMOST, 0, 0, 0, 0, SWP_NOSIZE | SWP_NOMOVE | SWP_SHOWWINDOW);
+                SetWindowPos(hwnd, HWND_NOTOPMOST, 0, 0, 0, 0, SWP_NOSIZE | SWP_NOMOVE | SWP_SHOWWINDOW);
             }
 
             this.Activate();

@@ -31,7 +31,6 @@ using WinRT;
 using WinUIEx;
 using PridaRo.Dialogs;
 using PridaRo.Utils;
-using static Vanara.PInvoke.ComCtl32;
 using static PridaRo.Dialogs.dlgCompression;
 using static PridaRo.Utils.FileUtils;
 using static PridaRo.Utils.ZoomableImage;

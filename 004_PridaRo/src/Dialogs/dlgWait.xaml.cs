@@ -2,7 +2,7 @@ using CommunityToolkit.WinUI.Lottie;
 using Microsoft.UI.Dispatching;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
-using Microsoft.WindowsAPICodePack.Taskbar;
+using PridaRo.Utils;
 using System;
 using System.IO;
 
@@ -15,6 +15,8 @@ public sealed partial class dlgWait : ContentDialog
     /// when the dialog is re-shown.
     /// </summary>
     private bool animationLoaded = false;
+    /// <summary>The taskbar button of the process's main window, as the Windows API Code Pack's TaskbarManager used.</summary>
+    private readonly WindowTaskbarProgress taskbar = new(System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle);
     public bool IsIndeterminate { get; set; }
     public string ProgressText { get; set; }
     public string TitleText { get; set; }
@@ -112,18 +114,17 @@ public sealed partial class dlgWait : ContentDialog
     {
         // The taskbar always uses a 0–100 scale, so values are treated as percentages whatever
         // Maximum is; Convert.ToInt32 rounds to nearest even, so 42.5 becomes 42.
-        TaskbarManager.Instance.SetProgressValue(
-            Convert.ToInt32(progressValue), 100);
+        taskbar.SetValue(Convert.ToInt32(progressValue));
     }
 
     public void ShowIndeterminateProgressInTaskbar()
     {
-        TaskbarManager.Instance.SetProgressState(TaskbarProgressBarState.Indeterminate);
+        taskbar.SetState(1); // TBPF_INDETERMINATE
     }
 
     public void ShowStopProgressInTaskbar()
     {
-        TaskbarManager.Instance.SetProgressState(TaskbarProgressBarState.NoProgress);
+        taskbar.SetState(0); // TBPF_NOPROGRESS
     }
 
     private void ContentDialog_Unloaded(object sender, RoutedEventArgs e)

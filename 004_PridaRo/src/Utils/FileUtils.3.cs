@@ -109,9 +109,9 @@ namespace PridaRo.Utils
             // SHGFI_USEFILEATTRIBUTES makes the shell answer from the name and the given
             // attributes alone, without touching the disk. The path need not exist, and the type
             // name follows from the extension.
-            var shfi = new Vanara.PInvoke.Shell32.SHFILEINFO();
-            var flags = Vanara.PInvoke.Shell32.SHGFI.SHGFI_TYPENAME | Vanara.PInvoke.Shell32.SHGFI.SHGFI_USEFILEATTRIBUTES;
-            Vanara.PInvoke.Shell32.SHGetFileInfo(inFile, FileAttributes.Archive, ref shfi, Marshal.SizeOf(shfi), flags);
+            var shfi = new ShellUtils.SHFILEINFO();
+            var flags = (uint)(ShellUtils.SHGFI_TYPENAME | ShellUtils.SHGFI_USEFILEATTRIBUTES);
+            ShellUtils.SHGetFileInfo(inFile, (int)FileAttributes.Archive, ref shfi, Marshal.SizeOf(shfi), flags);
             return shfi.szTypeName;
         }
         //--------------------------------- I/O --------------------------------- 

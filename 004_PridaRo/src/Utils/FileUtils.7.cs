@@ -324,7 +324,7 @@ static partial class FileUtils
         IntPtr pPath;
         string downloads = "";
 
-        Vanara.PInvoke.Shell32.SHGetKnownFolderPath(FolderDownloads, 0, IntPtr.Zero, out pPath);
+        SHGetKnownFolderPath(ref FolderDownloads, 0, IntPtr.Zero, out pPath);
         // pPath is an IntPtr, a value type, so this comparison with null is never true.
         if (pPath == null)
         {

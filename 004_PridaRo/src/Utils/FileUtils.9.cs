@@ -12,7 +12,6 @@ using Windows.Storage.Pickers;
 using WinRT.Interop;
 using static Microsoft.UI.Xaml.Application;
 using static System.Environment;
-using static Vanara.PInvoke.User32;
 using static PridaRo.Utils.FileUtils;
 using static PridaRo.Utils.WindowsUtils;
 namespace PridaRo.Utils

@@ -14,9 +14,9 @@ internal class ShellUtils
 {
     private const int SHGFI_FILE_ATTRIBUTE_NORMAL = 128;
 
-    private const int SHGFI_USEFILEATTRIBUTES = 16;
+    internal const int SHGFI_USEFILEATTRIBUTES = 16;
 
-    private const int SHGFI_TYPENAME = 1024;
+    internal const int SHGFI_TYPENAME = 1024;
 
     private const int SHGFI_ICON = 256;
 

@@ -28,7 +28,6 @@ using System.Runtime.InteropServices;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using Vanara.PInvoke;
-using Vanara.PInvoke.Security;
 using Windows.ApplicationModel.DataTransfer;
 using Windows.Data.Json;
 using Windows.Data.Pdf;
