@@ -110,7 +110,7 @@ namespace PridaRo.Utils
             // attributes alone, without touching the disk. The path need not exist, and the type
             // name follows from the extension.
             var shfi = new ShellUtils.SHFILEINFO();
-            uint flags = 0x400 | 0x10; // SHGFI_TYPENAME | SHGFI_USEFILEATTRIBUTES, as declared in ShellUtils
+            var flags = (uint)(ShellUtils.SHGFI_TYPENAME | ShellUtils.SHGFI_USEFILEATTRIBUTES);
             ShellUtils.SHGetFileInfo(inFile, (int)FileAttributes.Archive, ref shfi, Marshal.SizeOf(shfi), flags);
             return shfi.szTypeName;
         }
