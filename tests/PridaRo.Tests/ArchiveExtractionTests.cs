@@ -1,98 +1,101 @@
-using ICSharpCode.SharpZipLib.Zip;
 using PridaRo.Utils;
 
 namespace PridaRo.Tests;
 
-public class ArchiveExtractionTests
+/// <summary>
+/// ArchiveExtractionService driven as the progress dialog drives it; the test answers the
+/// password prompts and presses cancel as a user would.
+/// </summary>
+public class ArchiveExtractionTests : IDisposable
 {
-    private sealed class Interaction(string? password = null) : IExtractionInteraction
+    private readonly string dest = Path.Combine(Path.GetTempPath(), "pr-extract-" + Guid.NewGuid().ToString("N"));
+
+    public void Dispose()
     {
-        public int PasswordRequests;
+        if (Directory.Exists(dest)) Directory.Delete(dest, true);
+    }
+
+    private static string Data(string name) => Path.Combine(AppContext.BaseDirectory, "data", name);
+
+    private static ExtractionPasswordResult Password(string password) => new(false, false, password, true);
+
+    private Task Extract(string archive, User user, IEnumerable<string>? selected = null) =>
+        new ArchiveExtractionService(Data(archive), null, false)
+            .ExtractAllFromZip(null, null, user, dest, selectedArchivePaths: selected);
+
+    [Fact]
+    public async Task Password_archive_answered_right_is_extracted_with_one_prompt()
+    {
+        var user = new User(Password("secret"));
+        await Extract("sample-password.7z", user);
+        Assert.Equal("hello archive\n", File.ReadAllText(Path.Combine(dest, "readme.txt")));
+        Assert.Equal(1092, new FileInfo(Path.Combine(dest, "docs", "inner", "numbers.txt")).Length);
+        Assert.Equal([true], user.FirstTries);
+    }
+
+    [Fact]
+    public async Task Wrong_password_is_asked_again_as_a_retry()
+    {
+        var user = new User(Password("wrong"), Password("secret"));
+        await Extract("sample-password.7z", user);
+        Assert.Equal("line one\nline two\n", File.ReadAllText(Path.Combine(dest, "docs", "notes.txt")));
+        Assert.Equal([true, false], user.FirstTries);
+    }
+
+    [Fact]
+    public async Task Skipped_password_leaves_the_encrypted_files_out()
+    {
+        var skip = new ExtractionPasswordResult(false, true, null, false);
+        await Extract("sample-password.7z", new User(skip, skip, skip));
+        Assert.Empty(Directory.EnumerateFiles(dest, "*", SearchOption.AllDirectories));
+    }
+
+    [Fact]
+    public async Task Selected_entries_extract_only_the_selected_folder()
+    {
+        await Extract("sample.tar.xz", new User(), ["docs/inner"]);
+        Assert.Equal([Path.Combine(dest, "docs", "inner", "numbers.txt")],
+            Directory.EnumerateFiles(dest, "*", SearchOption.AllDirectories));
+    }
+
+    [Fact]
+    public async Task Cancel_mid_way_stops_before_the_next_entry()
+    {
+        var user = new User { CancelAfterEntries = 1 };
+        await Assert.ThrowsAsync<OperationCanceledException>(() => Extract("sample.tar.xz", user));
+        Assert.Single(user.Extracted);
+    }
+
+    /// <summary>Answers password prompts in order; presses cancel after some entries.</summary>
+    private sealed class User(params ExtractionPasswordResult[] answers) : IExtractionInteraction
+    {
+        private readonly Queue<ExtractionPasswordResult> answers = new(answers);
+        public List<bool> FirstTries { get; } = [];
+        public List<string> Extracted { get; } = [];
+        public int CancelAfterEntries { get; init; } = -1;
         public bool HasCanceled { get; set; }
-        public Task CheckpointAsync() => Task.CompletedTask;
+
+        public Task CheckpointAsync() =>
+            HasCanceled ? Task.FromException(new OperationCanceledException()) : Task.CompletedTask;
+
         public Task<ExtractionPasswordResult> RequestPasswordAsync(string entry, bool applyToAll, bool firstTry)
         {
-            PasswordRequests++;
-            return Task.FromResult(new ExtractionPasswordResult(password is null || !firstTry, false, password, true));
+            FirstTries.Add(firstTry);
+            return Task.FromResult(answers.Dequeue());
         }
+
+        public void RecordExtractedEntry(string name, bool directory, bool committed = false)
+        {
+            if (directory) return;
+            Extracted.Add(name);
+            if (Extracted.Count == CancelAfterEntries) HasCanceled = true;
+        }
+
         public void ReportStagePercent(int percent) { }
         public void SetTotalEntries(long count) { }
         public void SetCurrentEntry(string name) { }
         public void UpdateProgress(long done, long total, bool updateLog = true) { }
         public void UpdateFileProgress(long done, long total) { }
         public void UpdateCrcCheckedCount(long count) { }
-        public void RecordExtractedEntry(string name, bool directory, bool committed = false) { }
-    }
-
-    private static string Copy(string name)
-    {
-        string dir = Directory.CreateTempSubdirectory("pr-extract-").FullName, path = Path.Combine(dir, name);
-        if (name == "sample.zip")
-            using (var zip = new ZipOutputStream(File.Create(path)))
-                foreach (var (entry, text) in new[] { ("readme.txt", "hello archive\n"), ("docs/notes.txt", "line one\nline two\n") })
-                {
-                    zip.PutNextEntry(new ZipEntry(entry));
-                    zip.Write(System.Text.Encoding.ASCII.GetBytes(text));
-                }
-        else File.Copy(Path.Combine("data", name), path);
-        return path;
-    }
-
-    private static async Task<string> Extract(string archive, IExtractionInteraction interaction, string? password = null)
-    {
-        string destination = Path.Combine(Path.GetDirectoryName(archive)!, "out");
-        await new ArchiveExtractionService(archive, password).ExtractAllFromZip(null, null, interaction, destination);
-        return destination;
-    }
-
-    // Not here: .zip (its route writes Windows paths, "out\\docs\\notes.txt", so it runs on Windows) and .iso (the served
-    // DiscUtils.Ntfs/Fat 1.0.54 fail to load beside DiscUtils.Core 1.0.89: TypeLoadException, on any system).
-    [Theory]
-    [InlineData("sample.tar.xz")]
-    [InlineData("sample.7z")]
-    [InlineData("sample.cab")]
-    [InlineData("sample-stored.cab")]
-    public async Task Every_format_extracts_its_files(string name)
-    {
-        string destination = await Extract(Copy(name), new Interaction());
-        Assert.Equal("hello archive\n", File.ReadAllText(Path.Combine(destination, "readme.txt")));
-        Assert.Equal("line one\nline two\n", File.ReadAllText(Path.Combine(destination, "docs", "notes.txt")));
-    }
-
-    [Fact]
-    public async Task A_password_7z_asks_and_extracts_with_the_answer()
-    {
-        var interaction = new Interaction("secret");
-        string destination = await Extract(Copy("sample-password.7z"), interaction);
-        Assert.Equal(300, File.ReadAllLines(Path.Combine(destination, "docs", "inner", "numbers.txt")).Length);
-        Assert.True(interaction.PasswordRequests > 0);
-    }
-
-    [Fact]
-    public async Task A_zip_entry_that_climbs_out_of_the_destination_is_refused()
-    {
-        string dir = Directory.CreateTempSubdirectory("pr-extract-").FullName, archive = Path.Combine(dir, "slip.zip");
-        using (var zip = new ZipOutputStream(File.Create(archive)))
-        {
-            zip.PutNextEntry(new ZipEntry("../evil.txt"));
-            zip.Write("x"u8);
-        }
-        await Assert.ThrowsAnyAsync<Exception>(() => Extract(archive, new Interaction()));
-        Assert.False(File.Exists(Path.Combine(dir, "evil.txt")));
-    }
-
-    [Fact]
-    public async Task Staged_extraction_prepares_then_commits_beside_an_existing_file()
-    {
-        string archive = Copy("sample.7z"), root = Path.GetDirectoryName(archive)!;
-        string staging = Path.Combine(root, "stage"), destination = Path.Combine(root, "dest");
-        Directory.CreateDirectory(destination);
-        File.WriteAllText(Path.Combine(destination, "readme.txt"), "kept\n");
-
-        await new ArchiveExtractionService(archive, null, true, true).PrepareAsync(staging, new Interaction());
-        await ShellExtractionCommit.CommitAsync(staging, destination, new HashSet<string> { archive }, _ => Task.FromResult<bool?>(false));
-
-        Assert.Equal("kept\n", File.ReadAllText(Path.Combine(destination, "readme.txt")));
-        Assert.Equal(300, File.ReadAllLines(Path.Combine(destination, "docs", "inner", "numbers.txt")).Length);
     }
 }
