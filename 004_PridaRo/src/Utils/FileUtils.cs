@@ -332,7 +332,7 @@ namespace PridaRo.Utils
                     dlg.msgDecision = StringUtils.GetResString("dlgZipBombAlertQuineDecision");
 
                     OperationEnvironment.SecurityAttention(fName);
-                    await showAlert(dlg);
+                    await (showAlert?.Invoke(dlg) ?? dlg.ShowAsync().AsTask()); // callers that pass no handler get the dialog itself
 
                     return false;
                 }
@@ -512,7 +512,7 @@ namespace PridaRo.Utils
                 alertDlg.msgReport = msgReport;
                 alertDlg.msgDecision = msgDecision;
 
-                await showAlert(alertDlg);
+                await (showAlert?.Invoke(alertDlg) ?? alertDlg.ShowAsync().AsTask());
             }
 
             return !extractionMustBeBlocked;
