@@ -103,7 +103,7 @@ namespace TALMEVIO.TALMEVIO_XamlTypeInfo
 
         private void InitTypeTables()
         {
-            _typeNameTable = new string[58];
+            _typeNameTable = new string[61];
             _typeNameTable[0] = "TALMEVIO.Views.MainWindowView";
             _typeNameTable[1] = "Microsoft.UI.Xaml.Window";
             _typeNameTable[2] = "Microsoft.UI.Xaml.Controls.XamlControlsResources";
@@ -162,8 +162,11 @@ namespace TALMEVIO.TALMEVIO_XamlTypeInfo
             _typeNameTable[55] = "CommunityToolkit.WinUI.Controls.SizerBase";
             _typeNameTable[56] = "WinUI.TableView.TableView";
             _typeNameTable[57] = "WinUI.TableView.TableViewColumn";
+            _typeNameTable[58] = "CommunityToolkit.WinUI.Controls.SettingsCard";
+            _typeNameTable[59] = "Microsoft.UI.Xaml.Controls.ContentControl";
+            _typeNameTable[60] = "Microsoft.UI.Xaml.Controls.Primitives.ButtonBase";
 
-            _typeTable = new global::System.Type[58];
+            _typeTable = new global::System.Type[61];
             _typeTable[0] = typeof(global::TALMEVIO.Views.MainWindowView);
             _typeTable[1] = typeof(global::Microsoft.UI.Xaml.Window);
             _typeTable[2] = typeof(global::Microsoft.UI.Xaml.Controls.XamlControlsResources);
@@ -222,6 +225,9 @@ namespace TALMEVIO.TALMEVIO_XamlTypeInfo
             _typeTable[55] = typeof(global::CommunityToolkit.WinUI.Controls.SizerBase);
             _typeTable[56] = typeof(global::WinUI.TableView.TableView);
             _typeTable[57] = typeof(global::WinUI.TableView.TableViewColumn);
+            _typeTable[58] = typeof(global::CommunityToolkit.WinUI.Controls.SettingsCard);
+            _typeTable[59] = typeof(global::Microsoft.UI.Xaml.Controls.ContentControl);
+            _typeTable[60] = typeof(global::Microsoft.UI.Xaml.Controls.Primitives.ButtonBase);
         }
 
         private int LookupTypeIndexByName(string typeName)
@@ -264,6 +270,7 @@ namespace TALMEVIO.TALMEVIO_XamlTypeInfo
         private object Activate_51_TitleBarTemplateSettings() { return new global::Microsoft.UI.Xaml.Controls.TitleBarTemplateSettings(); }
         private object Activate_54_GridSplitter() { return new global::CommunityToolkit.WinUI.Controls.GridSplitter(); }
         private object Activate_56_TableView() { return new global::WinUI.TableView.TableView(); }
+        private object Activate_58_SettingsCard() { return new global::CommunityToolkit.WinUI.Controls.SettingsCard(); }
 
         private global::Microsoft.UI.Xaml.Markup.IXamlType CreateXamlType(int typeIndex)
         {
@@ -632,7 +639,7 @@ namespace TALMEVIO.TALMEVIO_XamlTypeInfo
                 break;
             case 55: // CommunityToolkit.WinUI.Controls.SizerBase
                 {
-                    XamlUserType userTypeInfo = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Microsoft.UI.Xaml.Controls.Control"));
+                    XamlUserType userTypeInfo = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Microsoft.UI.Xaml.Controls.ContentControl"));
                     userTypeInfo.AddMemberName("Cursor");
                     userTypeInfo.AddMemberName("DragIncrement");
                     userTypeInfo.AddMemberName("KeyboardIncrement");
@@ -667,6 +674,20 @@ namespace TALMEVIO.TALMEVIO_XamlTypeInfo
                     userTypeInfo.AddMemberName("ActualWidth");
                     xamlType = userTypeInfo;
                 }
+                break;
+            case 58: // CommunityToolkit.WinUI.Controls.SettingsCard
+                {
+                    XamlUserType userTypeInfo = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Microsoft.UI.Xaml.Controls.Primitives.ButtonBase"));
+                    userTypeInfo.Activator = Activate_58_SettingsCard;
+                    userTypeInfo.AddMemberName("Header");
+                    xamlType = userTypeInfo;
+                }
+                break;
+            case 59: // Microsoft.UI.Xaml.Controls.ContentControl
+                xamlType = new XamlSystemBaseType(typeName, userType);
+                break;
+            case 60: // Microsoft.UI.Xaml.Controls.Primitives.ButtonBase
+                xamlType = new XamlSystemBaseType(typeName, userType);
                 break;
             }
             return xamlType;
@@ -1052,137 +1073,125 @@ namespace TALMEVIO.TALMEVIO_XamlTypeInfo
                 xamlMember = new XamlMember(this, "ResizeDirection", "CommunityToolkit.WinUI.Controls.GridSplitter.GridResizeDirection");
                 xamlMember.Getter = get_62_GridSplitter_ResizeDirection;
                 xamlMember.Setter = set_62_GridSplitter_ResizeDirection;
-                xamlMember.SetIsDependencyProperty();
                 break;
             case "CommunityToolkit.WinUI.Controls.GridSplitter.ResizeBehavior":
                 xamlMember = new XamlMember(this, "ResizeBehavior", "CommunityToolkit.WinUI.Controls.GridSplitter.GridResizeBehavior");
                 xamlMember.Getter = get_63_GridSplitter_ResizeBehavior;
                 xamlMember.Setter = set_63_GridSplitter_ResizeBehavior;
-                xamlMember.SetIsDependencyProperty();
                 break;
             case "CommunityToolkit.WinUI.Controls.GridSplitter.ParentLevel":
                 xamlMember = new XamlMember(this, "ParentLevel", "Int32");
                 xamlMember.Getter = get_64_GridSplitter_ParentLevel;
                 xamlMember.Setter = set_64_GridSplitter_ParentLevel;
-                xamlMember.SetIsDependencyProperty();
                 break;
             case "CommunityToolkit.WinUI.Controls.SizerBase.Cursor":
                 xamlMember = new XamlMember(this, "Cursor", "Microsoft.UI.Input.InputSystemCursorShape");
                 xamlMember.Getter = get_65_SizerBase_Cursor;
                 xamlMember.Setter = set_65_SizerBase_Cursor;
-                xamlMember.SetIsDependencyProperty();
                 break;
             case "CommunityToolkit.WinUI.Controls.SizerBase.DragIncrement":
                 xamlMember = new XamlMember(this, "DragIncrement", "Double");
                 xamlMember.Getter = get_66_SizerBase_DragIncrement;
                 xamlMember.Setter = set_66_SizerBase_DragIncrement;
-                xamlMember.SetIsDependencyProperty();
                 break;
             case "CommunityToolkit.WinUI.Controls.SizerBase.KeyboardIncrement":
                 xamlMember = new XamlMember(this, "KeyboardIncrement", "Double");
                 xamlMember.Getter = get_67_SizerBase_KeyboardIncrement;
                 xamlMember.Setter = set_67_SizerBase_KeyboardIncrement;
-                xamlMember.SetIsDependencyProperty();
                 break;
             case "CommunityToolkit.WinUI.Controls.SizerBase.Orientation":
                 xamlMember = new XamlMember(this, "Orientation", "Microsoft.UI.Xaml.Controls.Orientation");
                 xamlMember.Getter = get_68_SizerBase_Orientation;
                 xamlMember.Setter = set_68_SizerBase_Orientation;
-                xamlMember.SetIsDependencyProperty();
                 break;
             case "CommunityToolkit.WinUI.Controls.SizerBase.IsThumbVisible":
                 xamlMember = new XamlMember(this, "IsThumbVisible", "Boolean");
                 xamlMember.Getter = get_69_SizerBase_IsThumbVisible;
                 xamlMember.Setter = set_69_SizerBase_IsThumbVisible;
-                xamlMember.SetIsDependencyProperty();
                 break;
             case "WinUI.TableView.TableView.ItemsSource":
                 xamlMember = new XamlMember(this, "ItemsSource", "Object");
                 xamlMember.Getter = get_70_TableView_ItemsSource;
                 xamlMember.Setter = set_70_TableView_ItemsSource;
-                xamlMember.SetIsDependencyProperty();
                 break;
             case "WinUI.TableView.TableView.RowHeight":
                 xamlMember = new XamlMember(this, "RowHeight", "Double");
                 xamlMember.Getter = get_71_TableView_RowHeight;
                 xamlMember.Setter = set_71_TableView_RowHeight;
-                xamlMember.SetIsDependencyProperty();
                 break;
             case "WinUI.TableView.TableView.AutoGenerateColumns":
                 xamlMember = new XamlMember(this, "AutoGenerateColumns", "Boolean");
                 xamlMember.Getter = get_72_TableView_AutoGenerateColumns;
                 xamlMember.Setter = set_72_TableView_AutoGenerateColumns;
-                xamlMember.SetIsDependencyProperty();
                 break;
             case "WinUI.TableView.TableView.IsReadOnly":
                 xamlMember = new XamlMember(this, "IsReadOnly", "Boolean");
                 xamlMember.Getter = get_73_TableView_IsReadOnly;
                 xamlMember.Setter = set_73_TableView_IsReadOnly;
-                xamlMember.SetIsDependencyProperty();
                 break;
             case "WinUI.TableView.TableView.SelectionMode":
                 xamlMember = new XamlMember(this, "SelectionMode", "Microsoft.UI.Xaml.Controls.ListViewSelectionMode");
                 xamlMember.Getter = get_74_TableView_SelectionMode;
                 xamlMember.Setter = set_74_TableView_SelectionMode;
-                xamlMember.SetIsDependencyProperty();
                 break;
             case "WinUI.TableView.TableView.SelectionUnit":
                 xamlMember = new XamlMember(this, "SelectionUnit", "WinUI.TableView.TableViewSelectionUnit");
                 xamlMember.Getter = get_75_TableView_SelectionUnit;
                 xamlMember.Setter = set_75_TableView_SelectionUnit;
-                xamlMember.SetIsDependencyProperty();
                 break;
             case "WinUI.TableView.TableView.GridLinesVisibility":
                 xamlMember = new XamlMember(this, "GridLinesVisibility", "WinUI.TableView.TableViewGridLinesVisibility");
                 xamlMember.Getter = get_76_TableView_GridLinesVisibility;
                 xamlMember.Setter = set_76_TableView_GridLinesVisibility;
-                xamlMember.SetIsDependencyProperty();
                 break;
             case "WinUI.TableView.TableView.HeaderGridLinesVisibility":
                 xamlMember = new XamlMember(this, "HeaderGridLinesVisibility", "WinUI.TableView.TableViewGridLinesVisibility");
                 xamlMember.Getter = get_77_TableView_HeaderGridLinesVisibility;
                 xamlMember.Setter = set_77_TableView_HeaderGridLinesVisibility;
-                xamlMember.SetIsDependencyProperty();
                 break;
             case "WinUI.TableView.TableView.Columns":
                 xamlMember = new XamlMember(this, "Columns", "WinUI.TableView.TableViewColumnsCollection");
                 xamlMember.Getter = get_78_TableView_Columns;
                 xamlMember.SetIsReadOnly();
-                xamlMember.SetIsDependencyProperty();
                 break;
             case "WinUI.TableView.TableViewColumn.Header":
                 xamlMember = new XamlMember(this, "Header", "Object");
                 xamlMember.Getter = get_79_TableViewColumn_Header;
                 xamlMember.Setter = set_79_TableViewColumn_Header;
-                xamlMember.SetIsDependencyProperty();
                 break;
             case "WinUI.TableView.TableViewColumn.Width":
                 xamlMember = new XamlMember(this, "Width", "Microsoft.UI.Xaml.GridLength");
                 xamlMember.Getter = get_80_TableViewColumn_Width;
                 xamlMember.Setter = set_80_TableViewColumn_Width;
-                xamlMember.SetIsDependencyProperty();
                 break;
             case "WinUI.TableView.TableViewColumn.MinWidth":
                 xamlMember = new XamlMember(this, "MinWidth", "System.Nullable`1<Double>");
                 xamlMember.Getter = get_81_TableViewColumn_MinWidth;
                 xamlMember.Setter = set_81_TableViewColumn_MinWidth;
-                xamlMember.SetIsDependencyProperty();
                 break;
             case "WinUI.TableView.TableViewColumn.MaxWidth":
                 xamlMember = new XamlMember(this, "MaxWidth", "System.Nullable`1<Double>");
                 xamlMember.Getter = get_82_TableViewColumn_MaxWidth;
                 xamlMember.Setter = set_82_TableViewColumn_MaxWidth;
-                xamlMember.SetIsDependencyProperty();
                 break;
             case "WinUI.TableView.TableViewColumn.ActualWidth":
                 xamlMember = new XamlMember(this, "ActualWidth", "Double");
                 xamlMember.Getter = get_83_TableViewColumn_ActualWidth;
                 xamlMember.Setter = set_83_TableViewColumn_ActualWidth;
-                xamlMember.SetIsDependencyProperty();
+                break;
+            case "CommunityToolkit.WinUI.Controls.SettingsCard.Header":
+                xamlMember = new XamlMember(this, "Header", "Object");
+                xamlMember.Getter = get_x0_SettingsCard_Header;
+                xamlMember.Setter = set_x0_SettingsCard_Header;
                 break;
             }
             return xamlMember;
         }
+    }
+    internal partial class XamlTypeInfoProvider
+    {
+        private object get_x0_SettingsCard_Header(object instance) => ((global::CommunityToolkit.WinUI.Controls.SettingsCard)instance).Header;
+        private void set_x0_SettingsCard_Header(object instance, object Value) => ((global::CommunityToolkit.WinUI.Controls.SettingsCard)instance).Header = (object)Value;
     }
 
     internal delegate object Activator();
