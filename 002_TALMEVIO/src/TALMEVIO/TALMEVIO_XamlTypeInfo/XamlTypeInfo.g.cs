@@ -103,7 +103,7 @@ namespace TALMEVIO.TALMEVIO_XamlTypeInfo
 
         private void InitTypeTables()
         {
-            _typeNameTable = new string[61];
+            _typeNameTable = new string[64];
             _typeNameTable[0] = "TALMEVIO.Views.MainWindowView";
             _typeNameTable[1] = "Microsoft.UI.Xaml.Window";
             _typeNameTable[2] = "Microsoft.UI.Xaml.Controls.XamlControlsResources";
@@ -164,9 +164,12 @@ namespace TALMEVIO.TALMEVIO_XamlTypeInfo
             _typeNameTable[57] = "WinUI.TableView.TableViewColumn";
             _typeNameTable[58] = "CommunityToolkit.WinUI.Controls.SettingsCard";
             _typeNameTable[59] = "Microsoft.UI.Xaml.Controls.ContentControl";
-            _typeNameTable[60] = "Microsoft.UI.Xaml.Controls.Primitives.ButtonBase";
+            _typeNameTable[60] = "System.Collections.ObjectModel.ObservableCollection`1<WinUI.TableView.TableViewColumn>";
+            _typeNameTable[61] = "System.Collections.ObjectModel.Collection`1<WinUI.TableView.TableViewColumn>";
+            _typeNameTable[62] = "WinUI.TableView.TableViewTemplateColumn";
+            _typeNameTable[63] = "Microsoft.UI.Xaml.Controls.Primitives.ButtonBase";
 
-            _typeTable = new global::System.Type[61];
+            _typeTable = new global::System.Type[64];
             _typeTable[0] = typeof(global::TALMEVIO.Views.MainWindowView);
             _typeTable[1] = typeof(global::Microsoft.UI.Xaml.Window);
             _typeTable[2] = typeof(global::Microsoft.UI.Xaml.Controls.XamlControlsResources);
@@ -227,7 +230,10 @@ namespace TALMEVIO.TALMEVIO_XamlTypeInfo
             _typeTable[57] = typeof(global::WinUI.TableView.TableViewColumn);
             _typeTable[58] = typeof(global::CommunityToolkit.WinUI.Controls.SettingsCard);
             _typeTable[59] = typeof(global::Microsoft.UI.Xaml.Controls.ContentControl);
-            _typeTable[60] = typeof(global::Microsoft.UI.Xaml.Controls.Primitives.ButtonBase);
+            _typeTable[60] = typeof(global::System.Collections.ObjectModel.ObservableCollection<global::WinUI.TableView.TableViewColumn>);
+            _typeTable[61] = typeof(global::System.Collections.ObjectModel.Collection<global::WinUI.TableView.TableViewColumn>);
+            _typeTable[62] = typeof(global::WinUI.TableView.TableViewTemplateColumn);
+            _typeTable[63] = typeof(global::Microsoft.UI.Xaml.Controls.Primitives.ButtonBase);
         }
 
         private int LookupTypeIndexByName(string typeName)
@@ -271,6 +277,11 @@ namespace TALMEVIO.TALMEVIO_XamlTypeInfo
         private object Activate_54_GridSplitter() { return new global::CommunityToolkit.WinUI.Controls.GridSplitter(); }
         private object Activate_56_TableView() { return new global::WinUI.TableView.TableView(); }
         private object Activate_58_SettingsCard() { return new global::CommunityToolkit.WinUI.Controls.SettingsCard(); }
+        private object Activate_60_ObservableCollection() { return new global::System.Collections.ObjectModel.ObservableCollection<global::WinUI.TableView.TableViewColumn>(); }
+        private void VectorAdd_60_ObservableCollection(object instance, object item) { ((global::System.Collections.Generic.ICollection<global::WinUI.TableView.TableViewColumn>)instance).Add((global::WinUI.TableView.TableViewColumn)item); }
+        private object Activate_61_Collection() { return new global::System.Collections.ObjectModel.Collection<global::WinUI.TableView.TableViewColumn>(); }
+        private void VectorAdd_61_Collection(object instance, object item) { ((global::System.Collections.Generic.ICollection<global::WinUI.TableView.TableViewColumn>)instance).Add((global::WinUI.TableView.TableViewColumn)item); }
+        private object Activate_62_TableViewTemplateColumn() { return new global::WinUI.TableView.TableViewTemplateColumn(); }
 
         private global::Microsoft.UI.Xaml.Markup.IXamlType CreateXamlType(int typeIndex)
         {
@@ -686,7 +697,33 @@ namespace TALMEVIO.TALMEVIO_XamlTypeInfo
             case 59: // Microsoft.UI.Xaml.Controls.ContentControl
                 xamlType = new XamlSystemBaseType(typeName, userType);
                 break;
-            case 60: // Microsoft.UI.Xaml.Controls.Primitives.ButtonBase
+            case 60: // System.Collections.ObjectModel.ObservableCollection`1<WinUI.TableView.TableViewColumn>
+                {
+                    XamlUserType userTypeInfo = new XamlUserType(this, typeName, userType, GetXamlTypeByName("System.Collections.ObjectModel.Collection`1<WinUI.TableView.TableViewColumn>"));
+                    userTypeInfo.Activator = Activate_60_ObservableCollection;
+                    userTypeInfo.CollectionAdd = VectorAdd_60_ObservableCollection;
+                    userTypeInfo.SetIsReturnTypeStub();
+                    xamlType = userTypeInfo;
+                }
+                break;
+            case 61: // System.Collections.ObjectModel.Collection`1<WinUI.TableView.TableViewColumn>
+                {
+                    XamlUserType userTypeInfo = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Object"));
+                    userTypeInfo.Activator = Activate_61_Collection;
+                    userTypeInfo.CollectionAdd = VectorAdd_61_Collection;
+                    userTypeInfo.SetIsReturnTypeStub();
+                    xamlType = userTypeInfo;
+                }
+                break;
+            case 62: // WinUI.TableView.TableViewTemplateColumn
+                {
+                    XamlUserType userTypeInfo = new XamlUserType(this, typeName, userType, GetXamlTypeByName("WinUI.TableView.TableViewColumn"));
+                    userTypeInfo.Activator = Activate_62_TableViewTemplateColumn;
+                    userTypeInfo.AddMemberName("CellTemplate");
+                    xamlType = userTypeInfo;
+                }
+                break;
+            case 63: // Microsoft.UI.Xaml.Controls.Primitives.ButtonBase
                 xamlType = new XamlSystemBaseType(typeName, userType);
                 break;
             }
@@ -1150,7 +1187,7 @@ namespace TALMEVIO.TALMEVIO_XamlTypeInfo
                 xamlMember.Setter = set_77_TableView_HeaderGridLinesVisibility;
                 break;
             case "WinUI.TableView.TableView.Columns":
-                xamlMember = new XamlMember(this, "Columns", "WinUI.TableView.TableViewColumnsCollection");
+                xamlMember = new XamlMember(this, "Columns", "System.Collections.ObjectModel.ObservableCollection`1<WinUI.TableView.TableViewColumn>");
                 xamlMember.Getter = get_78_TableView_Columns;
                 xamlMember.SetIsReadOnly();
                 break;
@@ -1184,6 +1221,11 @@ namespace TALMEVIO.TALMEVIO_XamlTypeInfo
                 xamlMember.Getter = get_x0_SettingsCard_Header;
                 xamlMember.Setter = set_x0_SettingsCard_Header;
                 break;
+            case "WinUI.TableView.TableViewTemplateColumn.CellTemplate":
+                xamlMember = new XamlMember(this, "CellTemplate", "Microsoft.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_x1_TableViewTemplateColumn_CellTemplate;
+                xamlMember.Setter = set_x1_TableViewTemplateColumn_CellTemplate;
+                break;
             }
             return xamlMember;
         }
@@ -1192,6 +1234,11 @@ namespace TALMEVIO.TALMEVIO_XamlTypeInfo
     {
         private object get_x0_SettingsCard_Header(object instance) => ((global::CommunityToolkit.WinUI.Controls.SettingsCard)instance).Header;
         private void set_x0_SettingsCard_Header(object instance, object Value) => ((global::CommunityToolkit.WinUI.Controls.SettingsCard)instance).Header = (object)Value;
+    }
+    internal partial class XamlTypeInfoProvider
+    {
+        private object get_x1_TableViewTemplateColumn_CellTemplate(object instance) => ((global::WinUI.TableView.TableViewTemplateColumn)instance).CellTemplate;
+        private void set_x1_TableViewTemplateColumn_CellTemplate(object instance, object Value) => ((global::WinUI.TableView.TableViewTemplateColumn)instance).CellTemplate = (global::Microsoft.UI.Xaml.DataTemplate)Value;
     }
 
     internal delegate object Activator();
