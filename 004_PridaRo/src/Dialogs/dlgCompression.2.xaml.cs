@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using Vanara.PInvoke;
 using WinUIEx;
 using PridaRo.Utils;
-using PridaRo.Utils.helpers;
 using Windows.Storage;
 using Windows.Storage.Pickers;
 
@@ -95,7 +94,7 @@ namespace PridaRo.Dialogs
         /// callers read DoContinue and compParcel after the await. The owner is disabled while this
         /// runs and re-enabled in finally, even if the wait throws.
         /// </summary>
-        public async Task ShowModalAsync(Window owner)
+        public async Task ShowModalAsync(Window owner = null)
         {
             // RunContinuationsAsynchronously keeps the caller's continuation from running inline
             // inside the Closed handler that completes the task.
@@ -507,6 +506,11 @@ namespace PridaRo.Dialogs
                 if (!isCab && !isSqx && !isLinuxPackage && !isSingleFileStreamArchive && tbReadMe.Text != string.Empty)
                 {
                     compParcel.cZipReadmePath = await WriteReadMeToTemp();
+                }
+                if (!isCab && !isSqx && !isLinuxPackage && !isSingleFileStreamArchive && rgbNoSign.IsChecked != true)
+                {
+                    ZgSignJsonFile = rgbZgSign.IsChecked == true ? await CreateSignAsync() : rgbVcfSign.IsChecked == true ? await CreateVcardStorageFileAsync() : null;
+                    compParcel.cZipSignPath = ZgSignJsonFile?.Path;
                 }     
             }
             catch (Exception ex)
@@ -627,7 +631,7 @@ namespace PridaRo.Dialogs
             var files = await FileUtils.OpenFiles(FileUtils.AllFileFilters, PickerLocationId.Desktop, PickerViewMode.List);
             if (files == null) return;
 
-            var selectionResult = await DoAddFiles(files);
+            var selectionResult = await AddStorageItemsToCompressionListAsync(files);
             ShowAddRejectionInfobar(selectionResult);
         }
 
