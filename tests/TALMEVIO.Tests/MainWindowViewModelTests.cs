@@ -73,4 +73,12 @@ public class MainWindowViewModelTests
         vm.CloseSettingsCommand.Execute(null);
         Assert.False(vm.IsSettingsOpen);
     }
+
+    [Fact]
+    public void The_folder_tree_starts_at_the_home_folder_when_Configs_names_one()
+    {
+        using var dir = new TestFolder();
+        var vm = new MainWindowViewModel(new CountingIconProvider(), null!, new Configs { HomePageFullPath = dir.Path });
+        Assert.Equal([dir.Path], vm.RootFolders.Select(f => f.FullPath));
+    }
 }
