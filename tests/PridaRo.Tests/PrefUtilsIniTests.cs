@@ -2,6 +2,7 @@ using PridaRo.Utils;
 
 namespace PridaRo.Tests;
 
+[Collection(ProcessWideState.Name)]
 public class PrefUtilsIniTests
 {
     [Fact]
@@ -39,4 +40,11 @@ public class PrefUtilsIniTests
             AdminPolicyService.Refresh();
         }
     }
+}
+
+/// <summary>Tests that change process-wide state (PrefUtilsIni.SettingsFile, the policy file, XDG_CONFIG_HOME) run alone.</summary>
+[CollectionDefinition(Name, DisableParallelization = true)]
+public class ProcessWideState
+{
+    public const string Name = "process-wide state";
 }

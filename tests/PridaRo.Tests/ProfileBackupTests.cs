@@ -2,6 +2,7 @@ using PridaRo.Utils;
 
 namespace PridaRo.Tests;
 
+[Collection(ProcessWideState.Name)]
 public class ProfileBackupTests
 {
     [Fact]
