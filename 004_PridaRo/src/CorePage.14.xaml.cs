@@ -2,6 +2,297 @@ using Page = Microsoft.UI.Xaml.Controls.Page;
 
 namespace PridaRo {
     public sealed partial class CorePage : Page, global::Microsoft.UI.Xaml.Markup.IComponentConnector {
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Style HeaderButtonStyle;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.Grid MainGrid;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.Grid xGrid;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.Image xIcon;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.Grid grdData;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.StackPanel sb1;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.InfoBar cpInfoBar;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.Button cpInfoBarLink;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.Button sbPathBtn;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.Button sbStatsBtn;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.StackPanel sbSortSection;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.Button sbSetupBtn;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.Button sbReadMeBtn;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.AppBarSeparator sbFontSizeSeparator;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.StackPanel sbFontSizePanel;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.Button sbOverflowBtn;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.AppBarSeparator sbSpecialButtonsSeparator;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.Button btnInstallSetup;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.Button btnInstallFonts;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.AppBarSeparator sepWimTools;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.Button btnShowNestedArchives;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.AppBarSeparator sepNestedArchives;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.Button btnWimTools;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.Button btnZipObfuscated;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TeachingTip ttObfuscatedTip;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.AppBarSeparator sbStatusTextSeparator;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TextBlock sbStatusText;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyout mnuObfuscationToolsMenu;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuZipDeobfuscateFileNames;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuZipRemoveObfuscation;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TextBlock btnWimToolsCaptionText;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TeachingTip btnWimToolsTeachingTip;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuWimViewManifest;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuWimExtractBootCode;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TextBlock btnShowNestedArchivesCaptionText;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TeachingTip btnShowNestedArchivesTeachingTip;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TextBlock btnInstallFontsCaptionText;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TeachingTip btnInstallFontsTeachingTip;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TextBlock btnInstallSetupCaptionText;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem sbOverflowInstallSetupItem;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem sbOverflowInstallFontsItem;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem sbOverflowNestedArchivesItem;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem sbOverflowWimToolsItem;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem sbOverflowObfuscationItem;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TextBlock tipFontInfo;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.Button btnLowerFontSize;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.Button btUpperFontSize;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.Button sbSortBtn;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.FontIcon sbSortIcon;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Documents.Run sbSortTextDetail;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.RadioMenuFlyoutItem mnuSbSortByName;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.RadioMenuFlyoutItem mnuSbSortByDate;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.RadioMenuFlyoutItem mnuSbSortBySize;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.RadioMenuFlyoutItem mnuSbSortByPackedSize;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.RadioMenuFlyoutItem mnuSbSortByRatio;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.RadioMenuFlyoutItem mnuSbSortByPath;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.ToolTip sbEntriesTip;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TextBlock sbStasBtnFoldersText;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TextBlock sbStasBtnFilesText;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TextBlock sbStasBtnItemsShownText;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.ToolTip sbArchiveSizeTip;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TextBlock sbArchiveSizeText;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.ToolTip sbPathTip;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.ColumnDefinition treeViewColumn;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TreeView tv1;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.Grid mailboxListHeader;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.ScrollViewer archiveListHeader;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.ListView lv1;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::CommunityToolkit.WinUI.Controls.GridSplitter splitter1;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.Border pnlLoadingData;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.ProgressRing LoadingRing;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TextBlock LoadingDataText;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.ToolTip LoadingRingTip;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyout lvItemsFlyout;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyout lvMailboxItemsFlyout;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuExtract;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutSubItem mnuExtractTo;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuShareSelected;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuCopyToArchiveFolder;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuMoveToArchiveFolder;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuDelete;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutSubItem mnuEncryptZipEntry;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuRemoveZipEntryEncryption;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutSubItem mnuPreview;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuRename;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuPasteFiles;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuCopyToArchive;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuFileProperties;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuFolderProperties;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuPreviewDefault;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuPreviewText;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuPreviewNotepad;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuPreviewHex;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuEncryptZipEntryPkZip;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuEncryptZipEntryAes128;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuEncryptZipEntryAes256;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuExtractToDesktop;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuExtractToDocuments;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuExtractToDownloads;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuExtractToPictures;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuExtractToVideo;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuExtractToMusic;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutSubItem mnuExtractToMru;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.Grid archiveDetailsHeaderGrid;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TextBlock hdrDateTime;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TextBlock hdrOrigSize;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TextBlock hdrPackedSize;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TextBlock hdrRatio;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TextBlock hdrCrc;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TextBlock hdrAttributes;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TextBlock hdrPath;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TextBlock hdrMethod;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TextBlock hdrHostOs;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TextBlock hdrFileType;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TextBlock hdrComment;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.FontIcon archiveDetailsSortGlyph;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.Border archiveDetailsColumnDropMarker;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.ColumnDefinition mailboxSubjectHeaderColumn;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.ColumnDefinition mailboxDateHeaderColumn;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyout tvItemsFlyout;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuTvExtract;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutSubItem mnuTvExtractTo;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuTvRename;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuTvDelete;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.MenuFlyoutSubItem mnuTvExtractToMru;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TextBlock xText;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.Border xBorderVert;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::BetterBreadcrumbBar.Control.BetterBreadcrumbBar bc1;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.Image cpImage;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TextBlock cpHeaderFilename;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.Button btnShowProperties;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TextBlock cpHeaderFileInfoType;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TextBlock cpHeaderFileInfoSize;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TextBlock cpHeaderFileInfoCount;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.Button btnArchiveFolderReach;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private global::Microsoft.UI.Xaml.Controls.TextBlock cpHeaderFilePath;
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        private bool _contentLoaded;
+
+        /// <summary>
+        /// InitializeComponent()
+        /// </summary>
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public void InitializeComponent()
+        {
+            if (_contentLoaded)
+                return;
+
+            _contentLoaded = true;
+
+            global::System.Uri resourceLocator = new global::System.Uri("ms-appx:///CorePage.xaml");
+            global::Microsoft.UI.Xaml.Application.LoadComponent(this, resourceLocator, global::Microsoft.UI.Xaml.Controls.Primitives.ComponentResourceLocation.Application);
+        }
+
         [System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
         [System.Diagnostics.DebuggerNonUserCodeAttribute()]
         public void Connect(int connectionId, object target)
@@ -670,6 +961,14 @@ namespace PridaRo {
                 break;
             }
             this._contentLoaded = true;
+        }
+
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2609")]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public global::Microsoft.UI.Xaml.Markup.IComponentConnector GetBindingConnector(int connectionId, object target)
+        {
+            global::Microsoft.UI.Xaml.Markup.IComponentConnector returnValue = null;
+            return returnValue;
         }
     }
 }
