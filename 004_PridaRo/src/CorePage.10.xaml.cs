@@ -1,4 +1,3 @@
-using BetterBreadcrumbBarControl;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media.Imaging;
 using System;
@@ -12,7 +11,6 @@ using WinUIEx;
 using Windows.Storage.Pickers;
 using Windows.UI;
 using Windows.ApplicationModel;
-using PridaRo.Controls;
 using PridaRo.Models;
 using PridaRo.Utils;
 using Microsoft.UI.Xaml;

@@ -22,7 +22,6 @@ using Microsoft.UI.Xaml.Media.Imaging;
 using SevenZip;
 using PridaRo.Dialogs;
 using PridaRo.Models;
-using PridaRo.Themes;
 using PridaRo.Utils;
 using Vanara.PInvoke;
 

@@ -20,7 +20,6 @@ using WinRT.Interop;
 using WinUIEx;
 using PridaRo.Dialogs;
 using PridaRo.Models;
-using PridaRo.Services;
 using PridaRo.Utils;
 using ICSharpCode.SharpZipLib.Zip;
 using Microsoft.UI.Xaml.Controls;
@@ -65,7 +64,6 @@ using static PridaRo.Dialogs.dlgRegisterLicense;
 using Microsoft.UI.Xaml.Markup;
 using Visibility = Microsoft.UI.Xaml.Visibility;
 
-using Ude;
 using CommunityToolkit.WinUI.Controls;
 
 using Microsoft.Deployment.Compression.Cab;

@@ -21,7 +21,6 @@ using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
 using ICSharpCode.SharpZipLib.Zip;
-using PridaRo.actions;
 using PridaRo.Dialogs;
 using PridaRo.Models;
 using PridaRo.Utils;
@@ -58,7 +57,6 @@ using OpenFileDialog = Microsoft.Win32.OpenFileDialog;
 using Page = Microsoft.UI.Xaml.Controls.Page;
 using TextBox = Microsoft.UI.Xaml.Controls.TextBox;
 using WindowsClipboard = Windows.ApplicationModel.DataTransfer.Clipboard;
-using WotsitUtils;
 using Microsoft.UI.Text;
 
 namespace PridaRo

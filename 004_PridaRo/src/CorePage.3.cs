@@ -11,7 +11,6 @@ using ICSharpCode.SharpZipLib.GZip;
 using Microsoft.Deployment.Compression.Cab;
 using Microsoft.UI.Xaml.Media.Imaging;
 using SevenZip;
-using PridaRo.Forms;
 using PridaRo.Utils;
 using Microsoft.UI.Xaml;
 using static PridaRo.Utils.ZipUtils;

@@ -43,7 +43,6 @@ using WinUIEx;
 using Windows.Graphics;
 using SharpCompress.Archives.Rar;
 using SharpCompress.Archives;
-using QuickLook;
 using WinRT;
 using GFileUtils = PridaRo.Utils.FileUtils;
 using MimeKit;

@@ -11,7 +11,6 @@ using PridaRo.Utils;
 using PridaRo.Dialogs;
 using Windows.Storage;
 using Windows.Storage.Pickers;
-using WotsitUtils;
 using Microsoft.UI.Text;
 using System.Linq;
 using System.Net.Http;

@@ -58,7 +58,6 @@ using Windows.Storage.Pickers;
 using Windows.UI.Popups;
 using PridaRo.Models;
 using PridaRo.Utils;
-using PridaRo.Windows;
 using Microsoft.Win32;
 using Windows.System;
 using Windows.UI;

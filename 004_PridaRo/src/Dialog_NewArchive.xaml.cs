@@ -20,8 +20,6 @@ using Windows.Storage;
 using Windows.Storage.Pickers;
 using Windows.UI;
 using WinRT.Interop;
-using PridaRo.Classes;
-using PridaRo.Controls;
 using PridaRo.Dialogs;
 using PridaRo.Models;
 using PridaRo.Utils;

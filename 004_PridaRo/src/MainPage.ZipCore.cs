@@ -13,15 +13,12 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using PridaRo.Dialogs;
-using PridaRo.Localization;
 using PridaRo.Models;
 using PridaRo.Utils;
 using Windows.Storage;
 using Winui = Microsoft.UI;
 using ICSharpCode.SharpZipLib.Zip;
 using Newtonsoft.Json.Serialization;
-using PridaRo.Settings;
-using PridaRo.Views;
 
 namespace PridaRo
 {

@@ -14,7 +14,6 @@ using System.Net.Http.Json;
 using System.Text;
 using Windows.Storage.Pickers;
 using WinUIEx;
-using PridaRo.Events;
 using PridaRo.Models;
 using PridaRo.Utils;
 using static PridaRo.CorePage;

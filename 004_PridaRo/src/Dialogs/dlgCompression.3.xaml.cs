@@ -46,7 +46,6 @@ using PridaRo.Utils;
 using static PridaRo.Utils.ComprEnums;
 using PridaRo.Interfaces;
 using PridaRo.Converters;
-using PridaRo.Views;
 using static PridaRo.CommonData;
 using static PridaRo.Utils.FileUtils;
 using static PridaRo.Utils.StringUtils;

@@ -4,7 +4,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.IO.Compression;
 using System.Reflection.PortableExecutable;
-using PridaRo.Views;
 
 namespace PridaRo.Utils
 {

@@ -1,5 +1,4 @@
 using CommunityToolkit.WinUI;
-using DevWinUI.Extensions;
 using BetterBreadcrumbBar.Control;
 using CommunityToolkit.WinUI.Controls;
 using CommunityToolkit.WinUI.Helpers;
@@ -13,10 +12,6 @@ using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media;
 using Microsoft.Win32;
-using ProDotNetZip;
-using ProDotNetZip.Tar;
-using SevenZipExtractor;
-using ProDotNetZip.Iso9660;
 using SharpCompress;
 using System;
 using System.Collections;
@@ -29,7 +24,6 @@ using System.Runtime.InteropServices;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using Vanara.PInvoke;
-using Vanara.PInvoke.Security;
 using Windows.ApplicationModel.DataTransfer;
 using Windows.Data.Json;
 using Windows.Data.Pdf;
@@ -39,21 +33,17 @@ using Windows.Storage.AccessCache;
 using Windows.UI;
 using WinUIEx;
 using PridaRo.Dialogs;
-using PridaRo.Helpers;
 using PridaRo.Models;
-using PridaRo.Services;
-using PridaRo.Tools;
 using PridaRo.Utils;
 using System.Xml.Linq;
 using PridaRo.Dialogs;
 using System.Security.Principal;
 using Microsoft.Deployment.Compression.Cab;
 using Microsoft.Deployment.Compression;
-using Microsoft.Deployment.Compression.Chm;
 
 #pragma warning disable CA1416
 
-namespace PridaRo.Views;
+namespace PridaRo;
 public sealed partial class CorePage : Page
 {
 	// ── Archive operation helpers ──────────────────────────────────────────
