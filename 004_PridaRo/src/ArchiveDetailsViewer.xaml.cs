@@ -27,7 +27,7 @@ public sealed partial class CorePage
         if (sender is FrameworkElement fe && fe.DataContext is Models.ArcEntry entry && entry.IsDirectory)
         {
             var fullPath = CombineArchivePath(PathFilter, entry.Filename);
-            NavigateToArchivePath(fullPath, updateHistory: true, forceRefresh: true);
+            NavigateToArchivePath(fullPath, pushHistory: true, force: true);
         }
     }
 

@@ -246,7 +246,7 @@ namespace PridaRo
             if (node is null || node.Depth == 0)
                 return string.Empty;
 
-            string archivePath = GetNodePath(node, false).RemoveTrailingSlash();
+            string archivePath = FileUtils.RemoveTrailingSlash(GetNodePath(node, false));
             return NormalizeArchivePath(archivePath);
         }
 
@@ -444,7 +444,7 @@ namespace PridaRo
             if (!string.IsNullOrWhiteSpace(fileName))
             {
                 e.Handled = true;
-                string relativePath = PathFilter + PathFilter.GetSeparator() + fileName;
+                string relativePath = CombineArchivePath(PathFilter, fileName);
                 NavigateToArchivePath(relativePath, true);
             }
         }

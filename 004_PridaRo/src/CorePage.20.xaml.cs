@@ -282,7 +282,7 @@ namespace PridaRo {
                     }
                     // ZIP and SQX return their reader's own result; the other branches return true
                     // unless they throw.
-                    return await ReadZipCoreAsync();
+                    return await OpenArchiveAtPathAsync(null, false);
                 }
                 else if (IsCabType(sExt)) {
                     await ReadCabCoreAsync(inFile.Path);

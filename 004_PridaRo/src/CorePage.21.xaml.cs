@@ -95,12 +95,12 @@ async Task SaveTemporaryFileAndUpdateArchiveAsync(string temporaryPath)
 
         try
         {
-            ShowTemporaryArchiveUpdateInfoBar(archiveEntryName);
+            ShowTemporaryArchiveUpdateInfoBar(archiveEntryName, null);
             // Runs off the UI thread, so the dialog and info bar must be set up before and after
             // this await rather than inside the rewrite.
             await Task.Run(() => UpdateExtractedEntryInCurrentArchive(temporaryPath, archiveEntryName));
             await RefreshActiveArchiveAfterTemporaryUpdateAsync();
-            ShowTemporaryArchiveUpdateInfoBar(archiveEntryName, success: true);
+            ShowTemporaryArchiveUpdateInfoBar(archiveEntryName, succeeded: true);
             // The watcher is stopped before deleting, so the delete does not raise another change
             // for a file no longer tracked.
             StopTemporaryPreviewWatcher(temporaryPath);
@@ -115,8 +115,8 @@ async Task SaveTemporaryFileAndUpdateArchiveAsync(string temporaryPath)
         {
             ShowTemporaryArchiveUpdateInfoBar(
                 archiveEntryName,
-                success: false,
-                message: ex.Message);
+                succeeded: false,
+                errorMessage: ex.Message);
         }
         finally
         {

@@ -174,7 +174,7 @@ public sealed partial class CorePage
 		try
 		{
 			using ZipFile zipFile = new ZipFile(ActiveFile.Path);
-			int filesCount = zipFile.Count;
+			int filesCount = (int)zipFile.Count;
 			UpdateHeaderInfo(zipFile.Count);
 			HasMacOsMetadata = DetectMacOsMetadata(zipFile);
 			MainWindow.mMnuRemoveMacOsMetadata.Visibility = HasMacOsMetadata
@@ -193,7 +193,7 @@ public sealed partial class CorePage
 			}
 			int indexedEntries = BuildZipNavigationIndex(
 				zipFile,
-				deobfuscationDict: IsObfuscationActive
+				deobfuscationList: IsObfuscationActive
 					? mDeobfuscationList
 					: null);
 

@@ -84,7 +84,7 @@ namespace PridaRo
             }
             catch (Exception)
             {
-                ShowInfoBar(StringUtils.GetResString("fontInstallTitle/Text"), StringUtils.GetResString("fontInstallScanFailed"), InfoBarSeverity.Error, isClosable: true, "", "");
+                ShowInfoBar(StringUtils.GetResString("fontInstallTitle/Text"), StringUtils.GetResString("fontInstallScanFailed"), InfoBarSeverity.Error, mClosable: true, "", "");
             }
         }
 

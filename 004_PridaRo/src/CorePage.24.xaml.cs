@@ -193,7 +193,7 @@ namespace PridaRo
                     {
                         // Empty folders must be copied explicitly when the source
                         // cannot be treated as ZIP (WIM, VHD or obfuscated data).
-                        List<FontsEntry> allTreeFiles = await FindArchiveFilesAsync(_ => true, includeArchiveRowsInMulti: true);
+                        List<FontsEntry> allTreeFiles = await FindArchiveFilesAsync(_ => true, directories: true);
                         foreach (FontsEntry directory in allTreeFiles)
                         {
                             if (!directory.fFontPath.StartsWith(sourcePrefix, StringComparison.OrdinalIgnoreCase)) continue;
@@ -265,7 +265,7 @@ namespace PridaRo
                     {
                         // A false result means the shell extraction was abandoned, so the install
                         // stops quietly.
-                        if (!await ExtractShellArchiveAsync(staging, archivePath: folder, includeArchiveRows: true))
+                        if (!await ExtractShellArchiveAsync(staging, folderPath: folder))
                             return;
                     }
 

@@ -120,8 +120,8 @@ namespace PridaRo
                     completedTitle,
                     completedMessage,
                     () => mWindow?.DispatcherQueue.TryEnqueue(mWindow.RestoreMainWindowToForeground),
-                    activationArgument: "compression-completed",
-                    audioCategory: "compression");
+                    tag: "compression-completed",
+                    group: "compression");
             }
             catch (Exception ex)
             {
@@ -214,8 +214,8 @@ namespace PridaRo
                     completedTitle,
                     completedMessage,
                     () => mWindow?.DispatcherQueue.TryEnqueue(mWindow.RestoreMainWindowToForeground),
-                    activationArgument: "compression-completed",
-                    audioCategory: "compression");
+                    tag: "compression-completed",
+                    group: "compression");
             }
             catch (Exception ex)
             {
@@ -325,8 +325,8 @@ namespace PridaRo
                     completedTitle,
                     completedMessage,
                     () => mWindow?.DispatcherQueue.TryEnqueue(mWindow.RestoreMainWindowToForeground),
-                    activationArgument: "compression-completed",
-                    audioCategory: "compression");
+                    tag: "compression-completed",
+                    group: "compression");
             }
             catch (Exception ex)
             {

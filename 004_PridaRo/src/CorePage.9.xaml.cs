@@ -252,7 +252,7 @@ namespace PridaRo
 
             if (temporaryArchiveUpdateBlockDepth > 0)
             {
-                ShowTemporaryArchiveUpdateInfoBar();
+                ShowTemporaryArchiveUpdateInfoBar(string.Empty, null);
                 return false;
             }
 

@@ -246,7 +246,7 @@ public sealed partial class CorePage
 
 			ShowTemporaryArchiveUpdateInfoBar(
 				modifiedFiles.Count,
-				isSuccess: null);
+				succeeded: null);
 
 			// Entries are written one at a time in list order on a worker thread, keeping the UI
 			// responsive during archive rewrites.
@@ -265,14 +265,14 @@ public sealed partial class CorePage
 
 			ShowTemporaryArchiveUpdateInfoBar(
 				modifiedFiles.Count,
-				isSuccess: true);
+				succeeded: true);
 		}
 		catch (Exception ex)
 		{
 			ShowTemporaryArchiveUpdateInfoBar(
 				modifiedFiles.Count,
-				isSuccess: false,
-				technicalMessage: ex.Message);
+				succeeded: false,
+				errorMessage: ex.Message);
 
 			// Temporary files are kept on failure so the edits are not lost and the close is
 			// blocked.

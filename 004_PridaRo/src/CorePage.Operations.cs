@@ -444,7 +444,7 @@ public sealed partial class CorePage
         // A cached password answers at once, with no dialog.
         string cachedPassword = _obfuscatePWD;
         if (!string.IsNullOrEmpty(cachedPassword)) {
-            return new(cachedPassword, Cancel: false);
+            return new(cancel: false, skip: false, password: cachedPassword, applyToAll: false);
         }
 
         ZipEntryPasswordResult result = await AskZipEntryPasswordOnUiAsync(entryName, applyPasswordToAll).ConfigureAwait(false);
@@ -481,18 +481,18 @@ public sealed partial class CorePage
                     }
 
                     if (result != ContentDialogResult.Primary) {
-                        completion.SetResult(new(Password: null));
+                        completion.SetResult(new(cancel: true, skip: false, password: null, applyToAll: false));
                         return;
                     }
 
                     string password = dialog.pwd.Password ?? string.Empty;
                     if (!string.IsNullOrEmpty(password)) {
-                        completion.SetResult(new(password, Cancel: false, ApplyToAll: applyPasswordToAll));
+                        completion.SetResult(new(cancel: false, skip: false, password: password, applyToAll: applyPasswordToAll));
                         return;
                     }
 
                     if (!applyPasswordToAll) {
-                        completion.SetResult(new(Password: null));
+                        completion.SetResult(new(cancel: true, skip: false, password: null, applyToAll: false));
                         return;
                     }
                 }

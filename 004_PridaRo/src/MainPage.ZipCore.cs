@@ -603,7 +603,7 @@ namespace PridaRo
         {
             try
             {
-                await ReadZipCoreAsync(AskForDeobfuscation, restorePath);
+                await OpenArchiveAtPathAsync(restorePath, AskForDeobfuscation);
             }
             catch (Exception ex)
             {

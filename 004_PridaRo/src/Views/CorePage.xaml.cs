@@ -253,7 +253,7 @@ public sealed partial class CorePage : Page
     public async Task<bool> OpenArchive(StorageFile inFile)
     {
         btnInstallSetup.Visibility = Visibility.Collapsed;
-        var loaded = await OpenArchiveCoreAsync(inFile);
+        var loaded = await ReadArchive(inFile);
         if (loaded && !IsMailboxBackupMode)
         {
             try
