@@ -93,7 +93,7 @@ namespace PridaRo
             await dialog.ShowAsync();
         }
 
-        private async Task ShowMessage(string mTitle, string mMessage, int mSeverity)
+        private async Task<ContentDialogResult> ShowMessage(string mTitle, string mMessage = "", int mSeverity = 0)
         {
             // Severities 1, 2 and 3 are info, warning and error. Each one fills an empty title
             // with its own default and plays the matching system sound. Any other value keeps the
@@ -129,7 +129,7 @@ namespace PridaRo
                 mMessage = mMessage,
                 mSeverity = mSeverity
             };
-            await dialog.ShowAsync();
+            return await dialog.ShowAsync();
         }
 
         private async Task ShowNestedArchives()

@@ -575,7 +575,7 @@ namespace PridaRo
                 return;
             }
 
-            var result = await ShowMessageDialogAsync(StringUtils.GetResString("updateFilesTitle"), StringUtils.GetResString("temporaryArchiveUpdatePromptMessage"), exth: (XamlRoot)null, yth: StringUtils.GetResString("commonYes"), nth: StringUtils.GetResString("commonNo"));
+            var result = await ShowMessage(StringUtils.GetResString("updateFilesTitle"), StringUtils.GetResString("temporaryArchiveUpdatePromptMessage"), UtilsCommon.MsgType.confirm);
             if (result != ContentDialogResult.Primary)
             {
                 ShowTemporaryArchiveUpdateInfoBar(archiveEntryName, false);
@@ -695,14 +695,14 @@ namespace PridaRo
 
             // The progress bar is hidden in finally, so it never stays visible after a failed
             // extraction.
-            showProgressBar(true);
+            SetDragPrefetchOverlay(true);
             try
             {
                 return await ExtractFileToTemp(entry.FileFullFileName ?? entry.Filename);
             }
             finally
             {
-                showProgressBar(false);
+                SetDragPrefetchOverlay(false);
             }
         }
 

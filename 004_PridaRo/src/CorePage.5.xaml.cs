@@ -468,9 +468,9 @@ namespace PridaRo
             {
                 var errorDialog = new ContentDialog
                 {
-                    Title = RI.Get(102, "Errore"),
+                    Title = StringUtils.GetResString("dlgMessageTitleError"),
                     Content = ex.Message,
-                    CloseButtonText = RI.Get(107, "Chiudi"),
+                    CloseButtonText = StringUtils.GetResString("commonClose"),
                     XamlRoot = this.XamlRoot
                 };
                 await errorDialog.ShowAsync();
