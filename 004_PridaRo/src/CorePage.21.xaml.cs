@@ -98,7 +98,7 @@ async Task SaveTemporaryFileAndUpdateArchiveAsync(string temporaryPath)
             ShowTemporaryArchiveUpdateInfoBar(archiveEntryName, null);
             // Runs off the UI thread, so the dialog and info bar must be set up before and after
             // this await rather than inside the rewrite.
-            await Task.Run(() => UpdateExtractedEntryInCurrentArchive(temporaryPath, archiveEntryName));
+            await Task.Run(() => UpdateFileInActiveArchive(archiveEntryName, temporaryPath));
             await RefreshActiveArchiveAfterTemporaryUpdateAsync();
             ShowTemporaryArchiveUpdateInfoBar(archiveEntryName, succeeded: true);
             // The watcher is stopped before deleting, so the delete does not raise another change

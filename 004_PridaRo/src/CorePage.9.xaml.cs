@@ -465,7 +465,7 @@ namespace PridaRo
 
                 // The refresh is queued on the dispatcher rather than awaited, so the status is
                 // reported right after the write.
-                DispatcherQueue.TryEnqueue(() => RefreshZipArchiveAfterTemporaryUpdate());
+                DispatcherQueue.TryEnqueue(() => refreshZipArchive());
                 mWindow.ShowNestedArchiveSynchronization(entryPath, true);
             }
             catch

@@ -255,7 +255,7 @@ public sealed partial class CorePage
 				// Apply changes in original selection order.
 				foreach (var modifiedFile in modifiedFiles)
 				{
-					UpdateTemporaryFileInArchive(
+					UpdateFileInActiveArchive(
 						modifiedFile.ArchiveEntryName,
 						modifiedFile.TemporaryPath);
 				}

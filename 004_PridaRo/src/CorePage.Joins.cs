@@ -50,4 +50,78 @@ public sealed partial class CorePage
     private int MessageBox(IntPtr? owner, string text, uint type) =>
         MessageBoxW(owner ?? (mWindow is null ? IntPtr.Zero : WinRT.Interop.WindowNative.GetWindowHandle(mWindow)),
             text, StringUtils.GetResString("temporaryPreviewUpdateTitle"), type);
+
+    // ── Edit in place: a previewed entry's temporary copy written back into the archive ──
+
+    /// <summary>
+    /// Remembers a temporary copy handed to a viewer or editor: its content fingerprint, the
+    /// archive entry it came from, and a watcher that offers the write-back when it changes.
+    /// </summary>
+    private void TrackTemporaryExtractedFile(string temporaryPath, string fingerprint, string archiveEntryPath)
+    {
+        tmpExtractedFiles ??= new Dictionary<string, string>();
+        tmpExtractedArchiveEntries ??= new Dictionary<string, string>();
+        tmpExtractedFiles[temporaryPath] = fingerprint;
+        tmpExtractedArchiveEntries[temporaryPath] = archiveEntryPath;
+        StartTemporaryPreviewWatcher(temporaryPath);
+    }
+
+    /// <summary>
+    /// The archive entry a tracked temporary copy goes back to, and its file name; false with a
+    /// message when the copy is not known to come from this archive.
+    /// </summary>
+    private bool TryGetModifiedTemporaryPreviewInfo(string temporaryPath, out string? destinationPath,
+        out string? destinationFileName, out string? errorMessage)
+    {
+        destinationPath = null;
+        destinationFileName = null;
+        errorMessage = null;
+        if (tmpExtractedArchiveEntries == null
+            || !tmpExtractedArchiveEntries.TryGetValue(temporaryPath, out string? entryPath)
+            || string.IsNullOrWhiteSpace(entryPath))
+        {
+            errorMessage = string.Format(StringUtils.GetResString("temporaryArchiveUpdateErrorMessage"), Path.GetFileName(temporaryPath));
+            return false;
+        }
+
+        destinationPath = entryPath;
+        destinationFileName = Path.GetFileName(entryPath.Replace('/', '\\'));
+        return true;
+    }
+
+    /// <summary>Reads the archive again after a write, staying in the folder shown (or at the root).</summary>
+    private async void refreshZipArchive(bool keepFolder = true) =>
+        await ReloadCurrentArchiveContentsAsync(keepFolder ? PathFilter ?? string.Empty : string.Empty);
+
+    private Task RefreshActiveArchiveAfterTemporaryUpdateAsync() =>
+        ReloadCurrentArchiveContentsAsync(PathFilter ?? string.Empty);
+
+    private void ReportNonExistentArchivePath(string archivePath) =>
+        ShowInfoBar(StringUtils.GetResString("temporaryArchiveUpdateErrorTitle"),
+            StringUtils.GetResString("mainFileNotFoundMessage") + " " + archivePath, InfoBarSeverity.Error);
+
+    /// <summary>
+    /// The edited files are laid out at their entry paths in a staging folder, which
+    /// SqxArchiveEditor layers over the archive's contents (same-named entries replaced).
+    /// </summary>
+    private static void UpdateFilesInSqx(string archivePath, IEnumerable<ModifiedTemporaryFile> updatedFiles)
+    {
+        string stagingFolder = Path.Combine(Path.GetTempPath(), "ElmeNexSqx-" + Guid.NewGuid().ToString("N"));
+        try
+        {
+            foreach (ModifiedTemporaryFile file in updatedFiles)
+            {
+                string target = Path.Combine(stagingFolder, file.ArchiveEntryName.Replace('/', '\\').TrimStart('\\'));
+                Directory.CreateDirectory(Path.GetDirectoryName(target)!);
+                File.Copy(file.TemporaryPath, target, true);
+            }
+
+            SqxArchiveEditor.AddOrUpdateFromFolder(archivePath, stagingFolder, 2);
+        }
+        finally
+        {
+            if (Directory.Exists(stagingFolder))
+                Directory.Delete(stagingFolder, true);
+        }
+    }
 }
