@@ -75,7 +75,7 @@ public sealed partial class CorePage : Page
             using var ms = await GetManifestStreamFromWimFileAsync(ActiveFile.Path);
             if (ms == null)
             {
-                await ShowMessage(_("Manifest not found in this WIM file!"));
+                await ShowMessage("Manifest not found in this WIM file!");
                 return;
             }
             else
@@ -701,11 +701,11 @@ public sealed partial class CorePage : Page
         {
             var ext = Path.GetExtension(ActiveFile.Path);
             if (FileUtils.IsZipType(ext))
-                await Task.Run(() => RenameZipPath(oldPath, newPath));
+                await Task.Run(() => RenameZipEntries(oldPath, newPath));
             else if (FileUtils.Is7zType(ext))
-                await RenameSevenZipPathAsync(oldPath, newPath);
+                await Task.Run(() => RenameSevenZipEntries(oldPath, newPath));
             else if (IsTarArchivePath(ActiveFile.Path))
-                await Task.Run(() => RenameTarPath(oldPath, newPath));
+                await Task.Run(() => RenameTarEntries(oldPath, newPath));
 
             await ReloadCurrentArchiveContentsAsync(reloadPath);
         }

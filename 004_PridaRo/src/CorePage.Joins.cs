@@ -2,6 +2,7 @@ using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using PridaRo.Models;
 using PridaRo.Utils;
+using SevenZip;
 
 namespace PridaRo;
 
@@ -36,9 +37,6 @@ public sealed partial class CorePage
 
     /// <summary>The status bar's text.</summary>
     private void UpdateStatusMessage(string message) => sbStatusText.Text = message;
-
-    /// <summary>Text shown as written (the page keeps no translation table for it).</summary>
-    private static string _(string text) => text;
 
     [System.Runtime.InteropServices.DllImport("user32.dll", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
     private static extern int MessageBoxW(IntPtr hWnd, string text, string caption, uint type);
@@ -124,4 +122,37 @@ public sealed partial class CorePage
                 Directory.Delete(stagingFolder, true);
         }
     }
+
+    /// <summary>
+    /// ZIP archives are rewritten by the program's own ZIP writer (UpdateFileInZip); other formats
+    /// go through the 7-Zip library (SevenZipUpdateFileInZip).
+    /// </summary>
+    private bool CanUseNativeSevenZip() => UsingZip;
+
+    /// <summary>
+    /// Replaces (or adds) one entry of the archive with the 7-Zip library, reporting its progress.
+    /// </summary>
+    private static void SevenZipUpdateFileInZip(string archivePath, string entryPath, string sourceFile, IProgress<int> progress)
+    {
+        SevenZipCompressor.SetLibraryPath(FileUtils.GetSevenZipLibs("SevenZipUpdateFileInZip"));
+        SevenZipCompressor compressor = new()
+        {
+            CompressionMode = CompressionMode.Append,
+            ArchiveFormat = FileUtils.IsZipType(archivePath) ? OutArchiveFormat.Zip : OutArchiveFormat.SevenZip
+        };
+        compressor.Compressing += (_, e) => progress?.Report(e.PercentDone);
+        compressor.CompressFileDictionary(new Dictionary<string, string> { [entryPath.Replace('/', '\\')] = sourceFile }, archivePath);
+    }
+
+    /// <summary>Deletes the archive paths with the writer of the open archive's format.</summary>
+    private Task DeleteArchivePathsAsync(List<string> selectedArchivePaths) => Task.Run(() =>
+    {
+        string extension = Path.GetExtension(ActiveFile.Path);
+        if (FileUtils.IsZipType(extension))
+            DeleteZipEntries(selectedArchivePaths);
+        else if (FileUtils.Is7zType(extension))
+            DeleteSevenZipEntries(selectedArchivePaths);
+        else if (IsTarArchivePath(ActiveFile.Path))
+            DeleteTarEntries(selectedArchivePaths);
+    });
 }

@@ -21,13 +21,13 @@ public sealed partial class CorePage
         List<ZipEntry> selectedEntries = [.. zip.Where(entry => entry is not null && IsSelectedArchivePath(entry.FileName, [normalizedOldPath]))];
         if (selectedEntries.Count == 0) return;
 
-        HashSet<string> selectedOldPaths = [.. selectedEntries
+        HashSet<string> selectedOldPaths = new(selectedEntries
             .Select(entry => ToArchiveSlashPath(entry.FileName)),
-            StringComparer.OrdinalIgnoreCase];
-        HashSet<string> existingUnrelatedPaths = [.. zip
+            StringComparer.OrdinalIgnoreCase);
+        HashSet<string> existingUnrelatedPaths = new(zip
             .Where(entry => entry is not null)
             .Select(entry => ToArchiveSlashPath(entry.FileName)),
-            StringComparer.OrdinalIgnoreCase];
+            StringComparer.OrdinalIgnoreCase);
 
         HashSet<string> renamedPaths = new(StringComparer.OrdinalIgnoreCase);
         foreach (ZipEntry entry in selectedEntries) {
@@ -182,7 +182,7 @@ public sealed partial class CorePage
         // afterwards.
         string reloadPath = PathFilter ?? string.Empty;
         List<string> selectedArchivePaths = GetSelectedArchivePaths(selectedEntries);
-        await ConfirmAndDeleteArchivePathsAsync(selectedArchivePaths, reloadPath, selectedEntries.Count);
+        await DeleteSelectedMutableZipEntriesAsync(selectedArchivePaths, selectedEntries.Count, reloadPath);
     }
 
     private async void mnuTvDelete_Click(object sender, RoutedEventArgs e) {
@@ -199,10 +199,10 @@ public sealed partial class CorePage
         if (string.IsNullOrWhiteSpace(deletedFolderPath)) return;
         string reloadPath = GetReloadPathAfterTreeFolderDelete(deletedFolderPath);
 
-        await ConfirmAndDeleteArchivePathsAsync(
+        await DeleteSelectedMutableZipEntriesAsync(
             [ToArchiveSlashPath(deletedFolderPath)],
-            reloadPath,
-            selectedCount: 1);
+            selectedCount: 1,
+            reloadPath);
     }
 
     private async Task ConfirmAndDeleteArchivePathsAsync(List<string> selectedArchivePaths, string reloadPath, int selectedCount) {

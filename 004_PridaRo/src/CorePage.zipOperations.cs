@@ -66,11 +66,11 @@ public sealed partial class CorePage
             var extension = System.IO.Path.GetExtension(ActiveFile.Path);
             if (FileUtils.IsZipType(extension))
             {
-                await Task.Run(() => DeleteEntriesFromZip(selectedArchivePaths));
+                await Task.Run(() => DeleteZipEntries(selectedArchivePaths));
             }
             else if (FileUtils.Is7zType(extension))
             {
-                await Task.Run(() => Delete7zEntries(selectedArchivePaths));
+                await Task.Run(() => DeleteSevenZipEntries(selectedArchivePaths));
             }
             else if (IsTarArchivePath(ActiveFile.Path))
             {
