@@ -410,8 +410,9 @@ namespace PridaRo
             ReadZip(false);
         }
 
-        private void mnuPasteFiles_Click(object sender, RoutedEventArgs e)
+        private async void mnuPasteFiles_Click(object sender, RoutedEventArgs e)
         {
+            await AddDroppedItemsToCurrentArchive(Windows.ApplicationModel.DataTransfer.Clipboard.GetContent(), PathFilter);
         }
     }
 }

@@ -94,7 +94,7 @@ namespace PridaRo
                 return Task.CompletedTask;
             }
 
-            return AddDroppedItemsToCurrentArchive(null, null);
+            return AddDroppedItemsToCurrentArchive((IReadOnlyList<Windows.Storage.IStorageItem>)null, null);
         }
 
         public Task AddStorageItemsToCurrentArchiveAsync(IReadOnlyList<Windows.Storage.IStorageItem> storageItems, string archiveTargetPath = null)

@@ -155,4 +155,117 @@ public sealed partial class CorePage
         else if (IsTarArchivePath(ActiveFile.Path))
             DeleteTarEntries(selectedArchivePaths);
     });
+
+    // ── Add: dropped, pasted or picked files and folders written into the open archive ──
+
+    /// <summary>
+    /// Adds the items under the archive folder archiveTargetPath (the folder shown when null);
+    /// with no items the user picks files. Folders keep their inner structure. Same-named
+    /// entries are replaced. The listing is read again afterwards at the target folder.
+    /// </summary>
+    private async Task AddDroppedItemsToCurrentArchive(IReadOnlyList<Windows.Storage.IStorageItem> storageItems, string archiveTargetPath)
+    {
+        storageItems ??= await FileUtils.OpenFileDialogMultipleWinUI3(new[] { "*" },
+            Windows.Storage.Pickers.PickerLocationId.DocumentsLibrary, Windows.Storage.Pickers.PickerViewMode.List);
+        if (storageItems == null || storageItems.Count == 0 || ActiveFile == null)
+            return;
+
+        string target = NormalizeArchivePath(archiveTargetPath ?? PathFilter ?? string.Empty);
+        Dictionary<string, string> files = new(StringComparer.OrdinalIgnoreCase);
+        Dictionary<string, string> directories = new(StringComparer.OrdinalIgnoreCase);
+        foreach (Windows.Storage.IStorageItem item in storageItems)
+        {
+            string entryPath = CombineArchivePath(target, item.Name);
+            if (Directory.Exists(item.Path))
+            {
+                directories[entryPath] = item.Path;
+                foreach (string dir in Directory.EnumerateDirectories(item.Path, "*", SearchOption.AllDirectories))
+                    directories[CombineArchivePath(entryPath, Path.GetRelativePath(item.Path, dir))] = dir;
+                foreach (string file in Directory.EnumerateFiles(item.Path, "*", SearchOption.AllDirectories))
+                    files[CombineArchivePath(entryPath, Path.GetRelativePath(item.Path, file))] = file;
+            }
+            else if (File.Exists(item.Path))
+            {
+                files[entryPath] = item.Path;
+            }
+        }
+
+        SetDragPrefetchOverlay(true);
+        try
+        {
+            string archivePath = ActiveFile.Path;
+            string extension = Path.GetExtension(archivePath);
+            if (FileUtils.IsZipType(extension))
+                await Task.Run(() =>
+                {
+                    using Ionic.Zip.ZipFile zip = Ionic.Zip.ZipFile.Read(archivePath);
+                    zip.UseZip64WhenSaving = Ionic.Zip.Zip64Option.AsNecessary;
+                    foreach (string directory in directories.Keys)
+                        if (!zip.ContainsEntry(ToArchiveSlashPath(directory) + "/"))
+                            zip.AddDirectoryByName(ToArchiveSlashPath(directory));
+                    foreach (KeyValuePair<string, string> file in files)
+                        zip.UpdateFile(file.Value, Path.GetDirectoryName(file.Key) ?? string.Empty);
+                    zip.Save();
+                });
+            else if (FileUtils.Is7zType(extension))
+                await Task.Run(() =>
+                {
+                    SevenZipCompressor.SetLibraryPath(FileUtils.GetSevenZipLibs("AddDroppedItemsToCurrentArchive"));
+                    new SevenZipCompressor { CompressionMode = CompressionMode.Append, ArchiveFormat = OutArchiveFormat.SevenZip }
+                        .CompressFileDictionary(files, archivePath);
+                });
+            else if (IsTarArchivePath(archivePath))
+                await Task.Run(() => TarArchiveEditor.AddOrUpdateEntries(archivePath, files, directories));
+            else if (IsActiveSqxArchive())
+                await Task.Run(() => UpdateFilesInSqx(archivePath, files.Select(file => new ModifiedTemporaryFile(file.Value, file.Key))));
+            else
+            {
+                ShowInfoBar(StringUtils.GetResString("addFilesUnavailableTitle"), StringUtils.GetResString("addFilesUnavailableMessage"), InfoBarSeverity.Error);
+                return;
+            }
+        }
+        catch (Exception ex)
+        {
+            await ShowMessage(ex.Message, "", 3);
+            return;
+        }
+        finally
+        {
+            SetDragPrefetchOverlay(false);
+        }
+
+        await ReloadCurrentArchiveContentsAsync(target);
+    }
+
+    // ── Share and copy to another archive ──
+
+    /// <summary>True when another tab holds an open archive the selection can be copied to.</summary>
+    private bool CanCopyToAnotherOpenArchive() =>
+        mWindow?.mruTabEntries?.Any(tab => !string.IsNullOrWhiteSpace(tab.tabArcPath)
+            && !string.Equals(tab.tabArcPath, ActiveFile?.Path, StringComparison.OrdinalIgnoreCase)) == true;
+
+    /// <summary>The selected file entries (no folders); none while extraction is blocked.</summary>
+    private List<ArcEntry> GetExtractableSelectedEntries()
+    {
+        if (IsExtractionBlockedByZipBomb || !CanExtract)
+            return new List<ArcEntry>();
+        return lv1.SelectedItems.OfType<ArcEntry>().Where(entry => !entry.IsDirectory).ToList();
+    }
+
+    /// <summary>
+    /// Extracts the entries to the session's temporary folder and hands the files to the
+    /// Windows share sheet.
+    /// </summary>
+    private async Task ShareExtractedFilesAsync(List<ArcEntry> entries, string title)
+    {
+        List<Windows.Storage.IStorageItem> items = new();
+        foreach (ArcEntry entry in entries)
+        {
+            string path = await ExtractFileToTemp(string.IsNullOrWhiteSpace(entry.FileFullFileName) ? entry.Filename : entry.FileFullFileName);
+            if (!string.IsNullOrEmpty(path) && File.Exists(path))
+                items.Add(await Windows.Storage.StorageFile.GetFileFromPathAsync(path));
+        }
+
+        mWindow?.ShareStorageItems(items, title);
+    }
 }

@@ -7,8 +7,6 @@ internal static class DialogPopupStateService
 {
     private static int openDialogs;
 
-    public static bool IsDialogOpen => Volatile.Read(ref openDialogs) > 0;
-
     public static void NotifyDialogOpening() => Interlocked.Increment(ref openDialogs);
 
     public static void NotifyDialogClosed() => Interlocked.Decrement(ref openDialogs);
