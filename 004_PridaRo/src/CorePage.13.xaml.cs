@@ -227,10 +227,9 @@ namespace PridaRo
 
         private async void mnuFileProperties_Click(object sender, RoutedEventArgs e)
         {
-            if (lv1.SelectedItem is not ArcEntry entry || entry.IsDirectory) return;
-            await CorePagePropertyOperations.ShowArchiveEntryPropertiesAsync(
-                this, entry, DeObFile, currentOpfilePz, (x, y) => UI.GetNewPath(x, y),
-                FileUtils.GetResString, OpenPropsWindow);
+            // The folder properties item comes here too (one entry, file or folder).
+            if (lv1.SelectedItem is not ArcEntry) return;
+            await ShowSelectedEntryPropertiesAsync();
         }
 
         /// <summary>

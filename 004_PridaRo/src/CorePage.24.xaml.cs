@@ -22,7 +22,7 @@ namespace PridaRo
         /// then cleanup. The outer finally always restores the busy flag, the archive-operation
         /// state and both install buttons, even on early return or error.
         /// </summary>
-        private async void Execute(object sender, RoutedEventArgs e)
+        private async void btnInstallSetup_Click(object sender, RoutedEventArgs e)
         {
             // Re-entry guard: a second click while an install is in progress, or while extraction
             // is blocked, does nothing.

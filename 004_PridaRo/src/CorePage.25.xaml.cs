@@ -37,7 +37,7 @@ public sealed partial class CorePage : Page
         }
     }
 
-    private async void lv1_DoubleTapped(object sender, DoubleTappedRoutedEventArgs e)
+    private async Task ShowSelectedEntryPropertiesAsync()
     {
         // Properties are shown only when exactly one ArcEntry is selected.
         if (lv1.SelectedItems.Count != 1 || lv1.SelectedItems[0] is not ArcEntry entry)

@@ -268,4 +268,34 @@ public sealed partial class CorePage
 
         mWindow?.ShareStorageItems(items, title);
     }
+
+    // ── Tree and list events Connect wires ──
+
+    /// <summary>
+    /// A drop on a tree folder: entries dragged inside the archive move there; files from outside
+    /// are added to that folder.
+    /// </summary>
+    private async void tv1_Drop(object sender, DragEventArgs e)
+    {
+        TreeViewNode? targetNode = FindTreeViewNodeFromDragEvent(e);
+        if (CanMoveDraggedArchiveEntriesToTreeNode(targetNode, out string targetFolderPath))
+        {
+            e.Handled = true;
+            await MoveDraggedArchiveEntriesToFolderAsync(targetFolderPath);
+        }
+        else if (CanAcceptExternalItemsOnTreeNode(e.DataView, targetNode))
+        {
+            e.Handled = true;
+            await AddDroppedItemsToCurrentArchive(e.DataView, GetArchivePathFromTreeNode(targetNode!));
+        }
+    }
+
+    /// <summary>Rows realised while scrolling get the current list typography and columns.</summary>
+    private void lv1_ContainerContentChanging(ListViewBase sender, ContainerContentChangingEventArgs args)
+    {
+        if (args.InRecycleQueue)
+            return;
+        RefreshClassicListTypography();
+        RefreshDefaultListDetailsTypography();
+    }
 }
