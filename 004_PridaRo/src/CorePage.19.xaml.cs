@@ -61,7 +61,7 @@ public sealed partial class CorePage : Page
     /// Exports the open archive's listing as XML, JSON or SQL, with counts, size, creation date and
     /// SHA-256, showing progress while it writes and reporting success or failure in an info bar.
     /// </summary>
-    private async Task ExportFileListStructuredAsync(ArchiveFileListStructuredFormat format)
+    public async Task ExportFileListStructuredAsync(ArchiveFileListStructuredFormat format)
     {
         // Without an open archive there is nothing to list, so the method returns without showing
         // a picker or a message.
@@ -126,8 +126,9 @@ public sealed partial class CorePage : Page
             _ = exportWait.ShowAsync();
             try
             {
-                await Task.Run(() => ArchiveFileListStructuredExporter.Export(outputPath, format, entries,
-                    ActiveFile.Name, ActiveFile.Path, archiveDetails, exportProgress));
+                await Task.Run(() => ArchiveFileListStructuredExporter.Export(outputPath, format, ActiveFile.Name,
+                    archiveDetails, entries, BuildArchiveFolderTree(entries.Select(entry => entry.FullName)),
+                    (completed, total) => { if (total > 0) ((IProgress<int>)exportProgress).Report(completed * 100 / total); }));
             }
             finally
             {
@@ -162,7 +163,7 @@ public sealed partial class CorePage : Page
     /// Exports the listing as a PDF with a localized header block, a folder tree and one row per
     /// entry in the columns from GetExportFileListColumns.
     /// </summary>
-    private async Task ExportFileListPdfAsync()
+    public async Task ExportFileListPdfAsync()
     {
         if (ActiveFile is null || !ArchiveLoaded)
             return;
@@ -234,7 +235,8 @@ public sealed partial class CorePage : Page
             {
                 // The PDF exporter is given the Progress object directly and makes its own
                 // progress reports.
-                await Task.Run(() => ArchiveFileListPdfExporter.Export(outputPath, data, exportProgress));
+                await Task.Run(() => ArchiveFileListPdfExporter.Export(outputPath, data,
+                    (completed, total) => { if (total > 0) ((IProgress<int>)exportProgress).Report(completed * 100 / total); }));
             }
             finally
             {
@@ -263,7 +265,7 @@ public sealed partial class CorePage : Page
     /// Exports the listing as plain text with the same header as the PDF. The text exporter reports
     /// row counts, which are converted to percentages here.
     /// </summary>
-    private async Task ExportFileListTxtAsync()
+    public async Task ExportFileListTxtAsync()
     {
         if (ActiveFile is null || !ArchiveLoaded)
             return;
@@ -300,7 +302,9 @@ public sealed partial class CorePage : Page
             _ = exportWait.ShowAsync();
             try
             {
-                await Task.Run(() => ArchiveFileListTxtExporter.Export(outputPath, textEntries, headerText,
+                await Task.Run(() => ArchiveFileListTextExporter.Export(outputPath, headerText, textEntries,
+                    GetExportFileListColumns(), StringUtils.GetResString("exportFileListFolderTree"), ActiveFile.Name,
+                    BuildArchiveFolderTree(textEntries.Select(entry => entry.FullName)),
                     (current, total) =>
                     {
                         // Skips the report when total is zero or negative, which would otherwise

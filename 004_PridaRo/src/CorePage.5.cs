@@ -20,7 +20,7 @@ namespace PridaRo
 {
     public sealed partial class CorePage : Page
     {
-        private async Task ExportFileListToExcelAsync()
+        public async Task ExportFileListToExcelAsync()
         {
             // Without a loaded archive there is nothing to list. This returns silently, with no
             // banner or toast.
@@ -134,7 +134,7 @@ namespace PridaRo
             }
         }
 
-        private async Task ExportFileListToHtmlAsync()
+        public async Task ExportFileListToHtmlAsync()
         {
             if (ActiveFile == null || !ArchiveLoaded)
                 return;
@@ -233,20 +233,9 @@ namespace PridaRo
 
             try
             {
-                // The entries are mapped to PDF rows before the picker opens. Entries is the full
-                // list, so rows with IsOverallLine set remain in the PDF table.
-                var pdfEntries = GetExportFileListEntries()
-                    .Select(entry => new ArchiveFileListPdfEntry
-                    {
-                        RelativePath = entry.RelativePath,
-                        Size = entry.Size,
-                        CompressedSize = entry.CompressedSize,
-                        CompressionRatio = entry.CompressionRatio,
-                        // Only folder rows use IsOverallLine. Never copy it to file rows.
-                        IsOverallLine = entry.IsOverallLine,
-                        LastModified = entry.LastModified
-                    })
-                    .ToList();
+                // The PDF rows are taken before the picker opens. Entries is the full list, so
+                // folder rows remain in the PDF table.
+                var pdfEntries = GetExportFileListEntries();
 
                 // Unlike the Excel and HTML exports, the PDF picker starts on the Desktop.
                 var outputPath = await FileUtils.SaveFilePath(
@@ -266,25 +255,27 @@ namespace PridaRo
 
                 var archiveFile = new FileInfo(ActiveFile.Path);
                 var archiveSha256 = await Task.Run(() => GetFileSha256(ActiveFile.Path));
-                // Only rows without IsOverallLine count as files for the totals. The folder count
+                // Only rows that are not folders count as files for the totals. The folder count
                 // here comes from the rows, not from cArcStats or DirList as in the other exports.
-                var fileStats = pdfEntries.Where(x => !x.IsOverallLine).ToList();
-                var folders = pdfEntries.Count(x => x.IsOverallLine);
+                var fileStats = pdfEntries.Where(x => !x.IsDirectory).ToList();
+                var folders = pdfEntries.Count(x => x.IsDirectory);
 
-                // GeneratedOn is local time, taken after the picker closes but before the file is
-                // written.
+                // The generation time is local time, taken after the picker closes but before the
+                // file is written.
                 var pdfData = new ArchiveFileListPdfData
                 {
                     ArchiveName = ActiveFile.Name,
-                    GeneratedOn = DateTime.Now,
-                    InterfaceLanguageIndex = InterfaceLanguageIndex,
-                    Files = fileStats.Count,
-                    Folders = folders,
-                    ArchiveSize = archiveFile.Length,
-                    ArchiveSizeText = FileUtils.FormatSize(archiveFile.Length, sSuffixes, pSuffixes),
-                    ArchiveSha256 = archiveSha256,
-                    TotalUncompressedSize = fileStats.Sum(x => Math.Max(0, x.Size)),
-                    TotalCompressedSize = fileStats.Sum(x => Math.Max(0, x.CompressedSize)),
+                    HeaderText = string.Join(Environment.NewLine,
+                        $"{StringUtils.GetResString("exportFileListArchiveName")}: {ActiveFile.Name}",
+                        $"{StringUtils.GetResString("exportFileListFiles")}: {fileStats.Count:#,0}",
+                        $"{StringUtils.GetResString("exportFileListFolders")}: {folders:#,0}",
+                        $"{StringUtils.GetResString("exportFileListArchiveSize")}: {FileUtils.FormatSize(archiveFile.Length, sSuffixes, pSuffixes)} ({archiveFile.Length:#,0} bytes)",
+                        $"{StringUtils.GetResString("exportFileListOriginalSize")}: {fileStats.Sum(x => Math.Max(0, x.OriginalSizeBytes)):#,0} bytes",
+                        $"{StringUtils.GetResString("exportFileListPackedSize")}: {fileStats.Sum(x => Math.Max(0, x.PackedSizeBytes)):#,0} bytes",
+                        $"{StringUtils.GetResString("exportFileListCreationDate")}: {DateTime.Now:G}",
+                        $"SHA-256: {archiveSha256}"),
+                    PageFormat = StringUtils.GetResString("exportFileListPage"),
+                    Columns = GetExportFileListColumns(),
                     Entries = pdfEntries
                 };
 
@@ -300,9 +291,9 @@ namespace PridaRo
 
                 try
                 {
-                    // The PDF service gets a fully built data object. Nothing from the page is
+                    // The PDF exporter gets a fully built data object. Nothing from the page is
                     // read on the worker thread.
-                    await Task.Run(() => ArchiveFileListPdfExportService.Export(outputPath, pdfData));
+                    await Task.Run(() => ArchiveFileListPdfExporter.Export(outputPath, pdfData));
                 }
                 finally
                 {

@@ -298,4 +298,49 @@ public sealed partial class CorePage
         RefreshClassicListTypography();
         RefreshDefaultListDetailsTypography();
     }
+
+    // ── File list exports ──
+
+    private void AddExportFileListColumnIfEnabled(List<ArchiveFileListPdfColumn> columns, bool enabled, string title,
+        Func<ArchiveFileListPdfEntry, string?> valueSelector)
+    {
+        if (enabled)
+            columns.Add(new ArchiveFileListPdfColumn { Title = title, ValueSelector = entry => valueSelector(entry) ?? string.Empty });
+    }
+
+    private void AddExportFileListColumnIfEnabled(List<ArchiveFileListExcelColumn> columns, bool enabled, string title,
+        Func<ArchiveFileListPdfEntry, object?> valueSelector)
+    {
+        if (enabled)
+            columns.Add(new ArchiveFileListExcelColumn { Title = title, ValueSelector = valueSelector });
+    }
+
+    /// <summary>The written file opens in its default program, and a bar names it.</summary>
+    private async Task ShowFileOpenedInfoBarAsync(string filePath)
+    {
+        ShowInfoBar(StringUtils.GetResString("exportFileListCompletedTitle"),
+            string.Format(StringUtils.GetResString("exportFileListCompletedMessage"), Path.GetFileName(filePath)),
+            InfoBarSeverity.Success);
+        await Windows.System.Launcher.LaunchFileAsync(await Windows.Storage.StorageFile.GetFileFromPathAsync(filePath));
+    }
+
+    /// <summary>The workbook: the archive details lines, then the file list in the view's columns.</summary>
+    private void ExportFileListXlsx(string outputPath, string archiveName, List<ArchiveFileListPdfEntry> entries,
+        string[] archiveDetails, IProgress<int> progress)
+    {
+        File.WriteAllBytes(outputPath, ArchiveFileListExcelExport.CreateWorkbook(GetExportFileListExcelColumns(), entries, archiveDetails));
+        progress?.Report(100);
+    }
+
+    private void ExportFileListHtml(string outputPath, string archiveName, string headerText, string archiveSha256,
+        List<ArchiveFileListPdfEntry> entries) =>
+        ArchiveFileListHtmlExporter.Export(outputPath, new ArchiveFileListHtmlData
+        {
+            ArchiveName = archiveName,
+            HeaderText = headerText,
+            Sha256 = archiveSha256,
+            FolderRootName = archiveName,
+            Entries = entries,
+            Columns = GetExportFileListHtmlColumns()
+        });
 }

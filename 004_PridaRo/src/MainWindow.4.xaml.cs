@@ -323,7 +323,7 @@ namespace PridaRo
             var page = GetCurrentCorePage(tab1.SelectedItem as TabViewItem);
             if (page != null)
             {
-                await page.ExportFileListExcelAsync();
+                await page.ExportFileListToExcelAsync();
             }
         }
 
@@ -359,7 +359,7 @@ namespace PridaRo
             var page = GetCurrentCorePage(tab1.SelectedItem as TabViewItem);
             if (page != null)
             {
-                await page.ExportFileListHtmlAsync();
+                await page.ExportFileListToHtmlAsync();
             }
         }
 

@@ -223,46 +223,6 @@ namespace PridaRo
             return result.Replace('/', '\\').TrimStart('\\');
         }
 
-        public async Task ExportFileListTxtAsync()
-        {
-            if (ActiveFile?.Path == null)
-                return;
-
-            // The output goes beside the archive under the same base name, replacing any earlier
-            // export of the same type.
-            var txtPath = ChangeExtension(ActiveFile.Path, ".txt");
-            var eol = "\r\n";
-            var header = string.Join("\t",
-                [.. GetExportFileListColumns().Select(column =>
-                    (column.Title ?? string.Empty).Replace("\r", " ").Replace("\n", " ").Replace("\t", " ").Trim())])
-                + eol;
-
-            var body = new System.Text.StringBuilder();
-            var first = true;
-            // The column list is rebuilt for every entry, so each row follows the same column set
-            // and order as the header; tabs, carriage returns and line feeds are flattened to
-            // spaces so every row stays one line with the same number of tab-separated fields.
-            foreach (var arrCols in GetExportFileListEntries().Select(entry =>
-                     GetExportFileListColumns().Select(column =>
-                         (column.ValueSelector(entry) ?? string.Empty)
-                         .Replace("\r", " ")
-                         .Replace("\n", " ")
-                         .Replace("\t", " ")
-                         .Trim()).ToArray()))
-            {
-                // The line break goes before every row but the first, so the file ends without a
-                // trailing newline after the last row and holds only the header line when the
-                // archive has no file entries.
-                if (!first)
-                    body.Append(eol);
-                first = false;
-                body.Append(string.Join("\t", arrCols));
-            }
-
-            await File.WriteAllTextAsync(txtPath, $"{header}{body}", Encoding.UTF8);
-            await ShowFileOpenedInfoBarAsync(sbOpenArchive, txtPath, 0);
-        }
-
         public async Task ExportFileListExcelAsync()
         {
             if (ActiveFile?.Path == null)
@@ -273,20 +233,7 @@ namespace PridaRo
                 xlsxPath,
                 ArchiveFileListExcelExport.CreateWorkbook(GetExportFileListExcelColumns(),
                     GetExportFileListEntries()));
-            await ShowFileOpenedInfoBarAsync(sbOpenArchive, xlsxPath, 0);
-        }
-
-        public async Task ExportFileListStructuredAsync(ArchiveFileListStructuredFormat format)
-        {
-            if (ActiveFile?.Path == null)
-                return;
-
-            var targetPath = ChangeExtension(ActiveFile.Path, ArchiveFileListStructuredExport.GetExtension(format));
-            await File.WriteAllBytesAsync(
-                targetPath,
-                ArchiveFileListStructuredExport.CreateDocument(format, GetExportFileListColumns(),
-                    GetExportFileListEntries()));
-            await ShowFileOpenedInfoBarAsync(sbOpenArchive, targetPath, 0);
+            await ShowFileOpenedInfoBarAsync(xlsxPath);
         }
 
         public async Task ExportFileListHtmlAsync()
@@ -305,7 +252,7 @@ namespace PridaRo
             // names containing "<" or "&" cannot change the markup.
             var html = $$"""
                 <!doctype html>
-                <html lang="{{D.LANG}}">
+                <html lang="{{System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName}}">
                 <head>
                     <meta charset="utf-8">
                     <meta name="viewport" content="width=device-width, initial-scale=1">
@@ -329,7 +276,7 @@ namespace PridaRo
                 <body>
                     <main>
                         <h1>{{Escape(GetResString("exportFileListTitle"))}} : {{Escape(ActiveFile.DisplayName)}}</h1>
-                        <p class="meta"><span>{{Escape(GetResString("exportFileListArchivePath"))}} : {{Escape(ActiveFile.Path)}}</span><span>ElmeNex XP {{Escape(D.VERSION)}}</span></p>
+                        <p class="meta"><span>{{Escape(GetResString("exportFileListArchivePath"))}} : {{Escape(ActiveFile.Path)}}</span><span>ElmeNex XP {{Escape(ApplicationInfo.VersionString)}}</span></p>
                         <table>
                             <thead><tr>{{string.Join("", columns.Select(column => $"<th>{Escape(column.Title)}</th>"))}}</tr></thead>
                             <tbody>
@@ -346,7 +293,7 @@ namespace PridaRo
                 """;
 
             await File.WriteAllTextAsync(htmlPath, html, Encoding.UTF8);
-            await ShowFileOpenedInfoBarAsync(sbOpenArchive, htmlPath, 0);
+            await ShowFileOpenedInfoBarAsync(htmlPath);
         }
 
         /// <summary>
