@@ -257,7 +257,7 @@ namespace PridaRo {
                 ReleaseChannel.RequireArchiveSupport(inFile.Path);
 
                 // Update icon
-                xIcon.Source = GetFileIcon(inFile.Path, mIconSize.mLarge) ??
+                xIcon.Source = (Microsoft.UI.Xaml.Media.ImageSource)GetFileIcon(inFile.Path, mIconSize.mLarge) ??
                                GetRootNodeIcon(sExt);
 
                 // Set template selector for all types
@@ -332,7 +332,7 @@ namespace PridaRo {
                     }
 
                     // Read archive with SevenZipSharp
-                    await ReadSevenZipCoreAsync(inFile.Path);
+                    await ReadSevenZipCoreAsync(inFile.Path, false, true, true, "");
                 }
             }
             catch (Exception ex) {

@@ -70,7 +70,7 @@ namespace PridaRo
 
                     string includedDirectory = "";
 
-                    var attrbts = FileUtils.FileAttrsToString2((int)entry.Attributes);
+                    var attrbts = FileUtils.FileAttrsToString2((int)entry.Attributes, 0);
                     // Entries whose attribute string contains "H" are drawn at half opacity (0.5)
                     // so hidden items stand out from the rest.
                     if (attrbts.Contains("H", StringComparison.CurrentCultureIgnoreCase))
@@ -143,7 +143,7 @@ namespace PridaRo
 
                     float fDim = 1.0F;
 
-                    var attrbts = FileUtils.FileAttrsToString2((int)entry.Attributes);
+                    var attrbts = FileUtils.FileAttrsToString2((int)entry.Attributes, 0);
                     if (attrbts.Contains("H", StringComparison.CurrentCultureIgnoreCase))
                         fDim = (float)0.5;
 

@@ -80,7 +80,7 @@ namespace PridaRo
             // Testing reads the whole archive, so it runs off the UI thread.
             var result = await Task.Run(() => TestZipArchive(archivePath));
 
-            if (result.Ok) ShowInfoBar(StringUtils.GetResString("localizedMessage63043E97CAA0"), result.Message, InfoBarSeverity.Success);
+            if (result.IsOk) ShowInfoBar(StringUtils.GetResString("localizedMessage63043E97CAA0"), result.Message, InfoBarSeverity.Success);
             else
             {
                 var dialog = new ContentDialog
@@ -103,7 +103,7 @@ namespace PridaRo
                             StringUtils.GetResString("localizedMessageD309FD6EE095"));
 
                 var repair = await Task.Run(() => RepairZipArchive(archivePath));
-                if (repair.Ok)
+                if (repair.IsOk)
                 {
                     ShowInfoBar(StringUtils.GetResString("localizedMessageF3EDA5D4AE9E"), repair.Message, InfoBarSeverity.Success);
                     return;
@@ -1117,19 +1117,6 @@ namespace PridaRo
                 t = TimeSpan.FromMilliseconds(swatch.ElapsedMilliseconds);
                 _ = string.Format("{0:D2}:{1:D2}:{2:D2}", t.Hours, t.Minutes, t.Seconds);
             });
-        }
-
-        private async void btnTest_Click(object sender, RoutedEventArgs e)
-        {
-            new Process
-            {
-                StartInfo =
-                {
-                    FileName = "explorer.exe",
-                    Arguments = "C:\\Users\\sampleuser\\Desktop\\",
-                    WindowStyle = ProcessWindowStyle.Normal
-                }
-            }.Start();
         }
 
         private void mnuExtractTo_Click(object sender, RoutedEventArgs e)

@@ -26,7 +26,6 @@ namespace PridaRo
     using PridaRo.Dialogs;
     using System.Collections.ObjectModel;
     using System.Security.Principal;
-    using Microsoft.Windows.ApplicationModel.DynamicDependency.Bootstrap;
     using Microsoft.Deployment.Compression.Cab;
     using System.Windows;
     using Microsoft.UI;

@@ -23,7 +23,6 @@ using System.Reflection.Metadata;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
-using Vanara.PInvoke;
 using Windows.ApplicationModel.DataTransfer;
 using Windows.Data.Json;
 using Windows.Data.Pdf;
@@ -297,7 +296,7 @@ public sealed partial class CorePage : Page
         // attributes.
         var size = entryFileInfo.Exists ? entryFileInfo.Length : 0L;
         var modifiedAt = entryFileInfo.Exists ? entryFileInfo.LastWriteTime : DateTime.Now;
-        var attrs = entryFileInfo.Exists ? entryFileInfo.Attributes : FileAttributes.Normal;
+        var attrs = entryFileInfo.Exists ? entryFileInfo.Attributes : System.IO.FileAttributes.Normal;
         var fileAttrs = FileUtils.FileAttrsToString(attrs);
 		var fileEntry = new ArcEntry(GetCachedFileIcon(name),
 			name, "", size, FileUtils.FormatSize(size, sSuffixes, pSuffixes), 0,
