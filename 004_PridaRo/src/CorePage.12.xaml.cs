@@ -754,9 +754,9 @@ public sealed partial class CorePage : Page
         {
             Text = currentName,
             PlaceholderText = GetResString("diaFileRenameNewName"),
-            SelectAllOnFocus = true,
             MinWidth = 360
         };
+        inputBox.GotFocus += (_, _) => inputBox.SelectAll();
 
         var dialog = new ContentDialog
         {

@@ -16,19 +16,37 @@ namespace PridaRo;
 
 public sealed partial class CorePage : Page
 {
-    private sealed partial class bi
+    private sealed class StructuredExportState
     {
-        internal void bul()
+        public CorePage page;
+
+        public string outputPath;
+
+        public ArchiveFileListStructuredFormat format;
+
+        public Dictionary<string, string> archiveDetails;
+
+        public List<ArchiveFileListPdfEntry> entries;
+
+        public IProgress<int> exportProgress;
+
+        public dlgWait exportWait;
+
+        private Action<int, int> progressHandler;
+
+        private Action completedHandler;
+
+        internal void Export()
         {
             // The delegates are cached in fields with ??=, so repeated exports reuse one progress
             // and completion handler instead of allocating new ones.
-            ArchiveFileListStructuredExporter.Export(outputPath, buh.format, buh.bue.ActiveFile.Name, archiveDetails, entries, CorePage.BuildArchiveFolderTree(entries.Select(ap.bdy ??= ap.bbz.bmc)), bui ??= delegate(int completed, int total)
+            ArchiveFileListStructuredExporter.Export(outputPath, format, page.ActiveFile.Name, archiveDetails, entries, CorePage.BuildArchiveFolderTree(entries.Select(entry => entry.FullName)), progressHandler ??= delegate(int completed, int total)
             {
                 // Maps completed/total to a whole percentage, for example 3 of 8 gives 37.5, which
                 // rounds to 38. Callers must not report a total of zero, or the division yields
                 // NaN or infinity before the cast.
                 exportProgress.Report((int)Math.Round(completed * 100d / total));
-            }, buj ??= delegate
+            }, completedHandler ??= delegate
             {
                 exportWait.SetProgress(100.0);
             });

@@ -232,8 +232,8 @@ namespace PridaRo
             await Task.Yield();
             foreach (NestedArchiveInfo nestedArchive in nestedArchives)
             {
-                ci scan = new ci();
-                scan.bwi = this;
+                NestedArchiveLoadState scan = new NestedArchiveLoadState();
+                scan.page = this;
                 scan.nestedArchive = nestedArchive;
                 // Each nested archive is extracted to a temporary file first; when that file does
                 // not exist the entry is skipped and keeps whatever its NestedArchiveInfo held
@@ -243,7 +243,7 @@ namespace PridaRo
                 {
                     // The scan runs on a thread-pool thread so the UI thread stays free to animate
                     // the progress ring; archives are scanned one at a time, in set order.
-                    await Task.Run(scan.bwj);
+                    await Task.Run(scan.PopulateChildren);
                 }
             }
             TreeView treeView = new TreeView

@@ -590,7 +590,7 @@ namespace PridaRo
                 // The archive rewrite runs off the UI thread. Any exception it throws comes back
                 // through the await and is reported in the catch below.
                 await Task.Run(() => UpdateFileInActiveArchive(archiveEntryName, temporaryPath));
-                mWindow?.QueueArchiveUpdate("rename");
+                await SynchronizeNestedArchiveAfterMutationAsync();
                 ShowTemporaryArchiveUpdateInfoBar(archiveEntryName, true);
             }
             catch (Exception ex)

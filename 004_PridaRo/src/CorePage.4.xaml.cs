@@ -417,11 +417,9 @@ namespace PridaRo
                     .Where(path => !string.IsNullOrWhiteSpace(path) && (File.Exists(path) || Directory.Exists(path)))
                     .ToList();
 
+                // With no path left the request stays without data, so the target drops nothing.
                 if (existingPaths.Count == 0)
-                {
-                    request.FailWithDisplayText(Localization.GetResString("tbExtractToolTip") ?? "Extract");
                     return;
-                }
 
                 // A single path is always passed to StorageFile, so a single dragged folder takes
                 // this branch too and goes to the catch if it cannot be opened as a file.
@@ -449,7 +447,10 @@ namespace PridaRo
             }
             catch (Exception ex)
             {
-                request.FailWithDisplayText(ex.Message);
+                // This async void handler may resume off the UI thread, so the error is queued to
+                // the dispatcher.
+                DispatcherQueue.TryEnqueue(() =>
+                    ShowInfoBar(StringUtils.GetResString("commonError"), ex.Message, InfoBarSeverity.Error, true));
             }
             finally
             {

@@ -343,4 +343,21 @@ public sealed partial class CorePage
             Entries = entries,
             Columns = GetExportFileListHtmlColumns()
         });
+
+    // ── Run a setup inside the archive ──
+
+    private static Task ShowInstallerProgressAsync(ContentDialog dialog) => dialog.ShowAsync().AsTask();
+
+    /// <summary>
+    /// Removes every setup staging folder ("setup-*") under the program's temporary folder: the
+    /// pending extractions of installs, this one and any an earlier run left behind.
+    /// </summary>
+    private static void CleanupPendingExtractionsRoot()
+    {
+        string root = FileUtils.GetZGTempFolder();
+        if (!Directory.Exists(root))
+            return;
+        foreach (string staging in Directory.EnumerateDirectories(root, "setup-*"))
+            Directory.Delete(staging, true);
+    }
 }
