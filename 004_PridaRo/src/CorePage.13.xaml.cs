@@ -364,12 +364,13 @@ namespace PridaRo
                 return;
             }
 
+            // Each obfuscated zip is restored after a Yes to the menu's question, naming the file.
             foreach (var file in selectedFiles)
             {
-                if (CorePagePresentation.TryCreateDeobfuscateRequest(file, out var confirm)
-                    && await ConfirmContentDialogAsync(confirm))
+                if (FileUtils.IsZipObfuscated(file.Path)
+                    && await ShowMessage(mnuZipDeobfuscateFileNames.Text, file.Path, UtilsCommon.MsgType.confirm) == ContentDialogResult.Primary)
                 {
-                    FileUtils.UnObfuscateFile(DeObFile, file);
+                    FileUtils.UnObfuscateFile(DeObFile, file.Path);
                 }
             }
         }

@@ -65,7 +65,7 @@ public sealed partial class CorePage
 		if (AskForDeobfuscation)
 		{
 			ContentDialogResult dialogResult =
-				await dlgQuestionDeobfuscation.ShowAsync();
+				await new PridaRo.Dialogs.dlgAskDeobfuscation { XamlRoot = Content.XamlRoot }.ShowAsync();
 
 			if (dialogResult == ContentDialogResult.Primary)
 			{
@@ -242,7 +242,7 @@ public sealed partial class CorePage
 			// reports.
 			await HideArchiveWaitDialogAsync();
 
-			await PromptTestRepairForUnreadableZipAsync(ex);
+			await ChkRepairZipAsync(ex);
 			return false;
 		}
 		catch (Exception ex)

@@ -890,7 +890,7 @@ namespace PridaRo
                     // macOS metadata is skipped only for entries of the top-level archive, where
                     // ArchiveName is empty.
                     if (string.IsNullOrEmpty(item.ArchiveName)
-                        && IgnoreMacOsMetadata
+                        && IgnoreMacOsMetadataOnExtract
                         && IsMacOsMetadataEntry(item.FilePath))
                     {
                         continue;

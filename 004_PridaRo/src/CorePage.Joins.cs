@@ -360,4 +360,10 @@ public sealed partial class CorePage
         foreach (string staging in Directory.EnumerateDirectories(root, "setup-*"))
             Directory.Delete(staging, true);
     }
+
+    /// <summary>The zip files the user picks (none when the picker is cancelled).</summary>
+    private async Task<List<Windows.Storage.StorageFile>> SelectZipFile() =>
+        await FileUtils.OpenFileDialogMultipleWinUI3(new[] { ".zip" },
+            Windows.Storage.Pickers.PickerLocationId.Desktop, Windows.Storage.Pickers.PickerViewMode.List)
+        ?? new List<Windows.Storage.StorageFile>();
 }
