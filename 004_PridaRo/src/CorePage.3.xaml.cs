@@ -80,6 +80,7 @@ namespace PridaRo
         public CorePage()
         {
             this.InitializeComponent();
+            BindFeatureTipsAndEntries(ttObfuscatedTip, btnWimToolsTeachingTip, btnShowNestedArchivesTeachingTip, btnInstallFontsTeachingTip, lv1);
             ApplyTabAppearance(prefs.AppearanceToolbarAcrylic);
             Loaded += (_, _) => ApplyTabAppearance(prefs.AppearanceToolbarAcrylic);
             ActualThemeChanged += (_, _) => ApplyTabAppearance(prefs.AppearanceToolbarAcrylic);

@@ -290,11 +290,19 @@ public sealed partial class CorePage
         }
     }
 
-    /// <summary>Rows realised while scrolling get the current list typography and columns.</summary>
+    /// <summary>
+    /// Rows realised while scrolling get the current list typography and columns, and mailbox
+    /// rows their status icon bindings.
+    /// </summary>
     private void lv1_ContainerContentChanging(ListViewBase sender, ContainerContentChangingEventArgs args)
     {
         if (args.InRecycleQueue)
             return;
+        // Mailbox rows (lvMailboxMessageTemplate) carry the reply and forward status icons.
+        if (args.ItemContainer?.ContentTemplateRoot is FrameworkElement row
+            && row.FindName("EmailRepliedToAllIcon") is FontIcon repliedToAllIcon
+            && row.FindName("EmailForwardedIcon") is FontIcon forwardedIcon)
+            BindEmailReplyStatusIcons(repliedToAllIcon, forwardedIcon);
         RefreshClassicListTypography();
         RefreshDefaultListDetailsTypography();
     }
