@@ -41,10 +41,8 @@ using PridaRo.Utils;
 using Point = Windows.Foundation.Point;
 using Process = System.Diagnostics.Process;
 using Size = Windows.Foundation.Size;
-using StringFormatter = PridaRo.Localizer.StringFormatter;
 using ThreadState = System.Threading.ThreadState;
 using TreeView = Microsoft.UI.Xaml.Controls.TreeView;
-using Thumbnail = PridaRo.Models.Thumbnail;
 
 namespace PridaRo
 {

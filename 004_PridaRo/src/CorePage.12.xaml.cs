@@ -37,7 +37,6 @@ using ICSharpCode.SharpZipLib.Zip;
 using Windows.Storage;
 using Windows.System;
 using Windows.UI.Popups;
-using static PridaRo.Utils.ArchiveIconSource;
 using static PridaRo.Utils.StringUtils;
 using TextBox = Microsoft.UI.Xaml.Controls.TextBox;
 

@@ -32,10 +32,6 @@ using Vanara.PInvoke;
 using Windows.Storage.Pickers;
 using PridaRo.Models;
 using PridaRo.Utils;
-using AD = CompressionProcessingUtilities.ArchiveDetector;
-using FE = CompressionProcessingUtilities.FileExtractor;
-using FH = CompressionProcessingUtilities.FileHandler;
-using UI = CompressionProcessingUtilities.Others;
 
 namespace PridaRo
 {

@@ -60,7 +60,6 @@ using System.Drawing.Imaging;
 using Windows.Storage.Streams;
 using SharpCompress.Common;
 using Microsoft.UI.Dispatching;
-using static PridaRo.Dialogs.dlgRegisterLicense;
 using Microsoft.UI.Xaml.Markup;
 using Visibility = Microsoft.UI.Xaml.Visibility;
 

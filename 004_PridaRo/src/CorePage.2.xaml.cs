@@ -25,10 +25,7 @@ using Windows.Storage.Pickers;
 using WinRT.Interop;
 using PridaRo.Dialogs;
 using PridaRo.Utils;
-using PridaRo.ZGEngine;
 using static PridaRo.Utils.FileUtils;
-using static PridaRo.ZGEngine.clsSevenZModule;
-using static PridaRo.ZGEngine.clsZipInfo;
 
 namespace PridaRo
 {

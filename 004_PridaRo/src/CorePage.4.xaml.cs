@@ -24,7 +24,6 @@ using PridaRo.Utils;
 using DispatcherQueue = Microsoft.UI.Dispatching.DispatcherQueue;
 using Localization = PridaRo.Utils.StringUtils;
 using Rect = Windows.Foundation.Rect;
-using RectHelper = Windows.Foundation.RectHelper;
 using SplitterBar = CommunityToolkit.WinUI.Controls.SplitterBar;
 using StackPanel = Microsoft.UI.Xaml.Controls.StackPanel;
 namespace PridaRo

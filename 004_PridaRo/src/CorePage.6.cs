@@ -29,12 +29,7 @@ using PridaRo.Dialogs;
 using PridaRo.Models;
 using PridaRo.Utils;
 using static PridaRo.MainWindow;
-using static PridaRo.Platform.Shell.ExplorerPathUtils;
 using static PridaRo.Utils.FileUtils;
-using static PridaRo.Utils.Flags;
-using static PridaRo.Utils.INIFile;
-using static PridaRo.Utils.ImageUtils;
-using static PridaRo.Utils.Logger;
 using static PridaRo.Utils.StringUtils;
 
 namespace PridaRo 

@@ -17,7 +17,6 @@ using Newtonsoft.Json.Bson;
 using Newtonsoft.Json.Linq;
 using SevenZip;
 using System.Windows.Forms;
-using ToolbarButton = PridaRo.Models.ToolbarButton;
 using Windows.Storage;
 using Windows.Storage.Pickers;
 using WinUIEx;

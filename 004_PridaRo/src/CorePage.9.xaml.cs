@@ -8,8 +8,6 @@ using SharpCompress.Common;
 using System.Diagnostics;
 using Windows.Storage;
 using PridaRo.Utils;
-using static PridaRo.Dialogs.GetName;
-using static PridaRo.Dialogs.SimpleInputDialog;
 
 namespace PridaRo
 {

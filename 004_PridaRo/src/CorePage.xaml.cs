@@ -46,7 +46,6 @@ namespace PridaRo
     using CommunityToolkit.WinUI.Helpers;
     using Microsoft.Windows.Storage.Pickers;
     using WinRT;
-    using static PridaRo.Models.Native;
     using Microsoft.Win32;
     using global::Microsoft.Toolkit.Uwp.Notifications;
     using Windows.UI.Popups;
