@@ -1,3 +1,4 @@
+using System.IO.Compression;
 using System.Text.Json;
 using System.Xml.Linq;
 using Microsoft.Data.Sqlite;
@@ -89,5 +90,27 @@ public class ExportTests
         Assert.Contains("<title>a.zip vs b.zip</title>", html);
         Assert.Contains(Convert.ToBase64String(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Fonts", "FiraCode-Bold.ttf"))), html);
         Assert.Contains("\"Text\":\"readme.txt\"", html);
+    }
+
+    [Fact]
+    public void Excel_workbook_keeps_sizes_as_numbers_and_dates_as_dates()
+    {
+        ArchiveFileListExcelColumn[] columns =
+        [
+            new() { Title = "Name", ValueSelector = entry => entry.FullName },
+            new() { Title = "Size", ValueSelector = entry => entry.OriginalSizeBytes, CellKind = ArchiveFileListExcelCellKind.Number },
+            new() { Title = "Date", ValueSelector = entry => entry.Timestamp, CellKind = ArchiveFileListExcelCellKind.Date },
+        ];
+        byte[] workbook = ArchiveFileListExcelExport.CreateWorkbook(columns, Entries, ["Archive: sample.zip"]);
+
+        using var zip = new ZipArchive(new MemoryStream(workbook));
+        XNamespace main = "http://schemas.openxmlformats.org/spreadsheetml/2006/main";
+        var rows = XDocument.Load(zip.GetEntry("xl/worksheets/sheet1.xml")!.Open()).Descendants(main + "row").ToList();
+        Assert.Equal(4, rows.Count); // header line, titles, two entries
+        var first = rows[2].Elements(main + "c").ToList();
+        Assert.Equal("readme.txt", first[0].Value);
+        Assert.Equal("14", first[1].Element(main + "v")!.Value);
+        Assert.Equal("1", (string?)first[2].Attribute("s"));
+        Assert.Equal(new DateTime(2026, 1, 2, 3, 4, 5).ToOADate(), double.Parse(first[2].Value, System.Globalization.CultureInfo.InvariantCulture), 6);
     }
 }

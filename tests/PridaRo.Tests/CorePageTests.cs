@@ -1,0 +1,58 @@
+using System.Reflection;
+using ICSharpCode.SharpZipLib.Zip;
+
+namespace PridaRo.Tests;
+
+// The archive page's work that needs no window: its static helpers, called as the page calls them.
+public class CorePageTests
+{
+    private static T Call<T>(string name, params object?[] args) =>
+        (T)typeof(CorePage).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static)!.Invoke(null, args)!;
+
+    [Fact]
+    public void Nested_zip_is_detected_by_name_and_signature_and_the_stream_is_rewound()
+    {
+        using var zip = new MemoryStream([0x50, 0x4B, 0x03, 0x04, 0, 0, 0, 0]);
+        zip.Position = 2;
+        Assert.True(Call<bool>("IsNestedZipCandidateStream", "inner/child.zip", zip));
+        Assert.Equal(2, zip.Position);
+        Assert.False(Call<bool>("IsNestedZipCandidateStream", "inner/child.zip", new MemoryStream("PK"u8.ToArray())));
+        Assert.False(Call<bool>("IsNestedZipCandidateStream", "inner/child.txt", new MemoryStream([0x50, 0x4B, 0x03, 0x04])));
+    }
+
+    [Fact]
+    public void Details_header_columns_map_to_their_sort_keys()
+    {
+        Assert.Equal(ArchiveSortMode.Date, Call<ArchiveSortMode>("GetArchiveSortModeForColumn", 2));
+        Assert.Equal(ArchiveSortMode.Crc, Call<ArchiveSortMode>("GetArchiveSortModeForColumn", 6));
+        Assert.Equal(ArchiveSortMode.Name, Call<ArchiveSortMode>("GetArchiveSortModeForColumn", 99));
+    }
+
+    [Fact]
+    public void Deleting_a_zip_entry_matches_its_name_ignoring_case_and_keeps_the_rest()
+    {
+        string path = Path.Combine(Directory.CreateTempSubdirectory("pr-corepage-").FullName, "a.zip");
+        using (var create = ZipFile.Create(path))
+        {
+            create.BeginUpdate();
+            create.Add(new StringDataSource("one"), "docs/one.txt");
+            create.Add(new StringDataSource("two"), "two.txt");
+            create.CommitUpdate();
+        }
+
+        using (var zip = new ZipFile(path))
+        {
+            zip.BeginUpdate();
+            typeof(CorePage).GetMethod("DeleteZipEntryIfExists", BindingFlags.NonPublic | BindingFlags.Static)!.Invoke(null, [zip, "DOCS/ONE.TXT"]); // the lookup ignores case
+            zip.CommitUpdate();
+        }
+
+        using var check = new ZipFile(path);
+        Assert.Equal(["two.txt"], check.Cast<ZipEntry>().Select(entry => entry.Name));
+    }
+
+    private sealed class StringDataSource(string text) : IStaticDataSource
+    {
+        public Stream GetSource() => new MemoryStream(System.Text.Encoding.UTF8.GetBytes(text));
+    }
+}
