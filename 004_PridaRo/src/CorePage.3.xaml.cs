@@ -81,6 +81,11 @@ namespace PridaRo
         {
             this.InitializeComponent();
             BindFeatureTipsAndEntries(ttObfuscatedTip, btnWimToolsTeachingTip, btnShowNestedArchivesTeachingTip, btnInstallFontsTeachingTip, lv1);
+            Resources["lv1ItemTemplateSelector"] = new ArchiveEntryTemplateSelector
+            {
+                FolderTemplate = (DataTemplate)Resources["lvFolderTemplate"],
+                FileTemplate = (DataTemplate)Resources["lvFileTemplate"]
+            };
             ApplyTabAppearance(prefs.AppearanceToolbarAcrylic);
             Loaded += (_, _) => ApplyTabAppearance(prefs.AppearanceToolbarAcrylic);
             ActualThemeChanged += (_, _) => ApplyTabAppearance(prefs.AppearanceToolbarAcrylic);

@@ -374,4 +374,20 @@ public sealed partial class CorePage
         await FileUtils.OpenFileDialogMultipleWinUI3(new[] { ".zip" },
             Windows.Storage.Pickers.PickerLocationId.Desktop, Windows.Storage.Pickers.PickerViewMode.List)
         ?? new List<Windows.Storage.StorageFile>();
+
+    /// <summary>
+    /// The list's row template in the default (not classic) view: folders open on a tap, files on
+    /// a double tap (CorePage.xaml's lvFolderTemplate and lvFileTemplate).
+    /// </summary>
+    public sealed class ArchiveEntryTemplateSelector : DataTemplateSelector
+    {
+        public DataTemplate FolderTemplate { get; set; }
+        public DataTemplate FileTemplate { get; set; }
+
+        protected override DataTemplate SelectTemplateCore(object item) =>
+            item is ArcEntry { IsDirectory: true } ? FolderTemplate : FileTemplate;
+
+        protected override DataTemplate SelectTemplateCore(object item, DependencyObject container) =>
+            SelectTemplateCore(item);
+    }
 }
