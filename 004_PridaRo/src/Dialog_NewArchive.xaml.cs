@@ -561,7 +561,7 @@ namespace PridaRo;
                 source = null;
             }
 
-            var result = SharpCompress.Archives.ArchiveFactory.OpenArchive(tarStream, new SharpCompress.Readers.ReaderOptions());
+            var result = SharpCompress.Archives.ArchiveFactory.Open(tarStream, new SharpCompress.Readers.ReaderOptions());
             // After a successful open the archive owns the stream, so nothing here may dispose
             // source later.
             source = null;
