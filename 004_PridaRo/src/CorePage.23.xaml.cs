@@ -127,7 +127,9 @@ namespace PridaRo
                 XamlRoot = Content.XamlRoot,
                 mTitle = mTitle,
                 mMessage = mMessage,
-                mSeverity = mSeverity
+                mSeverity = mSeverity,
+                // dlgMessage has no button of its own; without one the message could not be closed.
+                CloseButtonText = StringUtils.GetResString("commonOK")
             };
             return await dialog.ShowAsync();
         }
