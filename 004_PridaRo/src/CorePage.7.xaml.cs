@@ -643,12 +643,17 @@ namespace PridaRo
             ExtractFileToTemp(ReadmePath);
         }
 
-        private void AddFilesToZip(string[] mFiles, string mBaseDir, bool mKeepDirStructure = true)
+        /// <summary>
+        /// Adds the files to the folder shown, named by their path under mBaseDir (or by their
+        /// file name alone without mKeepDirStructure).
+        /// </summary>
+        private async void AddFilesToZip(string[] mFiles, string mBaseDir, bool mKeepDirStructure = true)
         {
-            ShowInfoBar(
-                PridaRo.Utils.StringUtils.GetResString("addFilesUnavailableTitle"),
-                PridaRo.Utils.StringUtils.GetResString("addFilesUnavailableMessage"),
-                InfoBarSeverity.Error);
+            string target = NormalizeArchivePath(PathFilter ?? string.Empty);
+            var files = mFiles.Where(File.Exists).ToDictionary(
+                file => CombineArchivePath(target, mKeepDirStructure ? Path.GetRelativePath(mBaseDir, file) : Path.GetFileName(file)),
+                file => file, StringComparer.OrdinalIgnoreCase);
+            await AddEntriesToActiveArchiveAsync(files, new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase), target);
         }
     }
 }

@@ -190,6 +190,15 @@ public sealed partial class CorePage
             }
         }
 
+        await AddEntriesToActiveArchiveAsync(files, directories, target);
+    }
+
+    /// <summary>
+    /// Writes the files and folders (archive path = path on disk) into the open archive with the
+    /// writer of its format, then reads the listing again at the target folder.
+    /// </summary>
+    private async Task AddEntriesToActiveArchiveAsync(Dictionary<string, string> files, Dictionary<string, string> directories, string target)
+    {
         SetDragPrefetchOverlay(true);
         try
         {
