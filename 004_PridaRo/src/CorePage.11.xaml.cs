@@ -36,23 +36,13 @@ using Microsoft.Windows.Storage.Pickers;
 using MimeKit;
 using Newtonsoft.Json;
 using PdfSharp.Pdf.IO;
-using PridaRo.Database;
-using PridaRo.Handlers;
-using PridaRo.ImageProcessor;
-using PridaRo.Localizer;
 using PridaRo.Models;
-using PridaRo.Niceware.Logic.Randomness;
-using PridaRo.Scanner;
-using PridaRo.SoundEngine;
 using PridaRo.Utils;
-using PridaRo.Win32;
 using Point = Windows.Foundation.Point;
 using Process = System.Diagnostics.Process;
 using Size = Windows.Foundation.Size;
-using StringFormatter = PridaRo.Localizer.StringFormatter;
 using ThreadState = System.Threading.ThreadState;
 using TreeView = Microsoft.UI.Xaml.Controls.TreeView;
-using Thumbnail = PridaRo.Models.Thumbnail;
 
 namespace PridaRo
 {

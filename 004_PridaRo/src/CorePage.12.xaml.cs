@@ -31,17 +31,12 @@ using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Threading.Tasks;
 using PridaRo.Utils;
-using PridaRo.Dialog;
-using PridaRo.Dialog.ExtractHelpers;
 using PridaRo.Models;
-using PridaRo.Models.ArchiveFormats;
-using PridaRo.Controls;
 using DiscUtils.Wim;
 using ICSharpCode.SharpZipLib.Zip;
 using Windows.Storage;
 using Windows.System;
 using Windows.UI.Popups;
-using static PridaRo.Utils.ArchiveIconSource;
 using static PridaRo.Utils.StringUtils;
 using TextBox = Microsoft.UI.Xaml.Controls.TextBox;
 
@@ -79,7 +74,7 @@ public sealed partial class CorePage : Page
             using var ms = await GetManifestStreamFromWimFileAsync(ActiveFile.Path);
             if (ms == null)
             {
-                await ShowMessage(_("Manifest not found in this WIM file!"));
+                await ShowMessage("Manifest not found in this WIM file!");
                 return;
             }
             else
@@ -705,11 +700,11 @@ public sealed partial class CorePage : Page
         {
             var ext = Path.GetExtension(ActiveFile.Path);
             if (FileUtils.IsZipType(ext))
-                await Task.Run(() => RenameZipPath(oldPath, newPath));
+                await Task.Run(() => RenameZipEntries(oldPath, newPath));
             else if (FileUtils.Is7zType(ext))
-                await RenameSevenZipPathAsync(oldPath, newPath);
+                await Task.Run(() => RenameSevenZipEntries(oldPath, newPath));
             else if (IsTarArchivePath(ActiveFile.Path))
-                await Task.Run(() => RenameTarPath(oldPath, newPath));
+                await Task.Run(() => RenameTarEntries(oldPath, newPath));
 
             await ReloadCurrentArchiveContentsAsync(reloadPath);
         }
@@ -758,9 +753,9 @@ public sealed partial class CorePage : Page
         {
             Text = currentName,
             PlaceholderText = GetResString("diaFileRenameNewName"),
-            SelectAllOnFocus = true,
             MinWidth = 360
         };
+        inputBox.GotFocus += (_, _) => inputBox.SelectAll();
 
         var dialog = new ContentDialog
         {

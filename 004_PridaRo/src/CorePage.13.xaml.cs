@@ -30,15 +30,8 @@ using System.Security.Principal;
 using System.Text.Json;
 using Vanara.PInvoke;
 using Windows.Storage.Pickers;
-using PridaRo.Infrastructure;
 using PridaRo.Models;
-using PridaRo.Services;
 using PridaRo.Utils;
-using PridaRo.ViewModels;
-using AD = CompressionProcessingUtilities.ArchiveDetector;
-using FE = CompressionProcessingUtilities.FileExtractor;
-using FH = CompressionProcessingUtilities.FileHandler;
-using UI = CompressionProcessingUtilities.Others;
 
 namespace PridaRo
 {
@@ -230,10 +223,9 @@ namespace PridaRo
 
         private async void mnuFileProperties_Click(object sender, RoutedEventArgs e)
         {
-            if (lv1.SelectedItem is not ArcEntry entry || entry.IsDirectory) return;
-            await CorePagePropertyOperations.ShowArchiveEntryPropertiesAsync(
-                this, entry, DeObFile, currentOpfilePz, (x, y) => UI.GetNewPath(x, y),
-                FileUtils.GetResString, OpenPropsWindow);
+            // The folder properties item comes here too (one entry, file or folder).
+            if (lv1.SelectedItem is not ArcEntry) return;
+            await ShowSelectedEntryPropertiesAsync();
         }
 
         /// <summary>
@@ -368,12 +360,13 @@ namespace PridaRo
                 return;
             }
 
+            // Each obfuscated zip is restored after a Yes to the menu's question, naming the file.
             foreach (var file in selectedFiles)
             {
-                if (CorePagePresentation.TryCreateDeobfuscateRequest(file, out var confirm)
-                    && await ConfirmContentDialogAsync(confirm))
+                if (FileUtils.IsZipObfuscated(file.Path)
+                    && await ShowMessage(mnuZipDeobfuscateFileNames.Text, file.Path, UtilsCommon.MsgType.confirm) == ContentDialogResult.Primary)
                 {
-                    FileUtils.UnObfuscateFile(DeObFile, file);
+                    FileUtils.UnObfuscateFile(DeObFile, file.Path);
                 }
             }
         }
@@ -413,8 +406,9 @@ namespace PridaRo
             ReadZip(false);
         }
 
-        private void mnuPasteFiles_Click(object sender, RoutedEventArgs e)
+        private async void mnuPasteFiles_Click(object sender, RoutedEventArgs e)
         {
+            await AddDroppedItemsToCurrentArchive(Windows.ApplicationModel.DataTransfer.Clipboard.GetContent(), PathFilter);
         }
     }
 }

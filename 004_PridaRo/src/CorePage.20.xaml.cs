@@ -20,9 +20,7 @@ using WinRT.Interop;
 using PridaRo.Dialogs;
 using PridaRo.Models;
 using PridaRo.Utils;
-using static PridaRo.Utils.ArchiveUtils;
 using static PridaRo.Utils.FileUtils;
-using static PridaRo.Utils.Helpers;
 using static PridaRo.Utils.StringUtils;
 using System.Drawing;        // for GraphicsUnit
 using System.Drawing.Drawing2D;
@@ -36,21 +34,6 @@ using System.Runtime.InteropServices.WindowsRuntime;
 using System.Runtime.Versioning;
 using Windows.UI.ViewManagement;
 using WinUIEx;
-using static PridaRo.OutlookMsgExtract;
-using static PridaRo.Utils.ArchiveOpenHandler;
-using static PridaRo.Utils.BindingHandler;
-using static PridaRo.Utils.ConfigManager;
-using static PridaRo.Utils.Localization.LanguageNames;
-using static PridaRo.Utils.NestedArchiveHandler;
-using static PridaRo.Utils.SecurityUtils;
-using static PridaRo.Utils.ShellBreadcrumbUtils;
-using static PridaRo.Utils.Utilities;
-using static PridaRo.Utils.BackupHandler;
-using static PridaRo.Utils.SectorBackupHandler;
-using static PridaRo.Utils.Theme;
-using static PridaRo.Utils.UIUtils;
-using static PridaRo.Utils.UIUtilities;
-using static PridaRo.Utils.UpdateNotifier;
 using Microsoft.UI.Dispatching;
 using Microsoft.Win32;
 using System.Diagnostics.CodeAnalysis;
@@ -257,7 +240,7 @@ namespace PridaRo {
                 ReleaseChannel.RequireArchiveSupport(inFile.Path);
 
                 // Update icon
-                xIcon.Source = GetFileIcon(inFile.Path, mIconSize.mLarge) ??
+                xIcon.Source = (Microsoft.UI.Xaml.Media.ImageSource)GetFileIcon(inFile.Path, mIconSize.mLarge) ??
                                GetRootNodeIcon(sExt);
 
                 // Set template selector for all types
@@ -287,7 +270,7 @@ namespace PridaRo {
                     }
                     // ZIP and SQX return their reader's own result; the other branches return true
                     // unless they throw.
-                    return await ReadZipCoreAsync();
+                    return await OpenArchiveAtPathAsync(null, false);
                 }
                 else if (IsCabType(sExt)) {
                     await ReadCabCoreAsync(inFile.Path);
@@ -332,7 +315,7 @@ namespace PridaRo {
                     }
 
                     // Read archive with SevenZipSharp
-                    await ReadSevenZipCoreAsync(inFile.Path);
+                    await ReadSevenZipCoreAsync(inFile.Path, false, true, true, "");
                 }
             }
             catch (Exception ex) {

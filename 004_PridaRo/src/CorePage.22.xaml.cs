@@ -65,7 +65,7 @@ public sealed partial class CorePage
 		if (AskForDeobfuscation)
 		{
 			ContentDialogResult dialogResult =
-				await dlgQuestionDeobfuscation.ShowAsync();
+				await new PridaRo.Dialogs.dlgAskDeobfuscation { XamlRoot = Content.XamlRoot }.ShowAsync();
 
 			if (dialogResult == ContentDialogResult.Primary)
 			{
@@ -174,7 +174,7 @@ public sealed partial class CorePage
 		try
 		{
 			using ZipFile zipFile = new ZipFile(ActiveFile.Path);
-			int filesCount = zipFile.Count;
+			int filesCount = (int)zipFile.Count;
 			UpdateHeaderInfo(zipFile.Count);
 			HasMacOsMetadata = DetectMacOsMetadata(zipFile);
 			MainWindow.mMnuRemoveMacOsMetadata.Visibility = HasMacOsMetadata
@@ -193,7 +193,7 @@ public sealed partial class CorePage
 			}
 			int indexedEntries = BuildZipNavigationIndex(
 				zipFile,
-				deobfuscationDict: IsObfuscationActive
+				deobfuscationList: IsObfuscationActive
 					? mDeobfuscationList
 					: null);
 
@@ -242,7 +242,7 @@ public sealed partial class CorePage
 			// reports.
 			await HideArchiveWaitDialogAsync();
 
-			await PromptTestRepairForUnreadableZipAsync(ex);
+			await ChkRepairZipAsync(ex);
 			return false;
 		}
 		catch (Exception ex)

@@ -84,7 +84,7 @@ namespace PridaRo
             }
             catch (Exception)
             {
-                ShowInfoBar(StringUtils.GetResString("fontInstallTitle/Text"), StringUtils.GetResString("fontInstallScanFailed"), InfoBarSeverity.Error, isClosable: true, "", "");
+                ShowInfoBar(StringUtils.GetResString("fontInstallTitle/Text"), StringUtils.GetResString("fontInstallScanFailed"), InfoBarSeverity.Error, mClosable: true, "", "");
             }
         }
 
@@ -93,7 +93,7 @@ namespace PridaRo
             await dialog.ShowAsync();
         }
 
-        private async Task ShowMessage(string mTitle, string mMessage, int mSeverity)
+        private async Task<ContentDialogResult> ShowMessage(string mTitle, string mMessage = "", int mSeverity = 0)
         {
             // Severities 1, 2 and 3 are info, warning and error. Each one fills an empty title
             // with its own default and plays the matching system sound. Any other value keeps the
@@ -127,9 +127,11 @@ namespace PridaRo
                 XamlRoot = Content.XamlRoot,
                 mTitle = mTitle,
                 mMessage = mMessage,
-                mSeverity = mSeverity
+                mSeverity = mSeverity,
+                // dlgMessage has no button of its own; without one the message could not be closed.
+                CloseButtonText = StringUtils.GetResString("commonOK")
             };
-            await dialog.ShowAsync();
+            return await dialog.ShowAsync();
         }
 
         private async Task ShowNestedArchives()
@@ -232,8 +234,8 @@ namespace PridaRo
             await Task.Yield();
             foreach (NestedArchiveInfo nestedArchive in nestedArchives)
             {
-                ci scan = new ci();
-                scan.bwi = this;
+                NestedArchiveLoadState scan = new NestedArchiveLoadState();
+                scan.page = this;
                 scan.nestedArchive = nestedArchive;
                 // Each nested archive is extracted to a temporary file first; when that file does
                 // not exist the entry is skipped and keeps whatever its NestedArchiveInfo held
@@ -243,7 +245,7 @@ namespace PridaRo
                 {
                     // The scan runs on a thread-pool thread so the UI thread stays free to animate
                     // the progress ring; archives are scanned one at a time, in set order.
-                    await Task.Run(scan.bwj);
+                    await Task.Run(scan.PopulateChildren);
                 }
             }
             TreeView treeView = new TreeView

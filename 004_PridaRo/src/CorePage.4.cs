@@ -43,7 +43,6 @@ using WinUIEx;
 using Windows.Graphics;
 using SharpCompress.Archives.Rar;
 using SharpCompress.Archives;
-using QuickLook;
 using WinRT;
 using GFileUtils = PridaRo.Utils.FileUtils;
 using MimeKit;
@@ -576,7 +575,7 @@ namespace PridaRo
                 return;
             }
 
-            var result = await ShowMessageDialogAsync(StringUtils.GetResString("updateFilesTitle"), StringUtils.GetResString("temporaryArchiveUpdatePromptMessage"), exth: (XamlRoot)null, yth: StringUtils.GetResString("commonYes"), nth: StringUtils.GetResString("commonNo"));
+            var result = await ShowMessage(StringUtils.GetResString("updateFilesTitle"), StringUtils.GetResString("temporaryArchiveUpdatePromptMessage"), UtilsCommon.MsgType.confirm);
             if (result != ContentDialogResult.Primary)
             {
                 ShowTemporaryArchiveUpdateInfoBar(archiveEntryName, false);
@@ -591,7 +590,7 @@ namespace PridaRo
                 // The archive rewrite runs off the UI thread. Any exception it throws comes back
                 // through the await and is reported in the catch below.
                 await Task.Run(() => UpdateFileInActiveArchive(archiveEntryName, temporaryPath));
-                mWindow?.QueueArchiveUpdate("rename");
+                await SynchronizeNestedArchiveAfterMutationAsync();
                 ShowTemporaryArchiveUpdateInfoBar(archiveEntryName, true);
             }
             catch (Exception ex)
@@ -696,14 +695,14 @@ namespace PridaRo
 
             // The progress bar is hidden in finally, so it never stays visible after a failed
             // extraction.
-            showProgressBar(true);
+            SetDragPrefetchOverlay(true);
             try
             {
                 return await ExtractFileToTemp(entry.FileFullFileName ?? entry.Filename);
             }
             finally
             {
-                showProgressBar(false);
+                SetDragPrefetchOverlay(false);
             }
         }
 

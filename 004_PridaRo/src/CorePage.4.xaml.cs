@@ -24,7 +24,6 @@ using PridaRo.Utils;
 using DispatcherQueue = Microsoft.UI.Dispatching.DispatcherQueue;
 using Localization = PridaRo.Utils.StringUtils;
 using Rect = Windows.Foundation.Rect;
-using RectHelper = Windows.Foundation.RectHelper;
 using StackPanel = Microsoft.UI.Xaml.Controls.StackPanel;
 namespace PridaRo
 {
@@ -93,7 +92,7 @@ namespace PridaRo
                 return Task.CompletedTask;
             }
 
-            return AddDroppedItemsToCurrentArchive(null, null);
+            return AddDroppedItemsToCurrentArchive((IReadOnlyList<Windows.Storage.IStorageItem>)null, null);
         }
 
         public Task AddStorageItemsToCurrentArchiveAsync(IReadOnlyList<Windows.Storage.IStorageItem> storageItems, string archiveTargetPath = null)
@@ -416,11 +415,9 @@ namespace PridaRo
                     .Where(path => !string.IsNullOrWhiteSpace(path) && (File.Exists(path) || Directory.Exists(path)))
                     .ToList();
 
+                // With no path left the request stays without data, so the target drops nothing.
                 if (existingPaths.Count == 0)
-                {
-                    request.FailWithDisplayText(Localization.GetResString("tbExtractToolTip") ?? "Extract");
                     return;
-                }
 
                 // A single path is always passed to StorageFile, so a single dragged folder takes
                 // this branch too and goes to the catch if it cannot be opened as a file.
@@ -448,7 +445,10 @@ namespace PridaRo
             }
             catch (Exception ex)
             {
-                request.FailWithDisplayText(ex.Message);
+                // This async void handler may resume off the UI thread, so the error is queued to
+                // the dispatcher.
+                DispatcherQueue.TryEnqueue(() =>
+                    ShowInfoBar(StringUtils.GetResString("commonError"), ex.Message, InfoBarSeverity.Error, true));
             }
             finally
             {

@@ -58,7 +58,6 @@ using Windows.Storage.Pickers;
 using Windows.UI.Popups;
 using PridaRo.Models;
 using PridaRo.Utils;
-using PridaRo.Windows;
 using Microsoft.Win32;
 using Windows.System;
 using Windows.UI;
@@ -464,9 +463,9 @@ namespace PridaRo
             {
                 var errorDialog = new ContentDialog
                 {
-                    Title = RI.Get(102, "Errore"),
+                    Title = StringUtils.GetResString("dlgMessageTitleError"),
                     Content = ex.Message,
-                    CloseButtonText = RI.Get(107, "Chiudi"),
+                    CloseButtonText = StringUtils.GetResString("commonClose"),
                     XamlRoot = this.XamlRoot
                 };
                 await errorDialog.ShowAsync();

@@ -8,8 +8,6 @@ using SharpCompress.Common;
 using System.Diagnostics;
 using Windows.Storage;
 using PridaRo.Utils;
-using static PridaRo.Dialogs.GetName;
-using static PridaRo.Dialogs.SimpleInputDialog;
 
 namespace PridaRo
 {
@@ -80,7 +78,7 @@ namespace PridaRo
             // Testing reads the whole archive, so it runs off the UI thread.
             var result = await Task.Run(() => TestZipArchive(archivePath));
 
-            if (result.Ok) ShowInfoBar(StringUtils.GetResString("localizedMessage63043E97CAA0"), result.Message, InfoBarSeverity.Success);
+            if (result.IsOk) ShowInfoBar(StringUtils.GetResString("localizedMessage63043E97CAA0"), result.Message, InfoBarSeverity.Success);
             else
             {
                 var dialog = new ContentDialog
@@ -103,7 +101,7 @@ namespace PridaRo
                             StringUtils.GetResString("localizedMessageD309FD6EE095"));
 
                 var repair = await Task.Run(() => RepairZipArchive(archivePath));
-                if (repair.Ok)
+                if (repair.IsOk)
                 {
                     ShowInfoBar(StringUtils.GetResString("localizedMessageF3EDA5D4AE9E"), repair.Message, InfoBarSeverity.Success);
                     return;
@@ -252,7 +250,7 @@ namespace PridaRo
 
             if (temporaryArchiveUpdateBlockDepth > 0)
             {
-                ShowTemporaryArchiveUpdateInfoBar();
+                ShowTemporaryArchiveUpdateInfoBar(string.Empty, null);
                 return false;
             }
 
@@ -465,7 +463,7 @@ namespace PridaRo
 
                 // The refresh is queued on the dispatcher rather than awaited, so the status is
                 // reported right after the write.
-                DispatcherQueue.TryEnqueue(() => RefreshZipArchiveAfterTemporaryUpdate());
+                DispatcherQueue.TryEnqueue(() => refreshZipArchive());
                 mWindow.ShowNestedArchiveSynchronization(entryPath, true);
             }
             catch
@@ -890,7 +888,7 @@ namespace PridaRo
                     // macOS metadata is skipped only for entries of the top-level archive, where
                     // ArchiveName is empty.
                     if (string.IsNullOrEmpty(item.ArchiveName)
-                        && IgnoreMacOsMetadata
+                        && IgnoreMacOsMetadataOnExtract
                         && IsMacOsMetadataEntry(item.FilePath))
                     {
                         continue;
@@ -1117,19 +1115,6 @@ namespace PridaRo
                 t = TimeSpan.FromMilliseconds(swatch.ElapsedMilliseconds);
                 _ = string.Format("{0:D2}:{1:D2}:{2:D2}", t.Hours, t.Minutes, t.Seconds);
             });
-        }
-
-        private async void btnTest_Click(object sender, RoutedEventArgs e)
-        {
-            new Process
-            {
-                StartInfo =
-                {
-                    FileName = "explorer.exe",
-                    Arguments = "C:\\Users\\sampleuser\\Desktop\\",
-                    WindowStyle = ProcessWindowStyle.Normal
-                }
-            }.Start();
         }
 
         private void mnuExtractTo_Click(object sender, RoutedEventArgs e)

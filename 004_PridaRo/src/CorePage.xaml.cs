@@ -26,7 +26,6 @@ namespace PridaRo
     using PridaRo.Dialogs;
     using System.Collections.ObjectModel;
     using System.Security.Principal;
-    using Microsoft.Windows.ApplicationModel.DynamicDependency.Bootstrap;
     using Microsoft.Deployment.Compression.Cab;
     using System.Windows;
     using Microsoft.UI;
@@ -45,7 +44,6 @@ namespace PridaRo
     using CommunityToolkit.WinUI.Helpers;
     using Microsoft.Windows.Storage.Pickers;
     using WinRT;
-    using static PridaRo.Models.Native;
     using Microsoft.Win32;
     using global::Microsoft.Toolkit.Uwp.Notifications;
     using Windows.UI.Popups;

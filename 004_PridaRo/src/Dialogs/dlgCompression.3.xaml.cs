@@ -43,7 +43,6 @@ using PridaRo;
 using PridaRo.Models;
 using PridaRo.Utils;
 using static PridaRo.Utils.ComprEnums;
-using PridaRo.Views;
 using static PridaRo.Utils.FileUtils;
 using static PridaRo.Utils.StringUtils;
 
