@@ -23,13 +23,10 @@ public class ArchiveFormatExtractionTests
     private static string Copy(string name)
     {
         string dir = Directory.CreateTempSubdirectory("pr-extract-").FullName, path = Path.Combine(dir, name);
-        if (name == "sample.zip")
-            using (var zip = new ZipOutputStream(File.Create(path)))
-                foreach (var (entry, text) in new[] { ("readme.txt", "hello archive\n"), ("docs/notes.txt", "line one\nline two\n") })
-                {
-                    zip.PutNextEntry(new ZipEntry(entry));
-                    zip.Write(System.Text.Encoding.ASCII.GetBytes(text));
-                }
+        if (name == "sample.tgz")   // the sample's files as a gzip-compressed tar
+            using (var xz = new SharpCompress.Compressors.Xz.XZStream(File.OpenRead(Path.Combine("data", "sample.tar.xz"))))
+            using (var gz = new ICSharpCode.SharpZipLib.GZip.GZipOutputStream(File.Create(path)))
+                xz.CopyTo(gz);
         else File.Copy(Path.Combine("data", name), path);
         return path;
     }
@@ -45,6 +42,7 @@ public class ArchiveFormatExtractionTests
     // DiscUtils.Ntfs/Fat 1.0.54 fail to load beside DiscUtils.Core 1.0.89: TypeLoadException, on any system).
     [Theory]
     [InlineData("sample.tar.xz")]
+    [InlineData("sample.tgz")]
     [InlineData("sample.7z")]
     [InlineData("sample.cab")]
     [InlineData("sample-stored.cab")]
