@@ -503,6 +503,7 @@ namespace PridaRo.Dialogs
                     break;
                 case 117:
                     dlgOptAppearanceFontReset = (Button)target;
+                    dlgOptAppearanceFontReset.Click += dlgOptAppearanceFontReset_Click;
                     break;
                 case 118:
                     dlgOptAppearanceDetailsHeaderBold = (CheckBox)target;
