@@ -63,6 +63,7 @@ namespace PridaRo.Dialogs
         public long rFiles { get; set; }
         /// <summary>While set, the dialog refuses to close; callers clear it before Hide.</summary>
         public bool IsExtractionRunning { get; set; }
+        public PrefUtilsIni prefs = new();
 
         private ShellExtractionProgress progressState = new(false);
         private bool shellCommit;
@@ -78,7 +79,6 @@ namespace PridaRo.Dialogs
         public dlgExtrProgress()
         {
             InitializeComponent();
-            IsLogEnabled = true;
             // Ask, as dlgExtraction's default, until a caller sets a mode.
             OverWriteMode = -1;
             dlgProgrLog.ItemsSource = logEntries;
@@ -452,8 +452,16 @@ namespace PridaRo.Dialogs
             pendingLog.Enqueue(stamped);
         }
 
+        /// <summary>
+        /// Starts the log as the Advanced settings say: kept at all, saved at the end without
+        /// asking, saved encrypted (FinishOperationLogAsync).
+        /// </summary>
         public void InitializeOperationLog()
         {
+            IsLogEnabled = prefs.AdvancedEnableLogging;
+            DoExportLog = prefs.AdvancedAutosaveLogs;
+            dlgLogExpander.Visibility = IsLogEnabled ? Visibility.Visible : Visibility.Collapsed;
+            dlgProgrSaveLog.IsChecked = DoExportLog;
             AddLineToLog("Extraction log for archive: " + ArcName + ".");
             AddLineToLog("Destination: " + DestFolder);
             AddLineToLog("Starting: " + DateTime.UtcNow + " (UTC).");
@@ -462,7 +470,7 @@ namespace PridaRo.Dialogs
 
         /// <summary>
         /// Closes the log with the outcome and the counts, and saves it through ExtractionLogStore
-        /// when the user asked for it.
+        /// when the settings or the user asked for it.
         /// </summary>
         public async Task FinishOperationLogAsync(string status, Exception? error = null)
         {
@@ -486,7 +494,7 @@ namespace PridaRo.Dialogs
             lock (logLines) contents = string.Join(Environment.NewLine, logLines);
             try
             {
-                await ExtractionLogStore.SaveAsync(ArcName, contents, false);
+                await ExtractionLogStore.SaveAsync(ArcName, contents, prefs.AdvancedSaveEncrypted);
             }
             catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
             {
