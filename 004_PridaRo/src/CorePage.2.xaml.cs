@@ -366,13 +366,13 @@ namespace PridaRo
       dlgExtrProgress dialog) =>
       new ExtractionDialogInteraction(dialog).CheckpointAsync();
 
-    private Task<ZipEntryPasswordResult?> AskExtractionPasswordOnUiAsync(
+    private Task<ZipEntryPasswordResult> AskExtractionPasswordOnUiAsync(
       PridaRo.Dialogs.dlgExtrProgress dialog, string entry,
       bool applyToAll, bool firstTry = true)
     {
       // Continuations run asynchronously, so the awaiting extraction code never resumes inline on
       // the UI thread inside TrySetResult.
-      var completion = new TaskCompletionSource<ZipEntryPasswordResult?>(
+      var completion = new TaskCompletionSource<ZipEntryPasswordResult>(
         TaskCreationOptions.RunContinuationsAsynchronously);
       // The prompt must run on the page's dispatcher. The returned task finishes when the user
       // answers or the dialog throws.

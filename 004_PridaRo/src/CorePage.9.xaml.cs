@@ -8,6 +8,8 @@ using SharpCompress.Common;
 using System.Diagnostics;
 using Windows.Storage;
 using PridaRo.Utils;
+using Windows.UI.Popups;
+using WinUIEx;
 
 namespace PridaRo
 {
@@ -842,11 +844,11 @@ namespace PridaRo
             if (cDestFolder.StartsWith("mnu", StringComparison.Ordinal)
                 && string.IsNullOrWhiteSpace(destination))
             {
-                msg = new MessageDialog(
+                msg = mWindow.CreateMessageDialog(
                     StringUtils.GetResString("localizedMessage4DE537F95F73")
                         + cDestFolder.Replace("mnu", ""),
                     StringUtils.GetResString("MessageDialogError"));
-                await msg.ShowAsync(Windows.UI.Popups.PopupPlacementMode.TopEdgeAlignedLeft);
+                await msg.ShowAsync();
                 return;
             }
 
@@ -927,24 +929,24 @@ namespace PridaRo
                 // listed.
                 if (unsafePaths.Count > 0)
                 {
-                    var unsafeMessage = new MessageDialog(
+                    var unsafeMessage = mWindow.CreateMessageDialog(
                         "This archive contains path traversal and extraction has been cancelled."
                             + Environment.NewLine
                             + string.Join(Environment.NewLine, unsafePaths.Take(5)),
                         StringUtils.GetResString("MessageDialogTitle"));
-                    await unsafeMessage.ShowAsync(Windows.UI.Popups.PopupPlacementMode.TopEdgeAlignedLeft);
+                    await unsafeMessage.ShowAsync();
                     return;
                 }
                 // Any clash cancels extraction before anything is written; only the first five are
                 // listed.
                 if (destinationCollisions.Count > 0)
                 {
-                    var collisionMessage = new MessageDialog(
+                    var collisionMessage = mWindow.CreateMessageDialog(
                         "This archive contains duplicate or conflicting destination paths and extraction has been cancelled."
                             + Environment.NewLine
                             + string.Join(Environment.NewLine, destinationCollisions.Take(5)),
                         StringUtils.GetResString("MessageDialogTitle"));
-                    await collisionMessage.ShowAsync(Windows.UI.Popups.PopupPlacementMode.TopEdgeAlignedLeft);
+                    await collisionMessage.ShowAsync();
                     return;
                 }
             }
