@@ -823,17 +823,10 @@ namespace PridaRo
             }
 
             // ISO images with boot images go through their own extraction and skip all path checks
-            // below.
-            if (isoBootImages.TryGetValue(ActiveFile.Path, out var bootImage))
+            // below: ExtractAllFromZip hands the boot images to ArchiveExtractionService.
+            if (UsingIso && isoBootImages.Count > 0)
             {
-                bool forceEltorito = PreferencesManager.CurrentPreferences.ForceElToritoExtraction;
-                var guiHost = new IsoExtractionGuiHost(mWindow, this.DispatcherQueue);
-                await IsoExtractionService.ExtractAsync(
-                    ActiveFile.Path,
-                    bootImage,
-                    cDestFolder,
-                    forceEltorito,
-                    guiHost);
+                await ExtractZipToShowDialogAsync(cExtrMode, cFolderPath, DoShowDialog, cRestoreFolders, cDestFolder);
                 return;
             }
 
@@ -852,7 +845,7 @@ namespace PridaRo
                 return;
             }
 
-            var extractionItems = new List<IArchiveEntry>();
+            var extractionItems = new List<PridaRo.Models.ArcEntry>();
             var prgDialog = new PridaRo.Dialogs.dlgExtrProgress(this);
             if (this.UsingZip)
             {
@@ -860,67 +853,55 @@ namespace PridaRo
                 // eight-character directory names that differ only by letter
                 // case.  Two independent entries intentionally map to the same
                 // destination directory; only an exact duplicate entry or file
-                // collision is unsafe.  Avoid the failing exact JIT probe by
-                // checking leaf names through the same case-insensitive view
-                // used by Windows before falling back to rooted canonical
-                // paths for deeper full-path cross-platform collisions.
-                bool canUseLeafNameOnlyExtractionPreflight =
-                    PridaRo.Utils.ExtractionPathSafety.CanUseLeafNameOnlyPreflight();
-                if (!canUseLeafNameOnlyExtractionPreflight)
-                    PridaRo.Utils.ExtractionPathSafety.RegisterPreflightAssemblyResolver();
-                ZipProcessing.VirtualFileSystem.Refresh();
+                // collision is unsafe.
                 var unsafePaths = new List<string>();
                 var destinationCollisions = new List<string>();
-                // The leaf-name set is used only when its preflight is available; otherwise a
-                // plain set compares whole paths, ignoring case on Windows.
-                var seenDestinations = canUseLeafNameOnlyExtractionPreflight
-                    ? new PridaRo.Utils.UniqueDestinationPathSet()
-                    : new System.Collections.Generic.HashSet<string>(
+                // The set compares whole paths, ignoring case on Windows.
+                var seenDestinations = new System.Collections.Generic.HashSet<string>(
                         System.OperatingSystem.IsWindows()
                             ? System.StringComparer.OrdinalIgnoreCase
                             : System.StringComparer.Ordinal);
-                foreach (var item in ZipProcessing.VirtualFileSystem.Files)
+                foreach (var item in ArcEntries)
                 {
                     bool selectedByFolder = cExtrMode == cpExtractionMode.cExModeFolder
-                        || ShouldExtractArchiveEntry(item.FilePath, cFolderPath);
+                        || ShouldExtractArchiveEntry(item.FileFullFileName, cFolderPath);
                     bool selectedByRequestedPath = ShouldExtractRequestedEntry(
-                        item.FilePath,
+                        item.FileFullFileName,
                         cFolderPath,
                         null);
-                    // macOS metadata is skipped only for entries of the top-level archive, where
-                    // ArchiveName is empty.
-                    if (string.IsNullOrEmpty(item.ArchiveName)
-                        && IgnoreMacOsMetadataOnExtract
-                        && IsMacOsMetadataEntry(item.FilePath))
+                    // macOS metadata is skipped (the page lists only the top-level archive's
+                    // entries).
+                    if (IgnoreMacOsMetadataOnExtract
+                        && IsMacOsMetadataEntry(item.FileFullFileName))
                     {
                         continue;
                     }
                     string extractedPath = selectedByRequestedPath
-                        ? item.FilePath
+                        ? item.FileFullFileName
                         : GetExtractionEntryPath(
-                            item.FilePath,
+                            item.FileFullFileName,
                             cExtrMode == cpExtractionMode.cExModeSelectedItems
                                 ? ""
                                 : cFolderPath);
                     // Without restoring folders only leaf names are kept, so entries from
                     // different folders with the same name collide below.
                     string toExtract = cRestoreFolders ? extractedPath : System.IO.Path.GetFileName(extractedPath);
-                    if (cExtrMode == cpExtractionMode.cExModeSelectedItems && item.Selected && !extractionItems.Any(i => i.FilePath == item.FilePath))
+                    if (cExtrMode == cpExtractionMode.cExModeSelectedItems && lv1.SelectedItems.Contains(item) && !extractionItems.Any(i => i.FileFullFileName == item.FileFullFileName))
                         extractionItems.Add(item);
-                    else if ((cExtrMode == cpExtractionMode.cExModeAll || selectedByFolder) && !extractionItems.Any(i => i.FilePath == item.FilePath))
+                    else if ((cExtrMode == cpExtractionMode.cExModeAll || selectedByFolder) && !extractionItems.Any(i => i.FileFullFileName == item.FileFullFileName))
                         extractionItems.Add(item);
 
                     // Every entry that would be extracted is checked, whichever mode selected it.
-                    if ((cExtrMode == cpExtractionMode.cExModeAll || selectedByFolder || selectedByRequestedPath || (cExtrMode == cpExtractionMode.cExModeSelectedItems && item.Selected))
+                    if ((cExtrMode == cpExtractionMode.cExModeAll || selectedByFolder || selectedByRequestedPath || (cExtrMode == cpExtractionMode.cExModeSelectedItems && lv1.SelectedItems.Contains(item)))
                         && !PridaRo.Utils.ExtractionPathSafety.IsSafeRelativePath(extractedPath))
                     {
                         unsafePaths.Add(extractedPath);
                     }
-                    if ((cExtrMode == cpExtractionMode.cExModeAll || selectedByFolder || selectedByRequestedPath || (cExtrMode == cpExtractionMode.cExModeSelectedItems && item.Selected))
+                    if ((cExtrMode == cpExtractionMode.cExModeAll || selectedByFolder || selectedByRequestedPath || (cExtrMode == cpExtractionMode.cExModeSelectedItems && lv1.SelectedItems.Contains(item)))
                         && !PridaRo.Utils.ExtractionPathSafety.TryReserveDestinationPath(
                             seenDestinations,
                             toExtract,
-                            item.Size > 0 || !toExtract.EndsWith("/", System.StringComparison.Ordinal)))
+                            item.FileOrigSize > 0 || !item.IsDirectory))
                     {
                         destinationCollisions.Add(extractedPath);
                     }

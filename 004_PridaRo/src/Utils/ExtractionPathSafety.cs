@@ -28,6 +28,23 @@ internal static class ExtractionPathSafety
     return string.Join(Path.DirectorySeparatorChar, parts);
   }
 
+  /// <summary>True when RelativePath accepts the entry name.</summary>
+  internal static bool IsSafeRelativePath(string entry)
+  {
+    try { RelativePath(entry); return true; }
+    catch (InvalidDataException) { return false; }
+  }
+
+  /// <summary>
+  /// Reserves a file's destination in seen; false when an earlier file already took it.
+  /// Directories may share a destination, so they are not reserved.
+  /// </summary>
+  internal static bool TryReserveDestinationPath(ISet<string> seen, string entry, bool isFile)
+  {
+    string path = (entry ?? string.Empty).Replace('\\', '/').Trim('/');
+    return !isFile || path.Length == 0 || seen.Add(path);
+  }
+
   internal static string Destination(string root, string entry)
   {
     string fullRoot = Path.GetFullPath(root);
