@@ -39,6 +39,7 @@ public sealed partial class CorePage
         }
 
         bool cValidateExtracted = false;
+        int _cOverwrite = -1;
 
         string? normalizedFolderPath = NormalizeArchiveFolderPath(cFolderPath);
         if (DoShowDialog)
@@ -66,7 +67,7 @@ public sealed partial class CorePage
             if (dialog.IsCanceled)
                 return;
 
-            var _cOverwrite = dialog.dlgExtrOverWrite;
+            _cOverwrite = dialog.dlgExtrOverWrite;
             cDestFolder = dialog.dlgDestFolder;
             cRestoreFolders = dialog.dlgRecreateFolders;
             var _cOpenDest = dialog.dlgOpenDestinationFolder;
@@ -131,6 +132,7 @@ public sealed partial class CorePage
         progressDialog.ArcName = ActiveFile.Path;
         progressDialog.IsExtractionRunning = true;
         progressDialog.Crc32CheckRequested = cValidateExtracted;
+        progressDialog.OverWriteMode = _cOverwrite;
 
         var pRing = progressDialog.GetProgressRing();
         var pCurrent = progressDialog.GetFileProgressBar();

@@ -1,3 +1,4 @@
+using PridaRo.Dialogs;
 using PridaRo.Utils;
 
 namespace PridaRo.Tests;
@@ -66,7 +67,21 @@ public class ArchiveExtractionTests : IDisposable
         Assert.Single(user.Extracted);
     }
 
-    /// <summary>Answers password prompts in order; presses cancel after some entries.</summary>
+    [Theory]
+    [InlineData(0, "old", false)]             // skip
+    [InlineData(1, "hello archive\n", false)] // overwrite
+    [InlineData(2, "old", true)]              // keep both
+    public async Task Existing_file_is_written_as_the_overwrite_mode_says(int mode, string kept, bool copyBeside)
+    {
+        Directory.CreateDirectory(dest);
+        File.WriteAllText(Path.Combine(dest, "readme.txt"), "old");
+        await Extract("sample.tar.xz", new User { OverwriteMode = mode });
+        Assert.Equal(kept, File.ReadAllText(Path.Combine(dest, "readme.txt")));
+        Assert.Equal(copyBeside, File.Exists(Path.Combine(dest, "readme (2).txt")));
+    }
+
+    /// <summary>Answers password prompts in order; presses cancel after some entries; answers
+    /// the overwrite question with a fixed dlgExtraction mode.</summary>
     private sealed class User(params ExtractionPasswordResult[] answers) : IExtractionInteraction
     {
         private readonly Queue<ExtractionPasswordResult> answers = new(answers);
@@ -74,6 +89,10 @@ public class ArchiveExtractionTests : IDisposable
         public List<string> Extracted { get; } = [];
         public int CancelAfterEntries { get; init; } = -1;
         public bool HasCanceled { get; set; }
+        public int OverwriteMode { get; init; } = 1;
+
+        public Task<string> ResolveOverwriteAsync(string target, DateTime entryTime) =>
+            Task.FromResult(dlgExtrProgress.ResolveDirectOverwrite(OverwriteMode, target, entryTime));
 
         public Task CheckpointAsync() =>
             HasCanceled ? Task.FromException(new OperationCanceledException()) : Task.CompletedTask;

@@ -192,6 +192,9 @@ namespace PridaRo.Utils {
                         }
                         else
                         {
+                            // An existing file is written only as the user's overwrite choice says.
+                            string zipTarget = Path.Combine(DestPath, entryName).Replace('/', '\\');
+                            if (File.Exists(zipTarget) && (zipTarget = await prgDialog.ResolveOverwriteAsync(zipTarget, entry.DateTime)) == null) { i++; continue; }
                             // Starts true so the first prompt for this entry is shown as a first
                             // attempt; it turns false after a failed try.
                             bool retryWithoutPassword = true;
@@ -247,7 +250,7 @@ namespace PridaRo.Utils {
                                             byte[] ld_buffer = entrySize >= 1024 * 1024
                                                 ? new byte[256232]
                                                 : Array.Empty<byte>();
-                                            string destName = Path.Combine(DestPath, entryName).Replace('/', '\\');
+                                            string destName = zipTarget;
                                             string checkValue = entry.Crc.ToString("X8");
 
                                             fDict[destName] = entry.Crc.ToString("X8");
@@ -303,7 +306,7 @@ namespace PridaRo.Utils {
                                     retryWithoutPassword = false;
                                     try
                                     {
-                                        string encryptedDestName = Path.Combine(DestPath, entryName).Replace('/', '\\');
+                                        string encryptedDestName = zipTarget;
                                         if (File.Exists(encryptedDestName))
                                             File.Delete(encryptedDestName);
                                     }
@@ -381,6 +384,7 @@ namespace PridaRo.Utils {
                         long entrySize = entry.Size;
 
                         prgDialog.SetCurrentEntry(entry.Key);
+                        if (File.Exists(destEntryName) && (destEntryName = await prgDialog.ResolveOverwriteAsync(destEntryName, entry.LastModifiedTime ?? DateTime.MinValue)) == null) { i++; continue; }
                         using (Stream tarStream = entry.OpenEntryStream())
                         using (FileStream outFile = File.Create(destEntryName))
                         {
@@ -479,6 +483,7 @@ namespace PridaRo.Utils {
                     {
                         string destEntryName = Path.Combine(DestPath, entryName);
                         Directory.CreateDirectory(Path.GetDirectoryName(destEntryName));
+                        if (File.Exists(destEntryName) && (destEntryName = await prgDialog.ResolveOverwriteAsync(destEntryName, entry.LastWriteTime)) == null) { i++; continue; }
 
                         bool retryWithoutPassword = true;
 
@@ -587,6 +592,7 @@ namespace PridaRo.Utils {
                         long totalBytesRead = 0;
                         long entrySize = entry.Length;
                         prgDialog.SetCurrentEntry(entryName);
+                        if (File.Exists(destEntryName) && (destEntryName = await prgDialog.ResolveOverwriteAsync(destEntryName, entry.LastWriteTime)) == null) { i++; continue; }
 
                         using (Stream cabStream = cab.OpenRead(GetCabEntryOpenName(entry)))
                         using (FileStream outFile = File.Create(destEntryName))
@@ -895,6 +901,7 @@ namespace PridaRo.Utils {
                 // File metadata is only looked up for real files; boot images take their length
                 // from the catalog entry.
                 DiscUtils.DiscFileInfo fileInfo = bootImage == null ? fileSystem.GetFileInfo(file) : null;
+                if (File.Exists(destinationFile) && (destinationFile = await prgDialog.ResolveOverwriteAsync(destinationFile, fileInfo?.LastWriteTime ?? DateTime.MinValue)) == null) { completedEntries++; continue; }
                 long fileSize = bootImage?.Length ?? fileInfo.Length;
                 long copied = 0;
                 prgDialog.SetCurrentEntry(file.TrimStart('\\', '/'));

@@ -62,5 +62,7 @@ namespace PridaRo.Dialogs
         public void UpdateCrcCheckedCount(long count) => dialog.UpdateCrcCheckedCount(count);
         public void RecordExtractedEntry(string name, bool directory, bool committed = false) =>
             dialog.RecordExtractedEntry(name, directory, committed);
+        public Task<string> ResolveOverwriteAsync(string target, DateTime entryTime) =>
+            dialog.ResolveDirectOverwriteAsync(target, entryTime);
     }
 }

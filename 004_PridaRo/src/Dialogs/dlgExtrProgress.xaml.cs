@@ -299,6 +299,17 @@ namespace PridaRo.Dialogs
         /// </summary>
         private async Task<bool?> ResolveOverwriteAsync(string stage, string destination, string target)
         {
+            int? mode = await OverwriteModeAsync(target);
+            if (mode == null) return null;
+            return ResolveOverwrite(mode.Value, Path.Combine(stage, Path.GetRelativePath(destination, target)), target);
+        }
+
+        /// <summary>
+        /// The chosen overwrite mode (0 skip, 1 overwrite, 2 keep both, 3 if newer), or null for
+        /// cancel. Ask (-1) shows the question in the dialog.
+        /// </summary>
+        private async Task<int?> OverwriteModeAsync(string target)
+        {
             int mode = OverWriteMode;
             if (mode == -1)
             {
@@ -309,8 +320,28 @@ namespace PridaRo.Dialogs
                 mode = choice switch { 1 => 1, 2 => 0, 3 => 2, _ => 3 };
                 if (ApplyOverwriteModeToAll) OverWriteMode = mode;
             }
-            return ResolveOverwrite(mode, Path.Combine(stage, Path.GetRelativePath(destination, target)), target);
+            return mode;
         }
+
+        /// <summary>
+        /// The direct extraction's answer for an existing target: the path to write (the target,
+        /// or a free name beside it for keep both), or null to keep it; cancel throws.
+        /// </summary>
+        public async Task<string> ResolveDirectOverwriteAsync(string target, DateTime entryTime)
+        {
+            int? mode = await OverwriteModeAsync(target);
+            if (mode == null) throw new OperationCanceledException();
+            return ResolveDirectOverwrite(mode.Value, target, entryTime);
+        }
+
+        /// <summary>Example: mode 2 with "a.txt" existing gives "a (2).txt".</summary>
+        internal static string ResolveDirectOverwrite(int mode, string target, DateTime entryTime) => mode switch
+        {
+            1 => target,
+            2 => FreeCopyName(target),
+            3 when entryTime > File.GetLastWriteTime(target) => target,
+            _ => null
+        };
 
         /// <summary>
         /// true replaces target with the staged source, false keeps it; keep both (2) writes the

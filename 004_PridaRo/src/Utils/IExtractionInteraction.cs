@@ -36,4 +36,11 @@ internal interface IExtractionInteraction
     void UpdateCrcCheckedCount(long count);
 
     void RecordExtractedEntry(string name, bool directory, bool committed = false);
+
+    /// <summary>
+    /// Asked before a file that already exists is written: returns the path to write (the file
+    /// itself, or a free name beside it), or null to keep the file and skip the entry; a cancel
+    /// throws OperationCanceledException. Without an answer the file is replaced.
+    /// </summary>
+    Task<string> ResolveOverwriteAsync(string target, System.DateTime entryTime) => Task.FromResult(target);
 }
