@@ -45,8 +45,6 @@ namespace DiscUtils.Wim
         public override IEnumerable<string> GetFiles(string path, string searchPattern, SearchOption searchOption) => throw Never;
         public override IEnumerable<string> GetFileSystemEntries(string path) => throw Never;
         public override IEnumerable<string> GetFileSystemEntries(string path, string searchPattern) => throw Never;
-        public override IEnumerable<string> GetFileSystemEntries(string path, string searchPattern, SearchOption searchOption) => throw Never;
-        public override SparseStream RawStream => throw Never;
         public override SparseStream OpenFile(string path, FileMode mode, FileAccess access) => throw Never;
         public override FileAttributes GetAttributes(string path) => throw Never;
         public override DateTime GetCreationTimeUtc(string path) => throw Never;

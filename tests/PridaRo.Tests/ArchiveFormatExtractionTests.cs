@@ -38,14 +38,14 @@ public class ArchiveFormatExtractionTests
         return destination;
     }
 
-    // Not here: .zip (its route writes Windows paths, "out\\docs\\notes.txt", so it runs on Windows) and .iso (the served
-    // DiscUtils.Ntfs/Fat 1.0.54 fail to load beside DiscUtils.Core 1.0.89: TypeLoadException, on any system).
+    // Not here: .zip (its route writes Windows paths, "out\\docs\\notes.txt", so it runs on Windows).
     [Theory]
     [InlineData("sample.tar.xz")]
     [InlineData("sample.tgz")]
     [InlineData("sample.7z")]
     [InlineData("sample.cab")]
     [InlineData("sample-stored.cab")]
+    [InlineData("sample.iso")]
     public async Task Every_format_extracts_its_files(string name)
     {
         string destination = await Extract(Copy(name), new Interaction());

@@ -1,3 +1,5 @@
+using DiscUtils;
+using DiscUtils.Fat;
 using DiscUtils.Iso9660;
 using PridaRo.Utils;
 
@@ -29,5 +31,26 @@ public class IsoBootTests
     {
         using var stream = File.OpenRead(Path.Combine("data", "sample.iso"));
         Assert.Empty(IsoBootCatalog.Read(stream));
+    }
+
+    [Fact]
+    public void Validate_reads_the_efi_fat_image_and_wants_a_pe_loader()
+    {
+        string path = Path.Combine(Directory.CreateTempSubdirectory("pr-efi-").FullName, "efi.img");
+        using (var image = File.Create(path))
+        using (var fat = FatFileSystem.FormatFloppy(image, FloppyDiskType.HighDensity, "EFI"))
+        {
+            fat.CreateDirectory("EFI\\BOOT");
+            using var loader = fat.OpenFile("EFI\\BOOT\\BOOTX64.EFI", FileMode.Create, FileAccess.Write);
+            loader.Write("MZ"u8);
+        }
+        var options = new IsoBootOptions { Mode = IsoBootMode.Uefi, EfiImagePath = path };
+        IsoBootHelper.Validate(options);
+
+        using (var image = File.Open(path, FileMode.Open))
+        using (var fat = new FatFileSystem(image))
+        using (var loader = fat.OpenFile("EFI\\BOOT\\BOOTX64.EFI", FileMode.Open, FileAccess.Write))
+            loader.Write("ZM"u8);
+        Assert.Throws<InvalidDataException>(() => IsoBootHelper.Validate(options));
     }
 }
