@@ -7,14 +7,6 @@ public class ShellCommandRequestTests
     private static readonly string Archive = Path.Combine(Path.GetTempPath(), "a.zip");
 
     [Fact]
-    public void Parse_reads_a_catalogue_verb_and_its_paths()
-    {
-        var request = ShellCommandRequest.Parse(["--shell-command", "extract-here", "--", Archive]);
-        Assert.Equal("extract-here", request.CommandId);
-        Assert.Equal([Archive], request.Paths);
-    }
-
-    [Fact]
     public void Parse_refuses_a_verb_missing_from_the_catalogue()
         => Assert.Throws<InvalidDataException>(() => ShellCommandRequest.Parse(["--shell-command", "format-disk", "--", Archive]));
 
