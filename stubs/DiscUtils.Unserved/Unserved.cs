@@ -75,6 +75,8 @@ namespace DiscUtils.HfsPlus
         public bool FileExists(string path) => false;
 
         public SparseStream OpenFile(string path, FileMode mode) => throw Unsupported.Kind("HFS+");
+
+        public SparseStream OpenFile(string path, FileMode mode, FileAccess access) => throw Unsupported.Kind("HFS+");
     }
 }
 
