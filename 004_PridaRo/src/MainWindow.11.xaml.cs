@@ -19,7 +19,7 @@ namespace PridaRo
         /// Opens aFile in a tab, or selects the tab that already shows it. Returns null only when
         /// the user cancels the prompt for a recognised backup.
         /// </summary>
-        private async Task<CorePage> DoCreateTab(Windows.Storage.StorageFile aFile, string SessionFolder, string SessionGuid, bool forceReadOnly, NestedArchiveTabContext nestedContext)
+        public async Task<CorePage> DoCreateTab(Windows.Storage.StorageFile aFile, string SessionFolder, string SessionGuid, bool forceReadOnly = false, NestedArchiveTabContext nestedContext = null)
         {
             CloseStartupCleanupInfoBar();
             bool isMailboxBackup = false;

@@ -95,7 +95,7 @@ public sealed partial class MainWindow : WindowEx
         StorageFile sourceFile = await StorageFile.GetFileFromPathAsync(archivePath);
 
         string session = FileUtils.CreateSessionFolder(out string pageGuid);
-        CorePage conversionPage = await CreateArchiveTabAsync(
+        CorePage conversionPage = await DoCreateTab(
             sourceFile,
             session,
             pageGuid);

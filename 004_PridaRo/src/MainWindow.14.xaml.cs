@@ -34,9 +34,7 @@ using Windows.Storage.Pickers;
 using Windows.Storage.Streams;
 using Windows.System;
 using WinUIEx;
-using PridaRo.Controls;
 using PridaRo.Dialogs;
-using PridaRo.Pages;
 using PridaRo.Utils;
 
 namespace PridaRo
@@ -85,7 +83,7 @@ namespace PridaRo
                 ExtractionPathSafety.RejectReparsePoints(destination);
                 StorageFile file = await StorageFile.GetFileFromPathAsync(archivePath);
                 string session = FileUtils.CreateSessionFolder(out string tempDir);
-                CorePage? page = await CreateArchiveTabAsync(file, session, tempDir);
+                CorePage? page = await DoCreateTab(file, session, tempDir);
                 // A null page ends the whole command, not just this archive.
                 if (page is null)
                     return;

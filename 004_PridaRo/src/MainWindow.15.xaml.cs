@@ -18,12 +18,9 @@ using Microsoft.Windows.AppNotifications.Builder;
 using Vanara.PInvoke;
 using WinUIEx;
 using PridaRo.Dialogs;
-using PridaRo.Data;
 using PridaRo.Utils;
 using PridaRo.Models;
-using PridaRo.RestCore;
 using System.Diagnostics.CodeAnalysis;
-using PridaRo.Security;
 using System.Runtime.CompilerServices;
 using Microsoft.UI.Xaml.Markup;
 using System.Drawing;
@@ -42,12 +39,8 @@ using Windows.ApplicationModel.DataTransfer;
 using System.Net.Http;
 using Windows.System;
 using Windows.System.Profile;
-using PridaRo.Services;
 using CommunityToolkit.WinUI.Helpers;
 using static Vanara.PInvoke.Kernel32;
-using static PridaRo.Utils.EasySandBoxImporter;
-using static PridaRo.Utils.OCIInstallerTasks;
-using static PridaRo.Utils.QEMUInstallerTasks;
 
 namespace PridaRo
 {

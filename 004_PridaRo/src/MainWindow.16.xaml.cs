@@ -61,7 +61,7 @@ namespace PridaRo
 
                 StorageFile file = await StorageFile.GetFileFromPathAsync(path);
                 string sessionFolder = FileUtils.CreateSessionFolder(out string sessionId);
-                CorePage page = await CreateArchiveTabAsync(file, sessionFolder, sessionId, false, null);
+                CorePage page = await DoCreateTab(file, sessionFolder, sessionId, false, null);
                 if (page != null)
                 {
                     ToggleShowWorkPanel(true);

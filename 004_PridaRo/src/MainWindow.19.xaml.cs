@@ -26,7 +26,6 @@ using Windows.Storage.Pickers;
 using Windows.UI;
 using WinUIEx;
 using PridaRo.Dialogs;
-using PridaRo.Helpers;
 using PridaRo.Utils;
 using WinFormsApp = System.Windows.Forms.Application;
 using WinFormsCheckbox = System.Windows.Forms.CheckBox;

@@ -12,7 +12,6 @@ using Windows.Storage;
 using WinUIEx;
 using PridaRo.CustomControls;
 using PridaRo.Dialogs;
-using PridaRo.Flyouts;
 using PridaRo.Models;
 using PridaRo.Utils;
 using static PridaRo.App;
@@ -989,71 +988,6 @@ namespace PridaRo
             mnuTbExtract.IsEnabled = canExtract;
             mnuExtrAllFilesTo.IsEnabled = canExtract;
             mnuExtrSelFilesTo.IsEnabled = canExtract;
-        }
-
-        /// <summary>
-        /// A fire-and-forget wrapper for callers that cannot await. Exceptions from the async work
-        /// are not observed here.
-        /// </summary>
-        public async void DoCreateTab(StorageFile aFile, string SessionFolder, string SessionGuid, bool forceReadOnly = false, NestedArchiveTabContext nestedContext = null)
-        {
-            await CreateArchiveTabAsync(aFile, SessionFolder, SessionGuid, forceReadOnly, nestedContext);
-        }
-
-        private async Task<CorePage> CreateArchiveTabAsync(StorageFile aFile, string SessionFolder, string SessionGuid, bool forceReadOnly = false, NestedArchiveTabContext nestedContext = null)
-        {
-            // Create the tab item
-            TabViewItem newItem = new TabViewItem
-            {
-                IconSource = new Microsoft.UI.Xaml.Controls.SymbolIconSource { Symbol = Symbol.Page },
-            };
-
-            // The tag combines the session GUID and folder, so each tab can be traced back to its
-            // extraction session.
-            newItem.Tag = $"{SessionGuid}-{SessionFolder}";
-
-            // Create the page content
-            // Use the instance-based page and ensure it observes the same prefs instance. Keep per-window context.
-            CorePage page = new CorePage(prefs, this, nestedContext)
-            {
-                SessionFolder = SessionFolder,
-                SessionGUID = SessionGuid
-            };
-
-            // Assign content to the tab
-            newItem.Content = page;
-
-            // The tab is added before the page is used, so the page has a live visual tree when
-            // its pattern is applied.
-            tab1.TabItems.Add(newItem);
-
-            page.ApplyWindowPattern();
-
-            // Establish per-window current page context
-            AppState.CurrentWindow.CurrentCorePage = page;
-            AppState.CurrentWindow.IsArchiveOpened = true;
-
-            // Select the new tab
-            tab1.SelectedItem = newItem;
-            // Navigate to ArchivePage explicitly
-            page.frLibrary.Content = new ArchivePage(this, page);
-
-            if (page.frLibrary.Content is ArchivePage archivePage)
-            {
-                // The DataContext is cast directly to TabEntry, so this code relies on the tab
-                // template having created a TabEntry for each new item.
-                TabEntry gridValueFilled = (TabEntry)newItem.DataContext;
-                gridValueFilled.FileName = aFile;
-                gridValueFilled.SessionFolder = SessionFolder;
-                gridValueFilled.tabTitle = aFile.Name;
-
-                gridValueFilled.isOpen = "1";
-
-                // Loading starts only after the tab is selected and its fields are filled, so the
-                // header already shows the file name while loading runs.
-                await archivePage.DoLoadArchiveAsync(aFile, forceReadOnly);
-            }
-            return page;
         }
 
         private void ApplyNestedTabAccent(TabEntry childEntry, NestedArchiveTabContext nestedContext)

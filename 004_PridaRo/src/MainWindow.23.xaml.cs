@@ -25,25 +25,10 @@ using WinRT.Interop;
 using WinUIEx;
 using Microsoft.UI.Xaml.Markup;
 using PridaRo.Dialogs;
-using PridaRo.Filesystem;
-using PridaRo.Filesystem.HFS;
-using PridaRo.Filesystem.HFSPlus;
-using PridaRo.Theme3;
 using PridaRo.Utils;
 using static Microsoft.UI.Xaml.Controls.AnimatedIcon;
-using static PridaRo.Dialogs.dlgBookmark;
-using static PridaRo.Filesystem.BackupRestoreScriptGenerator;
-using static PridaRo.MIMETypeDetector;
-using static PridaRo.Utils.AppStrings;
-using static PridaRo.Utils.backupUtils;
-using static PridaRo.Utils.ComboBoxAutoCompleteHelper;
-using static PridaRo.Utils.ComboBoxItemCheckerHelper;
-using static PridaRo.Utils.ComboEditFocusHelper;
 using static PridaRo.Utils.FileUtils;
-using static PridaRo.Utils.ISOSelectionDialog;
 using static PridaRo.Utils.StringUtils;
-using static PridaRo.Utils.TreeViewSearchLikeEnterHelper;
-using static PridaRo.Utils.WebView2AutomationHelper;
 namespace PridaRo
 {
 	public sealed partial class MainWindow : WindowEx

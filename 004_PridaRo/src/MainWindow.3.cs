@@ -11,7 +11,6 @@ using WinRT;
 using WinRT.Interop;
 using WinUIEx;
 using ElmeNex.BetterProgressBar;
-using PridaRo.Localization;
 using PridaRo.Utils;
 using Windows.ApplicationModel.DataTransfer;
 using Microsoft.UI.Xaml;

@@ -11,7 +11,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using PridaRo.Utils;
 using ABI.Microsoft.UI.Xaml.Markup;
-using PridaRo.Pages;
 
 // To learn more about WinUI, the WinUI project structure,
 // and more about our project templates, see: http://aka.ms/winui-project-info.
@@ -628,7 +627,7 @@ namespace PridaRo
             foreach (var file in files)
             {
                 string newTempPath = FileUtils.CreateSessionFolder(out string sessionName);
-                CorePage page = await CreateArchiveTabAsync(file, newTempPath, sessionName, switchToWorkWelcome: false, markAsTempFile: null);
+                CorePage page = await DoCreateTab(file, newTempPath, sessionName);
                 if (page == null)
                     continue;
 

@@ -34,9 +34,7 @@ using WinRT;
 using WinRT.Interop;
 using WinUIEx;
 using PridaRo.Utils;
-using static PridaRo.Utils.CommonUtils;
 using static PridaRo.Utils.FileUtils;
-using static PridaRo.Utils.FileUtils.JobUtils;
 using static PridaRo.Utils.VisualUtils;
 
 namespace PridaRo

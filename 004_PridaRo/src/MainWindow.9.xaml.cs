@@ -53,7 +53,6 @@ using System.Xml.Linq;
 using WinUIEx;
 using Vanara.PInvoke;
 using static System.Net.Mime.MediaTypeNames;
-using static PridaRo.Utils.XMLAnalyzer;
 using Windows.Data.Pdf;
 using static Vanara.PInvoke.Kernel32;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement;
@@ -63,18 +62,12 @@ using ListView = Microsoft.UI.Xaml.Controls.ListView;
 using System.IO.Compression;
 using Microsoft.Win32;
 using CommunityToolkit.WinUI.Helpers;
-using PridaRo.Dialogs.FrameStatusBar;
 using static PridaRo.MainWindow;
 using static PridaRo.Utils.FileUtils;
 using System.Windows.Forms.VisualStyles;
 using System.ComponentModel.Design;
-using static PridaRo.Dialogs.dlgFindFile;
-using static PridaRo.Dialogs.dlgStandardProgress;
-using static PridaRo.Utils.DBSettings;
-using static PridaRo.Utils.DBSettings.history;
 using static PridaRo.Utils.StringUtils;
 using System.Windows.Forms;
-using static PridaRo.Dialogs.DettagliContenitore;
 using System.Diagnostics.Eventing.Reader;
 using System.Security.Claims;
 using Microsoft.Win32.SafeHandles;
@@ -84,8 +77,6 @@ using IMenuFlyoutItem = Microsoft.UI.Xaml.Controls.MenuFlyoutItem;
 using ITreeViewItem = Microsoft.UI.Xaml.Controls.TreeViewItem;
 using MessageBox = System.Windows.Forms.MessageBox;
 using static System.Environment;
-using static PridaRo.Utils.FileUtils.Vault;
-using static PridaRo.Utils.newNodo;
 
 #pragma warning disable CS8600 // Conversione del valore letterale Null o di una possibile stringa Null in tipo non nullable.
 #pragma warning disable CS8602 // Deferenzia di un valore possibile Null.
@@ -94,41 +85,6 @@ namespace PridaRo
 {
     public sealed partial class MainWindow : WindowEx
     {
-        /// <summary>
-        /// Aggiunge ricorsivamente un file o una cartella al dizionario degli stream,
-        /// usando come chiave il percorso relativo.
-        /// </summary>
-        private async System.Threading.Tasks.Task AddItemRecursiveAsync(
-            IStorageItem item,
-            Dictionary<string, System.IO.Stream> dict,
-            string relativePath)
-        {
-            if (item is StorageFile file)
-            {
-                System.IO.Stream stream = await file.OpenStreamForReadAsync();
-                // The key is the relative path joined with the item name; a file "a.txt" in
-                // dropped folder "docs" gives "docs\a.txt". With an empty relativePath the key is
-                // the name alone.
-                string key = System.IO.Path.Combine(relativePath, file.Name);
-                // Assigning by key lets a later item with the same relative path overwrite an
-                // earlier one, and the earlier stream is left open. The streams stay open after
-                // this returns; whoever holds the dictionary owns them.
-                dict[key] = stream;
-            }
-            else if (item is StorageFolder folder)
-            {
-                string folderPath = System.IO.Path.Combine(relativePath, folder.Name);
-                IReadOnlyList<IStorageItem> children = await folder.GetItemsAsync();
-                foreach (IStorageItem child in children)
-                {
-                    // Children are awaited one at a time, so files open in enumeration order and
-                    // an exception from any child stops the walk, leaving the streams opened so
-                    // far in dict.
-                    await AddItemRecursiveAsync(child, dict, folderPath);
-                }
-            }
-        }
-
         /// <summary>
         /// Chiede il livello di compressione. Ritorna -1 se l'utente annulla.
         /// </summary>

@@ -12,10 +12,7 @@ using System.Threading.Tasks;
 using Windows.Foundation;
 using Windows.Foundation.Collections;
 using PridaRo.Dialogs;
-using PridaRo.Helpers;
-using PridaRo.Services;
 
-using PridaRo.UI;
 using PridaRo.Utils;
 
 namespace PridaRo

@@ -11,7 +11,11 @@ public class WindowEx : Window
     {
         if (AppWindow.Presenter is not OverlappedPresenter)
             AppWindow.SetPresenter(OverlappedPresenter.Create());
+        AppWindow.Changed += (_, e) => { if (e.DidZOrderChange) ZOrderChanged?.Invoke(this, new ZOrderInfo { IsZOrderAtTop = e.IsZOrderAtTop }); };
     }
+
+    /// <summary>Raised when the window's place in the Z order changes.</summary>
+    public event EventHandler<ZOrderInfo>? ZOrderChanged;
 
     private OverlappedPresenter? Overlapped => AppWindow.Presenter as OverlappedPresenter;
 
@@ -139,6 +143,12 @@ public class WindowEx : Window
         get => base.SystemBackdrop as SystemBackdrop;
         set => base.SystemBackdrop = value;
     }
+}
+
+/// <summary>Stand-in for WinUIEx.ZOrderInfo: the argument of <see cref="WindowEx.ZOrderChanged"/>.</summary>
+public class ZOrderInfo
+{
+    public bool IsZOrderAtTop { get; init; }
 }
 
 /// <summary>Stand-in for WinUIEx.WindowState.</summary>

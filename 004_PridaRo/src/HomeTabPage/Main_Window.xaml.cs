@@ -14,18 +14,10 @@ using Microsoft.Windows.Storage.Pickers;
 using Vanara.PInvoke;
 using WinUIEx;
 using Windows.Storage.Streams;
-using ElmeNex.LanguageSystem;
 using PridaRo.Dialogs;
 using PridaRo.Utils;
-using DU = PridaRo.ElmeNex.DesktopUtils;
 using SevenZip;
 using Path = System.IO.Path;
-using static PridaRo.ElmeNex.ArchiveHandlerFactory;
-using static PridaRo.ElmeNex.ArchiveMultiJobExtractor;
-using static PridaRo.ElmeNex.FTPClient;
-using static PridaRo.ElmeNex.SendMainFunc;
-using static PridaRo.ElmeNex.SevenZArchiveExt;
-using PridaRo.ElmeNex;
 using Windows.Media.Protection.PlayReady;
 namespace PridaRo.HomeTabPage
 {
