@@ -11,7 +11,6 @@ using WinUIEx;
 using Windows.Storage.Pickers;
 using Windows.UI;
 using Windows.ApplicationModel;
-using PridaRo.Controls;
 using PridaRo.Models;
 using PridaRo.Utils;
 using Microsoft.UI.Xaml;
@@ -247,7 +246,7 @@ namespace PridaRo
             if (node is null || node.Depth == 0)
                 return string.Empty;
 
-            string archivePath = GetNodePath(node, false).RemoveTrailingSlash();
+            string archivePath = FileUtils.RemoveTrailingSlash(GetNodePath(node, false));
             return NormalizeArchivePath(archivePath);
         }
 
@@ -445,7 +444,7 @@ namespace PridaRo
             if (!string.IsNullOrWhiteSpace(fileName))
             {
                 e.Handled = true;
-                string relativePath = PathFilter + PathFilter.GetSeparator() + fileName;
+                string relativePath = CombineArchivePath(PathFilter, fileName);
                 NavigateToArchivePath(relativePath, true);
             }
         }

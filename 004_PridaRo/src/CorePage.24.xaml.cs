@@ -22,7 +22,7 @@ namespace PridaRo
         /// then cleanup. The outer finally always restores the busy flag, the archive-operation
         /// state and both install buttons, even on early return or error.
         /// </summary>
-        private async void Execute(object sender, RoutedEventArgs e)
+        private async void btnInstallSetup_Click(object sender, RoutedEventArgs e)
         {
             // Re-entry guard: a second click while an install is in progress, or while extraction
             // is blocked, does nothing.
@@ -193,7 +193,7 @@ namespace PridaRo
                     {
                         // Empty folders must be copied explicitly when the source
                         // cannot be treated as ZIP (WIM, VHD or obfuscated data).
-                        List<FontsEntry> allTreeFiles = await FindArchiveFilesAsync(_ => true, includeArchiveRowsInMulti: true);
+                        List<FontsEntry> allTreeFiles = await FindArchiveFilesAsync(_ => true, directories: true);
                         foreach (FontsEntry directory in allTreeFiles)
                         {
                             if (!directory.fFontPath.StartsWith(sourcePrefix, StringComparison.OrdinalIgnoreCase)) continue;
@@ -265,7 +265,7 @@ namespace PridaRo
                     {
                         // A false result means the shell extraction was abandoned, so the install
                         // stops quietly.
-                        if (!await ExtractShellArchiveAsync(staging, archivePath: folder, includeArchiveRows: true))
+                        if (!await ExtractShellArchiveAsync(staging, folderPath: folder))
                             return;
                     }
 

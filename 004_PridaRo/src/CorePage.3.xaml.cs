@@ -80,6 +80,12 @@ namespace PridaRo
         public CorePage()
         {
             this.InitializeComponent();
+            BindFeatureTipsAndEntries(ttObfuscatedTip, btnWimToolsTeachingTip, btnShowNestedArchivesTeachingTip, btnInstallFontsTeachingTip, lv1);
+            Resources["lv1ItemTemplateSelector"] = new ArchiveEntryTemplateSelector
+            {
+                FolderTemplate = (DataTemplate)Resources["lvFolderTemplate"],
+                FileTemplate = (DataTemplate)Resources["lvFileTemplate"]
+            };
             ApplyTabAppearance(prefs.AppearanceToolbarAcrylic);
             Loaded += (_, _) => ApplyTabAppearance(prefs.AppearanceToolbarAcrylic);
             ActualThemeChanged += (_, _) => ApplyTabAppearance(prefs.AppearanceToolbarAcrylic);

@@ -7,7 +7,6 @@ using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Controls.Primitives;
 using Microsoft.UI.Xaml.Input;
 using Microsoft.UI.Xaml.Media;
-using Microsoft.UI.Xaml.Shapes;
 using Microsoft.UI.Xaml.Navigation;
 using Microsoft.Win32;
 using System;
@@ -26,20 +25,11 @@ using Windows.Storage;
 using Windows.Storage.Pickers;
 using Windows.Storage.Provider;
 using WinUIEx;
-using PridaRo.Platform.Archiving;
-using PridaRo.Platform.Preferences;
 using PridaRo.Dialogs;
 using PridaRo.Models;
-using PridaRo.Services;
 using PridaRo.Utils;
-using PridaRo.ViewModels;
 using static PridaRo.MainWindow;
-using static PridaRo.Platform.Shell.ExplorerPathUtils;
 using static PridaRo.Utils.FileUtils;
-using static PridaRo.Utils.Flags;
-using static PridaRo.Utils.INIFile;
-using static PridaRo.Utils.ImageUtils;
-using static PridaRo.Utils.Logger;
 using static PridaRo.Utils.StringUtils;
 
 namespace PridaRo 

@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using BetterBreadcrumbBar.Control;
 using PridaRo.Dialogs;
 using PridaRo.Models;
-using PridaRo.Services;
 using Vanara.PInvoke;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
@@ -18,8 +17,6 @@ using Newtonsoft.Json.Bson;
 using Newtonsoft.Json.Linq;
 using SevenZip;
 using System.Windows.Forms;
-using Microsoft.Windows.Storage.Pickers.Controls;
-using ToolbarButton = PridaRo.Models.ToolbarButton;
 using Windows.Storage;
 using Windows.Storage.Pickers;
 using WinUIEx;
@@ -27,18 +24,14 @@ using System.Security.Cryptography;
 using DiscUtils.Iso9660;
 using DiscUtils.Udf;
 using PridaRo.Utils;
-using UtilityKit.DiskWin32;
 using Microsoft.Deployment.Compression;
 using Microsoft.Deployment.Compression.Cab;
 using Windows.System;
-using PridaRo.Extensions;
 using System.ComponentModel.Design;
 using SharpCompress.Common;
 using MimeKit;
 
 using DiscUtils.HfsPlus;
-using UtilityKit.HfsWin32API;
-using UtilityKit.MiscTools;
 using Windows.ApplicationModel.Resources.Management;
 using Windows.Storage.FileProperties;
 using Windows.UI;
@@ -76,7 +69,7 @@ namespace PridaRo
 
                     string includedDirectory = "";
 
-                    var attrbts = FileUtils.FileAttrsToString2((int)entry.Attributes);
+                    var attrbts = FileUtils.FileAttrsToString2((int)entry.Attributes, 0);
                     // Entries whose attribute string contains "H" are drawn at half opacity (0.5)
                     // so hidden items stand out from the rest.
                     if (attrbts.Contains("H", StringComparison.CurrentCultureIgnoreCase))
@@ -149,7 +142,7 @@ namespace PridaRo
 
                     float fDim = 1.0F;
 
-                    var attrbts = FileUtils.FileAttrsToString2((int)entry.Attributes);
+                    var attrbts = FileUtils.FileAttrsToString2((int)entry.Attributes, 0);
                     if (attrbts.Contains("H", StringComparison.CurrentCultureIgnoreCase))
                         fDim = (float)0.5;
 
@@ -650,12 +643,17 @@ namespace PridaRo
             ExtractFileToTemp(ReadmePath);
         }
 
-        private void AddFilesToZip(string[] mFiles, string mBaseDir, bool mKeepDirStructure = true)
+        /// <summary>
+        /// Adds the files to the folder shown, named by their path under mBaseDir (or by their
+        /// file name alone without mKeepDirStructure).
+        /// </summary>
+        private async void AddFilesToZip(string[] mFiles, string mBaseDir, bool mKeepDirStructure = true)
         {
-            ShowInfoBar(
-                PridaRo.Utils.StringUtils.GetResString("addFilesUnavailableTitle"),
-                PridaRo.Utils.StringUtils.GetResString("addFilesUnavailableMessage"),
-                InfoBarSeverity.Error);
+            string target = NormalizeArchivePath(PathFilter ?? string.Empty);
+            var files = mFiles.Where(File.Exists).ToDictionary(
+                file => CombineArchivePath(target, mKeepDirStructure ? Path.GetRelativePath(mBaseDir, file) : Path.GetFileName(file)),
+                file => file, StringComparer.OrdinalIgnoreCase);
+            await AddEntriesToActiveArchiveAsync(files, new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase), target);
         }
     }
 }

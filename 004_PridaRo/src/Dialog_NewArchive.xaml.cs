@@ -20,8 +20,6 @@ using Windows.Storage;
 using Windows.Storage.Pickers;
 using Windows.UI;
 using WinRT.Interop;
-using PridaRo.Classes;
-using PridaRo.Controls;
 using PridaRo.Dialogs;
 using PridaRo.Models;
 using PridaRo.Utils;
@@ -563,7 +561,7 @@ namespace PridaRo;
                 source = null;
             }
 
-            var result = SharpCompress.Archives.ArchiveFactory.OpenArchive(tarStream, new SharpCompress.Readers.ReaderOptions());
+            var result = SharpCompress.Archives.ArchiveFactory.Open(tarStream, new SharpCompress.Readers.ReaderOptions());
             // After a successful open the archive owns the stream, so nothing here may dispose
             // source later.
             source = null;

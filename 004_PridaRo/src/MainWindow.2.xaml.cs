@@ -990,6 +990,13 @@ namespace PridaRo
             mnuExtrSelFilesTo.IsEnabled = canExtract;
         }
 
+        /// <summary>
+        /// Opens the file in a tab the way MainWindow.11's DoCreateTab does, for the callers that
+        /// give the read-only flag and nested context as optional arguments.
+        /// </summary>
+        private Task<CorePage> CreateArchiveTabAsync(StorageFile aFile, string SessionFolder, string SessionGuid, bool forceReadOnly = false, NestedArchiveTabContext nestedContext = null) =>
+            DoCreateTab(aFile, SessionFolder, SessionGuid, forceReadOnly, nestedContext);
+
         private void ApplyNestedTabAccent(TabEntry childEntry, NestedArchiveTabContext nestedContext)
         {
             // Without a parent path there is no group to join, so top-level tabs get no accent.

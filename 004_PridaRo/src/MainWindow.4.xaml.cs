@@ -301,7 +301,7 @@ namespace PridaRo
             var page = GetCurrentCorePage(tab1.SelectedItem as TabViewItem);
             if (page != null)
             {
-                await page.ExportFileListExcelAsync();
+                await page.ExportFileListToExcelAsync();
             }
         }
 
@@ -337,7 +337,7 @@ namespace PridaRo
             var page = GetCurrentCorePage(tab1.SelectedItem as TabViewItem);
             if (page != null)
             {
-                await page.ExportFileListHtmlAsync();
+                await page.ExportFileListToHtmlAsync();
             }
         }
 

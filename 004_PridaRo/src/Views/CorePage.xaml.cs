@@ -1,5 +1,4 @@
 using CommunityToolkit.WinUI;
-using DevWinUI.Extensions;
 using BetterBreadcrumbBar.Control;
 using CommunityToolkit.WinUI.Controls;
 using CommunityToolkit.WinUI.Helpers;
@@ -13,9 +12,6 @@ using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media;
 using Microsoft.Win32;
-using ProDotNetZip;
-using ProDotNetZip.Tar;
-using ProDotNetZip.Iso9660;
 using SharpCompress;
 using System;
 using System.Collections;
@@ -27,7 +23,6 @@ using System.Reflection.Metadata;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
-using Vanara.PInvoke;
 using Windows.ApplicationModel.DataTransfer;
 using Windows.Data.Json;
 using Windows.Data.Pdf;
@@ -37,10 +32,7 @@ using Windows.Storage.AccessCache;
 using Windows.UI;
 using WinUIEx;
 using PridaRo.Dialogs;
-using PridaRo.Helpers;
 using PridaRo.Models;
-using PridaRo.Services;
-using PridaRo.Tools;
 using PridaRo.Utils;
 using System.Xml.Linq;
 using PridaRo.Dialogs;
@@ -50,7 +42,7 @@ using Microsoft.Deployment.Compression;
 
 #pragma warning disable CA1416
 
-namespace PridaRo.Views;
+namespace PridaRo;
 public sealed partial class CorePage : Page
 {
 	// ── Archive operation helpers ──────────────────────────────────────────
@@ -260,7 +252,7 @@ public sealed partial class CorePage : Page
     public async Task<bool> OpenArchive(StorageFile inFile)
     {
         btnInstallSetup.Visibility = Visibility.Collapsed;
-        var loaded = await OpenArchiveCoreAsync(inFile);
+        var loaded = await ReadArchive(inFile);
         if (loaded && !IsMailboxBackupMode)
         {
             try
@@ -304,7 +296,7 @@ public sealed partial class CorePage : Page
         // attributes.
         var size = entryFileInfo.Exists ? entryFileInfo.Length : 0L;
         var modifiedAt = entryFileInfo.Exists ? entryFileInfo.LastWriteTime : DateTime.Now;
-        var attrs = entryFileInfo.Exists ? entryFileInfo.Attributes : FileAttributes.Normal;
+        var attrs = entryFileInfo.Exists ? entryFileInfo.Attributes : System.IO.FileAttributes.Normal;
         var fileAttrs = FileUtils.FileAttrsToString(attrs);
 		var fileEntry = new ArcEntry(GetCachedFileIcon(name),
 			name, "", size, FileUtils.FormatSize(size, sSuffixes, pSuffixes), 0,
