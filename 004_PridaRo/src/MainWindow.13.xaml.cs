@@ -57,7 +57,7 @@ public sealed partial class MainWindow : WindowEx
         }
     }
 
-    public async Task ProcessShellOpenRequestAsync(ShellCommandRequest request)
+    internal async Task ProcessShellOpenRequestAsync(ShellCommandRequest request)
     {
         // Single throws unless exactly one path was passed, so multi-file shell requests fail
         // here.
