@@ -118,6 +118,7 @@ namespace PridaRo
             cPage.Name = DateTime.Now.Ticks.ToString();
             cPage.ActiveFile = aFile;
             cPage.IsMailboxBackupMode = isMailboxBackup;
+            entry.Page = cPage;
             cPage.MailboxAddress = mailboxAddress;
             cPage.NestedArchiveContext = nestedContext;
 

@@ -168,9 +168,9 @@ namespace PridaRo
                 // Creation runs off the UI thread so the window stays responsive while the program
                 // is written.
                 await Task.Run(() => SfxDistribution.Create(archivePath, destination.Path, options));
-                await ShowSfxResultAsync(R("mainSfxCreatedTitle"), destination.Path);
+                await ShowBackupMessageAsync(R("mainSfxCreatedTitle"), destination.Path);
             }
-            catch (Exception ex) { await ShowSfxResultAsync(R("mainSfxFailedTitle"), ex.Message); }
+            catch (Exception ex) { await ShowBackupMessageAsync(R("mainSfxFailedTitle"), ex.Message); }
         }
     }
 }

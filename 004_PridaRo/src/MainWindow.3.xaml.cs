@@ -192,7 +192,7 @@ namespace PridaRo
     public async void CloseCurrentTab()
     {
       if (tab1.SelectedItem is TabViewItem selectedTab)
-        await CloseTabTreeAsync(selectedTab);
+        await CloseNestedTabChainAsync(selectedTab);
     }
 
     private async void CloseTabByName(string tabName)
@@ -201,7 +201,7 @@ namespace PridaRo
           .FirstOrDefault(tab => tab.Name == tabName);
 
       if (tabView != null)
-        await CloseTabTreeAsync(tabView);
+        await CloseNestedTabChainAsync(tabView);
     }
 
     private async Task<bool> CloseAllTabsAsync()

@@ -253,27 +253,27 @@ namespace PridaRo
         //MRU List
         private async void txtHomeMru1_Click(object sender, RoutedEventArgs e)
         {
-            RunStartupMruItem(0);
+            OpenRecentArchive0();
         }
 
         private async void txtHomeMru2_Click(object sender, RoutedEventArgs e)
         {
-            RunStartupMruItem(1);
+            OpenRecentArchive1();
         }
 
         private async void txtHomeMru3_Click(object sender, RoutedEventArgs e)
         {
-            RunStartupMruItem(2);
+            OpenRecentArchive2();
         }
 
         private async void txtHomeMru4_Click(object sender, RoutedEventArgs e)
         {
-            RunStartupMruItem(3);
+            OpenRecentArchive3();
         }
 
         private async void txtHomeMru5_Click(object sender, RoutedEventArgs e)
         {
-            RunStartupMruItem(4);
+            OpenRecentArchive4();
         }
 
         /// <summary>
@@ -437,7 +437,7 @@ namespace PridaRo
         /// </summary>
         public async Task<bool> HandleMixedArchiveItemsAsync(IReadOnlyList<Windows.Storage.IStorageItem> items)
         {
-            ToggleActiveDropMessages(false);
+            ToggleDropMessagePanel(false);
 
             var archives = items
                 .Where(item => !item.IsOfType(Windows.Storage.StorageItemTypes.Folder))
@@ -489,7 +489,7 @@ namespace PridaRo
 
         private async void HomePanel_Drop(object sender, Microsoft.UI.Xaml.DragEventArgs e)
         {
-            ToggleActiveDropMessages(false);
+            ToggleDropMessagePanel(false);
 
             // A drop carrying this custom format is treated as a command from another program, not
             // as files.

@@ -674,7 +674,7 @@ namespace PridaRo
                         // Entry names are relative paths built from folder names; two items that
                         // resolve to the same name make Add throw, and that exception is caught by
                         // the same handler, so the second file is dropped.
-                        dict.Add(footils.CombinePaths(relativePath, file.Name), memoryStream);
+                        dict.Add(Path.Combine(relativePath, file.Name), memoryStream);
                     }
                 }
                 catch
@@ -689,7 +689,7 @@ namespace PridaRo
                 {
                     // The folder's own name becomes part of each child's path, so the archive
                     // keeps the folder as a top-level directory.
-                    await AddItemRecursiveAsync(child, dict, footils.CombinePaths(relativePath, folder.Name));
+                    await AddItemRecursiveAsync(child, dict, Path.Combine(relativePath, folder.Name));
                 }
             }
         }
@@ -835,7 +835,7 @@ namespace PridaRo
 
                 foreach (var tab in tabsToClose)
                 {
-                    await CloseTabTreeAsync(tab);                            
+                    await CloseNestedTabChainAsync(tab);                            
                 }
             }
         }

@@ -306,7 +306,7 @@ namespace PridaRo
                 mnuActionsExtract.IsEnabled = btnExtract.IsEnabled;
                 mnuActionsExtractTo.IsEnabled = btnExtract.IsEnabled;
                 UpdateSfxAvailability();
-                await UpdatePasteAvailabilityAsync();
+                await UpdateFileMenuStateAsync();
             });
         }
 

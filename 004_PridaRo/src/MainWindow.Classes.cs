@@ -44,6 +44,8 @@ namespace PridaRo
         public string tabGroupToggleToolTip { get; set; }
         public string tabGroupKey { get; set; }
         public int tabGroupCount { get; set; }
+        /// <summary>The page shown in the tab (set when the tab is created).</summary>
+        public CorePage Page { get; set; }
     }
 
     /// <summary>
@@ -65,5 +67,21 @@ namespace PridaRo
     {
         public string mruName { get; set; }
         public BitmapImage? mruIcon { get; set; }
+    }
+}
+namespace PridaRo
+{
+    /// <summary>
+    /// What MainWindow's conversion asks of the compressor after a CAB build.
+    /// </summary>
+    internal static class CompressorHelper
+    {
+        /// <summary>
+        /// CAB archives are packed in-process by the progress dialog (CabInfo), so the cabinet is
+        /// already released when the dialog closes: there is no outside packer to wait for.
+        /// </summary>
+        public static void WaitForOutOfProcessCabReleaseGateCompletion(Microsoft.UI.Xaml.Window owner)
+        {
+        }
     }
 }

@@ -51,6 +51,7 @@ namespace PridaRo
         public MainWindow()
         {
             InitializeComponent();
+            ConnectElementBindings(BatteryLowTip, ttAddButton, mnuCloseTabs);
             AlphaPreviewWork.Visibility =
                 AlphaPreviewHome.Visibility =
                 Visibility.Visible;
@@ -184,7 +185,7 @@ namespace PridaRo
             // Let the application shell paint before touching SQLite.
             await Task.Yield();
 
-            await EnsureStartupDatabases();
+            await ValidateDatabasesOnStartup();
             await LoadMRU();
             await BuildExtractMenu();
         }
@@ -204,7 +205,7 @@ namespace PridaRo
         /// </summary>
         private async void Clipboard_ContentChanged(object sender, object e)
         {
-            await UpdatePasteAvailabilityAsync();
+            await UpdateFileMenuStateAsync();
         }
         private void CustomTitleBar_ActualThemeChanged(FrameworkElement sender, object args)
         {
@@ -316,7 +317,7 @@ namespace PridaRo
                 // Queued after the current dispatch so the association dialog starts after this
                 // handler has yielded. The field is replaced when it runs, so anything awaiting it
                 // before then sees the already-completed initial task.
-                DispatcherQueue.TryEnqueue(() => startupAssociationDialogTask = ShowStartupFileAssociationsAsync());
+                DispatcherQueue.TryEnqueue(() => startupAssociationDialogTask = ShowFileAssociationsDialogAsync());
             }
 
             // Start net-check timer if needed
@@ -532,7 +533,7 @@ namespace PridaRo
         }
         internal async void OpenAssociatedArchive(string path)
         {
-            await OpenAssociatedArchiveAsync(path);
+            await OpenActivationPathAsync(path);
         }
 
         /// <summary>
@@ -565,7 +566,7 @@ namespace PridaRo
                 switch (request.CommandId)
                 {
                     case "convert":
-                        await ExecuteShellConversionAsync(request);
+                        await ProcessShellOpenRequestAsync(request);
                         break;
 
                     case "open":
@@ -579,7 +580,7 @@ namespace PridaRo
                             throw new InvalidDataException(R("mainShellArchiveInvalid"));
                         }
 
-                        await OpenAssociatedArchiveAsync(openedPath);
+                        await OpenActivationPathAsync(openedPath);
                         break;
 
                     case "extract-here":
@@ -589,7 +590,7 @@ namespace PridaRo
                     case "extract-all-here":
                     case "extract-all-folders":
                     case "extract-all-to-folders":
-                        await ExecuteShellExtractionAsync(request);
+                        await ExecuteStagedShellCommandAsync(request);
                         break;
 
                     default:
