@@ -210,9 +210,9 @@ namespace PridaRo
                             "Google Chrome"),
                         "Google Chrome",
                         progress =>
-                            ChromeBackupService.BackupProfileAsync(
+                            ChromeBackupService.CreateBackupAsync(
                                 profile,
-                                destination,
+                                destination.Path,
                                 script,
                                 progress));
 
@@ -388,9 +388,9 @@ namespace PridaRo
                             "Microsoft Edge"),
                         "Microsoft Edge",
                         progress =>
-                            EdgeBackupService.BackupProfileAsync(
+                            EdgeBackupService.CreateBackupAsync(
                                 profile,
-                                destination,
+                                destination.Path,
                                 script,
                                 progress));
 

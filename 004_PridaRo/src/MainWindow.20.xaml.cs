@@ -168,8 +168,8 @@ namespace PridaRo
                     RF("backupCreatingProgressTitle", "Firefox"),
                     "Firefox",
                     progress => Task.Run(
-                        () => FirefoxBackupService.CreateFlatBackup(
-                            profile.Path,
+                        () => FirefoxBackupService.CreateBackupAsync(
+                            profile,
                             destination.Path,
                             restoreScript,
                             progress)));

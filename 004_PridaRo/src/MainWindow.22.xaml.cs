@@ -170,8 +170,8 @@ namespace PridaRo
                 bool completed = await RunProfileBackupWithProgressAsync(
                     RF("backupCreatingProgressTitle", "Opera"),
                     "Opera",
-                    progress => Task.Run(() => OperaBackupService.CreateBackup(
-                        selectedProfile.Path,
+                    progress => Task.Run(() => OperaBackupService.CreateBackupAsync(
+                        selectedProfile,
                         destination.Path,
                         selectedScript,
                         progress)));
@@ -329,8 +329,8 @@ namespace PridaRo
                 bool completed = await RunProfileBackupWithProgressAsync(
                     RF("backupCreatingProgressTitle", "Thunderbird"),
                     "Thunderbird",
-                    progress => Task.Run(() => ThunderbirdBackupService.CreateBackup(
-                        selectedProfile.Path,
+                    progress => Task.Run(() => ThunderbirdBackupService.CreateBackupAsync(
+                        selectedProfile,
                         destination.Path,
                         selectedScript,
                         progress)));

@@ -38,6 +38,7 @@ using Windows.Security.Cryptography;
 using System.Security.Cryptography;
 using Newtonsoft.Json;
 using Microsoft.Data.Sqlite;
+using WinRT.Interop;
 
 namespace PridaRo
 {
@@ -83,7 +84,7 @@ namespace PridaRo
             if (page == null)
                 return;
 
-            var sourcePath = page.ArchiveFileName;
+            var sourcePath = page.ActiveFile?.Path;
             if (string.IsNullOrWhiteSpace(sourcePath) || !IO.File.Exists(sourcePath))
                 return;
 
@@ -232,7 +233,7 @@ namespace PridaRo
 
             // A single file type is offered, so the saved name always carries the chosen archive
             // extension.
-            picker.FileTypeChoices.Add($"ElmeNex {fileTypeLabel} archive ({extension.ToUpperInvariant()})", new List<string> { extension });
+            picker.FileTypeChoices.Add($"ElmeNex {fileTypeLabel} archive ({extension.ToUpperInvariant()})", new List<string> { "." + extension.TrimStart('.') });
             picker.SuggestedFileName = EnsureArchiveExtension(suggestedBaseName, extension);
 
             return await picker.PickSaveFileAsync();
@@ -459,7 +460,7 @@ namespace PridaRo
             if (sender is not Button { Tag: string archivePath })
                 return;
 
-            await OpenArchiveFromFileSystemOrApp(archivePath);
+            await OpenActivationPathAsync(archivePath);
         }
 
         /// <summary>
@@ -485,7 +486,7 @@ namespace PridaRo
             string archiveType)
         {
             // A negative level means the user cancelled the dialog, and nothing is converted.
-            int compressionLevel = await AskCompressionLevelAsync(destinationFile.FileType, sFileName: sourcePath);
+            int compressionLevel = await AskCompressionLevelAsync(destinationFile.FileType.TrimStart('.'));
             if (compressionLevel < 0)
                 return false;
 

@@ -88,7 +88,7 @@ namespace PridaRo
         /// <summary>
         /// Chiede il livello di compressione. Ritorna -1 se l'utente annulla.
         /// </summary>
-        private async System.Threading.Tasks.Task<int> AskCompressionLevelAsync(string archiveType)
+        private async System.Threading.Tasks.Task<int> AskCompressionLevelAsync(string archiveType, int selectedLevel = 5)
         {
             // Only "tar", in any case, disables the combo; the dialog still opens, and the default
             // position still yields a level.
@@ -96,7 +96,7 @@ namespace PridaRo
 
             var levelCombo = new ComboBox
             {
-                SelectedIndex = 5,
+                SelectedIndex = selectedLevel,
                 IsEnabled = supportsLevel,
                 HorizontalAlignment = Microsoft.UI.Xaml.HorizontalAlignment.Stretch
             };

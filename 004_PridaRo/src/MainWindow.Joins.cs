@@ -1,0 +1,90 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using Microsoft.UI.Xaml.Controls;
+using PridaRo.Utils;
+
+namespace PridaRo
+{
+    /// <summary>
+    /// Members MainWindow's pieces call and no piece declared (issue 10): the conversion helpers of
+    /// MainWindow.4 and the notifications they show.
+    /// </summary>
+    public sealed partial class MainWindow
+    {
+        /// <summary>The JSON tree saved beside a mounted ISO (same name, .json).</summary>
+        private static string GetSiblingArchiveTreeJsonPath(string isoPath) => Path.ChangeExtension(isoPath, ".json");
+
+        /// <summary>What the sibling JSON tree of a mounted ISO records about its source archive.</summary>
+        private sealed class MountedIsoArchiveTree
+        {
+            public string SourceArchivePath { get; set; }
+        }
+
+        /// <summary>Name and folder suggested when nothing better is known: "Archive" in Documents.</summary>
+        private static void GetDefaultArchiveSuggestion(out string suggestedBaseName, out string lastDirectory)
+        {
+            suggestedBaseName = "Archive";
+            lastDirectory = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
+        }
+
+        /// <summary>"photos" + "zip" (or ".zip") gives "photos.zip"; a name that already ends so is kept.</summary>
+        private static string EnsureArchiveExtension(string baseName, string extension)
+        {
+            string ext = "." + extension.TrimStart('.');
+            return baseName.EndsWith(ext, StringComparison.OrdinalIgnoreCase) ? baseName : baseName + ext;
+        }
+
+        /// <summary>
+        /// The 7-Zip output type an ISO image is converted to (7z); null for any other source.
+        /// </summary>
+        private static string GetConversionSevenZipArchiveType(string sourcePath) =>
+            FileUtils.IsISOType(sourcePath) ? "7z" : null;
+
+        /// <summary>
+        /// Extracts the source into a work folder and packs it again as archiveType at the chosen
+        /// level. Runs on a worker thread (MainWindow.4 calls it through Task.Run).
+        /// </summary>
+        private bool ConvertArchiveCore(string sourcePath, string destinationPath, string archiveType, int compressionLevel)
+        {
+            string workRoot = Path.Combine(FileUtils.CreateSessionFolder(out _), "conversion", Guid.NewGuid().ToString("N"));
+            try
+            {
+                if (!ExtractArchiveToFolderAsync(sourcePath, workRoot).GetAwaiter().GetResult())
+                    return false;
+                if (File.Exists(destinationPath))
+                    File.Delete(destinationPath);
+                CompressFolderWithSevenZipSharpAsync(workRoot, destinationPath, archiveType.TrimStart('.'), compressionLevel).GetAwaiter().GetResult();
+                return true;
+            }
+            finally
+            {
+                try
+                {
+                    if (Directory.Exists(workRoot))
+                        Directory.Delete(workRoot, recursive: true);
+                }
+                catch { }
+            }
+        }
+
+        /// <summary>Opens infoBar with the texts of the two resource keys.</summary>
+        private void ShowInfoBarNotification(InfoBar infoBar, string titleKey, string messageKey, InfoBarSeverity severity, bool isClosable = true)
+        {
+            infoBar.Title = R(titleKey);
+            infoBar.Message = R(messageKey);
+            infoBar.Severity = severity;
+            infoBar.IsClosable = isClosable;
+            OpenInfoBarWithTimeout(infoBar);
+        }
+
+        /// <summary>Message box titled by a resource key; the message is a resource key or plain text.</summary>
+        private Task ShowMessageBoxNotification(string titleKey, string message)
+        {
+            string text = R(message);
+            return ShowMessageDialogAsync(R(titleKey), string.IsNullOrEmpty(text) ? message : text);
+        }
+
+        private Task ShowMessageBoxError(Exception exception) => ShowMessageDialogAsync(R("commonError"), exception.Message);
+    }
+}
