@@ -72,7 +72,7 @@ namespace PridaRo
             await BackupBrowserProfileAsync(
                 displayItem.Profile.Name,
                 "Firefox",
-                $"{SanitizeBackupName(displayItem.Profile.Name)}.rbp",
+                $"{MakeSafeFileName(displayItem.Profile.Name)}.rbp",
                 (progress) => FirefoxBackupService.CreateBackupAsync(
                     displayItem.Profile,
                     _backupRequest!.Value.Destination.Path,
@@ -97,7 +97,7 @@ namespace PridaRo
             await BackupBrowserProfileAsync(
                 displayItem.Profile.Name,
                 "Thunderbird",
-                $"{SanitizeBackupName(displayItem.Profile.Name)}.rbp",
+                $"{MakeSafeFileName(displayItem.Profile.Name)}.rbp",
                 (progress) => ThunderbirdBackupService.CreateBackupAsync(
                     displayItem.Profile,
                     _backupRequest!.Value.Destination.Path,
@@ -118,7 +118,7 @@ namespace PridaRo
             await BackupBrowserProfileAsync(
                 displayItem.Profile.Name,
                 "Microsoft Edge",
-                $"{SanitizeBackupName(displayItem.Profile.Name)}.rbp",
+                $"{MakeSafeFileName(displayItem.Profile.Name)}.rbp",
                 (progress) => EdgeBackupService.CreateBackupAsync(
                     displayItem.Profile,
                     _backupRequest!.Value.Destination.Path,
@@ -137,7 +137,7 @@ namespace PridaRo
             await BackupBrowserProfileAsync(
                 displayItem.Profile.Name,
                 "Google Chrome",
-                $"{SanitizeBackupName(displayItem.Profile.Name)}.rbp",
+                $"{MakeSafeFileName(displayItem.Profile.Name)}.rbp",
                 (progress) => ChromeBackupService.CreateBackupAsync(
                     displayItem.Profile,
                     _backupRequest!.Value.Destination.Path,
@@ -156,7 +156,7 @@ namespace PridaRo
             await BackupBrowserProfileAsync(
                 displayItem.Profile.Name,
                 "Opera",
-                $"{SanitizeBackupName(displayItem.Profile.Name)}.rbp",
+                $"{MakeSafeFileName(displayItem.Profile.Name)}.rbp",
                 (progress) => OperaBackupService.CreateBackupAsync(
                     displayItem.Profile,
                     _backupRequest!.Value.Destination.Path,
@@ -175,7 +175,7 @@ namespace PridaRo
             await BackupBrowserProfileAsync(
                 displayItem.Profile.Name,
                 "Vivaldi",
-                $"{SanitizeBackupName(displayItem.Profile.Name)}.rbp",
+                $"{MakeSafeFileName(displayItem.Profile.Name)}.rbp",
                 (progress) => VivaldiBackupService.CreateBackupAsync(
                     displayItem.Profile,
                     _backupRequest!.Value.Destination.Path,
@@ -203,7 +203,7 @@ namespace PridaRo
             await BackupBrowserProfileAsync(
                 (string.IsNullOrWhiteSpace(options.AccountName) ? options.Username : options.AccountName.Trim()),
                 "IMAP/IMAPS mail",
-                $"{SanitizeBackupName(string.IsNullOrWhiteSpace(options.AccountName) ? options.Username : options.AccountName)}.rbp",
+                $"{MakeSafeFileName(string.IsNullOrWhiteSpace(options.AccountName) ? options.Username : options.AccountName)}.rbp",
                 (progress) => ImapBackupService.CreateBackupAsync(
                     options,
                     _backupRequest!.Value.Destination.Path,

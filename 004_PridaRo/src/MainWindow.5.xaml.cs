@@ -99,7 +99,7 @@ namespace PridaRo
 
                     // When the home page is not the startup mode, Home is already hidden. Moving
                     // it would put a home entry in the menu.
-                    if (button == btnHome && prefs.StartupMode != StartupMode.ShowHomePage)
+                    if (button == btnHome && prefs.StartupMode != 0)
                         continue;
 
                     SetToolbarOverflowItem(button, menuItem, true);
@@ -152,7 +152,7 @@ namespace PridaRo
             double overflowButtonWidth = smallIcons ? 40 : 90;
 
             double width = 6;
-            if (prefs.StartupMode == StartupMode.ShowHomePage) width += buttonWidth + 4;
+            if (prefs.StartupMode == 0) width += buttonWidth + 4;
             width += overflowButtonWidth + 4;
             width += buttonWidth + 4;
             width += buttonWidth + 4;
@@ -230,7 +230,7 @@ namespace PridaRo
             btnOpen.Visibility = Visibility.Visible;
             btnNewArchive.Visibility = Visibility.Visible;
             // Home is the only button whose resting state depends on a preference.
-            btnHome.Visibility = prefs.StartupMode == StartupMode.ShowHomePage ? Visibility.Visible : Visibility.Collapsed;
+            btnHome.Visibility = prefs.StartupMode == 0 ? Visibility.Visible : Visibility.Collapsed;
             HideToolbarOverflowMenuItems();
             tbOverflowMenu.Visibility = Visibility.Collapsed;
         }
@@ -355,15 +355,13 @@ namespace PridaRo
                     var file = await Windows.Storage.StorageFile.GetFileFromPathAsync(filePath);
                     if (file != null)
                     {
-                        DoOpenArchive(file);
+                        await OpenActivationPathAsync(file.Path);
                     }
                 }
             }
             catch (Exception ex)
             {
-                DebugHelper.EnsureLogFileExists();
-                var exceptionHelper = GetExceptionHelper();
-                exceptionHelper.LogDetailedException(ex, "");
+                ApplicationLog.Write("", ex);
             }
         }
 
@@ -530,7 +528,7 @@ namespace PridaRo
                         //Se è un file provo ad aprire l'archivio
                         if (!(await CheckSpecialWrapperExeArchive((Windows.Storage.StorageFile)items[0])))
                         {
-                            this.DoOpenArchive((Windows.Storage.StorageFile)items[0]);
+                            await OpenActivationPathAsync(items[0].Path);
                         }
                     }
 
@@ -667,14 +665,14 @@ namespace PridaRo
 
         private async void mnuShareArchive_Click(object sender, RoutedEventArgs e)
         {
-            var items = GetPagesInActiveTab().ToList();
+            var items = GetOpenArchivePages();
             if (items.Count == 0)
             {
                 new WindowMessageBox().ShowMessage(R("ui0082"), R("ui0083"), WindowMessageBox.msgboxBtns.OK, WindowMessageBox.msgboxIcons.Info);
                 return;
             }
 
-            ShareArchiveItems(items);
+            ShareStorageItems(items.Select(page => page.ActiveFile), null);
         }
 
         public void ShareStorageItems(IEnumerable<Windows.Storage.IStorageItem> items, string title)

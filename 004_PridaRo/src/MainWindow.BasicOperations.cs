@@ -78,17 +78,7 @@ namespace PridaRo
                 dlgFileNotFound.CloseButtonClick += async (s, e) =>
                 {
                     // Remove from the list, refresh UI and update MRU
-                    if (fullFilesPaths != null)
-                    {
-                        // The dead path is removed only after the user closes the dialog, and only
-                        // when the full path list has been loaded.
-                        fullFilesPaths.Remove(nEntry.Path);
-                        miMRU.Refresh(fullFilesPaths);
-                        // The sorted list must be rebuilt before saving, because the saved items
-                        // are taken from it.
-                        await miMRU.ConvertToSortedList();
-                        new MruManager("ElmeNex").SaveMruList(miMRU.SortedItems);
-                    }
+                    new MruManager("ElmeNex").RemoveItem(nEntry.Path);
                 };
 
                 // Display the ContentDialog and wait for the user's response
@@ -125,13 +115,7 @@ namespace PridaRo
                 dlgFileNotFound.CloseButtonClick += async (s, e) =>
                 {
                     // Remove from the list, refresh UI and update MRU
-                    if (fullFilesPaths != null)
-                    {
-                        fullFilesPaths.Remove(nEntry.Path);
-                        miMRU.Refresh(fullFilesPaths);
-                        await miMRU.ConvertToSortedList();
-                        new MruManager("ElmeNex").SaveMruList(miMRU.SortedItems);
-                    }
+                    new MruManager("ElmeNex").RemoveItem(nEntry.Path);
                 };
 
                 // Display the ContentDialog and wait for the user's response
@@ -168,13 +152,7 @@ namespace PridaRo
                 dlgFileNotFound.CloseButtonClick += async (s, e) =>
                 {
                     // Remove from the list, refresh UI and update MRU
-                    if (fullFilesPaths != null)
-                    {
-                        fullFilesPaths.Remove(nEntry.Path);
-                        miMRU.Refresh(fullFilesPaths);
-                        await miMRU.ConvertToSortedList();
-                        new MruManager("ElmeNex").SaveMruList(miMRU.SortedItems);
-                    }
+                    new MruManager("ElmeNex").RemoveItem(nEntry.Path);
                 };
 
                 // Display the ContentDialog and wait for the user's response
@@ -211,13 +189,7 @@ namespace PridaRo
                 dlgFileNotFound.CloseButtonClick += async (s, e) =>
                 {
                     // Remove from the list, refresh UI and update MRU
-                    if (fullFilesPaths != null)
-                    {
-                        fullFilesPaths.Remove(nEntry.Path);
-                        miMRU.Refresh(fullFilesPaths);
-                        await miMRU.ConvertToSortedList();
-                        new MruManager("ElmeNex").SaveMruList(miMRU.SortedItems);
-                    }
+                    new MruManager("ElmeNex").RemoveItem(nEntry.Path);
                 };
 
                 // Display the ContentDialog and wait for the user's response
@@ -254,13 +226,7 @@ namespace PridaRo
                 dlgFileNotFound.CloseButtonClick += async (s, e) =>
                 {
                     // Remove from the list, refresh UI and update MRU
-                    if (fullFilesPaths != null)
-                    {
-                        fullFilesPaths.Remove(nEntry.Path);
-                        miMRU.Refresh(fullFilesPaths);
-                        await miMRU.ConvertToSortedList();
-                        new MruManager("ElmeNex").SaveMruList(miMRU.SortedItems);
-                    }
+                    new MruManager("ElmeNex").RemoveItem(nEntry.Path);
                 };
 
                 // Display the ContentDialog and wait for the user's response

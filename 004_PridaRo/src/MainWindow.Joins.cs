@@ -85,6 +85,9 @@ namespace PridaRo
             return ShowMessageDialogAsync(R(titleKey), string.IsNullOrEmpty(text) ? message : text);
         }
 
+        /// <summary>The page of the selected tab.</summary>
+        private CorePage GetCurrentCorePage() => GetCurrentCorePage(tab1.SelectedItem as TabViewItem);
+
         private Task ShowMessageBoxError(Exception exception) => ShowMessageDialogAsync(R("commonError"), exception.Message);
     }
 }

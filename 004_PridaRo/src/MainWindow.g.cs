@@ -324,7 +324,7 @@ namespace PridaRo
                     target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += RunThunderbirdProfileBackupDialog;
                     break;
                 case 54:
-                    target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += OnBackupImapProfileClick;
+                    target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += MenuFlyoutxMailPackProfiles_Click;
                     break;
                 case 55:
                     target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += cmntbarButtonFolderBackup_Click;
@@ -610,7 +610,6 @@ namespace PridaRo
                     break;
                 case 143:
                     this.HomeDropMessage = target.As<global::Microsoft.UI.Xaml.Controls.Grid>();
-                    this.HomeDropMessage.Drop += CoreDropTarget_Drop;
                     break;
                 case 144:
                     this.pnlNoInternetHome = target.As<global::Microsoft.UI.Xaml.Controls.StackPanel>();
@@ -629,6 +628,7 @@ namespace PridaRo
                     break;
                 case 149:
                     this.WorkPanel = target.As<global::Microsoft.UI.Xaml.Controls.Grid>();
+                    this.WorkPanel.Drop += CoreDropTarget_Drop;
                     break;
                 case 150:
                     this.pnlWorkPanelLogo = target.As<global::Microsoft.UI.Xaml.Controls.StackPanel>();
