@@ -256,7 +256,7 @@ namespace PridaRo
             // ISO images take their own path and skip the compression dialog.
             if (FileUtils.IsISOType(newArchive.Path))
             {
-                await DoCreateIsoArchive(newArchive, storageItems);
+                await CreateIsoAsync(newArchive, storageItems);
                 return;
             }
 

@@ -889,7 +889,7 @@ namespace PridaRo
 
         private async void btnSettings_Click(object sender, RoutedEventArgs e)
         {
-            DoShowSettings(false);
+            ShowOptions(false);
         }
 
         private void Window_SizeChanged(object sender, WindowSizeChangedEventArgs args)

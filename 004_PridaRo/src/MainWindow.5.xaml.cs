@@ -580,7 +580,7 @@ namespace PridaRo
 
         private void mnuShowHistory_Click(object sender, RoutedEventArgs e)
         {
-            DoShowHistory();
+            ShowHistory();
         }
 
         private List<CorePage> GetOpenArchivePages()

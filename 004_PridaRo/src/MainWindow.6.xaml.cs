@@ -246,7 +246,7 @@ public sealed partial class MainWindow : WindowEx
         {
             // If no account picture can be had, the bundled default image is used. Every failure
             // is swallowed so the home page still loads.
-            Microsoft.UI.Xaml.Media.Imaging.BitmapImage accountPicture = await UserAccountPicture.GetAccountPictureAsync();
+            Microsoft.UI.Xaml.Media.Imaging.BitmapImage accountPicture = await UserUtils.GetUserSystemPicture();
             if (accountPicture != null)
             {
                 HomeUserPic.ProfilePicture = accountPicture;
@@ -275,17 +275,17 @@ public sealed partial class MainWindow : WindowEx
 
     private void txtShowHistory_Click(object sender, RoutedEventArgs e)
     {
-        DoShowHistory();
+        ShowHistory();
     }
 
     private void txtShowOptions_Click(object sender, RoutedEventArgs e)
     {
-        DoShowSettings();
+        ShowOptions(false);
     }
 
     private void DoNewArchive()
     {
-        DoCreateArchive();
+        CreateArchiveFromDroppedItems(null);
     }
 
     public async void DoShowHistory()
@@ -481,10 +481,10 @@ public sealed partial class MainWindow : WindowEx
                 mnuCompareArchives_Click(sender, new RoutedEventArgs());
                 break;
             case 3:
-                DoShowHistory();
+                ShowHistory();
                 break;
             case 4:
-                DoShowSettings();
+                ShowOptions(false);
                 break;
         }
     }
@@ -505,7 +505,7 @@ public sealed partial class MainWindow : WindowEx
 
     private async void CopyBtn_Click(object sender, RoutedEventArgs e)
     {
-        GetCurrentTab();
+        GetCurrentCorePage();
     }
 
     /// <summary>
@@ -528,7 +528,7 @@ public sealed partial class MainWindow : WindowEx
 
     private void tbMnuToolbarSettings_Click(object sender, RoutedEventArgs e)
     {
-        DoShowSettings(true);
+        ShowOptions(true);
     }
 
     private void mnuTbNewArchive_Click(object sender, RoutedEventArgs e)
@@ -563,7 +563,7 @@ public sealed partial class MainWindow : WindowEx
 
     private void mnuTbSettings_Click(object sender, RoutedEventArgs e)
     {
-        DoShowSettings();
+        ShowOptions(false);
     }
 
     private void btnAddFiles_IsEnabledChanged(object sender, DependencyPropertyChangedEventArgs e)
@@ -731,7 +731,7 @@ public sealed partial class MainWindow : WindowEx
                     // The page is sized to its parent less 4 pixels on each axis. For example, an
                     // 800×600 host gives a 796×596 page.
                     FrameworkElement? frameworkElement = (FrameworkElement)(GetParent(zipPage) as FrameworkElement);
-                    GetCurrentTab();
+                    GetCurrentCorePage();
                     ((Page)zipPage).Width = frameworkElement.ActualWidth - 4.0;
                     ((Page)zipPage).Height = frameworkElement.ActualHeight - 4.0;
                     zipPage.isFirstLoad = false;
@@ -765,7 +765,7 @@ public sealed partial class MainWindow : WindowEx
                     ((Page)zipPage2).Visibility = Visibility.Visible;
                     SetTabContent(tabItem2, zipPage2, refreshLayout: false);
                     FrameworkElement? frameworkElement2 = (FrameworkElement)(GetParent(zipPage2) as FrameworkElement);
-                    GetCurrentTab();
+                    GetCurrentCorePage();
                     ((Page)zipPage2).Width = frameworkElement2.ActualWidth - 4.0;
                     ((Page)zipPage2).Height = frameworkElement2.ActualHeight - 4.0;
                     zipPage2.isFirstLoad = false;
@@ -788,7 +788,7 @@ public sealed partial class MainWindow : WindowEx
             SetTabContent(tabItem3, zipPage3, refreshLayout: false);
             ((FrameworkElement)GetParent(zipPage3)).UpdateLayout();
             FrameworkElement? frameworkElement3 = (FrameworkElement)(GetParent(zipPage3) as FrameworkElement);
-            GetCurrentTab();
+            GetCurrentCorePage();
             ((Page)zipPage3).Width = frameworkElement3.ActualWidth - 4.0;
             ((Page)zipPage3).Height = frameworkElement3.ActualHeight - 4.0;
             zipPage3.isFirstLoad = false;
@@ -910,7 +910,7 @@ public sealed partial class MainWindow : WindowEx
                 ((Page)zipPage).Visibility = Visibility.Visible;
                 SetTabContent(tabItem, zipPage, refreshLayout: false);
                 FrameworkElement? frameworkElement = (FrameworkElement)(GetParent(zipPage) as FrameworkElement);
-                GetCurrentTab();
+                GetCurrentCorePage();
                 ((Page)zipPage).Width = frameworkElement.ActualWidth - 4.0;
                 ((Page)zipPage).Height = frameworkElement.ActualHeight - 4.0;
                 zipPage.isFirstLoad = false;

@@ -85,6 +85,24 @@ namespace PridaRo
             return ShowMessageDialogAsync(R(titleKey), string.IsNullOrEmpty(text) ? message : text);
         }
 
+        /// <summary>
+        /// The account behind a Windows security identifier, for the home page user card: its
+        /// "DOMAIN\user" name and, for a local account, its full name.
+        /// </summary>
+        private sealed class UserIdentity
+        {
+            public UserIdentity(System.Security.Principal.SecurityIdentifier sid)
+            {
+                Name = sid.Translate(typeof(System.Security.Principal.NTAccount)).Value;
+                using var context = new System.DirectoryServices.AccountManagement.PrincipalContext(System.DirectoryServices.AccountManagement.ContextType.Machine);
+                using var user = System.DirectoryServices.AccountManagement.UserPrincipal.FindByIdentity(context, System.DirectoryServices.AccountManagement.IdentityType.Sid, sid.Value);
+                DisplayName = user?.DisplayName;
+            }
+
+            public string Name { get; }
+            public string DisplayName { get; }
+        }
+
         /// <summary>The page of the selected tab.</summary>
         private CorePage GetCurrentCorePage() => GetCurrentCorePage(tab1.SelectedItem as TabViewItem);
 

@@ -163,7 +163,7 @@ namespace PridaRo
                     this.mnuOpenRecent = target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutSubItem>();
                     break;
                 case 8:
-                    target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += btnNewArchive_Click;
+                    target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += mnuTbNewArchive_Click;
                     break;
                 case 9:
                     this.mnuCloseTabs = target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutSubItem>();
@@ -371,7 +371,7 @@ namespace PridaRo
                     break;
                 case 68:
                     this.btnNewArchive = target.As<global::Microsoft.UI.Xaml.Controls.Button>();
-                    this.btnNewArchive.Click += btnNewArchive_Click;
+                    this.btnNewArchive.Click += mnuTbNewArchive_Click;
                     break;
                 case 69:
                     this.btnNewArchiveTxt = target.As<global::Microsoft.UI.Xaml.Controls.TextBlock>();
