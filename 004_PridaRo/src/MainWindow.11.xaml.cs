@@ -32,7 +32,7 @@ namespace PridaRo
                 ElmeNexBackupManifest manifest = await FirefoxBackupService.TryReadManifestAsync(aFile.Path);
                 if (manifest != null)
                 {
-                    BackupOpenAction action = await HandleRecognizedBackupAsync(aFile.Path, manifest);
+                    BackupOpenAction action = await ShowBackupDetectedDialogAsync(manifest, aFile.Path);
                     if (action == BackupOpenAction.Cancel)
                     {
                         return null;

@@ -439,48 +439,31 @@ namespace PridaRo
 
             var archives = items
                 .Where(item => !item.IsOfType(Windows.Storage.StorageItemTypes.Folder))
-                .Where(item => FileUtils.IsSupportedArchive(FileUtils.GetFileExtension(item.Name)))
+                .Where(item => FileUtils.IsArchive(item.Path))
                 .ToList();
 
             if (archives.Count == 0)
                 return false;
-
-            // One stream is opened and passed to every tab created in the loop.
-            Stream extractToolStream = await App.ExtractorFile.OpenStreamForReadAsync();
 
             // Captured before the loop, because ToggleShowWorkPanel inside the loop changes which
             // panel is visible.
             var homePanelVisible = HomePanel.Visibility == Visibility.Visible;
             foreach (var archive in archives)
             {
-                var cp = CreateNewTab("Zip", null);
-                if (cp == null)
+                if (archive is not Windows.Storage.StorageFile archiveFile)
                     continue;
 
-                if (archive is Windows.Storage.StorageFile archiveFile)
-                {
-                    await cp.PreloadArchiveAsync(archiveFile);
-                }
-                else if (archive is Windows.Storage.StorageFolder archiveFolder)
-                {
-                    await cp.PreloadArchiveAsync(archiveFolder);
-                }
-                else
-                {
+                string sessionFolder = FileUtils.CreateSessionFolder(out string sessionName);
+                if (await DoCreateTab(archiveFile, sessionFolder, sessionName) == null)
                     continue;
-                }
 
                 ToggleShowWorkPanel(true);
-
-                cp.CopyToolsToWorkFolder(extractToolStream);
             }
 
-            CheckForCloseArchive();
+            UpdateCloseMenuState();
 
             if (homePanelVisible)
                 ToggleShowWorkPanel(false);
-
-            await InitTabBrowsers();
 
             return true;
         }
@@ -499,7 +482,7 @@ namespace PridaRo
                 object dataView = await e.DataView.GetDataAsync(format);
                 strText = dataView as string;
                 // Leggo i comandi per lavorare sull'archivio
-                CommandFromThirdParty06(strText!);
+                OpenAssociatedArchiveArguments(strText!);
                 e.AcceptedOperation = Windows.ApplicationModel.DataTransfer.DataPackageOperation.Copy;
 
             }
@@ -526,23 +509,13 @@ namespace PridaRo
                     if (items[0].IsOfType(Windows.Storage.StorageItemTypes.File))
                     {
                         //Se è un file provo ad aprire l'archivio
-                        if (!(await CheckSpecialWrapperExeArchive((Windows.Storage.StorageFile)items[0])))
-                        {
-                            await OpenActivationPathAsync(items[0].Path);
-                        }
+                        await OpenActivationPathAsync(items[0].Path);
                     }
 
                     if (items[0].IsOfType(Windows.Storage.StorageItemTypes.Folder))
                     {
-                        // A dropped folder gets an empty new tab. The tool stream is read from the
-                        // app package here.
-                        Stream extractToolStream = await (await Windows.Storage.StorageFile.GetFileFromPathAsync(
-                                   Path.Combine(Windows.ApplicationModel.Package.Current.InstalledLocation.Path,
-                                   $@"Assets\{App.ExtractorProgram}"))).OpenStreamForReadAsync();
-
-                        var cp = CreateNewTab("Zip", null);
-                        ToggleShowWorkPanel(true);
-                        cp!.CopyToolsToWorkFolder(extractToolStream);
+                        // A dropped folder becomes a new archive.
+                        CreateArchiveFromDroppedItems(items);
                     }
                     else
                     {
@@ -550,7 +523,6 @@ namespace PridaRo
                     }
                 }
 
-                await InitTabBrowsers();
                 await LoadMRU();
             }
 

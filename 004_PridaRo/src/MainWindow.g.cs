@@ -182,7 +182,7 @@ namespace PridaRo
                     break;
                 case 13:
                     this.mnuPaste = target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>();
-                    this.mnuPaste.Click += btnPaste_Click;
+                    this.mnuPaste.Click += (s, e) => DoClipboardPaste();
                     break;
                 case 14:
                     this.mnuShareArchive = target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>();
