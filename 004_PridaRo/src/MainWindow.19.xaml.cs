@@ -38,6 +38,22 @@ namespace PridaRo
 {
     public sealed partial class MainWindow : WindowEx
     {
+        private WinFormsNotifyIcon trayIcon;
+
+        /// <summary>
+        /// The notification-area icon shown while the window is hidden (MinimizeTrayIcon); a click
+        /// hides it and brings the window back.
+        /// </summary>
+        private void ShowTrayIcon()
+        {
+            if (trayIcon == null)
+            {
+                trayIcon = new WinFormsNotifyIcon { Icon = new System.Drawing.Icon(System.IO.Path.Combine(AppContext.BaseDirectory, "zgxlogo.ico")), Text = "ElmeNex X" };
+                trayIcon.Click += (_, _) => { trayIcon.Visible = false; QueueRestoreMainWindowToForeground(); };
+            }
+            trayIcon.Visible = true;
+        }
+
         /// <summary>
         /// Walks the user through a Chrome profile backup: read the profiles, ask for a profile and
         /// a restore script, make sure Chrome is closed, pick a zip path, then run the backup with

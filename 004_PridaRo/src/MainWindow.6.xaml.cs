@@ -679,6 +679,7 @@ public sealed partial class MainWindow : WindowEx
     public async void MinimizeTrayIcon()
     {
         base.AppWindow.Hide();
+        ShowTrayIcon();
     }
 
     private void CommandInvokedHandler(IUICommand command)

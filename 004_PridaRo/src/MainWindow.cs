@@ -237,6 +237,7 @@ namespace PridaRo
         private void MainWindow_Closed(object sender, WindowEventArgs args)
         {
             StopBatteryStatus();
+            trayIcon?.Dispose();
 
             // Cleanup any notifications here
             DesktopToastHelper.ClearCompressionCompletedToast();
