@@ -233,7 +233,7 @@ namespace PridaRo
 
         private async void btnOpen_Click(SplitButton sender, SplitButtonClickEventArgs args)
         {
-            await DoOpenOrCloseArchive("Open");
+            DoPickArchive();
         }
 
         private void CreateProgressDialog()
@@ -637,12 +637,12 @@ namespace PridaRo
             // the UI thread even when the backup reports from a worker thread.
             IProgress<ProfileBackupProgress> progress = new Progress<ProfileBackupProgress>(p =>
             {
-                progressBar.Value = p.Percent;
-                txtProfilePercent.Text = $"{p.Percent} %";
-                txtProfileStatus.Text = p.Message;
+                progressBar.Value = p.Percentage;
+                txtProfilePercent.Text = $"{p.Percentage} %";
+                txtProfileStatus.Text = p.CurrentFile;
 
-                if (logScroller.Content is TextBlock logPanel)
-                    logPanel.Text = string.Join(Environment.NewLine, p.LogLines);
+                if (logScroller.Content is TextBlock logPanel && !string.IsNullOrEmpty(p.CurrentFile) && !logPanel.Text.EndsWith(p.CurrentFile))
+                    logPanel.Text += (logPanel.Text.Length > 0 ? Environment.NewLine : "") + p.CurrentFile;
 
                 // After the log text is replaced, the log scrolls to the bottom so the newest
                 // lines stay visible.

@@ -85,3 +85,38 @@ namespace PridaRo
         }
     }
 }
+namespace PridaRo
+{
+    /// <summary>
+    /// Small confirmation dialogs MainWindow's backup jobs show: a title, a message or a control,
+    /// an icon for the kind of job, Continue and Cancel.
+    /// </summary>
+    internal static class DialogUtils
+    {
+        public enum DialogImage
+        {
+            BackupService,
+            Email
+        }
+
+        public static System.Threading.Tasks.Task<Microsoft.UI.Xaml.Controls.ContentDialogResult> SimpleConfirmMessage(Microsoft.UI.Xaml.XamlRoot xamlRoot, string title, string message, DialogImage image) =>
+            SimpleConfirmMessageUC(xamlRoot, title, new Microsoft.UI.Xaml.Controls.TextBlock { Text = message, TextWrapping = TextWrapping.Wrap }, image);
+
+        public static async System.Threading.Tasks.Task<Microsoft.UI.Xaml.Controls.ContentDialogResult> SimpleConfirmMessageUC(Microsoft.UI.Xaml.XamlRoot xamlRoot, string title, UIElement content, DialogImage image)
+        {
+            var panel = new Microsoft.UI.Xaml.Controls.StackPanel { Orientation = Microsoft.UI.Xaml.Controls.Orientation.Horizontal, Spacing = 12 };
+            // Segoe Fluent glyphs: Save for a backup, Mail for a mailbox.
+            panel.Children.Add(new Microsoft.UI.Xaml.Controls.FontIcon { Glyph = image == DialogImage.Email ? "\uE715" : "\uE74E", FontSize = 32, VerticalAlignment = VerticalAlignment.Top });
+            panel.Children.Add(content);
+            return await new Microsoft.UI.Xaml.Controls.ContentDialog
+            {
+                XamlRoot = xamlRoot,
+                Title = title,
+                Content = panel,
+                PrimaryButtonText = Utils.StringUtils.GetResString("commonContinue"),
+                CloseButtonText = Utils.StringUtils.GetResString("commonCancel"),
+                DefaultButton = Microsoft.UI.Xaml.Controls.ContentDialogButton.Primary
+            }.ShowAsync();
+        }
+    }
+}
