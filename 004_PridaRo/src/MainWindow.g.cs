@@ -576,7 +576,7 @@ namespace PridaRo
                 case 134:
                     this.lvHomeMru = target.As<global::Microsoft.UI.Xaml.Controls.ListView>();
                     this.lvHomeMru.ItemClick += lvHomeMru_ItemClick;
-                    this.lvHomeMru.SelectionChanged += lvHomeMru_SelectionChanged;
+                    this.lvHomeMru.SelectionChanged += (s, e) => LvHomeMru_SelectionChanged();
                     break;
                 case 135:
                     this.txtHomeMru1 = target.As<global::Microsoft.UI.Xaml.Controls.HyperlinkButton>();
