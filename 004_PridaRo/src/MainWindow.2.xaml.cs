@@ -347,7 +347,8 @@ namespace PridaRo
         {
             try
             {
-                string profilePath = FirefoxProfileBackup.FindDefaultProfilePath();
+                var profile = FirefoxBackupService.FindProfiles().FirstOrDefault();
+                string profilePath = profile?.FolderPath;
 
                 if (profilePath == null)
                 {
@@ -355,20 +356,17 @@ namespace PridaRo
                     return;
                 }
 
-                Microsoft.UI.Xaml.Controls.ContentDialogResult confirmResult = await ConfirmProfileBackupAsync("Firefox",
-                    profilePath,
-                    FirefoxProfileBackup.GetBrowserIcon(),
-                    IconUtils.LoadBitmapFromResource(Icon3("highlight-bookmarks-browser-address-bar"), "Icon3"));
+                Microsoft.UI.Xaml.Controls.ContentDialogResult confirmResult = await DialogUtils.SimpleConfirmMessage(Content.XamlRoot, "Back up the Firefox profile", profilePath, DialogUtils.DialogImage.BackupService);
                 if (confirmResult != Microsoft.UI.Xaml.Controls.ContentDialogResult.Primary)
                     return;
 
                 // Returning here means the user gave up while the browser was still open.
-                bool closed = await EnsureBrowserIsClosedForBackupAsync(FirefoxProfileBackup.GetProcessName(), "Firefox");
+                bool closed = await EnsureBrowserIsClosedForBackupAsync("firefox", "Firefox");
                 if (!closed)
                     return;
 
                 await RunProfileBackupWithProgressAsync("Creating Firefox Backup", "Firefox", progress =>
-                    new FirefoxProfileBackup().CreateProfileBackup(profilePath, progress));
+                    FirefoxBackupService.CreateBackupAsync(profile, DefaultProfileBackupPath("Firefox", profile.Name), BackupRestoreScript.None, progress));
             }
             catch (Exception ex)
             {
@@ -380,8 +378,8 @@ namespace PridaRo
         {
             try
             {
-                ThunderbirdProfileBackup thunderbirdBackup = new();
-                string profilePath = thunderbirdBackup.FindDefaultProfilePath();
+                var profile = ThunderbirdBackupService.FindProfiles().FirstOrDefault();
+                string profilePath = profile?.FolderPath;
 
                 if (profilePath == null)
                 {
@@ -389,18 +387,16 @@ namespace PridaRo
                     return;
                 }
 
-                Microsoft.UI.Xaml.Controls.ContentDialogResult confirmResult = await ConfirmProfileBackupAsync("Thunderbird",
-                    profilePath,
-                    ThunderbirdProfileBackup.GetBrowserIcon());
+                Microsoft.UI.Xaml.Controls.ContentDialogResult confirmResult = await DialogUtils.SimpleConfirmMessage(Content.XamlRoot, "Back up the Thunderbird profile", profilePath, DialogUtils.DialogImage.BackupService);
                 if (confirmResult != Microsoft.UI.Xaml.Controls.ContentDialogResult.Primary)
                     return;
 
-                bool closed = await EnsureBrowserIsClosedForBackupAsync(ThunderbirdProfileBackup.GetProcessName(), "Thunderbird");
+                bool closed = await EnsureBrowserIsClosedForBackupAsync("thunderbird", "Thunderbird");
                 if (!closed)
                     return;
 
                 await RunProfileBackupWithProgressAsync("Creating Thunderbird Backup", "Thunderbird", progress =>
-                    thunderbirdBackup.CreateProfileBackup(profilePath, progress));
+                    ThunderbirdBackupService.CreateBackupAsync(profile, DefaultProfileBackupPath("Thunderbird", profile.Name), BackupRestoreScript.None, progress));
             }
             catch (Exception ex)
             {
@@ -412,25 +408,24 @@ namespace PridaRo
         {
             try
             {
-                string profilePath = EdgeProfileBackup.FindDefaultProfilePath();
+                var profile = EdgeBackupService.FindProfiles().FirstOrDefault();
+                string profilePath = profile?.FolderPath;
                 if (profilePath == null)
                 {
                     await ShowBackupMessageAsync("No Edge profile found", "ElmeNex could not find a Microsoft Edge profile on this computer.");
                     return;
                 }
 
-                Microsoft.UI.Xaml.Controls.ContentDialogResult confirmResult = await ConfirmProfileBackupAsync("Microsoft Edge",
-                    profilePath,
-                    EdgeProfileBackup.GetBrowserIcon());
+                Microsoft.UI.Xaml.Controls.ContentDialogResult confirmResult = await DialogUtils.SimpleConfirmMessage(Content.XamlRoot, "Back up the Microsoft Edge profile", profilePath, DialogUtils.DialogImage.BackupService);
                 if (confirmResult != Microsoft.UI.Xaml.Controls.ContentDialogResult.Primary)
                     return;
 
-                bool closed = await EnsureBrowserIsClosedForBackupAsync(EdgeProfileBackup.GetProcessName(), "Microsoft Edge");
+                bool closed = await EnsureBrowserIsClosedForBackupAsync("msedge", "Microsoft Edge");
                 if (!closed)
                     return;
 
                 await RunProfileBackupWithProgressAsync("Creating Edge Backup", "Microsoft Edge", progress =>
-                    new EdgeProfileBackup().CreateProfileBackup(profilePath, progress));
+                    EdgeBackupService.CreateBackupAsync(profile, DefaultProfileBackupPath("Edge", profile.Name), BackupRestoreScript.None, progress));
             }
             catch (Exception ex)
             {
@@ -442,25 +437,24 @@ namespace PridaRo
         {
             try
             {
-                string profilePath = ChromeProfileBackup.FindDefaultProfilePath();
+                var profile = ChromeBackupService.FindProfiles().FirstOrDefault();
+                string profilePath = profile?.FolderPath;
                 if (profilePath == null)
                 {
                     await ShowBackupMessageAsync("No Chrome profile found", "ElmeNex could not find a Google Chrome profile on this computer.");
                     return;
                 }
 
-                Microsoft.UI.Xaml.Controls.ContentDialogResult confirmResult = await ConfirmProfileBackupAsync("Google Chrome",
-                    profilePath,
-                    ChromeProfileBackup.GetBrowserIcon());
+                Microsoft.UI.Xaml.Controls.ContentDialogResult confirmResult = await DialogUtils.SimpleConfirmMessage(Content.XamlRoot, "Back up the Google Chrome profile", profilePath, DialogUtils.DialogImage.BackupService);
                 if (confirmResult != Microsoft.UI.Xaml.Controls.ContentDialogResult.Primary)
                     return;
 
-                bool closed = await EnsureBrowserIsClosedForBackupAsync(ChromeProfileBackup.GetProcessName(), "Google Chrome");
+                bool closed = await EnsureBrowserIsClosedForBackupAsync("chrome", "Google Chrome");
                 if (!closed)
                     return;
 
                 await RunProfileBackupWithProgressAsync("Creating Chrome Backup", "Google Chrome", progress =>
-                    new ChromeProfileBackup().CreateProfileBackup(profilePath, progress));
+                    ChromeBackupService.CreateBackupAsync(profile, DefaultProfileBackupPath("Chrome", profile.Name), BackupRestoreScript.None, progress));
             }
             catch (Exception ex)
             {
@@ -472,25 +466,24 @@ namespace PridaRo
         {
             try
             {
-                string profilePath = OperaProfileBackup.FindDefaultProfilePath();
+                var profile = OperaBackupService.FindProfiles().FirstOrDefault();
+                string profilePath = profile?.FolderPath;
                 if (profilePath == null)
                 {
                     await ShowBackupMessageAsync("No Opera profile found", "ElmeNex could not find an Opera profile on this computer.");
                     return;
                 }
 
-                Microsoft.UI.Xaml.Controls.ContentDialogResult confirmResult = await ConfirmProfileBackupAsync("Opera",
-                    profilePath,
-                    OperaProfileBackup.GetBrowserIcon());
+                Microsoft.UI.Xaml.Controls.ContentDialogResult confirmResult = await DialogUtils.SimpleConfirmMessage(Content.XamlRoot, "Back up the Opera profile", profilePath, DialogUtils.DialogImage.BackupService);
                 if (confirmResult != Microsoft.UI.Xaml.Controls.ContentDialogResult.Primary)
                     return;
 
-                bool closed = await EnsureBrowserIsClosedForBackupAsync(OperaProfileBackup.GetProcessName(), "Opera");
+                bool closed = await EnsureBrowserIsClosedForBackupAsync("opera", "Opera");
                 if (!closed)
                     return;
 
                 await RunProfileBackupWithProgressAsync("Creating Opera Backup", "Opera", progress =>
-                    new OperaProfileBackup().CreateProfileBackup(profilePath, progress));
+                    OperaBackupService.CreateBackupAsync(profile, DefaultProfileBackupPath("Opera", profile.Name), BackupRestoreScript.None, progress));
             }
             catch (Exception ex)
             {
@@ -502,25 +495,24 @@ namespace PridaRo
         {
             try
             {
-                string profilePath = VivaldiProfileBackup.FindDefaultProfilePath();
+                var profile = VivaldiBackupService.FindProfiles().FirstOrDefault();
+                string profilePath = profile?.FolderPath;
                 if (profilePath == null)
                 {
                     await ShowBackupMessageAsync("No Vivaldi profile found", "ElmeNex could not find a Vivaldi profile on this computer.");
                     return;
                 }
 
-                Microsoft.UI.Xaml.Controls.ContentDialogResult confirmResult = await ConfirmProfileBackupAsync("Vivaldi",
-                    profilePath,
-                    VivaldiProfileBackup.GetBrowserIcon());
+                Microsoft.UI.Xaml.Controls.ContentDialogResult confirmResult = await DialogUtils.SimpleConfirmMessage(Content.XamlRoot, "Back up the Vivaldi profile", profilePath, DialogUtils.DialogImage.BackupService);
                 if (confirmResult != Microsoft.UI.Xaml.Controls.ContentDialogResult.Primary)
                     return;
 
-                bool closed = await EnsureBrowserIsClosedForBackupAsync(VivaldiProfileBackup.GetProcessName(), "Vivaldi");
+                bool closed = await EnsureBrowserIsClosedForBackupAsync("vivaldi", "Vivaldi");
                 if (!closed)
                     return;
 
                 await RunProfileBackupWithProgressAsync("Creating Vivaldi Backup", "Vivaldi", progress =>
-                    new VivaldiProfileBackup().CreateProfileBackup(profilePath, progress));
+                    VivaldiBackupService.CreateBackupAsync(profile, DefaultProfileBackupPath("Vivaldi", profile.Name), BackupRestoreScript.None, progress));
             }
             catch (Exception ex)
             {

@@ -103,6 +103,14 @@ namespace PridaRo
             public string DisplayName { get; }
         }
 
+        /// <summary>
+        /// Where the one-click profile backups of MainWindow.2 are written: Documents, e.g.
+        /// Firefox_default_20250303_1405.zip.
+        /// </summary>
+        private static string DefaultProfileBackupPath(string application, string profileName) =>
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments),
+                $"{application}_{MakeSafeFileName(profileName)}_{DateTime.Now:yyyyMMdd_HHmm}.zip");
+
         /// <summary>The page of the selected tab.</summary>
         private CorePage GetCurrentCorePage() => GetCurrentCorePage(tab1.SelectedItem as TabViewItem);
 
