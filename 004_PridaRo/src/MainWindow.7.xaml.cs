@@ -784,17 +784,17 @@ namespace PridaRo
         private async void mnuObfuscateZip_Click(object sender, RoutedEventArgs e)
         {
             // The selected tab's Tag must be convertible to a StorageFile.
-            var currentFile = await (tab1.SelectedItem as TabViewItem).Tag.ForceAs<StorageFile>();
+            var currentFile = (StorageFile)(tab1.SelectedItem as TabViewItem).Tag;
 
             TrackEvent("mnuObfuscateZip_Click",
                 "Entry",
                 new Dictionary<string, string> { { "currentFile", currentFile.Path } }
             );
 
-            ZipUtils.ObfuscateZipEntryNames(currentFile.Path);
-            (tab1.SelectedItem as TabViewItem).Title = currentFile.DisplayName + " (filenames obfuscated)";
+            GetCurrentCorePage().DoObfuscateZip();
+            (tab1.SelectedItem as TabViewItem).Header = currentFile.DisplayName + " (filenames obfuscated)";
             tabArchiveName = "";
-            await AddArchiveToTab(currentFile.Path, (tab1.SelectedItem as TabViewItem).ToolTipPath, true);
+            await GetCurrentCorePage().ReloadCurrentArchiveContentsAsync(string.Empty);
         }
 
         private async void mnuTestRepairZip_Click(object sender, RoutedEventArgs e)

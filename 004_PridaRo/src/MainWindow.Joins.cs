@@ -111,6 +111,13 @@ namespace PridaRo
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments),
                 $"{application}_{MakeSafeFileName(profileName)}_{DateTime.Now:yyyyMMdd_HHmm}.zip");
 
+        /// <summary>Name of the archive the last obfuscation retitled (MainWindow.7).</summary>
+        private string tabArchiveName;
+
+        /// <summary>Writes a named step of a menu job and its data to the application log.</summary>
+        private static void TrackEvent(string name, string stage, System.Collections.Generic.Dictionary<string, string> data) =>
+            ApplicationLog.Write($"{name} {stage}: {string.Join(", ", System.Linq.Enumerable.Select(data, kv => kv.Key + "=" + kv.Value))}");
+
         /// <summary>The page of the selected tab.</summary>
         private CorePage GetCurrentCorePage() => GetCurrentCorePage(tab1.SelectedItem as TabViewItem);
 
