@@ -942,7 +942,8 @@ public sealed partial class MainWindow : WindowEx
     }
 
     /// <summary>
-    /// Reuses the progress dialog to show the result. Nothing is shown while the window is closing.
+    /// Shows the progress dialog's result (its notification) in the window's info bar. Nothing is
+    /// shown while the window is closing.
     /// The dialog is rooted in the app's main window, and if that window is missing nothing is
     /// shown.
     /// </summary>
@@ -960,8 +961,8 @@ public sealed partial class MainWindow : WindowEx
             if (appWindow != null)
             {
                 dialog.XamlRoot = appWindow.Content.XamlRoot;
-                dialog.Show();
-                dialog.ActivateDialog();
+                if (dialog.HasNotification)
+                    ShowOperationInfoBar(dialog.NotificationTitle, dialog.NotificationMessage, dialog.NotificationSeverity);
             }
         }
         catch
