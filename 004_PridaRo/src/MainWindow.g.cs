@@ -169,7 +169,7 @@ namespace PridaRo
                     this.mnuCloseTabs = target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutSubItem>();
                     break;
                 case 10:
-                case 78:
+                case 79:
                     target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += mnuBtnCloseCurrent_Click;
                     break;
                 case 11:
@@ -293,385 +293,388 @@ namespace PridaRo
                     this.mnuShowNestedArchives.Click += mnuShowNestedArchives_Click;
                     break;
                 case 44:
-                    this.mnuConversionTools = target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutSubItem>();
+                    target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += (s, e) => ShowAttributesEditorForActiveFile();
                     break;
                 case 45:
+                    this.mnuConversionTools = target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutSubItem>();
+                    break;
+                case 46:
                     this.mnuConvertToZip = target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>();
                     this.mnuConvertToZip.Click += MenuBarItem_ExportSubMenu_ConvertTo_XXX;
                     break;
-                case 46:
+                case 47:
                     target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += MenuBarItem_ExportSubMenu_ConvertTo_XXX;
                     break;
-                case 47:
+                case 48:
                     target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += mnuConvertIso_Click;
                     break;
-                case 48:
+                case 49:
                     target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += mnuCompareArchives_Click;
                     break;
-                case 49:
+                case 50:
                     target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += OnBackupChromeClicked;
                     break;
-                case 50:
+                case 51:
                     target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += OnBackupEdgeClicked;
                     break;
-                case 51:
+                case 52:
                     target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += OnFirefoxBackupClick;
                     break;
-                case 52:
+                case 53:
                     target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += RunProfileBackupDialog;
                     break;
-                case 53:
+                case 54:
                     target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += MenuFlyoutItem_VivaldiProfileBackup_Click;
                     break;
-                case 54:
+                case 55:
                     target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += RunThunderbirdProfileBackupDialog;
                     break;
-                case 55:
+                case 56:
                     target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += MenuFlyoutxMailPackProfiles_Click;
                     break;
-                case 56:
+                case 57:
                     target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += cmntbarButtonFolderBackup_Click;
                     break;
-                case 57:
+                case 58:
                     target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += mnuShowHistory_Click;
                     break;
-                case 58:
+                case 59:
                     target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += OpenLogViewer_Click;
                     break;
-                case 59:
+                case 60:
                     target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += btnSettings_Click;
                     break;
-                case 60:
+                case 61:
                     target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += mnuAbout_Click;
                     break;
-                case 61:
+                case 62:
                     this.tbContainer = target.As<global::Microsoft.UI.Xaml.Controls.Grid>();
                     this.tbContainer.SizeChanged += tbContainer_SizeChanged;
                     this.tbContainer.ActualThemeChanged += Toolbar_ActualThemeChanged;
                     break;
-                case 62:
+                case 63:
                     target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += tbMnuSmallIcons_Click;
                     break;
-                case 63:
+                case 64:
                     target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += tbMnuShowCaptions_Click;
                     break;
-                case 64:
+                case 65:
                     target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += tbMnuToolbarSettings_Click;
                     break;
-                case 65:
+                case 66:
                     this.tbMain = target.As<global::Microsoft.UI.Xaml.Controls.StackPanel>();
                     this.tbMain.SizeChanged += tbMain_SizeChanged;
                     break;
-                case 66:
+                case 67:
                     this.btnHome = target.As<global::Microsoft.UI.Xaml.Controls.SplitButton>();
                     this.btnHome.Click += btnHome_Click;
                     break;
-                case 67:
+                case 68:
                     this.btnHomeImage = target.As<global::Microsoft.UI.Xaml.Controls.Image>();
                     break;
-                case 68:
+                case 69:
                     this.btnHomeTxt = target.As<global::Microsoft.UI.Xaml.Controls.TextBlock>();
                     break;
-                case 69:
+                case 70:
                     this.btnNewArchive = target.As<global::Microsoft.UI.Xaml.Controls.Button>();
                     this.btnNewArchive.Click += mnuTbNewArchive_Click;
                     break;
-                case 70:
+                case 71:
                     this.btnNewArchiveTxt = target.As<global::Microsoft.UI.Xaml.Controls.TextBlock>();
                     break;
-                case 71:
+                case 72:
                     this.btnOpen = target.As<global::Microsoft.UI.Xaml.Controls.SplitButton>();
                     this.btnOpen.Click += btnOpen_Click;
                     break;
-                case 72:
+                case 73:
                     this.btnOpenTxt = target.As<global::Microsoft.UI.Xaml.Controls.TextBlock>();
                     break;
-                case 73:
+                case 74:
                     this.mnuOpenBtnMru = target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyout>();
                     break;
-                case 74:
+                case 75:
                     this.btnClose = target.As<global::Microsoft.UI.Xaml.Controls.SplitButton>();
                     this.btnClose.Click += btnClose_Click;
                     this.btnClose.IsEnabledChanged += btnClose_IsEnabledChanged;
                     break;
-                case 75:
+                case 76:
                     this.btnCloseImage = target.As<global::Microsoft.UI.Xaml.Controls.Image>();
                     break;
-                case 76:
+                case 77:
                     this.btnCloseTxt = target.As<global::Microsoft.UI.Xaml.Controls.TextBlock>();
                     break;
-                case 77:
+                case 78:
                     target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyout>().Opening += mnuBtnCloseOpotions_Opening;
                     break;
-                case 79:
+                case 80:
                     this.mnuBtnCloseOtherTabs = target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>();
                     this.mnuBtnCloseOtherTabs.Click += mnuBtnCloseOtherTabs_Click;
                     break;
-                case 80:
+                case 81:
                     this.mnuBtnCloseAllTabs = target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>();
                     this.mnuBtnCloseAllTabs.Click += mnuBtnCloseAllTabs_Click;
                     break;
-                case 81:
+                case 82:
                     this.btnAddFiles = target.As<global::Microsoft.UI.Xaml.Controls.Button>();
                     this.btnAddFiles.Click += btnAddFiles_Click;
                     this.btnAddFiles.IsEnabledChanged += btnAddFiles_IsEnabledChanged;
                     break;
-                case 82:
+                case 83:
                     this.btnAddImage = target.As<global::Microsoft.UI.Xaml.Controls.Image>();
                     break;
-                case 83:
+                case 84:
                     this.btnAddTxt = target.As<global::Microsoft.UI.Xaml.Controls.TextBlock>();
                     break;
-                case 84:
+                case 85:
                     this.btnExtract = target.As<global::Microsoft.UI.Xaml.Controls.SplitButton>();
                     this.btnExtract.Click += btnExtract_Click;
                     this.btnExtract.IsEnabledChanged += btnExtract_IsEnabledChanged;
                     break;
-                case 85:
+                case 86:
                     this.btnExtractImage = target.As<global::Microsoft.UI.Xaml.Controls.Image>();
                     break;
-                case 86:
+                case 87:
                     this.btnExtractTxt = target.As<global::Microsoft.UI.Xaml.Controls.TextBlock>();
                     break;
-                case 87:
+                case 88:
                     target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyout>().Opening += mnuExtrSelFilesTo_Opening;
                     break;
-                case 88:
+                case 89:
                     this.mnuExtrAllFilesTo = target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutSubItem>();
                     break;
-                case 89:
                 case 90:
                 case 91:
                 case 92:
                 case 93:
                 case 94:
+                case 95:
                     target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += mnuExtrAllItems_Click;
                     break;
-                case 95:
+                case 96:
                     this.mnuExtrSelFilesTo = target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutSubItem>();
                     break;
-                case 96:
                 case 97:
                 case 98:
                 case 99:
                 case 100:
                 case 101:
+                case 102:
                     target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += MnuExtractSelItem_Click;
                     break;
-                case 102:
+                case 103:
                     this.btnSettings = target.As<global::Microsoft.UI.Xaml.Controls.Button>();
                     this.btnSettings.Click += btnSettings_Click;
                     break;
-                case 103:
+                case 104:
                     this.btnSettingsTxt = target.As<global::Microsoft.UI.Xaml.Controls.TextBlock>();
                     break;
-                case 104:
+                case 105:
                     this.tbOverflowMenu = target.As<global::Microsoft.UI.Xaml.Controls.Button>();
                     break;
-                case 105:
+                case 106:
                     this.mnuTbHome = target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>();
                     this.mnuTbHome.Click += mnuBtnCloseAllTabs_Click;
                     break;
-                case 106:
+                case 107:
                     this.mnuTbNewArchive = target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>();
                     this.mnuTbNewArchive.Click += mnuTbNewArchive_Click;
                     break;
-                case 107:
+                case 108:
                     this.mnuTbOpen = target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>();
                     this.mnuTbOpen.Click += mnuTbOpen_Click;
                     break;
-                case 108:
+                case 109:
                     this.mnuTbClose = target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>();
                     this.mnuTbClose.Click += mnuTbClose_Click;
                     break;
-                case 109:
+                case 110:
                     this.mnuTbAddFiles = target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>();
                     this.mnuTbAddFiles.Click += mnuTbAddFiles_Click;
                     break;
-                case 110:
+                case 111:
                     this.mnuTbExtract = target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>();
                     this.mnuTbExtract.Click += mnuTbExtract_Click;
                     break;
-                case 111:
+                case 112:
                     this.mnuTbSettings = target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>();
                     this.mnuTbSettings.Click += mnuTbSettings_Click;
                     break;
-                case 112:
+                case 113:
                     this.ttAddButton = target.As<global::Microsoft.UI.Xaml.Controls.TeachingTip>();
                     break;
-                case 113:
+                case 114:
                     this.ttAddBtnTipCheckbox = target.As<global::Microsoft.UI.Xaml.Controls.CheckBox>();
                     break;
-                case 114:
+                case 115:
                     this.HomePanel = target.As<global::Microsoft.UI.Xaml.Controls.Grid>();
                     this.HomePanel.LayoutUpdated += HomePanel_LayoutUpdated;
                     break;
-                case 115:
+                case 116:
                     this.HomeIdentityPanel = target.As<global::Microsoft.UI.Xaml.Controls.StackPanel>();
                     break;
-                case 116:
+                case 117:
                     this.HomeUserPic = target.As<global::Microsoft.UI.Xaml.Controls.PersonPicture>();
                     break;
-                case 117:
+                case 118:
                     this.HomeUserGreetingsTxt = target.As<global::Microsoft.UI.Xaml.Controls.TextBlock>();
                     break;
-                case 118:
+                case 119:
                     this.HomeUserDisplayNameTxt = target.As<global::Microsoft.UI.Xaml.Controls.TextBlock>();
                     break;
-                case 119:
+                case 120:
                     this.HomeUserLastLogonTxt = target.As<global::Microsoft.UI.Xaml.Controls.TextBlock>();
                     break;
-                case 120:
+                case 121:
                     this.HomeMainLogo = target.As<global::Microsoft.UI.Xaml.Controls.Image>();
                     break;
-                case 121:
+                case 122:
                     this.HomeActionsList = target.As<global::Microsoft.UI.Xaml.Controls.StackPanel>();
                     break;
-                case 122:
+                case 123:
                     this.cbHomeActionSelector = target.As<global::Microsoft.UI.Xaml.Controls.ComboBox>();
                     this.cbHomeActionSelector.SelectionChanged += cbHomeActionSelector_SelectionChanged;
                     break;
-                case 123:
+                case 124:
                     this.HomePrimaryActions = target.As<global::Microsoft.UI.Xaml.Controls.StackPanel>();
                     break;
-                case 124:
+                case 125:
                     this.txtOpenArchive = target.As<global::Microsoft.UI.Xaml.Controls.HyperlinkButton>();
                     this.txtOpenArchive.Click += txtOpenArchive_Click;
                     break;
-                case 125:
+                case 126:
                     this.txtHomeActionsNewArc = target.As<global::Microsoft.UI.Xaml.Controls.HyperlinkButton>();
                     this.txtHomeActionsNewArc.Click += txtHomeActionsNewArc_Click;
                     break;
-                case 126:
+                case 127:
                     this.txtShowHistory = target.As<global::Microsoft.UI.Xaml.Controls.HyperlinkButton>();
                     this.txtShowHistory.Click += txtShowHistory_Click;
                     this.txtShowHistory.Tapped += txtShowHistory_Tapped;
                     break;
-                case 127:
+                case 128:
                     this.txtShowOptions = target.As<global::Microsoft.UI.Xaml.Controls.HyperlinkButton>();
                     this.txtShowOptions.Click += txtShowOptions_Click;
                     break;
-                case 128:
+                case 129:
                     this.txtHomeOr = target.As<global::Microsoft.UI.Xaml.Controls.TextBlock>();
                     break;
-                case 129:
+                case 130:
                     this.txtDropFilesHere = target.As<global::Microsoft.UI.Xaml.Controls.TextBlock>();
                     this.txtDropFilesHere.Tapped += TextBlock_Tapped;
                     this.txtDropFilesHere.PointerEntered += TextBlock_PointerEntered;
                     this.txtDropFilesHere.PointerExited += TextBlock_PointerExited;
                     break;
-                case 130:
+                case 131:
                     this.txtHomeNeedHelp = target.As<global::Microsoft.UI.Xaml.Controls.TextBlock>();
                     break;
-                case 131:
+                case 132:
                     this.HomeMruPanel = target.As<global::Microsoft.UI.Xaml.Controls.StackPanel>();
                     break;
-                case 132:
+                case 133:
                     this.HomeMruHeading = target.As<global::Microsoft.UI.Xaml.Controls.TextBlock>();
                     break;
-                case 133:
+                case 134:
                     this.cbHomeMru = target.As<global::Microsoft.UI.Xaml.Controls.ComboBox>();
                     this.cbHomeMru.SelectionChanged += cbHomeMru_SelectionChanged;
                     break;
-                case 134:
+                case 135:
                     this.lvHomeMru = target.As<global::Microsoft.UI.Xaml.Controls.ListView>();
                     this.lvHomeMru.ItemClick += lvHomeMru_ItemClick;
                     this.lvHomeMru.SelectionChanged += (s, e) => LvHomeMru_SelectionChanged();
                     break;
-                case 135:
+                case 136:
                     this.txtHomeMru1 = target.As<global::Microsoft.UI.Xaml.Controls.HyperlinkButton>();
                     this.txtHomeMru1.Click += txtHomeMru1_Click;
                     break;
-                case 136:
+                case 137:
                     this.txtHomeMru2 = target.As<global::Microsoft.UI.Xaml.Controls.HyperlinkButton>();
                     this.txtHomeMru2.Click += txtHomeMru2_Click;
                     break;
-                case 137:
+                case 138:
                     this.txtHomeMru3 = target.As<global::Microsoft.UI.Xaml.Controls.HyperlinkButton>();
                     this.txtHomeMru3.Click += txtHomeMru3_Click;
                     break;
-                case 138:
+                case 139:
                     this.txtHomeMru4 = target.As<global::Microsoft.UI.Xaml.Controls.HyperlinkButton>();
                     this.txtHomeMru4.Click += txtHomeMru4_Click;
                     break;
-                case 139:
+                case 140:
                     this.txtHomeMru5 = target.As<global::Microsoft.UI.Xaml.Controls.HyperlinkButton>();
                     this.txtHomeMru5.Click += txtHomeMru5_Click;
                     break;
-                case 140:
+                case 141:
                     this.HomeCustomMessagePanel = target.As<global::Microsoft.UI.Xaml.Controls.StackPanel>();
                     break;
-                case 141:
+                case 142:
                     this.HomeCustomMessageTitle = target.As<global::Microsoft.UI.Xaml.Controls.TextBlock>();
                     break;
-                case 142:
+                case 143:
                     this.HomeCustomMessageBody = target.As<global::Microsoft.UI.Xaml.Controls.RichTextBlock>();
                     break;
-                case 143:
+                case 144:
                     this.HomeCustomMessageTip = target.As<global::Microsoft.UI.Xaml.Controls.TeachingTip>();
                     this.HomeCustomMessageTip.Closed += HomeCustomMessageTip_Closed;
                     break;
-                case 144:
+                case 145:
                     this.HomeDropMessage = target.As<global::Microsoft.UI.Xaml.Controls.Grid>();
                     break;
-                case 145:
+                case 146:
                     this.pnlNoInternetHome = target.As<global::Microsoft.UI.Xaml.Controls.StackPanel>();
                     break;
-                case 146:
+                case 147:
                     this.ibHomePanelInfoBar = target.As<global::Microsoft.UI.Xaml.Controls.InfoBar>();
                     break;
-                case 147:
+                case 148:
                     this.ibStartupCleanupInfoBar = target.As<global::Microsoft.UI.Xaml.Controls.InfoBar>();
                     break;
-                case 148:
+                case 149:
                     this.AlphaPreviewHome = target.As<global::Microsoft.UI.Xaml.Controls.TextBlock>();
                     break;
-                case 149:
+                case 150:
                     this.txtVersionHome = target.As<global::Microsoft.UI.Xaml.Controls.TextBlock>();
                     break;
-                case 150:
+                case 151:
                     this.WorkPanel = target.As<global::Microsoft.UI.Xaml.Controls.Grid>();
                     this.WorkPanel.Drop += CoreDropTarget_Drop;
                     break;
-                case 151:
+                case 152:
                     this.pnlWorkPanelLogo = target.As<global::Microsoft.UI.Xaml.Controls.StackPanel>();
                     break;
-                case 152:
+                case 153:
                     this.pnlProgressStart = target.As<global::Microsoft.UI.Xaml.Controls.ProgressBar>();
                     break;
-                case 153:
+                case 154:
                     this.tab1 = target.As<global::Microsoft.UI.Xaml.Controls.TabView>();
                     this.tab1.SelectionChanged += tab1_SelectionChanged;
                     this.tab1.TabCloseRequested += tab1_TabCloseRequested;
                     break;
-                case 154:
+                case 155:
                     target.As<global::Microsoft.UI.Xaml.Controls.Button>().Click += TabGroupToggle_Click;
                     break;
-                case 155:
+                case 156:
                     this.ibWorkPanelInfoBar = target.As<global::Microsoft.UI.Xaml.Controls.InfoBar>();
                     break;
-                case 156:
+                case 157:
                     target.As<global::Microsoft.UI.Xaml.Controls.Button>().Click += WorkPanelInfoBarOpenButton_Click;
                     break;
-                case 157:
+                case 158:
                     this.AlphaPreviewWork = target.As<global::Microsoft.UI.Xaml.Controls.TextBlock>();
                     break;
-                case 158:
+                case 159:
                     this.txtVersionWork = target.As<global::Microsoft.UI.Xaml.Controls.TextBlock>();
                     break;
-                case 159:
+                case 160:
                     this.spNetStatus = target.As<global::Microsoft.UI.Xaml.Controls.StackPanel>();
                     break;
-                case 160:
+                case 161:
                     this.icNetStatus = target.As<global::Microsoft.UI.Xaml.Controls.FontIcon>();
                     break;
-                case 161:
+                case 162:
                     this.spBatteryStatus = target.As<global::Microsoft.UI.Xaml.Controls.StackPanel>();
                     break;
-                case 162:
+                case 163:
                     this.icBatteryStatus = target.As<global::Microsoft.UI.Xaml.Controls.FontIcon>();
                     break;
-                case 163:
+                case 164:
                     this.BatteryLowTip = target.As<global::Microsoft.UI.Xaml.Controls.TeachingTip>();
                     break;
             }
