@@ -275,7 +275,7 @@ namespace PridaRo
                 // Create new Archive
                 case 400:
                     {
-                        DoCreateArchive(items);
+                        CreateArchiveFromDroppedItems(items);
                         break;
                     }
             }

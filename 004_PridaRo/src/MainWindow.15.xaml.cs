@@ -377,7 +377,7 @@ private async void CoreDropTarget_Drop(object sender, DragEventArgs e)
                 // Storage items are fetched again from the DataView, even though itemsStorage
                 // already holds the same drop.
                 var items = await e.DataView.GetStorageItemsAsync();
-                DoCreateArchive(items);
+                CreateArchiveFromDroppedItems(items);
                 e.Handled = true;
             }
 
