@@ -819,7 +819,7 @@ namespace PridaRo
             if (this.ActiveFile != null) try { _ = this.ActiveFile.Path; } catch (ObjectDisposedException) { this.ActiveFile = null; }
             if (this.ActiveFile == null)
             {
-                this.ActiveFile = (Windows.Storage.StorageFile)this.mWindow.MainTabView.SelectedItem.Tag;
+                this.ActiveFile = (Windows.Storage.StorageFile)((TabViewItem)this.mWindow.tab1.SelectedItem).Tag;
             }
 
             // ISO images with boot images go through their own extraction and skip all path checks

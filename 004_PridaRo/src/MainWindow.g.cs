@@ -110,7 +110,7 @@ namespace PridaRo
         private global::Microsoft.UI.Xaml.Controls.Grid WorkPanel;
         private global::Microsoft.UI.Xaml.Controls.StackPanel pnlWorkPanelLogo;
         private global::Microsoft.UI.Xaml.Controls.ProgressBar pnlProgressStart;
-        private global::Microsoft.UI.Xaml.Controls.TabView tab1;
+        internal global::Microsoft.UI.Xaml.Controls.TabView tab1;
         private global::Microsoft.UI.Xaml.Controls.InfoBar ibWorkPanelInfoBar;
         private global::Microsoft.UI.Xaml.Controls.TextBlock AlphaPreviewWork;
         private global::Microsoft.UI.Xaml.Controls.TextBlock txtVersionWork;
