@@ -634,7 +634,6 @@ namespace PridaRo
                     break;
                 case 151:
                     this.WorkPanel = target.As<global::Microsoft.UI.Xaml.Controls.Grid>();
-                    this.WorkPanel.Drop += CoreDropTarget_Drop;
                     break;
                 case 152:
                     this.pnlWorkPanelLogo = target.As<global::Microsoft.UI.Xaml.Controls.StackPanel>();
