@@ -32,7 +32,7 @@ namespace PridaRo
                 ElmeNexBackupManifest manifest = await FirefoxBackupService.TryReadManifestAsync(aFile.Path);
                 if (manifest != null)
                 {
-                    BackupOpenAction action = await HandleRecognizedBackupAsync(aFile.Path, manifest);
+                    BackupOpenAction action = await ShowBackupDetectedDialogAsync(manifest, aFile.Path);
                     if (action == BackupOpenAction.Cancel)
                     {
                         return null;
@@ -118,6 +118,7 @@ namespace PridaRo
             cPage.Name = DateTime.Now.Ticks.ToString();
             cPage.ActiveFile = aFile;
             cPage.IsMailboxBackupMode = isMailboxBackup;
+            entry.Page = cPage;
             cPage.MailboxAddress = mailboxAddress;
             cPage.NestedArchiveContext = nestedContext;
 
@@ -255,7 +256,7 @@ namespace PridaRo
             // ISO images take their own path and skip the compression dialog.
             if (FileUtils.IsISOType(newArchive.Path))
             {
-                await DoCreateIsoArchive(newArchive, storageItems);
+                await CreateIsoAsync(newArchive, storageItems);
                 return;
             }
 

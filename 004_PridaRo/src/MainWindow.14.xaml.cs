@@ -34,9 +34,7 @@ using Windows.Storage.Pickers;
 using Windows.Storage.Streams;
 using Windows.System;
 using WinUIEx;
-using PridaRo.Controls;
 using PridaRo.Dialogs;
-using PridaRo.Pages;
 using PridaRo.Utils;
 
 namespace PridaRo
@@ -277,7 +275,7 @@ namespace PridaRo
                 // Create new Archive
                 case 400:
                     {
-                        DoCreateArchive(items);
+                        CreateArchiveFromDroppedItems(items);
                         break;
                     }
             }

@@ -26,7 +26,6 @@ using Windows.Storage.Pickers;
 using Windows.UI;
 using WinUIEx;
 using PridaRo.Dialogs;
-using PridaRo.Helpers;
 using PridaRo.Utils;
 using WinFormsApp = System.Windows.Forms.Application;
 using WinFormsCheckbox = System.Windows.Forms.CheckBox;
@@ -39,6 +38,22 @@ namespace PridaRo
 {
     public sealed partial class MainWindow : WindowEx
     {
+        private WinFormsNotifyIcon trayIcon;
+
+        /// <summary>
+        /// The notification-area icon shown while the window is hidden (MinimizeTrayIcon); a click
+        /// hides it and brings the window back.
+        /// </summary>
+        private void ShowTrayIcon()
+        {
+            if (trayIcon == null)
+            {
+                trayIcon = new WinFormsNotifyIcon { Icon = new System.Drawing.Icon(System.IO.Path.Combine(AppContext.BaseDirectory, "zgxlogo.ico")), Text = "ElmeNex X" };
+                trayIcon.Click += (_, _) => { trayIcon.Visible = false; QueueRestoreMainWindowToForeground(); };
+            }
+            trayIcon.Visible = true;
+        }
+
         /// <summary>
         /// Walks the user through a Chrome profile backup: read the profiles, ask for a profile and
         /// a restore script, make sure Chrome is closed, pick a zip path, then run the backup with
@@ -211,9 +226,9 @@ namespace PridaRo
                             "Google Chrome"),
                         "Google Chrome",
                         progress =>
-                            ChromeBackupService.BackupProfileAsync(
+                            ChromeBackupService.CreateBackupAsync(
                                 profile,
-                                destination,
+                                destination.Path,
                                 script,
                                 progress));
 
@@ -389,9 +404,9 @@ namespace PridaRo
                             "Microsoft Edge"),
                         "Microsoft Edge",
                         progress =>
-                            EdgeBackupService.BackupProfileAsync(
+                            EdgeBackupService.CreateBackupAsync(
                                 profile,
-                                destination,
+                                destination.Path,
                                 script,
                                 progress));
 

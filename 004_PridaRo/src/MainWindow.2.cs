@@ -13,9 +13,6 @@ using PridaRo.Utils;
 using WinUI = Microsoft.UI.Xaml.Controls;
 using PridaRo.Dialogs;
 using PridaRo.Models;
-using Zgx.Contracts;
-using PridaRo.Automation;
-using PridaRo.Personal;
 using ZIP = SevenZip.SevenZipCompressor;
 using Windows.Storage.AccessCache;
 using Windows.Storage;
@@ -75,7 +72,7 @@ namespace PridaRo
             await BackupBrowserProfileAsync(
                 displayItem.Profile.Name,
                 "Firefox",
-                $"{SanitizeBackupName(displayItem.Profile.Name)}.rbp",
+                $"{MakeSafeFileName(displayItem.Profile.Name)}.rbp",
                 (progress) => FirefoxBackupService.CreateBackupAsync(
                     displayItem.Profile,
                     _backupRequest!.Value.Destination.Path,
@@ -100,7 +97,7 @@ namespace PridaRo
             await BackupBrowserProfileAsync(
                 displayItem.Profile.Name,
                 "Thunderbird",
-                $"{SanitizeBackupName(displayItem.Profile.Name)}.rbp",
+                $"{MakeSafeFileName(displayItem.Profile.Name)}.rbp",
                 (progress) => ThunderbirdBackupService.CreateBackupAsync(
                     displayItem.Profile,
                     _backupRequest!.Value.Destination.Path,
@@ -121,7 +118,7 @@ namespace PridaRo
             await BackupBrowserProfileAsync(
                 displayItem.Profile.Name,
                 "Microsoft Edge",
-                $"{SanitizeBackupName(displayItem.Profile.Name)}.rbp",
+                $"{MakeSafeFileName(displayItem.Profile.Name)}.rbp",
                 (progress) => EdgeBackupService.CreateBackupAsync(
                     displayItem.Profile,
                     _backupRequest!.Value.Destination.Path,
@@ -140,7 +137,7 @@ namespace PridaRo
             await BackupBrowserProfileAsync(
                 displayItem.Profile.Name,
                 "Google Chrome",
-                $"{SanitizeBackupName(displayItem.Profile.Name)}.rbp",
+                $"{MakeSafeFileName(displayItem.Profile.Name)}.rbp",
                 (progress) => ChromeBackupService.CreateBackupAsync(
                     displayItem.Profile,
                     _backupRequest!.Value.Destination.Path,
@@ -159,7 +156,7 @@ namespace PridaRo
             await BackupBrowserProfileAsync(
                 displayItem.Profile.Name,
                 "Opera",
-                $"{SanitizeBackupName(displayItem.Profile.Name)}.rbp",
+                $"{MakeSafeFileName(displayItem.Profile.Name)}.rbp",
                 (progress) => OperaBackupService.CreateBackupAsync(
                     displayItem.Profile,
                     _backupRequest!.Value.Destination.Path,
@@ -178,7 +175,7 @@ namespace PridaRo
             await BackupBrowserProfileAsync(
                 displayItem.Profile.Name,
                 "Vivaldi",
-                $"{SanitizeBackupName(displayItem.Profile.Name)}.rbp",
+                $"{MakeSafeFileName(displayItem.Profile.Name)}.rbp",
                 (progress) => VivaldiBackupService.CreateBackupAsync(
                     displayItem.Profile,
                     _backupRequest!.Value.Destination.Path,
@@ -206,7 +203,7 @@ namespace PridaRo
             await BackupBrowserProfileAsync(
                 (string.IsNullOrWhiteSpace(options.AccountName) ? options.Username : options.AccountName.Trim()),
                 "IMAP/IMAPS mail",
-                $"{SanitizeBackupName(string.IsNullOrWhiteSpace(options.AccountName) ? options.Username : options.AccountName)}.rbp",
+                $"{MakeSafeFileName(string.IsNullOrWhiteSpace(options.AccountName) ? options.Username : options.AccountName)}.rbp",
                 (progress) => ImapBackupService.CreateBackupAsync(
                     options,
                     _backupRequest!.Value.Destination.Path,

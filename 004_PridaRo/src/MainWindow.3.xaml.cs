@@ -3,7 +3,6 @@ using CommunityToolkit.WinUI.Animations;
 using CommunityToolkit.WinUI.Helpers;
 using Microsoft.UI;
 using Microsoft.UI.Input;
-using Microsoft.UI.Media;
 using Microsoft.UI.Windowing;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
@@ -31,15 +30,8 @@ using Windows.Storage;
 using Windows.Storage.Pickers;
 using Windows.UI;
 using WinUIEx;
-using PridaRo.Archives;
-using PridaRo.Capture;
-using PridaRo.Classes;
-using PridaRo.Encryption;
-using PridaRo.Locale;
-using PridaRo.UnitConverters;
 using PridaRo.Utils;
 using static PridaRo.Utils.ArchiveObfuscation;
-using static PridaRo.Utils.ZipComments;
 using MenuFlyoutItem = Microsoft.UI.Xaml.Controls.MenuFlyoutItem;
 using ToolTip = Microsoft.UI.Xaml.Controls.ToolTip;
 
@@ -200,7 +192,7 @@ namespace PridaRo
     public async void CloseCurrentTab()
     {
       if (tab1.SelectedItem is TabViewItem selectedTab)
-        await CloseTabTreeAsync(selectedTab);
+        await CloseNestedTabChainAsync(selectedTab);
     }
 
     private async void CloseTabByName(string tabName)
@@ -209,7 +201,7 @@ namespace PridaRo
           .FirstOrDefault(tab => tab.Name == tabName);
 
       if (tabView != null)
-        await CloseTabTreeAsync(tabView);
+        await CloseNestedTabChainAsync(tabView);
     }
 
     private async Task<bool> CloseAllTabsAsync()

@@ -26,31 +26,10 @@ using System.Drawing;
 using IO = System.IO;
 using SevenZip;
 using static PridaRo.CorePage;
-using static PridaRo.Utils.DialogWindows;
 using static PridaRo.Utils.FileUtils;
-using static PridaRo.Utils.IconUtils;
 using static PridaRo.Utils.StringUtils;
-using static PridaRo.Utils.TreeViewUtils;
-using static PridaRo.Utils.UIUtils;
-using static PridaRo.Utils.MyManagedZipFile;
-using static PridaRo.Utils.EmailUtils;
-using static PridaRo.Utils.FileConverterUtils;
-using static PridaRo.Utils.EBookConverterUtils;
-using static PridaRo.Utils.PDFToExcelConverterUtils;
-using static PridaRo.Utils.TorrentUtils;
-using static PridaRo.Utils.PdfUtils;
-using static PridaRo.Utils.ArchiveUtils;
-using static PridaRo.Utils.ImageConverterUtils;
-using static PridaRo.Utils.CertUtils;
-using static PridaRo.Utils.UrlUtils;
-using static PridaRo.ScriptableExtractor.ScriptableExtractorUI;
-using static PridaRo.Utils.ImageViewerAvif;
-using static PridaRo.Utils.ImageViewerUtils;
-using static PridaRo.Windows.EmailViewerWindow;
-using static PridaRo.Utils.SecureComputerUtils;
 using SevenZipExtractor = SevenZip.SevenZipExtractor;
 using PathIO = System.IO.Path;
-using PridaRo.Windows;
 using PridaRo.Utils;
 using PridaRo.Dialogs;
 using ICSharpCode.SharpZipLib.Zip;
@@ -59,7 +38,7 @@ using Windows.Security.Cryptography;
 using System.Security.Cryptography;
 using Newtonsoft.Json;
 using Microsoft.Data.Sqlite;
-using static PridaRo.Utils.MfaWindows;
+using WinRT.Interop;
 
 namespace PridaRo
 {
@@ -105,7 +84,7 @@ namespace PridaRo
             if (page == null)
                 return;
 
-            var sourcePath = page.ArchiveFileName;
+            var sourcePath = page.ActiveFile?.Path;
             if (string.IsNullOrWhiteSpace(sourcePath) || !IO.File.Exists(sourcePath))
                 return;
 
@@ -254,7 +233,7 @@ namespace PridaRo
 
             // A single file type is offered, so the saved name always carries the chosen archive
             // extension.
-            picker.FileTypeChoices.Add($"ElmeNex {fileTypeLabel} archive ({extension.ToUpperInvariant()})", new List<string> { extension });
+            picker.FileTypeChoices.Add($"ElmeNex {fileTypeLabel} archive ({extension.ToUpperInvariant()})", new List<string> { "." + extension.TrimStart('.') });
             picker.SuggestedFileName = EnsureArchiveExtension(suggestedBaseName, extension);
 
             return await picker.PickSaveFileAsync();
@@ -481,7 +460,7 @@ namespace PridaRo
             if (sender is not Button { Tag: string archivePath })
                 return;
 
-            await OpenArchiveFromFileSystemOrApp(archivePath);
+            await OpenActivationPathAsync(archivePath);
         }
 
         /// <summary>
@@ -507,7 +486,7 @@ namespace PridaRo
             string archiveType)
         {
             // A negative level means the user cancelled the dialog, and nothing is converted.
-            int compressionLevel = await AskCompressionLevelAsync(destinationFile.FileType, sFileName: sourcePath);
+            int compressionLevel = await AskCompressionLevelAsync(destinationFile.FileType.TrimStart('.'));
             if (compressionLevel < 0)
                 return false;
 
@@ -910,7 +889,7 @@ namespace PridaRo
 
         private async void btnSettings_Click(object sender, RoutedEventArgs e)
         {
-            DoShowSettings(false);
+            ShowOptions(false);
         }
 
         private void Window_SizeChanged(object sender, WindowSizeChangedEventArgs args)

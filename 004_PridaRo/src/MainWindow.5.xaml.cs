@@ -11,7 +11,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using PridaRo.Utils;
 using ABI.Microsoft.UI.Xaml.Markup;
-using PridaRo.Pages;
 
 // To learn more about WinUI, the WinUI project structure,
 // and more about our project templates, see: http://aka.ms/winui-project-info.
@@ -100,7 +99,7 @@ namespace PridaRo
 
                     // When the home page is not the startup mode, Home is already hidden. Moving
                     // it would put a home entry in the menu.
-                    if (button == btnHome && prefs.StartupMode != StartupMode.ShowHomePage)
+                    if (button == btnHome && prefs.StartupMode != 0)
                         continue;
 
                     SetToolbarOverflowItem(button, menuItem, true);
@@ -153,7 +152,7 @@ namespace PridaRo
             double overflowButtonWidth = smallIcons ? 40 : 90;
 
             double width = 6;
-            if (prefs.StartupMode == StartupMode.ShowHomePage) width += buttonWidth + 4;
+            if (prefs.StartupMode == 0) width += buttonWidth + 4;
             width += overflowButtonWidth + 4;
             width += buttonWidth + 4;
             width += buttonWidth + 4;
@@ -231,7 +230,7 @@ namespace PridaRo
             btnOpen.Visibility = Visibility.Visible;
             btnNewArchive.Visibility = Visibility.Visible;
             // Home is the only button whose resting state depends on a preference.
-            btnHome.Visibility = prefs.StartupMode == StartupMode.ShowHomePage ? Visibility.Visible : Visibility.Collapsed;
+            btnHome.Visibility = prefs.StartupMode == 0 ? Visibility.Visible : Visibility.Collapsed;
             HideToolbarOverflowMenuItems();
             tbOverflowMenu.Visibility = Visibility.Collapsed;
         }
@@ -254,27 +253,27 @@ namespace PridaRo
         //MRU List
         private async void txtHomeMru1_Click(object sender, RoutedEventArgs e)
         {
-            RunStartupMruItem(0);
+            OpenRecentArchive0();
         }
 
         private async void txtHomeMru2_Click(object sender, RoutedEventArgs e)
         {
-            RunStartupMruItem(1);
+            OpenRecentArchive1();
         }
 
         private async void txtHomeMru3_Click(object sender, RoutedEventArgs e)
         {
-            RunStartupMruItem(2);
+            OpenRecentArchive2();
         }
 
         private async void txtHomeMru4_Click(object sender, RoutedEventArgs e)
         {
-            RunStartupMruItem(3);
+            OpenRecentArchive3();
         }
 
         private async void txtHomeMru5_Click(object sender, RoutedEventArgs e)
         {
-            RunStartupMruItem(4);
+            OpenRecentArchive4();
         }
 
         /// <summary>
@@ -356,15 +355,13 @@ namespace PridaRo
                     var file = await Windows.Storage.StorageFile.GetFileFromPathAsync(filePath);
                     if (file != null)
                     {
-                        DoOpenArchive(file);
+                        await OpenActivationPathAsync(file.Path);
                     }
                 }
             }
             catch (Exception ex)
             {
-                DebugHelper.EnsureLogFileExists();
-                var exceptionHelper = GetExceptionHelper();
-                exceptionHelper.LogDetailedException(ex, "");
+                ApplicationLog.Write("", ex);
             }
         }
 
@@ -438,59 +435,42 @@ namespace PridaRo
         /// </summary>
         public async Task<bool> HandleMixedArchiveItemsAsync(IReadOnlyList<Windows.Storage.IStorageItem> items)
         {
-            ToggleActiveDropMessages(false);
+            ToggleDropMessagePanel(false);
 
             var archives = items
                 .Where(item => !item.IsOfType(Windows.Storage.StorageItemTypes.Folder))
-                .Where(item => FileUtils.IsSupportedArchive(FileUtils.GetFileExtension(item.Name)))
+                .Where(item => FileUtils.IsArchive(item.Path))
                 .ToList();
 
             if (archives.Count == 0)
                 return false;
-
-            // One stream is opened and passed to every tab created in the loop.
-            Stream extractToolStream = await App.ExtractorFile.OpenStreamForReadAsync();
 
             // Captured before the loop, because ToggleShowWorkPanel inside the loop changes which
             // panel is visible.
             var homePanelVisible = HomePanel.Visibility == Visibility.Visible;
             foreach (var archive in archives)
             {
-                var cp = CreateNewTab("Zip", null);
-                if (cp == null)
+                if (archive is not Windows.Storage.StorageFile archiveFile)
                     continue;
 
-                if (archive is Windows.Storage.StorageFile archiveFile)
-                {
-                    await cp.PreloadArchiveAsync(archiveFile);
-                }
-                else if (archive is Windows.Storage.StorageFolder archiveFolder)
-                {
-                    await cp.PreloadArchiveAsync(archiveFolder);
-                }
-                else
-                {
+                string sessionFolder = FileUtils.CreateSessionFolder(out string sessionName);
+                if (await DoCreateTab(archiveFile, sessionFolder, sessionName) == null)
                     continue;
-                }
 
                 ToggleShowWorkPanel(true);
-
-                cp.CopyToolsToWorkFolder(extractToolStream);
             }
 
-            CheckForCloseArchive();
+            UpdateCloseMenuState();
 
             if (homePanelVisible)
                 ToggleShowWorkPanel(false);
-
-            await InitTabBrowsers();
 
             return true;
         }
 
         private async void HomePanel_Drop(object sender, Microsoft.UI.Xaml.DragEventArgs e)
         {
-            ToggleActiveDropMessages(false);
+            ToggleDropMessagePanel(false);
 
             // A drop carrying this custom format is treated as a command from another program, not
             // as files.
@@ -502,7 +482,7 @@ namespace PridaRo
                 object dataView = await e.DataView.GetDataAsync(format);
                 strText = dataView as string;
                 // Leggo i comandi per lavorare sull'archivio
-                CommandFromThirdParty06(strText!);
+                OpenAssociatedArchiveArguments(strText!);
                 e.AcceptedOperation = Windows.ApplicationModel.DataTransfer.DataPackageOperation.Copy;
 
             }
@@ -529,23 +509,13 @@ namespace PridaRo
                     if (items[0].IsOfType(Windows.Storage.StorageItemTypes.File))
                     {
                         //Se è un file provo ad aprire l'archivio
-                        if (!(await CheckSpecialWrapperExeArchive((Windows.Storage.StorageFile)items[0])))
-                        {
-                            this.DoOpenArchive((Windows.Storage.StorageFile)items[0]);
-                        }
+                        await OpenActivationPathAsync(items[0].Path);
                     }
 
                     if (items[0].IsOfType(Windows.Storage.StorageItemTypes.Folder))
                     {
-                        // A dropped folder gets an empty new tab. The tool stream is read from the
-                        // app package here.
-                        Stream extractToolStream = await (await Windows.Storage.StorageFile.GetFileFromPathAsync(
-                                   Path.Combine(Windows.ApplicationModel.Package.Current.InstalledLocation.Path,
-                                   $@"Assets\{App.ExtractorProgram}"))).OpenStreamForReadAsync();
-
-                        var cp = CreateNewTab("Zip", null);
-                        ToggleShowWorkPanel(true);
-                        cp!.CopyToolsToWorkFolder(extractToolStream);
+                        // A dropped folder becomes a new archive.
+                        CreateArchiveFromDroppedItems(items);
                     }
                     else
                     {
@@ -553,7 +523,6 @@ namespace PridaRo
                     }
                 }
 
-                await InitTabBrowsers();
                 await LoadMRU();
             }
 
@@ -583,7 +552,7 @@ namespace PridaRo
 
         private void mnuShowHistory_Click(object sender, RoutedEventArgs e)
         {
-            DoShowHistory();
+            ShowHistory();
         }
 
         private List<CorePage> GetOpenArchivePages()
@@ -628,7 +597,7 @@ namespace PridaRo
             foreach (var file in files)
             {
                 string newTempPath = FileUtils.CreateSessionFolder(out string sessionName);
-                CorePage page = await CreateArchiveTabAsync(file, newTempPath, sessionName, switchToWorkWelcome: false, markAsTempFile: null);
+                CorePage page = await DoCreateTab(file, newTempPath, sessionName);
                 if (page == null)
                     continue;
 
@@ -668,14 +637,14 @@ namespace PridaRo
 
         private async void mnuShareArchive_Click(object sender, RoutedEventArgs e)
         {
-            var items = GetPagesInActiveTab().ToList();
+            var items = GetOpenArchivePages();
             if (items.Count == 0)
             {
                 new WindowMessageBox().ShowMessage(R("ui0082"), R("ui0083"), WindowMessageBox.msgboxBtns.OK, WindowMessageBox.msgboxIcons.Info);
                 return;
             }
 
-            ShareArchiveItems(items);
+            ShareStorageItems(items.Select(page => page.ActiveFile), null);
         }
 
         public void ShareStorageItems(IEnumerable<Windows.Storage.IStorageItem> items, string title)

@@ -2,7 +2,6 @@ using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using WinUIEx;
 using PridaRo.Dialogs;
-using PridaRo.Tools;
 using PridaRo.Utils;
 using System.Collections.Generic;
 using System.IO;
@@ -15,14 +14,11 @@ using Microsoft.Windows.AppLifecycle;
 using Microsoft.UI.Xaml.Navigation;
 using Windows.Storage;
 using System.Xml.Linq;
-using static PridaRo.MainWindow.TabItemParameters;
 using System.Net;
 using System.Net.Sockets;
 using Windows.ApplicationModel.Activation;
-using static PridaRo.MainWindow;
 using Microsoft.UI.Windowing;
 using System.Threading.Tasks;
-using TagLib;
 using Windows.UI;
 using Windows.UI.WindowManagement;
 using Microsoft.UI.Input;
@@ -32,16 +28,11 @@ using System.Text.Json;
 using System.Diagnostics.Eventing.Reader;
 using Microsoft.UI.Dispatching;
 using System.Diagnostics.CodeAnalysis;
-using AngleSharp.Io;
 using CommunityToolkit.WinUI.Controls;
-using H.Pipes;
-using H.Pipes.Args;
 using SharpCompress;
-using PridaRo.Dialogs.DeletionMethods;
 using Microsoft.Win32;
 using SharpCompress.Compressors.LZMA;
 using System.Threading.Tasks.Sources;
-using static PridaRo.FlyoutHelpers;
 using Windows.Data.Json;
 using Windows.UI.Popups;
 using Windows.UI.ViewManagement;
@@ -58,7 +49,6 @@ using Windows.ApplicationModel.DataTransfer;
 using Windows.Media.Capture;
 using Microsoft.Windows.Storage.Pickers;
 using System.Runtime.InteropServices.WindowsRuntime;
-using AngleSharp.Html;
 using Microsoft.UI.Composition;
 using Windows.UI.Composition;
 using Microsoft.UI.Xaml.Hosting;
@@ -76,13 +66,9 @@ using Path = System.IO.Path;
 using ProgressBar = Microsoft.UI.Xaml.Controls.ProgressBar;
 using Microsoft.UI.Xaml.Media.Imaging;
 using BitmapImage = Microsoft.UI.Xaml.Media.Imaging.BitmapImage;
-using System.ServiceModel.Channels;
 using Newtonsoft.Json;
-using PridaRo.Dialogs.Options;
 using static System.Runtime.InteropServices.JavaScript.JSType;
 using Windows.UI.Text;
-using DocumentFormat.OpenXml;
-using ColorCode.Common;
 using static System.Net.WebRequestMethods;
 using Microsoft.Win32.SafeHandles;
 using File = System.IO.File;
@@ -144,14 +130,14 @@ public sealed partial class MainWindow : WindowEx
         {
             HomePanel.DragEnter += HomePanel_DragEnter;
             HomePanel.DragOver += HomePanel_DragOver;
-            HomePanel.Drop += HomePanel_Drop;
+            HomePanel.Drop += CoreDropTarget_Drop;
             HomePanel.DragLeave += HomePanel_DragLeave;
         }
         else
         {
             HomePanel.DragEnter -= HomePanel_DragEnter;
             HomePanel.DragOver -= HomePanel_DragOver;
-            HomePanel.Drop -= HomePanel_Drop;
+            HomePanel.Drop -= CoreDropTarget_Drop;
             HomePanel.DragLeave -= HomePanel_DragLeave;
         }
         txtHomeOr.Visibility = Visibility.Visible;
@@ -260,7 +246,7 @@ public sealed partial class MainWindow : WindowEx
         {
             // If no account picture can be had, the bundled default image is used. Every failure
             // is swallowed so the home page still loads.
-            Microsoft.UI.Xaml.Media.Imaging.BitmapImage accountPicture = await UserAccountPicture.GetAccountPictureAsync();
+            Microsoft.UI.Xaml.Media.Imaging.BitmapImage accountPicture = await UserUtils.GetUserSystemPicture();
             if (accountPicture != null)
             {
                 HomeUserPic.ProfilePicture = accountPicture;
@@ -289,17 +275,17 @@ public sealed partial class MainWindow : WindowEx
 
     private void txtShowHistory_Click(object sender, RoutedEventArgs e)
     {
-        DoShowHistory();
+        ShowHistory();
     }
 
     private void txtShowOptions_Click(object sender, RoutedEventArgs e)
     {
-        DoShowSettings();
+        ShowOptions(false);
     }
 
     private void DoNewArchive()
     {
-        DoCreateArchive();
+        CreateArchiveFromDroppedItems(null);
     }
 
     public async void DoShowHistory()
@@ -495,10 +481,10 @@ public sealed partial class MainWindow : WindowEx
                 mnuCompareArchives_Click(sender, new RoutedEventArgs());
                 break;
             case 3:
-                DoShowHistory();
+                ShowHistory();
                 break;
             case 4:
-                DoShowSettings();
+                ShowOptions(false);
                 break;
         }
     }
@@ -519,7 +505,7 @@ public sealed partial class MainWindow : WindowEx
 
     private async void CopyBtn_Click(object sender, RoutedEventArgs e)
     {
-        GetCurrentTab();
+        GetCurrentCorePage();
     }
 
     /// <summary>
@@ -542,7 +528,7 @@ public sealed partial class MainWindow : WindowEx
 
     private void tbMnuToolbarSettings_Click(object sender, RoutedEventArgs e)
     {
-        DoShowSettings(true);
+        ShowOptions(true);
     }
 
     private void mnuTbNewArchive_Click(object sender, RoutedEventArgs e)
@@ -577,7 +563,7 @@ public sealed partial class MainWindow : WindowEx
 
     private void mnuTbSettings_Click(object sender, RoutedEventArgs e)
     {
-        DoShowSettings();
+        ShowOptions(false);
     }
 
     private void btnAddFiles_IsEnabledChanged(object sender, DependencyPropertyChangedEventArgs e)
@@ -693,6 +679,7 @@ public sealed partial class MainWindow : WindowEx
     public async void MinimizeTrayIcon()
     {
         base.AppWindow.Hide();
+        ShowTrayIcon();
     }
 
     private void CommandInvokedHandler(IUICommand command)
@@ -745,7 +732,7 @@ public sealed partial class MainWindow : WindowEx
                     // The page is sized to its parent less 4 pixels on each axis. For example, an
                     // 800×600 host gives a 796×596 page.
                     FrameworkElement? frameworkElement = (FrameworkElement)(GetParent(zipPage) as FrameworkElement);
-                    GetCurrentTab();
+                    GetCurrentCorePage();
                     ((Page)zipPage).Width = frameworkElement.ActualWidth - 4.0;
                     ((Page)zipPage).Height = frameworkElement.ActualHeight - 4.0;
                     zipPage.isFirstLoad = false;
@@ -779,7 +766,7 @@ public sealed partial class MainWindow : WindowEx
                     ((Page)zipPage2).Visibility = Visibility.Visible;
                     SetTabContent(tabItem2, zipPage2, refreshLayout: false);
                     FrameworkElement? frameworkElement2 = (FrameworkElement)(GetParent(zipPage2) as FrameworkElement);
-                    GetCurrentTab();
+                    GetCurrentCorePage();
                     ((Page)zipPage2).Width = frameworkElement2.ActualWidth - 4.0;
                     ((Page)zipPage2).Height = frameworkElement2.ActualHeight - 4.0;
                     zipPage2.isFirstLoad = false;
@@ -802,7 +789,7 @@ public sealed partial class MainWindow : WindowEx
             SetTabContent(tabItem3, zipPage3, refreshLayout: false);
             ((FrameworkElement)GetParent(zipPage3)).UpdateLayout();
             FrameworkElement? frameworkElement3 = (FrameworkElement)(GetParent(zipPage3) as FrameworkElement);
-            GetCurrentTab();
+            GetCurrentCorePage();
             ((Page)zipPage3).Width = frameworkElement3.ActualWidth - 4.0;
             ((Page)zipPage3).Height = frameworkElement3.ActualHeight - 4.0;
             zipPage3.isFirstLoad = false;
@@ -924,7 +911,7 @@ public sealed partial class MainWindow : WindowEx
                 ((Page)zipPage).Visibility = Visibility.Visible;
                 SetTabContent(tabItem, zipPage, refreshLayout: false);
                 FrameworkElement? frameworkElement = (FrameworkElement)(GetParent(zipPage) as FrameworkElement);
-                GetCurrentTab();
+                GetCurrentCorePage();
                 ((Page)zipPage).Width = frameworkElement.ActualWidth - 4.0;
                 ((Page)zipPage).Height = frameworkElement.ActualHeight - 4.0;
                 zipPage.isFirstLoad = false;
@@ -955,7 +942,8 @@ public sealed partial class MainWindow : WindowEx
     }
 
     /// <summary>
-    /// Reuses the progress dialog to show the result. Nothing is shown while the window is closing.
+    /// Shows the progress dialog's result (its notification) in the window's info bar. Nothing is
+    /// shown while the window is closing.
     /// The dialog is rooted in the app's main window, and if that window is missing nothing is
     /// shown.
     /// </summary>
@@ -973,8 +961,8 @@ public sealed partial class MainWindow : WindowEx
             if (appWindow != null)
             {
                 dialog.XamlRoot = appWindow.Content.XamlRoot;
-                dialog.Show();
-                dialog.ActivateDialog();
+                if (dialog.HasNotification)
+                    ShowOperationInfoBar(dialog.NotificationTitle, dialog.NotificationMessage, dialog.NotificationSeverity);
             }
         }
         catch

@@ -34,9 +34,7 @@ using WinRT;
 using WinRT.Interop;
 using WinUIEx;
 using PridaRo.Utils;
-using static PridaRo.Utils.CommonUtils;
 using static PridaRo.Utils.FileUtils;
-using static PridaRo.Utils.FileUtils.JobUtils;
 using static PridaRo.Utils.VisualUtils;
 
 namespace PridaRo
@@ -676,7 +674,7 @@ namespace PridaRo
                         // Entry names are relative paths built from folder names; two items that
                         // resolve to the same name make Add throw, and that exception is caught by
                         // the same handler, so the second file is dropped.
-                        dict.Add(footils.CombinePaths(relativePath, file.Name), memoryStream);
+                        dict.Add(Path.Combine(relativePath, file.Name), memoryStream);
                     }
                 }
                 catch
@@ -691,7 +689,7 @@ namespace PridaRo
                 {
                     // The folder's own name becomes part of each child's path, so the archive
                     // keeps the folder as a top-level directory.
-                    await AddItemRecursiveAsync(child, dict, footils.CombinePaths(relativePath, folder.Name));
+                    await AddItemRecursiveAsync(child, dict, Path.Combine(relativePath, folder.Name));
                 }
             }
         }
@@ -786,17 +784,17 @@ namespace PridaRo
         private async void mnuObfuscateZip_Click(object sender, RoutedEventArgs e)
         {
             // The selected tab's Tag must be convertible to a StorageFile.
-            var currentFile = await (tab1.SelectedItem as TabViewItem).Tag.ForceAs<StorageFile>();
+            var currentFile = (StorageFile)(tab1.SelectedItem as TabViewItem).Tag;
 
             TrackEvent("mnuObfuscateZip_Click",
                 "Entry",
                 new Dictionary<string, string> { { "currentFile", currentFile.Path } }
             );
 
-            ZipUtils.ObfuscateZipEntryNames(currentFile.Path);
-            (tab1.SelectedItem as TabViewItem).Title = currentFile.DisplayName + " (filenames obfuscated)";
+            GetCurrentCorePage().DoObfuscateZip();
+            (tab1.SelectedItem as TabViewItem).Header = currentFile.DisplayName + " (filenames obfuscated)";
             tabArchiveName = "";
-            await AddArchiveToTab(currentFile.Path, (tab1.SelectedItem as TabViewItem).ToolTipPath, true);
+            await GetCurrentCorePage().ReloadCurrentArchiveContentsAsync(string.Empty);
         }
 
         private async void mnuTestRepairZip_Click(object sender, RoutedEventArgs e)
@@ -837,7 +835,7 @@ namespace PridaRo
 
                 foreach (var tab in tabsToClose)
                 {
-                    await CloseTabTreeAsync(tab);                            
+                    await CloseNestedTabChainAsync(tab);                            
                 }
             }
         }
