@@ -12,7 +12,6 @@ using WinUIEx;
 using Windows.ApplicationModel.Activation;
 using System.Linq;
 using PridaRo.Utils;
-using PridaRo.Frames;
 using System.Collections.Generic;
 using System.Globalization;
 using Microsoft.Windows.Globalization;
@@ -47,8 +46,8 @@ namespace PridaRo
                 path,
                 FileUtils.mIconSize.mXLarge);
             PridaRo.Utils.OperationEnvironment.Window = () => m_window;
-            PridaRo.Utils.OperationEnvironment.BeginOperation = MainWindow.BeginArchiveOperation;
-            PridaRo.Utils.OperationEnvironment.EndOperation = MainWindow.EndArchiveOperation;
+            PridaRo.Utils.OperationEnvironment.BeginOperation = PridaRo.MainWindow.BeginArchiveOperation;
+            PridaRo.Utils.OperationEnvironment.EndOperation = PridaRo.MainWindow.EndArchiveOperation;
             string language = new PrefUtilsIni().ApplicationLanguage;
             if (string.IsNullOrEmpty(language))
             {
@@ -108,7 +107,7 @@ namespace PridaRo
         /// Invoked when the application is launched.
         /// </summary>
         /// <param name="args">Details about the launch request and process.</param>
-        protected override void OnLaunched(LaunchActivatedEventArgs args)
+        protected override void OnLaunched(Microsoft.UI.Xaml.LaunchActivatedEventArgs args)
         {
             AdminPolicyService.Refresh();
             string[]? commandLine = Environment.GetCommandLineArgs().Skip(1).ToArray();

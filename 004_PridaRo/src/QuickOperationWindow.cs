@@ -156,7 +156,7 @@ internal sealed class QuickOperationWindow : WindowEx
             {
                 // A false result ends the add without a message; the chrome is disposed either way
                 // in the finally.
-                if (!await FileUtils.ScanForBomb(archive.Path, root.XamlRoot!, promptOnSafe: false,
+                if (!await FileUtils.ScanForBomb(archive.Path, root.XamlRoot!, showSafeResult: false,
                     alert => dialogChrome.ShowSecurityAlertAsync(alert)))
                 {
                     return;

@@ -285,16 +285,6 @@ namespace PridaRo.PridaRo_XamlTypeInfo
                 }
                 break;
 
-            case 29:
-                {
-                    XamlUserType userTypeInfo = new XamlUserType(this, typeName, userType,
-                            GetXamlTypeByName("Object"));
-                    userTypeInfo.Activator = new Activator(Activate_29_BoolToVisibilityConverter);
-                    userTypeInfo.StaticInitializer = new StaticInitializer(StaticInitializer_29_BoolToVisibilityConverter);
-                    userTypeInfo.SetIsLocalType();
-                    xamlType = userTypeInfo;
-                }
-                break;
 
             case 30:
                 {
@@ -921,22 +911,6 @@ namespace PridaRo.PridaRo_XamlTypeInfo
                 }
                 break;
 
-            case 80:
-                {
-                    XamlUserType userTypeInfo = new XamlUserType(this, typeName, userType,
-                            GetXamlTypeByName("Microsoft.UI.Xaml.Controls.UserControl"));
-                    userTypeInfo.Activator = new Activator(Activate_80_ShadowTextBlock);
-                    userTypeInfo.StaticInitializer = new StaticInitializer(StaticInitializer_80_ShadowTextBlock);
-                    userTypeInfo.AddMemberName("Text");
-                    userTypeInfo.AddMemberName("FontSize");
-                    userTypeInfo.AddMemberName("FontWeight");
-                    userTypeInfo.AddMemberName("ShadowColor");
-                    userTypeInfo.AddMemberName("ShadowRadius");
-                    userTypeInfo.AddMemberName("ShadowOpacity");
-                    userTypeInfo.SetIsLocalType();
-                    xamlType = userTypeInfo;
-                }
-                break;
 
             case 81:
                 {
@@ -3027,16 +3001,6 @@ namespace PridaRo.PridaRo_XamlTypeInfo
                 }
                 break;
 
-            case 230:
-                {
-                    XamlUserType userTypeInfo = new XamlUserType(this, typeName, userType,
-                            GetXamlTypeByName("Microsoft.UI.Xaml.Controls.UserControl"));
-                    userTypeInfo.Activator = new Activator(Activate_230_MyHistory);
-                    userTypeInfo.StaticInitializer = new StaticInitializer(StaticInitializer_230_MyHistory);
-                    userTypeInfo.SetIsLocalType();
-                    xamlType = userTypeInfo;
-                }
-                break;
 
             case 231:
                 {

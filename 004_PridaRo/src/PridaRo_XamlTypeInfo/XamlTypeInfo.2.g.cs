@@ -48,13 +48,12 @@ namespace PridaRo.PridaRo_XamlTypeInfo
             return -1;
         }
 
-        private object Activate_0_lv1ItemTemplateSelector() { return new global::lv1ItemTemplateSelector();}
+        private object Activate_0_lv1ItemTemplateSelector() { return new global::PridaRo.CorePage.ArchiveEntryTemplateSelector();}
         private object Activate_3_TreeView() { return new global::Microsoft.UI.Xaml.Controls.TreeView();}
         private object Activate_11_TreeViewNode() { return new global::Microsoft.UI.Xaml.Controls.TreeViewNode();}
         private object Activate_18_TreeViewItem() { return new global::Microsoft.UI.Xaml.Controls.TreeViewItem();}
         private object Activate_24_TreeViewItemTemplateSettings() { return new global::Microsoft.UI.Xaml.Controls.TreeViewItemTemplateSettings();}
         private object Activate_25_AttachedCardShadow() { return new global::CommunityToolkit.WinUI.Media.AttachedCardShadow();}
-        private object Activate_29_BoolToVisibilityConverter() { return new global::BoolToVisibilityConverter();}
         private object Activate_30_TreeViewList() { return new global::Microsoft.UI.Xaml.Controls.TreeViewList();}
         private object Activate_33_InfoBar() { return new global::Microsoft.UI.Xaml.Controls.InfoBar();}
         private object Activate_38_InfoBarTemplateSettings() { return new global::Microsoft.UI.Xaml.Controls.InfoBarTemplateSettings();}
@@ -69,13 +68,12 @@ namespace PridaRo.PridaRo_XamlTypeInfo
         private object Activate_64_Collection() { return new global::System.Collections.ObjectModel.Collection<global::BetterBreadcrumbBar.Control.BreadcrumbContextMenuItem>();}
         private object Activate_65_BreadcrumbContextMenuItem() { return new global::BetterBreadcrumbBar.Control.BreadcrumbContextMenuItem();}
         private object Activate_67_Expander() { return new global::Microsoft.UI.Xaml.Controls.Expander();}
-        private object Activate_70_CorePage() { return new global::CorePage();}
-        private object Activate_72_MainWindow() { return new global::MainWindow();}
+        private object Activate_70_CorePage() { return new global::PridaRo.CorePage();}
+        private object Activate_72_MainWindow() { return new global::PridaRo.MainWindow();}
         private object Activate_73_WindowEx() { return new global::WinUIEx.WindowEx();}
         private object Activate_75_TabViewItem() { return new global::Microsoft.UI.Xaml.Controls.TabViewItem();}
-        private object Activate_78_NestedArchiveTabContext() { return new global::NestedArchiveTabContext();}
+        private object Activate_78_NestedArchiveTabContext() { return new global::PridaRo.NestedArchiveTabContext();}
         private object Activate_79_CustomModalDialog() { return new global::PridaRo.CustomControls.CustomModalDialog();}
-        private object Activate_80_ShadowTextBlock() { return new global::PridaRo.CustomControls.ShadowTextBlock();}
         private object Activate_83_dlgAbout() { return new global::PridaRo.Dialogs.dlgAbout();}
         private object Activate_91_ComparisonColumnLayout() { return new global::PridaRo.Dialogs.ComparisonColumnLayout();}
         private object Activate_96_ProgressBar() { return new global::Microsoft.UI.Xaml.Controls.ProgressBar();}
@@ -152,10 +150,9 @@ namespace PridaRo.PridaRo_XamlTypeInfo
         private object Activate_224_ImageIcon() { return new global::Microsoft.UI.Xaml.Controls.ImageIcon();}
         private object Activate_225_MenuBar() { return new global::Microsoft.UI.Xaml.Controls.MenuBar();}
         private object Activate_227_MenuBarItem() { return new global::Microsoft.UI.Xaml.Controls.MenuBarItem();}
-        private object Activate_230_MyHistory() { return new global::MyHistory();}
         private object Activate_231_XamlControlsResources() { return new global::Microsoft.UI.Xaml.Controls.XamlControlsResources();}
         private object Activate_234_WebView2() { return new global::Microsoft.UI.Xaml.Controls.WebView2();}
-        private void StaticInitializer_0_lv1ItemTemplateSelector() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::lv1ItemTemplateSelector).TypeHandle); }
+        private void StaticInitializer_0_lv1ItemTemplateSelector() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::PridaRo.CorePage.ArchiveEntryTemplateSelector).TypeHandle); }
         private void StaticInitializer_3_TreeView() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::Microsoft.UI.Xaml.Controls.TreeView).TypeHandle); }
         private void StaticInitializer_10_IList() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::System.Collections.Generic.IList<global::Microsoft.UI.Xaml.Controls.TreeViewNode>).TypeHandle); }
         private void StaticInitializer_11_TreeViewNode() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::Microsoft.UI.Xaml.Controls.TreeViewNode).TypeHandle); }
@@ -169,7 +166,6 @@ namespace PridaRo.PridaRo_XamlTypeInfo
         private void StaticInitializer_26_AttachedShadowBase() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::CommunityToolkit.WinUI.AttachedShadowBase).TypeHandle); }
         private void StaticInitializer_27_Color() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::Windows.UI.Color).TypeHandle); }
         private void StaticInitializer_28_InnerContentClipMode() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::CommunityToolkit.WinUI.Media.InnerContentClipMode).TypeHandle); }
-        private void StaticInitializer_29_BoolToVisibilityConverter() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::BoolToVisibilityConverter).TypeHandle); }
         private void StaticInitializer_30_TreeViewList() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::Microsoft.UI.Xaml.Controls.TreeViewList).TypeHandle); }
         private void StaticInitializer_33_InfoBar() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::Microsoft.UI.Xaml.Controls.InfoBar).TypeHandle); }
         private void StaticInitializer_34_InfoBarSeverity() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::Microsoft.UI.Xaml.Controls.InfoBarSeverity).TypeHandle); }
@@ -198,15 +194,14 @@ namespace PridaRo.PridaRo_XamlTypeInfo
         private void StaticInitializer_67_Expander() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::Microsoft.UI.Xaml.Controls.Expander).TypeHandle); }
         private void StaticInitializer_68_ExpandDirection() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::Microsoft.UI.Xaml.Controls.ExpandDirection).TypeHandle); }
         private void StaticInitializer_69_ExpanderTemplateSettings() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::Microsoft.UI.Xaml.Controls.ExpanderTemplateSettings).TypeHandle); }
-        private void StaticInitializer_70_CorePage() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::CorePage).TypeHandle); }
-        private void StaticInitializer_72_MainWindow() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::MainWindow).TypeHandle); }
+        private void StaticInitializer_70_CorePage() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::PridaRo.CorePage).TypeHandle); }
+        private void StaticInitializer_72_MainWindow() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::PridaRo.MainWindow).TypeHandle); }
         private void StaticInitializer_73_WindowEx() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::WinUIEx.WindowEx).TypeHandle); }
         private void StaticInitializer_75_TabViewItem() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::Microsoft.UI.Xaml.Controls.TabViewItem).TypeHandle); }
         private void StaticInitializer_76_Task() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::System.Threading.Tasks.Task<bool>).TypeHandle); }
         private void StaticInitializer_77_Task() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::System.Threading.Tasks.Task).TypeHandle); }
-        private void StaticInitializer_78_NestedArchiveTabContext() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::NestedArchiveTabContext).TypeHandle); }
+        private void StaticInitializer_78_NestedArchiveTabContext() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::PridaRo.NestedArchiveTabContext).TypeHandle); }
         private void StaticInitializer_79_CustomModalDialog() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::PridaRo.CustomControls.CustomModalDialog).TypeHandle); }
-        private void StaticInitializer_80_ShadowTextBlock() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::PridaRo.CustomControls.ShadowTextBlock).TypeHandle); }
         private void StaticInitializer_81_FontWeight() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::Windows.UI.Text.FontWeight).TypeHandle); }
         private void StaticInitializer_83_dlgAbout() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::PridaRo.Dialogs.dlgAbout).TypeHandle); }
         private void StaticInitializer_85_AppWindow() { global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::Microsoft.UI.Windowing.AppWindow).TypeHandle); }

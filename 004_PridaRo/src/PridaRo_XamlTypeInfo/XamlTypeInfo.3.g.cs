@@ -630,14 +630,14 @@ namespace PridaRo.PridaRo_XamlTypeInfo
                 #pragma warning disable 0612
                 void StaticInitializer_209_EmailSourceWindow()
                 {
-                	System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::EmailSourceWindow).TypeHandle);
+                	System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::PridaRo.EmailSourceWindow).TypeHandle);
                 }
                 #pragma warning restore 0612
 
                 #pragma warning disable 0612
                 void StaticInitializer_210_EmailThreadWindow()
                 {
-                	System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::EmailThreadWindow).TypeHandle);
+                	System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::PridaRo.EmailThreadWindow).TypeHandle);
                 }
                 #pragma warning restore 0612
 
@@ -665,7 +665,7 @@ namespace PridaRo.PridaRo_XamlTypeInfo
                 #pragma warning disable 0612
                 void StaticInitializer_214_EmailViewerWindow()
                 {
-                	System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::EmailViewerWindow).TypeHandle);
+                	System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::PridaRo.EmailViewerWindow).TypeHandle);
                 }
                 #pragma warning restore 0612
 
@@ -747,13 +747,6 @@ namespace PridaRo.PridaRo_XamlTypeInfo
                 #pragma warning restore 0612
 
                 #pragma warning disable 0612
-                void StaticInitializer_230_MyHistory()
-                {
-                	System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::MyHistory).TypeHandle);
-                }
-                #pragma warning restore 0612
-
-                #pragma warning disable 0612
                 void StaticInitializer_231_XamlControlsResources()
                 {
                 	System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::Microsoft.UI.Xaml.Controls.XamlControlsResources).TypeHandle);
@@ -791,7 +784,7 @@ namespace PridaRo.PridaRo_XamlTypeInfo
                 #pragma warning disable 0612
                 void StaticInitializer_237_TextPreview()
                 {
-                	System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::TextPreview).TypeHandle);
+                	System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(global::PridaRo.TextPreview).TypeHandle);
                 }
                 #pragma warning restore 0612
 

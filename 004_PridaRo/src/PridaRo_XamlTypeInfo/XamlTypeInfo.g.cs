@@ -9,7 +9,7 @@ namespace PridaRo.PridaRo_XamlTypeInfo
 		private void InitTypeTables()
 		{
 			_typeNameTable = new string[238];
-			_typeNameTable[0] = "PridaRo.lv1ItemTemplateSelector";
+			_typeNameTable[0] = "PridaRo.CorePage.ArchiveEntryTemplateSelector";
 			_typeNameTable[1] = "Microsoft.UI.Xaml.Controls.DataTemplateSelector";
 			_typeNameTable[2] = "Microsoft.UI.Xaml.DataTemplate";
 			_typeNameTable[3] = "Microsoft.UI.Xaml.Controls.TreeView";
@@ -38,7 +38,6 @@ namespace PridaRo.PridaRo_XamlTypeInfo
 			_typeNameTable[26] = "CommunityToolkit.WinUI.AttachedShadowBase";
 			_typeNameTable[27] = "Windows.UI.Color";
 			_typeNameTable[28] = "CommunityToolkit.WinUI.Media.InnerContentClipMode";
-			_typeNameTable[29] = "PridaRo.BoolToVisibilityConverter";
 			_typeNameTable[30] = "Microsoft.UI.Xaml.Controls.TreeViewList";
 			_typeNameTable[31] = "Microsoft.UI.Xaml.Controls.ListView";
 			_typeNameTable[32] = "Microsoft.UI.Xaml.Controls.ItemsControl";
@@ -89,7 +88,6 @@ namespace PridaRo.PridaRo_XamlTypeInfo
 			_typeNameTable[77] = "System.Threading.Tasks.Task";
 			_typeNameTable[78] = "PridaRo.NestedArchiveTabContext";
 			_typeNameTable[79] = "PridaRo.CustomControls.CustomModalDialog";
-			_typeNameTable[80] = "PridaRo.CustomControls.ShadowTextBlock";
 			_typeNameTable[81] = "Windows.UI.Text.FontWeight";
 			_typeNameTable[82] = "Single";
 			_typeNameTable[83] = "PridaRo.Dialogs.dlgAbout";
@@ -239,7 +237,6 @@ namespace PridaRo.PridaRo_XamlTypeInfo
 			_typeNameTable[227] = "Microsoft.UI.Xaml.Controls.MenuBarItem";
 			_typeNameTable[228] = "System.Collections.Generic.IList`1<Microsoft.UI.Xaml.Controls.MenuFlyoutItemBase>";
 			_typeNameTable[229] = "Microsoft.UI.Xaml.Controls.MenuFlyoutItemBase";
-			_typeNameTable[230] = "PridaRo.MyHistory";
 			_typeNameTable[231] = "Microsoft.UI.Xaml.Controls.XamlControlsResources";
 			_typeNameTable[232] = "Microsoft.UI.Xaml.ResourceDictionary";
 			_typeNameTable[233] = "Byte";
@@ -249,7 +246,7 @@ namespace PridaRo.PridaRo_XamlTypeInfo
 			_typeNameTable[237] = "PridaRo.TextPreview";
 
 			_typeTable = new global::System.Type[238];
-			_typeTable[0] = typeof(global::PridaRo.lv1ItemTemplateSelector);
+			_typeTable[0] = typeof(global::PridaRo.CorePage.ArchiveEntryTemplateSelector);
 			_typeTable[1] = typeof(global::Microsoft.UI.Xaml.Controls.DataTemplateSelector);
 			_typeTable[2] = typeof(global::Microsoft.UI.Xaml.DataTemplate);
 			_typeTable[3] = typeof(global::Microsoft.UI.Xaml.Controls.TreeView);
@@ -278,7 +275,6 @@ namespace PridaRo.PridaRo_XamlTypeInfo
 			_typeTable[26] = typeof(global::CommunityToolkit.WinUI.AttachedShadowBase);
 			_typeTable[27] = typeof(global::Windows.UI.Color);
 			_typeTable[28] = typeof(global::CommunityToolkit.WinUI.Media.InnerContentClipMode);
-			_typeTable[29] = typeof(global::PridaRo.BoolToVisibilityConverter);
 			_typeTable[30] = typeof(global::Microsoft.UI.Xaml.Controls.TreeViewList);
 			_typeTable[31] = typeof(global::Microsoft.UI.Xaml.Controls.ListView);
 			_typeTable[32] = typeof(global::Microsoft.UI.Xaml.Controls.ItemsControl);
@@ -329,7 +325,6 @@ namespace PridaRo.PridaRo_XamlTypeInfo
 			_typeTable[77] = typeof(global::System.Threading.Tasks.Task);
 			_typeTable[78] = typeof(global::PridaRo.NestedArchiveTabContext);
 			_typeTable[79] = typeof(global::PridaRo.CustomControls.CustomModalDialog);
-			_typeTable[80] = typeof(global::PridaRo.CustomControls.ShadowTextBlock);
 			_typeTable[81] = typeof(global::Windows.UI.Text.FontWeight);
 			_typeTable[82] = typeof(float);
 			_typeTable[83] = typeof(global::PridaRo.Dialogs.dlgAbout);
@@ -479,7 +474,6 @@ namespace PridaRo.PridaRo_XamlTypeInfo
 			_typeTable[227] = typeof(global::Microsoft.UI.Xaml.Controls.MenuBarItem);
 			_typeTable[228] = typeof(global::System.Collections.Generic.IList<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItemBase>);
 			_typeTable[229] = typeof(global::Microsoft.UI.Xaml.Controls.MenuFlyoutItemBase);
-			_typeTable[230] = typeof(global::PridaRo.MyHistory);
 			_typeTable[231] = typeof(global::Microsoft.UI.Xaml.Controls.XamlControlsResources);
 			_typeTable[232] = typeof(global::Microsoft.UI.Xaml.ResourceDictionary);
 			_typeTable[233] = typeof(byte);
