@@ -1,5 +1,3 @@
-using CommunityToolkit.WinUI.Helpers;
-using DiscUtils.Wim;
 using System;
 using System.Collections.Generic;
 using System.IO;
