@@ -382,7 +382,7 @@ public sealed partial class CorePage : Page
 		rootNode.Content = Path.GetFileName(ActiveFile.Path);
 		tv1.RootNodes.Add(rootNode);
 		DiscUtils.Complete.SetupHelper.SetupComplete();
-		dWait = new dlgWait { XamlRoot = mWindow.Content.XamlRoot };
+		dWait = new dlgWait { XamlRoot = Content.XamlRoot };
 		ShowArchiveWaitDialogAsync();
 		var HasFonts = false;
 		// Each image is scanned separately. Directory entries are prefixed with the image index,
@@ -455,7 +455,7 @@ public sealed partial class CorePage : Page
 		ArcEntries.Clear();
 		DirList.Clear();
 		DiscUtils.Complete.SetupHelper.SetupComplete();
-		dWait = new dlgWait { XamlRoot = mWindow.Content.XamlRoot };
+		dWait = new dlgWait { XamlRoot = Content.XamlRoot };
 		ShowArchiveWaitDialogAsync();
 		rootNode = new TreeViewNode();
 		rootNode.Content = ActiveFile.DisplayName;
