@@ -57,57 +57,52 @@ namespace PridaRo
 
         private async void OnBackupFirefoxProfileClick(object sender, RoutedEventArgs e)
         {
-            // A missing combo box or an empty selection both give null here, so the click does
-            // nothing and shows no message.
-            var displayItem = cbFirefoxProfiles?.SelectedItem as FirefoxProfileDisplayItem;
+            // No profile found gives null here, so the click does nothing and shows no message.
+            var displayItem = FirefoxBackupService.FindProfiles().FirstOrDefault();
             if (displayItem == null)
             {
                 return;
             }
 
-            // The lambda reads _backupRequest only when it runs, not when it is built, so
-            // _backupRequest must hold a value by the time BackupBrowserProfileAsync invokes it.
-            // The null-forgiving operator only silences the compiler and throws if the value is
-            // still empty.
-            await BackupBrowserProfileAsync(
-                displayItem.Profile.Name,
+            // The first profile FindProfiles returns is backed up into Documents with no restore
+            // script (DefaultProfileBackupPath).
+            await RunProfileBackupWithProgressAsync(
+                displayItem.Name,
                 "Firefox",
-                $"{MakeSafeFileName(displayItem.Profile.Name)}.rbp",
                 (progress) => FirefoxBackupService.CreateBackupAsync(
-                    displayItem.Profile,
-                    _backupRequest!.Value.Destination.Path,
-                    _backupRequest.Value.Script,
+                    displayItem,
+                    DefaultProfileBackupPath("Firefox", displayItem.Name),
+                    BackupRestoreScript.None,
                     progress));
         }
 
         /// <summary>
-        /// Same flow as the Firefox handler. Only the combo box, the service and the label passed
-        /// to BackupBrowserProfileAsync differ.
+        /// Same flow as the Firefox handler. Only the service and the label passed to
+        /// RunProfileBackupWithProgressAsync differ.
         /// </summary>
         private async void OnBackupThunderbirdProfileClick(object sender, RoutedEventArgs e)
         {
-            var displayItem = cbThunderbirdProfiles?.SelectedItem as ThunderbirdProfileDisplayItem;
+            var displayItem = ThunderbirdBackupService.FindProfiles().FirstOrDefault();
             if (displayItem == null)
             {
                 return;
             }
 
-            // The archive name comes from the sanitized profile name plus ".rbp". Two profiles
+            // The archive name comes from the sanitized profile name plus the minute. Two profiles
             // whose names sanitize to the same string get the same file name.
-            await BackupBrowserProfileAsync(
-                displayItem.Profile.Name,
+            await RunProfileBackupWithProgressAsync(
+                displayItem.Name,
                 "Thunderbird",
-                $"{MakeSafeFileName(displayItem.Profile.Name)}.rbp",
                 (progress) => ThunderbirdBackupService.CreateBackupAsync(
-                    displayItem.Profile,
-                    _backupRequest!.Value.Destination.Path,
-                    _backupRequest.Value.Script,
+                    displayItem,
+                    DefaultProfileBackupPath("Thunderbird", displayItem.Name),
+                    BackupRestoreScript.None,
                     progress));
         }
 
         private async void OnBackupEdgeProfileClick(object sender, RoutedEventArgs e)
         {
-            var displayItem = cbEdgeProfiles?.SelectedItem as EdgeProfileDisplayItem;
+            var displayItem = EdgeBackupService.FindProfiles().FirstOrDefault();
             if (displayItem == null)
             {
                 return;
@@ -115,98 +110,93 @@ namespace PridaRo
 
             // Because this handler is async void, an exception thrown by the await is not returned
             // to the caller and reaches the UI thread's unhandled-exception path instead.
-            await BackupBrowserProfileAsync(
-                displayItem.Profile.Name,
+            await RunProfileBackupWithProgressAsync(
+                displayItem.Name,
                 "Microsoft Edge",
-                $"{MakeSafeFileName(displayItem.Profile.Name)}.rbp",
                 (progress) => EdgeBackupService.CreateBackupAsync(
-                    displayItem.Profile,
-                    _backupRequest!.Value.Destination.Path,
-                    _backupRequest.Value.Script,
+                    displayItem,
+                    DefaultProfileBackupPath("Edge", displayItem.Name),
+                    BackupRestoreScript.None,
                     progress));
         }
 
         private async void OnBackupChromeProfileClick(object sender, RoutedEventArgs e)
         {
-            var displayItem = cbChromeProfiles?.SelectedItem as ChromeProfileDisplayItem;
+            var displayItem = ChromeBackupService.FindProfiles().FirstOrDefault();
             if (displayItem == null)
             {
                 return;
             }
 
-            await BackupBrowserProfileAsync(
-                displayItem.Profile.Name,
+            await RunProfileBackupWithProgressAsync(
+                displayItem.Name,
                 "Google Chrome",
-                $"{MakeSafeFileName(displayItem.Profile.Name)}.rbp",
                 (progress) => ChromeBackupService.CreateBackupAsync(
-                    displayItem.Profile,
-                    _backupRequest!.Value.Destination.Path,
-                    _backupRequest.Value.Script,
+                    displayItem,
+                    DefaultProfileBackupPath("Chrome", displayItem.Name),
+                    BackupRestoreScript.None,
                     progress));
         }
 
         private async void OnBackupOperaProfileClick(object sender, RoutedEventArgs e)
         {
-            var displayItem = cbOperaProfiles?.SelectedItem as OperaProfileDisplayItem;
+            var displayItem = OperaBackupService.FindProfiles().FirstOrDefault();
             if (displayItem == null)
             {
                 return;
             }
 
-            await BackupBrowserProfileAsync(
-                displayItem.Profile.Name,
+            await RunProfileBackupWithProgressAsync(
+                displayItem.Name,
                 "Opera",
-                $"{MakeSafeFileName(displayItem.Profile.Name)}.rbp",
                 (progress) => OperaBackupService.CreateBackupAsync(
-                    displayItem.Profile,
-                    _backupRequest!.Value.Destination.Path,
-                    _backupRequest.Value.Script,
+                    displayItem,
+                    DefaultProfileBackupPath("Opera", displayItem.Name),
+                    BackupRestoreScript.None,
                     progress));
         }
 
         private async void OnBackupVivaldiProfileClick(object sender, RoutedEventArgs e)
         {
-            var displayItem = cbVivaldiProfiles?.SelectedItem as VivaldiProfileDisplayItem;
+            var displayItem = VivaldiBackupService.FindProfiles().FirstOrDefault();
             if (displayItem == null)
             {
                 return;
             }
 
-            await BackupBrowserProfileAsync(
-                displayItem.Profile.Name,
+            await RunProfileBackupWithProgressAsync(
+                displayItem.Name,
                 "Vivaldi",
-                $"{MakeSafeFileName(displayItem.Profile.Name)}.rbp",
                 (progress) => VivaldiBackupService.CreateBackupAsync(
-                    displayItem.Profile,
-                    _backupRequest!.Value.Destination.Path,
-                    _backupRequest.Value.Script,
+                    displayItem,
+                    DefaultProfileBackupPath("Vivaldi", displayItem.Name),
+                    BackupRestoreScript.None,
                     progress));
         }
 
         /// <summary>
-        /// Unlike the browser handlers, this one reads the account settings from the form rather
-        /// than from a combo box selection.
+        /// Unlike the browser handlers, this one reads the account settings from the IMAP backup
+        /// form rather than from the found profiles.
         /// </summary>
         private async void OnBackupImapProfileClick(object sender, RoutedEventArgs e)
         {
             // A null result means the form did not produce usable options, and the backup is not
             // started.
-            ImapBackupOptions? options = BuildImapBackupOptions();
+            var optionsDialog = new dlgImapBackup();
+            ImapBackupOptions? options = await optionsDialog.ShowModalAsync(this) ? optionsDialog.Options : null;
             if (options == null)
             {
                 return;
             }
 
-            // A blank or whitespace-only account name falls back to Username for both the label
-            // and the file name. The label trims the account name, but the file name passes the
-            // untrimmed value to SanitizeBackupName. This service call takes no script argument.
-            await BackupBrowserProfileAsync(
-                (string.IsNullOrWhiteSpace(options.AccountName) ? options.Username : options.AccountName.Trim()),
+            // The user name names both the label and the file. This service call takes no script
+            // argument.
+            await RunProfileBackupWithProgressAsync(
+                options.UserName,
                 "IMAP/IMAPS mail",
-                $"{MakeSafeFileName(string.IsNullOrWhiteSpace(options.AccountName) ? options.Username : options.AccountName)}.rbp",
                 (progress) => ImapBackupService.CreateBackupAsync(
                     options,
-                    _backupRequest!.Value.Destination.Path,
+                    DefaultProfileBackupPath("IMAP", options.UserName),
                     progress));
         }
 
