@@ -597,7 +597,7 @@ namespace PridaRo
             return false;
         }
 
-        private static bool IsTemporaryPreviewFileReleased(string temporaryPath)
+        internal static bool IsTemporaryPreviewFileReleased(string temporaryPath)
         {
             if (string.IsNullOrWhiteSpace(temporaryPath) || !File.Exists(temporaryPath))
                 return false;

@@ -1,19 +1,10 @@
-using Microsoft.UI;
 using Microsoft.UI.Dispatching;
-using Microsoft.UI.Windowing;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
-using Microsoft.UI.Xaml.Input;
-using Microsoft.UI.Xaml.Media;
-using SharpCompress.Common;
+using PridaRo.Utils;
 using System;
-using System.CodeDom;
-using System.Diagnostics.Metrics;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
-using System.Reflection.Emit;
-using Vanara.PInvoke;
 using Windows.ApplicationModel.DataTransfer;
 using Windows.Storage;
 
@@ -44,13 +35,10 @@ namespace PridaRo
             {
                 var clipboard = Clipboard.GetContent();
 
-                // The marker is matched by exact key, by a fixed literal key, and by a
-                // case-insensitive scan, so a marker written with different casing still counts.
-                bool hasMarker =
-                    clipboard.Properties.ContainsKey(CLIP_MARKER_FORMAT)
-                    || clipboard.Properties.ContainsKey("ElmeNex.Marker")
-                    || clipboard.Properties.Any(kvp =>
-                        string.Equals(kvp.Key, CLIP_MARKER_FORMAT, StringComparison.OrdinalIgnoreCase));
+                // Whether this window can paste the clipboard is decided by the newer paste's
+                // check (UpdateFileMenuStateAsync), which enables or disables the Paste item.
+                await UpdateFileMenuStateAsync();
+                bool hasMarker = mnuPaste.IsEnabled;
 
                 bool hasFileData = false;
                 long totalClipboardBytes = 0;
@@ -116,70 +104,45 @@ namespace PridaRo
                     }
                 }
 
-                // A paste needs all three: the app's own marker, some file payload, and a nonzero
+                // A paste needs all three: the Paste item enabled, some file payload, and a nonzero
                 // byte total. Virtual file content always passes the size test because it falls
                 // back to 1024 bytes when no size property can be read.
                 if (!hasMarker || !hasFileData || totalClipboardBytes == 0)
                 {
-                    await ShowMsgBoxAsync(
-                        RS_("dlgPasteNoZipFiles.Title") ?? "No ZIP files to paste",
-                        RS_("dlgPasteNoZipFiles.Message") ?? "The clipboard does not contain any ElmeNex-specific files to paste.");
+                    await ShowMessageDialogAsync(
+                        R("dlgPasteNoFilesTitle"),
+                        R("dlgPasteNoFilesMessage"));
                     return;
                 }
 
-                // time-based warning
-                if (currentOperation == FileOperation.Copy && (DateTime.Now - lastCopyTime).TotalMilliseconds < MIN_COPY_DELAY_MS)
-                {
-                    await ShowMsgBoxAsync(
-                        RS_("dlgPasteCopyFast.Title"),
-                        RS_("dlgPasteCopyFast.Message"));
-                }
-                if (currentOperation == FileOperation.Cut && (DateTime.Now - lastCutTime).TotalMilliseconds < MIN_CUT_DELAY_MS)
-                {
-                    await ShowMsgBoxAsync(
-                        RS_("dlgPasteCutFast.Title"),
-                        RS_("dlgPasteCutFast.Message"));
-                }
-
-                // hash check, dialog and paste workflow
-                string clipboardHash = await ComputeClipboardHashAsync(clipboard);
-                var mruPath = GetMruFilePath(tab1.SelectedItem as SandBarTabItem);
-                if (clipboardHash == lastClipboardHash && File.Exists(mruPath))
-                {
-                    await ShowMsgBoxAsync(
-                        RS_("dlgPasteAlreadyInArchive.Title"),
-                        RS_("dlgPasteAlreadyInArchive.Message"));
-                    return;
-                }
-
-                lastClipboardHash = clipboardHash;
-
+                // dialog and paste workflow
                 ContentDialog customDialog = new ContentDialog
                 {
-                    Title = RS_("dlgPaste.Title") ?? "Paste Options",
-                    Content = RS_("dlgPaste.Message") ?? "What would you like to do with the clipboard content?",
-                    PrimaryButtonText = RS_("dlgPaste.Primary") ?? "Paste in Archive",
-                    SecondaryButtonText = RS_("dlgPaste.Secondary") ?? "Extract Here",
-                    CloseButtonText = RS_("Cancel") ?? "Cancel",
+                    Title = R("dlgPasteOptionsTitle"),
+                    Content = R("dlgPasteOptionsMessage"),
+                    PrimaryButtonText = R("dlgPasteOptionsPrimary"),
+                    SecondaryButtonText = R("dlgPasteOptionsSecondary"),
+                    CloseButtonText = R("commonCancel"),
                     DefaultButton = ContentDialogButton.Primary,
                     XamlRoot = this.Content.XamlRoot
                 };
 
+                ContentDialogResult selectedOption = ContentDialogResult.None;
                 customDialog.PrimaryButtonClick += (s, args) =>
                 {
-                    selectedOption = DialogButton.Primary;
+                    selectedOption = ContentDialogResult.Primary;
                     args.Cancel = false;
                 };
 
                 customDialog.SecondaryButtonClick += async (s, args) =>
                 {
-                    selectedOption = DialogButton.Secondary;
+                    selectedOption = ContentDialogResult.Secondary;
                     args.Cancel = false;
                 };
 
                 customDialog.CloseButtonClick += async (s, args) =>
                 {
-                    selectedOption = DialogButton.Close;
+                    selectedOption = ContentDialogResult.None;
                     args.Cancel = false;
                 };
 
@@ -190,72 +153,48 @@ namespace PridaRo
                     if (args.Key == Windows.System.VirtualKey.Escape)
                     {
                         customDialog.Hide();
-                        selectedOption = DialogButton.Close;
+                        selectedOption = ContentDialogResult.None;
                     }
                 };
 
                 // Reset before showing so a dialog closed by any route not handled here ends in
                 // the default branch and does nothing.
-                selectedOption = DialogButton.None;
+                selectedOption = ContentDialogResult.None;
                 await customDialog.ShowAsync();
 
                 switch (selectedOption)
                 {
-                    case DialogButton.Primary:
+                    case ContentDialogResult.Primary:
                         {
-                            var tabItem = tab1.SelectedItem as SandBarTabItem;
-                            string archivePath = GetMruFilePath(tabItem);
+                            var tabItem = tab1.SelectedItem as TabViewItem;
+                            string archivePath = GetCurrentCorePage(tabItem)?.ActiveFile?.Path;
 
                             if (!File.Exists(archivePath))
                             {
-                                await ShowMsgBoxAsync(
-                                    RS_("dlgNoArchive.Title") ?? "No archive open",
-                                    RS_("dlgNoArchive.Message") ?? "Please open or create an archive first."
+                                await ShowMessageDialogAsync(
+                                    R("dlgPasteNoArchiveTitle"),
+                                    R("dlgPasteNoArchiveMessage")
                                 );
                                 return;
                             }
 
-                            // The temp folder is emptied first so files from an earlier paste are
-                            // not written into the archive again.
-                            string tempDir = EnsureArchiveTempDir(archivePath);
-
-                            if (Directory.Exists(tempDir))
-                                Directory.Delete(tempDir, true);
-
-                            Directory.CreateDirectory(tempDir);
-
-                            // Pasted files land in the temp folder, the tab is marked modified,
-                            // and only then is the archive saved, so the save picks them up. The
-                            // list is refilled after the save so it shows the written archive.
-                            await DropHelper.OnPasting(tabItem!, tempDir);
-                            Modified(tabItem!, true);
-                            ExtractionTargetPath = tempDir;
-
-                            SaveZipArchive(tabItem!);
-                            PopulateZipFilesList(tabItem!, archivePath);
-                            UpdateStatusBarInfo();
-                            lastClipboardHash = await ComputeClipboardHashAsync(clipboard);
-
-                            if (FavoritesWindow.Current != null)
-                                FavoritesWindow.Current.UpdateFavoritesInfo(archivePath);
-
-                            // Removed only on success; if any step above throws, the folder stays
-                            // until the next paste empties it.
-                            Directory.Delete(tempDir, true);
+                            // The page writes the pasted files into the archive, saves it and reads
+                            // the list again, so it shows the written archive.
+                            await GetCurrentCorePage(tabItem).AddStorageItemsToCurrentArchiveAsync(await clipboard.GetStorageItemsAsync());
 
                             break;
                         }
 
-                    case DialogButton.Secondary:
+                    case ContentDialogResult.Secondary:
                         {
-                            var tabItem = tab1.SelectedItem as SandBarTabItem;
-                            string archivePath = GetMruFilePath(tabItem);
+                            var tabItem = tab1.SelectedItem as TabViewItem;
+                            string archivePath = GetCurrentCorePage(tabItem)?.ActiveFile?.Path;
 
                             if (!File.Exists(archivePath))
                             {
-                                await ShowMsgBoxAsync(
-                                    RS_("dlgNoArchive.Title") ?? "No archive open",
-                                    RS_("dlgNoArchive.Message") ?? "Please open or create an archive first."
+                                await ShowMessageDialogAsync(
+                                    R("dlgPasteNoArchiveTitle"),
+                                    R("dlgPasteNoArchiveMessage")
                                 );
                                 return;
                             }
@@ -263,28 +202,27 @@ namespace PridaRo
                             // A path with no parent folder, such as a root, falls back to the
                             // process's current directory.
                             string archiveDir = Path.GetDirectoryName(archivePath) ?? Environment.CurrentDirectory;
-                            ExtractionTargetPath = archiveDir;
 
-                            await DropHelper.OnPasting(tabItem!, archiveDir);
-                            lastClipboardHash = await ComputeClipboardHashAsync(clipboard);
-
-                            if (FavoritesWindow.Current != null)
-                                FavoritesWindow.Current.UpdateFavoritesInfo(archivePath);
+                            // The pasted files are copied into the archive's folder; a name already
+                            // there gets a unique one.
+                            var archiveFolder = await StorageFolder.GetFolderFromPathAsync(archiveDir);
+                            foreach (var pastedFile in (await clipboard.GetStorageItemsAsync()).OfType<StorageFile>())
+                                await pastedFile.CopyAsync(archiveFolder, pastedFile.Name, NameCollisionOption.GenerateUniqueName);
 
                             break;
                         }
 
-                    case DialogButton.Close:
+                    case ContentDialogResult.None:
                     default:
                         return;
                 }
             }
             catch (Exception ex)
             {
-                await LogCentral.LogAsync("btnPaste_Click error: " + ex.Message, false, true);
-                await ShowMsgBoxAsync(
-                    RS_("dlgPasteError.Title") ?? "Paste Error",
-                    $"{RS_("dlgPasteError.Message") ?? "There was an error pasting files:"}\n{ex.Message}");
+                ApplicationLog.Write("btnPaste_Click error: " + ex.Message);
+                await ShowMessageDialogAsync(
+                    R("dlgPasteErrorTitle"),
+                    $"{R("dlgPasteErrorMessage")}\n{ex.Message}");
             }
         }
 
@@ -312,118 +250,103 @@ namespace PridaRo
 
         private async void btnTest_Click_1(object sender, RoutedEventArgs e)
         {
-            string archivePath = GetMruFilePath(tab1.SelectedItem as SandBarTabItem);
+            CorePage page = GetCurrentCorePage(tab1.SelectedItem as TabViewItem);
+            string archivePath = page?.ActiveFile?.Path;
 
             // The clipboard monitor is paused for the test and turned back on at every exit,
             // including both early returns.
-            tmrClipboardMonitor.Enabled = false;
+            Clipboard.ContentChanged -= Clipboard_ContentChanged;
             // The lock check comes before the existence check, so a locked file gets the "in use"
             // message rather than "not found".
-            if (FileIsOpenInOtherApp(archivePath))
+            if (File.Exists(archivePath) && !CorePage.IsTemporaryPreviewFileReleased(archivePath))
             {
-                await ShowMsgBoxAsync("DLG181_INFO", RS_("DLG181_MESSAGE")!.Replace("$1", Path.GetFileName(archivePath)), this.Content.XamlRoot);
-                tmrClipboardMonitor.Enabled = true;
+                await ShowMessageDialogAsync(R("temporaryFileInUseTitle"), RF("temporaryFileInUseMessage", Path.GetFileName(archivePath)));
+                Clipboard.ContentChanged += Clipboard_ContentChanged;
                 return;
             }
 
             if (!File.Exists(archivePath))
             {
-                await ShowMsgBoxAsync("DLG180_INFO", RS_("DLG180_MESSAGE")!.Replace("$1", Path.GetFileName(archivePath)), this.Content.XamlRoot);
-                tmrClipboardMonitor.Enabled = true;
+                await ShowMessageDialogAsync(R("localizedMessage5643EE8194E3"), R("localizedMessageE70419A6D246"));
+                Clipboard.ContentChanged += Clipboard_ContentChanged;
                 return;
             }
 
 
-            lblFile.Text = "";
-            grdCounters.Visibility = Visibility.Visible;
-            grdFileInfo.Visibility = Visibility.Visible;
+            await page.TestAndRepairZipAsync();
 
-            tmrClipboardMonitor.Enabled = true;
+            Clipboard.ContentChanged += Clipboard_ContentChanged;
         }
 
 
         private async void lvHomeMru_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (lvHomeMru.SelectedItem is HomePageMruItem item)
+            if (lvHomeMru.SelectedItem is MruHomeItem item)
             {
-                if (string.IsNullOrWhiteSpace(item.Path))
+                if (string.IsNullOrWhiteSpace(item.mFullFileName))
                     return;
 
-                if (!File.Exists(item.Path))
+                if (!File.Exists(item.mFullFileName))
                 {
-                    await ShowMsgBoxAsync(
-                        RS_("DLG189_INFO"),
-                        RS_("DLG189_MESSAGE")!.Replace("$1",item.Path));
+                    await ShowMessageDialogAsync(
+                        R("mainFileNotFoundTitle"),
+                        R("mainFileNotFoundMessage"));
                     return;
                 }
 
                 // Use the same flow used elsewhere to add a new tab/archive
                 try
                 {
-                    var currentTab = tab1.SelectedItem as SandBarTabItem;
-                    // The recent path goes in just before the current tab's entry. If that entry
-                    // is not in the list, IndexOf gives -1, Insert throws, and the catch below
-                    // shows the open-failed message.
-                    MRUFilePath.Insert(MRUFilePath.IndexOf(GetMruFilePath(currentTab)), item.Path);
-                    var newtab = AddZipTab(item.Path);
-                    // Optionally switch to the newly added tab if AddZipTab did not already
+                    // The recent path moves to the top of the saved recent list.
+                    new MruManager("ElmeNex").AddOrUpdateItem(item.mFullFileName);
+                    string sessionFolder = FileUtils.CreateSessionFolder(out string sessionName);
+                    var newtab = await DoCreateTab(await StorageFile.GetFileFromPathAsync(item.mFullFileName), sessionFolder, sessionName, false);
+                    // Optionally switch to the newly added tab if DoCreateTab did not already
                     if (tab1 != null)
                     {
-                        // Taken before the switch so the toggle is refreshed for the tab that was
-                        // selected before, not the new one.
-                        object currentSelection = tab1.SelectedItem;
-
                         if (newtab != null)
                         {
                             // UpdateLayout forces the tab strip to render the new selection at
                             // once, before the buttons and frame below are updated.
-                            tab1.SelectedItem = newtab;
+                            tab1.SelectedItem = newtab.myTabItem;
                             tab1.UpdateLayout();
 
-                            // The add, clipboard and extract buttons follow whether a tab was
-                            // created, so they are off when AddZipTab returns null.
+                            // The add and extract buttons follow whether a tab was
+                            // created, so they are off when DoCreateTab returns null.
                             btnAddFiles.IsEnabled = true;
-                            btnClipboardZipMethod.IsEnabled = true;
                             btnExtract.IsEnabled = true;
                         }
                         else
                         {
                             btnAddFiles.IsEnabled = false;
-                            btnClipboardZipMethod.IsEnabled = false;
                             btnExtract.IsEnabled = false;
                         }
-
-                        UpdateToggle(currentSelection as SandBarTabItem);
                     }
 
                     // A selection that is not among the tabs (for example the result tab) sends
                     // the view back to the home page with no tab selected.
                     if (!tab1.TabItems.Contains(tab1.SelectedItem))
                     {
-                        frmBottom.Navigate(typeof(HomePage));
+                        ToggleShowWorkPanel(false);
                         tab1.SelectedIndex = -1;
                     }
 
-                    if (tabMresult  != null)
-                        tabMresult.IsSelected = false;
-
-                    // The home frame shows only when no archive tab is selected and is hidden
+                    // The home panel shows only when no archive tab is selected and is hidden
                     // behind an open one.
                     if (tab1.SelectedIndex == -1)
                     {
-                        frmBottom.Visibility = Visibility.Visible;
-                        frmBottom.Navigate(typeof(HomePage));
+                        ToggleShowWorkPanel(false);
                     }
                     else
                     {
-                        frmBottom.Visibility = Visibility.Collapsed;
+                        ToggleShowWorkPanel(true);
                     }
                 }
                 catch (Exception ex)
                 {
-                    await ShowMsgBoxAsync(
-                        RS_("dlgOpenFailed.Title") ?? "Open Failed",
-                        $"{RS_("dlgOpenFailed.Message") ?? "Failed to open archive:"}\n{ex.Message}");
+                    await ShowMessageDialogAsync(
+                        R("localizedMessageF23CEC729757"),
+                        RF("errOpenArchive", Path.GetFileName(item.mFullFileName), ex.Message));
                 }
             }
         }
