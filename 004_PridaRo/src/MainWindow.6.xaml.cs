@@ -290,31 +290,14 @@ public sealed partial class MainWindow : WindowEx
 
     public async void DoShowHistory()
     {
-        if (((UIElement)HistoryFrame).Visibility != Visibility.Visible)
-        {
-            ((UIElement)HistoryFrame).Visibility = Visibility.Visible;
-        }
-        ((UIElement)HomePanel).Visibility = Visibility.Collapsed;
-        await hp.InitAsync();
-        ((Page)hp).NavigationCacheMode = NavigationCacheMode.Required;
-        HistoryFrame.Navigate(typeof(HistoryPage));
-        ((FrameworkElement)HistoryFrame).MinHeight = 400;
+        // The history is the dialog the newer ShowHistory shows; the home panel stays as it is.
+        ShowHistory();
     }
 
     private async void DoShowSettings(bool openToolbarSettings = false)
     {
-        if (((UIElement)SettingsFrame).Visibility != Visibility.Visible)
-        {
-            ((UIElement)SettingsFrame).Visibility = Visibility.Visible;
-        }
-        ((UIElement)HomePanel).Visibility = Visibility.Collapsed;
-        sp.prefs = prefs;
-        ((Page)sp).NavigationCacheMode = NavigationCacheMode.Required;
-        SettingsFrame.Navigate(typeof(SettingsPage), (object)new SettingsPageArgs
-        {
-            OpenToolbarSettings = openToolbarSettings
-        });
-        ((FrameworkElement)SettingsFrame).MinHeight = 400;
+        // The settings are the dialog the newer ShowOptions shows (it reloads prefs afterwards).
+        ShowOptions(openToolbarSettings);
     }
 
     private void txtHomeActionsNewArc_Click(object sender, RoutedEventArgs e)
@@ -687,7 +670,7 @@ public sealed partial class MainWindow : WindowEx
     }
 
     /// <summary>
-    /// Asks for a target file and opens a new archive page in the current tab. With storageItems
+    /// Asks for a target file and opens a new archive page in a new tab. With storageItems
     /// set, those items are packed right away; the format follows the chosen extension, compared in
     /// lower case, so ".7Z" also counts as 7z.
     /// </summary>
@@ -720,83 +703,52 @@ public sealed partial class MainWindow : WindowEx
                         await DoCreateIsoArchive(val2, storageItems);
                         return;
                     }
-                    InitSplitViewOnOpenFile();
-                    ((UIElement)HistoryFrame).Visibility = Visibility.Collapsed;
-                    ((UIElement)SettingsFrame).Visibility = Visibility.Collapsed;
-                    TabViewItem tabItem = tab1.SelectedItem as TabViewItem;
-                    CorePage zipPage = new CorePage(tabItem, selected: true);
-                    ApplyCorePageAppearance(zipPage);
-                    ((FrameworkElement)zipPage).RequestedTheme = App.CurrentTheme;
+                    ToggleShowWorkPanel(true);
+                    // The items are packed by dlgComprProgress's engine (ArchiveCompressionService),
+                    // which writes 7z, cab, tar or zip after the file's extension; the tab opens after.
+                    CompressionParcel parcel = new CompressionParcel
+                    {
+                        cArchive = val2,
+                        cFiles = storageItems.OfType<StorageFile>().ToList(),
+                        cFolders = storageItems.OfType<StorageFolder>().ToList()
+                    };
+                    parcel.cSessionFolder = FileUtils.CreateSessionFolder(out string pageGuid);
+                    parcel.cPageGuid = pageGuid;
+                    dlgComprProgress progressDialog = new dlgComprProgress { XamlRoot = Content.XamlRoot, cParcel = parcel };
+                    await progressDialog.ShowAsync();
+                    await ShowCompressionNotification(progressDialog);
+                    CorePage zipPage = await DoCreateTab(val2, parcel.cSessionFolder, parcel.cPageGuid);
+                    ((FrameworkElement)zipPage).RequestedTheme = ((FrameworkElement)Content).RequestedTheme;
                     ((Page)zipPage).Visibility = Visibility.Visible;
-                    SetTabContent(tabItem, zipPage, refreshLayout: false);
-                    // The page is sized to its parent less 4 pixels on each axis. For example, an
-                    // 800×600 host gives a 796×596 page.
-                    FrameworkElement? frameworkElement = (FrameworkElement)(GetParent(zipPage) as FrameworkElement);
                     GetCurrentCorePage();
-                    ((Page)zipPage).Width = frameworkElement.ActualWidth - 4.0;
-                    ((Page)zipPage).Height = frameworkElement.ActualHeight - 4.0;
-                    zipPage.isFirstLoad = false;
-                    tabItem?.TabClicked();
-                    if (text2 == ".7z")
-                    {
-                        zipPage.CreateZip("", storageItems, 0, while7zAadd: true);
-                    }
-                    else if (text2 == ".cab")
-                    {
-                        zipPage.CreateZip("", storageItems, 0, whileCabAadd: true);
-                    }
-                    else if (text2 == ".tar")
-                    {
-                        zipPage.CreateZip("", storageItems, 0, whileTarAadd: true);
-                    }
-                    else
-                    {
-                        zipPage.CreateZip("", storageItems, 0);
-                    }
+                    tab1.SelectedItem = zipPage.myTabItem;
                 }
                 else
                 {
-                    InitSplitViewOnOpenFile();
-                    ((UIElement)HistoryFrame).Visibility = Visibility.Collapsed;
-                    ((UIElement)SettingsFrame).Visibility = Visibility.Collapsed;
-                    TabViewItem tabItem2 = tab1.SelectedItem as TabViewItem;
-                    CorePage zipPage2 = new CorePage(tabItem2, selected: true);
-                    ApplyCorePageAppearance(zipPage2);
-                    ((FrameworkElement)zipPage2).RequestedTheme = App.CurrentTheme;
+                    ToggleShowWorkPanel(true);
+                    string sessionFolder2 = FileUtils.CreateSessionFolder(out string pageGuid2);
+                    CorePage zipPage2 = await DoCreateTab(val2, sessionFolder2, pageGuid2);
+                    ((FrameworkElement)zipPage2).RequestedTheme = ((FrameworkElement)Content).RequestedTheme;
                     ((Page)zipPage2).Visibility = Visibility.Visible;
-                    SetTabContent(tabItem2, zipPage2, refreshLayout: false);
-                    FrameworkElement? frameworkElement2 = (FrameworkElement)(GetParent(zipPage2) as FrameworkElement);
                     GetCurrentCorePage();
-                    ((Page)zipPage2).Width = frameworkElement2.ActualWidth - 4.0;
-                    ((Page)zipPage2).Height = frameworkElement2.ActualHeight - 4.0;
-                    zipPage2.isFirstLoad = false;
-                    tabItem2?.TabClicked();
-                    zipPage2.currentParameters.MainWindow = this;
+                    tab1.SelectedItem = zipPage2.myTabItem;
+                    zipPage2.mWindow = this;
                 }
             }
         }
         catch
         {
             DeleteEmptyFileIfExists(val2?.Path);
-            InitSplitViewOnOpenFile();
-            ((UIElement)HistoryFrame).Visibility = Visibility.Collapsed;
-            ((UIElement)SettingsFrame).Visibility = Visibility.Collapsed;
-            TabViewItem tabItem3 = tab1.SelectedItem as TabViewItem;
-            CorePage zipPage3 = new CorePage(tabItem3, selected: true);
-            ApplyCorePageAppearance(zipPage3);
-            ((FrameworkElement)zipPage3).RequestedTheme = App.CurrentTheme;
+            ToggleShowWorkPanel(true);
+            string sessionFolder3 = FileUtils.CreateSessionFolder(out string pageGuid3);
+            CorePage zipPage3 = await DoCreateTab(val2, sessionFolder3, pageGuid3);
+            ((FrameworkElement)zipPage3).RequestedTheme = ((FrameworkElement)Content).RequestedTheme;
             ((Page)zipPage3).Visibility = Visibility.Visible;
-            SetTabContent(tabItem3, zipPage3, refreshLayout: false);
-            ((FrameworkElement)GetParent(zipPage3)).UpdateLayout();
-            FrameworkElement? frameworkElement3 = (FrameworkElement)(GetParent(zipPage3) as FrameworkElement);
             GetCurrentCorePage();
-            ((Page)zipPage3).Width = frameworkElement3.ActualWidth - 4.0;
-            ((Page)zipPage3).Height = frameworkElement3.ActualHeight - 4.0;
-            zipPage3.isFirstLoad = false;
-            tabItem3?.TabClicked();
+            tab1.SelectedItem = zipPage3.myTabItem;
             ((FrameworkElement)this.Content).InvalidateMeasure();
             ((FrameworkElement)this.Content).UpdateLayout();
-            zipPage3.currentParameters.MainWindow = this;
+            zipPage3.mWindow = this;
             ((FrameworkElement)this.Content).UpdateLayout();
         }
     }
@@ -815,15 +767,18 @@ public sealed partial class MainWindow : WindowEx
         dlgComprProgress dlgComprP = new dlgComprProgress();
         try
         {
-            await dlgComprP.InitAsync(StringUtils.GetResString("progOperationComp"));
-            dlgComprP.lblTitle.Text = StringUtils.GetResString("progOperationComp");
-            dlgComprP.Show();
-            // The UI is pumped twice so the dialog is drawn before the build starts.
-            await dlgComprP.PumpUiAsync();
-            await dlgComprP.PumpUiAsync();
-
-            IsoHelper isoBuilder = new IsoHelper(newArchive.Path, dlgComprP);
-            await isoBuilder.BuildIsoAsync(storageItems);
+            dlgComprP.XamlRoot = Content.XamlRoot;
+            dlgComprP.Title = StringUtils.GetResString("progOperationComp");
+            // The dialog builds the image itself once shown (ArchiveCompressionService on the
+            // IsoCreationHelper plan), after a short delay so it is drawn before the build starts.
+            dlgComprP.IsoParcel = new IsoCreationParcel
+            {
+                IsoFile = newArchive,
+                VolumeIdentifier = IsoCreationHelper.NormalizeVolumeIdentifier(Path.GetFileNameWithoutExtension(newArchive.Name)),
+                Files = storageItems.OfType<StorageFile>().ToList(),
+                Folders = storageItems.OfType<StorageFolder>().ToList()
+            };
+            await dlgComprP.ShowAsync();
             await ShowCompressionNotification(dlgComprP);
         }
         catch (System.OperationCanceledException)
@@ -901,22 +856,14 @@ public sealed partial class MainWindow : WindowEx
             StorageFile val2 = await val.PickSaveFileAsync();
             if (val2 != null)
             {
-                InitSplitViewOnOpenFile();
-                ((UIElement)HistoryFrame).Visibility = Visibility.Collapsed;
-                ((UIElement)SettingsFrame).Visibility = Visibility.Collapsed;
-                TabViewItem tabItem = tab1.SelectedItem as TabViewItem;
-                CorePage zipPage = new CorePage(tabItem, selected: true);
-                ApplyCorePageAppearance(zipPage);
-                ((FrameworkElement)zipPage).RequestedTheme = App.CurrentTheme;
+                ToggleShowWorkPanel(true);
+                string sessionFolder = FileUtils.CreateSessionFolder(out string pageGuid);
+                CorePage zipPage = await DoCreateTab(val2, sessionFolder, pageGuid);
+                ((FrameworkElement)zipPage).RequestedTheme = ((FrameworkElement)Content).RequestedTheme;
                 ((Page)zipPage).Visibility = Visibility.Visible;
-                SetTabContent(tabItem, zipPage, refreshLayout: false);
-                FrameworkElement? frameworkElement = (FrameworkElement)(GetParent(zipPage) as FrameworkElement);
                 GetCurrentCorePage();
-                ((Page)zipPage).Width = frameworkElement.ActualWidth - 4.0;
-                ((Page)zipPage).Height = frameworkElement.ActualHeight - 4.0;
-                zipPage.isFirstLoad = false;
-                tabItem?.TabClicked();
-                zipPage.currentParameters.MainWindow = this;
+                tab1.SelectedItem = zipPage.myTabItem;
+                zipPage.mWindow = this;
             }
         }
         catch
