@@ -217,17 +217,18 @@ namespace PridaRo
 
         private async void CheckUserPic()
         {
-            // Visibility is decided only after the picture reload finishes. userPic may be null
+            // Visibility is decided only after the picture reload finishes. HomeUserPic may be null
             // before the UI is built, which is why it is accessed with ?.
-            await App.HomeViewModel.ReloadPicAsync(App.ThemeManager, App.PicOptions);
+            Microsoft.UI.Xaml.Media.Imaging.BitmapImage accountPicture = await UserUtils.GetUserSystemPicture();
+            HomeUserPic?.ProfilePicture = accountPicture;
 
-            if (App.HomeViewModel.HasImage)
+            if (accountPicture != null)
             {
-                userPic?.Visibility = Visibility.Visible;
+                HomeUserPic?.Visibility = Visibility.Visible;
             }
             else
             {
-                userPic?.Visibility = Visibility.Collapsed;
+                HomeUserPic?.Visibility = Visibility.Collapsed;
             }
         }
 
@@ -521,36 +522,37 @@ namespace PridaRo
         }
 
         /// <summary>
-        /// The mailbox backup goes to a folder named after the login inside the chosen source
-        /// folder.
+        /// The mailbox backup goes to an archive named after the login in Documents.
         /// </summary>
         private async void mnuBackupImap_Click(object sender, RoutedEventArgs e)
         {
-            //IMAP with password and sync opened directly here
+            //IMAP account, password and security asked for in dlgImapBackup
             try
             {
-                string Login = txtImapLogin.Text.Trim();
+                var imapDialog = new dlgImapBackup();
+                if (!await imapDialog.ShowModalAsync(this) || imapDialog.Options == null)
+                    return;
+                ImapBackupOptions options = imapDialog.Options;
+
+                string Login = options.UserName.Trim();
                 if (string.IsNullOrWhiteSpace(Login))
                 {
                     await ShowBackupMessageAsync("Missing login", "Please enter an IMAP login.");
                     return;
                 }
 
-                string profilePath = Path.Combine(txtImapSourceFolder.Text, Login);
+                string profilePath = DefaultProfileBackupPath("IMAP", Login);
 
                 var result = await DialogUtils.SimpleConfirmMessage(Content.XamlRoot, "IMAP Backup", $"This will create a backup of the IMAP mailbox: {profilePath}", DialogUtils.DialogImage.BackupService);
                 if (result != ContentDialogResult.Primary)
                     return;
 
-                await RunProfileBackupWithProgressAsync("Creating " + Login + " Backup", "Licence Manager", progress =>
-                    new IMAPMailBoxBackup(Login).CreateMailBoxBackup(txtImapHost.Text.Trim(),
-                    int.TryParse(txtImapPort.Text, out int port) ? port : 993,
-                    Login,
-                    passImap.Password,
+                await RunProfileBackupWithProgressAsync("Creating " + Login + " Backup", R("imapBackupApplicationName"), progress =>
+                    ImapBackupService.CreateBackupAsync(options,
                     profilePath,
                     progress));
                 // The folder is opened only after the progress dialog has been closed.
-                OpenFolderPath(profilePath);
+                _ = Windows.System.Launcher.LaunchFolderPathAsync(Path.GetDirectoryName(profilePath));
             }
             catch (Exception ex)
             {
@@ -712,7 +714,7 @@ namespace PridaRo
                 Title = "ElmeNex Backup",
                 Content = new TextBlock
                 {
-                    Text = $"{manifest.DisplayName}",
+                    Text = $"{manifest.Application}: {manifest.ProfileName}",
                     TextWrapping = TextWrapping.WrapWholeWords
                 },
                 XamlRoot = Content.XamlRoot,
@@ -721,15 +723,15 @@ namespace PridaRo
                 SecondaryButtonText = "Open backup as normal archive"
             };
 
-            switch (manifest.Type)
+            switch (manifest.Application)
             {
-                case BackupProfileType.FirefoxProfile:
-                case BackupProfileType.ThunderbirdProfile:
-                case BackupProfileType.EdgeProfile:
-                case BackupProfileType.ChromeProfile:
-                case BackupProfileType.OperaProfile:
-                case BackupProfileType.VivaldiProfile:
-                case BackupProfileType.IMAPMailBox:
+                case "Firefox":
+                case "Thunderbird":
+                case "Microsoft Edge":
+                case "Google Chrome":
+                case "Opera":
+                case "Vivaldi":
+                case "IMAP":
                     dialog.PrimaryButtonText = "Restore...";
                     break;
 
@@ -745,54 +747,37 @@ namespace PridaRo
             // Secondary is the default button, so pressing Enter opens the file as an ordinary
             // archive rather than starting a restore.
             if (result == Microsoft.UI.Xaml.Controls.ContentDialogResult.Secondary)
-                return BackupOpenAction.OpenAsNormalArchive;
+                return BackupOpenAction.Archive;
 
             if (result != Microsoft.UI.Xaml.Controls.ContentDialogResult.Primary)
                 return BackupOpenAction.Cancel;
 
-            switch (manifest.Type)
+            switch (manifest.Application)
             {
-               case BackupProfileType.IMAPMailBox:
-                    //IMAP restore dialog here
-                    IMAPAccountOptions opt = new IMAPAccountOptions()
-                    {
-                        Host = manifest.Host,
-                        Port = manifest.Port,
-                        Login = manifest.Login,
-                        Password = "",
-                        SourceFolder = manifest.ProfileName,
-                        IsImapSecure = manifest.IsImapSecure, 
-                        IsArchive = true,
-                        ArchiveFilePath = archivePath,
-                    };
-
-                    UC_IMAPAccount frmIMAP = new UC_IMAPAccount(opt);
-                    await DialogUtils.SimpleConfirmMessageUC(Content.XamlRoot,
-                        "IMAP Mailbox backup features",
-                        frmIMAP,
-                        DialogUtils.DialogImage.Email);
+               case "IMAP":
+                    //IMAP mailbox: the caller opens the archive as a mailbox (below)
                     break;
 
-                case BackupProfileType.FirefoxProfile:
-                    string browserName = manifest.Type switch
+                case "Firefox":
+                    string browserName = manifest.Application switch
                     {
-                        BackupProfileType.FirefoxProfile => "Firefox",
-                        BackupProfileType.ThunderbirdProfile => "Thunderbird",
-                        BackupProfileType.EdgeProfile => "Microsoft Edge",
-                        BackupProfileType.ChromeProfile => "Google Chrome",
-                        BackupProfileType.OperaProfile => "Opera",
-                        BackupProfileType.VivaldiProfile => "Vivaldi",
+                        "Firefox" => "Firefox",
+                        "Thunderbird" => "Thunderbird",
+                        "Microsoft Edge" => "Microsoft Edge",
+                        "Google Chrome" => "Google Chrome",
+                        "Opera" => "Opera",
+                        "Vivaldi" => "Vivaldi",
                         _ => "browser"
                     };
 
-                    string processName = manifest.Type switch
+                    string processName = manifest.Application switch
                     {
-                        BackupProfileType.FirefoxProfile => "firefox",
-                        BackupProfileType.ThunderbirdProfile => "thunderbird",
-                        BackupProfileType.EdgeProfile => "msedge",
-                        BackupProfileType.ChromeProfile => "chrome",
-                        BackupProfileType.OperaProfile => "opera",
-                        BackupProfileType.VivaldiProfile => "vivaldi",
+                        "Firefox" => "firefox",
+                        "Thunderbird" => "thunderbird",
+                        "Microsoft Edge" => "msedge",
+                        "Google Chrome" => "chrome",
+                        "Opera" => "opera",
+                        "Vivaldi" => "vivaldi",
                         _ => null
                     };
 
@@ -805,20 +790,20 @@ namespace PridaRo
 
                     // Only a Thunderbird manifest reuses its recorded source folder as the target.
                     // All other types resolve the current default profile below.
-                    string restoreProfilePath = manifest.Type == BackupProfileType.ThunderbirdProfile
-                        ? manifest.SourceFolder
+                    string restoreProfilePath = manifest.Application == "Thunderbird"
+                        ? manifest.ProfileFolder
                         : null;
 
                     if (string.IsNullOrWhiteSpace(restoreProfilePath))
                     {
-                        restoreProfilePath = manifest.Type switch
+                        restoreProfilePath = manifest.Application switch
                         {
-                            BackupProfileType.FirefoxProfile => FirefoxProfileBackup.FindDefaultProfilePath(),
-                            BackupProfileType.ThunderbirdProfile => new ThunderbirdProfileBackup().FindDefaultProfilePath(),
-                            BackupProfileType.EdgeProfile => EdgeProfileBackup.FindDefaultProfilePath(),
-                            BackupProfileType.ChromeProfile => ChromeProfileBackup.FindDefaultProfilePath(),
-                            BackupProfileType.OperaProfile => OperaProfileBackup.FindDefaultProfilePath(),
-                            BackupProfileType.VivaldiProfile => VivaldiProfileBackup.FindDefaultProfilePath(),
+                            "Firefox" => FirefoxBackupService.FindProfiles().FirstOrDefault()?.FolderPath,
+                            "Thunderbird" => ThunderbirdBackupService.FindProfiles().FirstOrDefault()?.FolderPath,
+                            "Microsoft Edge" => EdgeBackupService.FindProfiles().FirstOrDefault()?.FolderPath,
+                            "Google Chrome" => ChromeBackupService.FindProfiles().FirstOrDefault()?.FolderPath,
+                            "Opera" => OperaBackupService.FindProfiles().FirstOrDefault()?.FolderPath,
+                            "Vivaldi" => VivaldiBackupService.FindProfiles().FirstOrDefault()?.FolderPath,
                             _ => null,
                         };
                     }
@@ -827,13 +812,13 @@ namespace PridaRo
                     {
                         await ShowBackupMessageAsync($"{browserName} profile not found",
                             $"Please open a {browserName} profile first, then launch the restore again.");
-                        return BackupOpenAction.NotHandled;
+                        return BackupOpenAction.Archive;
                     }
 
                     // Both paths are normalised before comparing, so relative forms or forms with
                     // different separators of the same folder are still caught.
                     string currentBrowserProfile = Path.GetFullPath(restoreProfilePath);
-                    string backupSourceProfile = Path.GetFullPath(manifest.SourceFolder);
+                    string backupSourceProfile = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(currentBrowserProfile), manifest.ProfileFolder));
 
                     // Restoring into the folder the backup was taken from is refused, and the
                     // comparison ignores case because Windows paths are case-insensitive.
@@ -841,21 +826,12 @@ namespace PridaRo
                     {
                         await ShowBackupMessageAsync("Invalid restore folder",
                             "The current browser profile is the same folder as the backup source profile. Please open a different browser profile first.");
-                        return BackupOpenAction.NotHandled;
+                        return BackupOpenAction.Archive;
                     }
 
-                    Microsoft.UI.Xaml.Controls.ContentDialogResult confirmRestoreResult = await ConfirmProfileRestoreAsync(browserName,
-                        restoreProfilePath,
-                        manifest.Type switch
-                        {
-                            BackupProfileType.FirefoxProfile => FirefoxProfileBackup.GetBrowserIcon(),
-                            BackupProfileType.ThunderbirdProfile => ThunderbirdProfileBackup.GetBrowserIcon(),
-                            BackupProfileType.EdgeProfile => EdgeProfileBackup.GetBrowserIcon(),
-                            BackupProfileType.ChromeProfile => ChromeProfileBackup.GetBrowserIcon(),
-                            BackupProfileType.OperaProfile => OperaProfileBackup.GetBrowserIcon(),
-                            BackupProfileType.VivaldiProfile => VivaldiProfileBackup.GetBrowserIcon(),
-                            _ => IconUtils.LoadBitmapFromResource(Icon3("trash"), "Icon3"),
-                        });
+                    Microsoft.UI.Xaml.Controls.ContentDialogResult confirmRestoreResult = await DialogUtils.SimpleConfirmMessage(Content.XamlRoot, $"Restore the {browserName} profile",
+                        backupSourceProfile,
+                        DialogUtils.DialogImage.BackupService);
 
                     if (confirmRestoreResult != Microsoft.UI.Xaml.Controls.ContentDialogResult.Primary)
                         return BackupOpenAction.Cancel;
@@ -867,18 +843,7 @@ namespace PridaRo
 
                     try
                     {
-                        ArchiveHandler archiveHandler = new();
-
-                        try
-                        {
-                            archiveHandler.LoadArchive(archivePath, archiveFolder);
-                        }
-                        finally
-                        {
-                            // The handler is closed before the extracted files are read, so the
-                            // archive handle is released even when loading throws.
-                            archiveHandler.Close();
-                        }
+                        await ExtractArchiveToFolderAsync(archivePath, archiveFolder);
 
                         // The first subfolder is taken as the backup root. If there is none, a
                         // top-level "Data" folder means the content sits directly in the
@@ -897,7 +862,7 @@ namespace PridaRo
                         {
                             await ShowBackupMessageAsync("Invalid backup archive",
                                 "The selected file is recognized as a ElmeNex browser backup, but its extracted content could not be located.");
-                            return BackupOpenAction.NotHandled;
+                            return BackupOpenAction.Archive;
                         }
 
                         bool restored = await RunProfileBackupWithProgressAsync(
@@ -905,26 +870,26 @@ namespace PridaRo
                             browserName,
                             progress =>
                             {
-                                return manifest.Type switch
+                                return manifest.Application switch
                                 {
-                                    BackupProfileType.FirefoxProfile => new FirefoxProfileBackup().RestoreProfileBackup(restoredBackupFolder, restoreProfilePath, progress),
-                                    BackupProfileType.ThunderbirdProfile => new ThunderbirdProfileBackup().RestoreProfileBackup(restoredBackupFolder, restoreProfilePath, progress),
-                                    BackupProfileType.EdgeProfile => new EdgeProfileBackup().RestoreProfileBackup(restoredBackupFolder, restoreProfilePath, progress),
-                                    BackupProfileType.ChromeProfile => new ChromeProfileBackup().RestoreProfileBackup(restoredBackupFolder, restoreProfilePath, progress),
-                                    BackupProfileType.OperaProfile => new OperaProfileBackup().RestoreProfileBackup(restoredBackupFolder, restoreProfilePath, progress),
-                                    BackupProfileType.VivaldiProfile => new VivaldiProfileBackup().RestoreProfileBackup(restoredBackupFolder, restoreProfilePath, progress),
+                                    "Firefox" => FirefoxBackupService.RestoreFirefoxBackupAsync(archivePath, manifest),
+                                    "Thunderbird" => ThunderbirdBackupService.RestoreThunderbirdBackupAsync(archivePath, manifest),
+                                    "Microsoft Edge" => EdgeBackupService.RestoreBackupAsync(archivePath, manifest),
+                                    "Google Chrome" => ChromeBackupService.RestoreBackupAsync(archivePath, manifest),
+                                    "Opera" => OperaBackupService.RestoreBackupAsync(archivePath, manifest),
+                                    "Vivaldi" => VivaldiBackupService.RestoreBackupAsync(archivePath, manifest),
                                     _ => Task.CompletedTask
                                 };
                             });
 
                         // A failed or cancelled restore reports Cancel, so the caller does not
                         // open the archive afterwards.
-                        return restored ? BackupOpenAction.Handled : BackupOpenAction.Cancel;
+                        return restored ? BackupOpenAction.Restore : BackupOpenAction.Cancel;
                     }
                     finally
                     {
                         // The temporary extraction is removed on every exit path, including the
-                        // early NotHandled return. Delete errors are swallowed so they cannot
+                        // early Archive return. Delete errors are swallowed so they cannot
                         // replace the result.
                         try
                         {
@@ -935,11 +900,11 @@ namespace PridaRo
                     }
 
                 default:
-                    await ShowBackupMessageAsync("Backup type recognized", $"ElmeNex recognized the backup type: {manifest.Type}.");
-                    return BackupOpenAction.NotHandled;
+                    await ShowBackupMessageAsync("Backup type recognized", $"ElmeNex recognized the backup type: {manifest.Application}.");
+                    return BackupOpenAction.Archive;
             }
 
-            return BackupOpenAction.Handled;
+            return BackupOpenAction.Mailbox;
         }
 
         private async Task ShowBackupMessageAsync(string title, string message)
