@@ -12,7 +12,7 @@ public class CorePageTests
     [Fact]
     public void Nested_zip_is_detected_by_name_and_signature_and_the_stream_is_rewound()
     {
-        using var zip = new MemoryStream([0x50, 0x4B, 0x03, 0x04, 0, 0, 0, 0]);
+        using var zip = new MemoryStream([0, 0, 0x50, 0x4B, 0x03, 0x04, 0, 0, 0, 0]); // the entry starts at 2, where the probe reads
         zip.Position = 2;
         Assert.True(Call<bool>("IsNestedZipCandidateStream", "inner/child.zip", zip));
         Assert.Equal(2, zip.Position);
