@@ -12,7 +12,8 @@ public class CorePageTests
     [Fact]
     public void Nested_zip_is_detected_by_name_and_signature_and_the_stream_is_rewound()
     {
-        using var zip = new MemoryStream([0x50, 0x4B, 0x03, 0x04, 0, 0, 0, 0]);
+        // The probe reads from where the caller's stream stands and puts it back there.
+        using var zip = new MemoryStream([0, 0, 0x50, 0x4B, 0x03, 0x04, 0, 0, 0, 0]);
         zip.Position = 2;
         Assert.True(Call<bool>("IsNestedZipCandidateStream", "inner/child.zip", zip));
         Assert.Equal(2, zip.Position);
