@@ -98,20 +98,35 @@ namespace PridaRo.PridaRo_XamlTypeInfo
             int dot = longMemberName.LastIndexOf('.');
             if (dot <= 0 || GetXamlTypeByName(longMemberName.Substring(0, dot)) is not { UnderlyingType: { } owner }) return null;
             string name = longMemberName.Substring(dot + 1);
-            PropertyInfo property = owner.GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy);
-            if (property == null) return null;
-            string suffix = "_" + owner.Name + "_" + name;
-            MethodInfo Numbered(string prefix) => typeof(XamlTypeInfoProvider).GetMethods(BindingFlags.NonPublic | BindingFlags.Instance)
-                .FirstOrDefault(m => m.Name.StartsWith(prefix) && m.Name.EndsWith(suffix));
-            var xamlMember = new XamlMember(this, name, property.PropertyType)
+            const BindingFlags statics = BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy;
+            PropertyInfo property = owner.GetProperty(name, BindingFlags.Public | BindingFlags.Instance | statics);
+            XamlMember xamlMember;
+            if (property != null)
             {
-                Getter = Numbered("get_") is { } getter ? getter.CreateDelegate<Getter>(this) : property.CanRead ? property.GetValue : null,
-                Setter = Numbered("set_") is { } setter ? setter.CreateDelegate<Setter>(this) : property.CanWrite ? property.SetValue : null,
-            };
-            if (owner.GetProperty(name + "Property", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy)?.PropertyType == typeof(DependencyProperty))
-                xamlMember.SetIsDependencyProperty();
+                string suffix = "_" + owner.Name + "_" + name;
+                MethodInfo Numbered(string prefix) => typeof(XamlTypeInfoProvider).GetMethods(BindingFlags.NonPublic | BindingFlags.Instance)
+                    .FirstOrDefault(m => m.Name.StartsWith(prefix) && m.Name.EndsWith(suffix));
+                xamlMember = new XamlMember(this, name, property.PropertyType)
+                {
+                    Getter = Numbered("get_") is { } getter ? getter.CreateDelegate<Getter>(this) : property.CanRead ? property.GetValue : null,
+                    Setter = Numbered("set_") is { } setter ? setter.CreateDelegate<Setter>(this) : property.CanWrite ? property.SetValue : null,
+                };
+            }
+            // An attached property (AdminPolicyBehavior.PreferenceKey): its static Get/Set pair.
+            else if (owner.GetMethod("Get" + name, statics) is { } get && get.GetParameters().Length == 1)
+            {
+                MethodInfo set = owner.GetMethod("Set" + name, statics);
+                xamlMember = new XamlMember(this, name, get.ReturnType)
+                {
+                    Getter = instance => get.Invoke(null, [instance]),
+                    Setter = set == null ? null : (instance, value) => set.Invoke(null, [instance, value]),
+                };
+                xamlMember.SetIsAttachable(get.GetParameters()[0].ParameterType);
+            }
+            else return null;
+            Type dependencyProperty = owner.GetField(name + "Property", statics)?.FieldType ?? owner.GetProperty(name + "Property", statics)?.PropertyType;
+            if (dependencyProperty == typeof(DependencyProperty)) xamlMember.SetIsDependencyProperty();
             if (xamlMember.Setter == null) xamlMember.SetIsReadOnly();
-            xamlMember.SetTargetTypeName(owner);
             return xamlMember;
         }
 
@@ -239,7 +254,7 @@ namespace PridaRo.PridaRo_XamlTypeInfo
         private readonly XamlTypeInfoProvider _provider;
         private readonly global::System.Type _type;
         private global::System.Type _targetType;
-        private bool _isDependencyProperty, _isReadOnly;
+        private bool _isAttachable, _isDependencyProperty, _isReadOnly;
 
         public XamlMember(XamlTypeInfoProvider provider, string name, global::System.Type type)
         {
@@ -251,13 +266,17 @@ namespace PridaRo.PridaRo_XamlTypeInfo
         public string Name { get; }
         public Getter Getter { get; set; }
         public Setter Setter { get; set; }
-        public void SetTargetTypeName(global::System.Type targetType) => _targetType = targetType;
+        public void SetIsAttachable(global::System.Type targetType)
+        {
+            _isAttachable = true;
+            _targetType = targetType;
+        }
         public void SetIsDependencyProperty() => _isDependencyProperty = true;
         public void SetIsReadOnly() => _isReadOnly = true;
 
-        public IXamlType TargetType => _provider.GetXamlTypeByType(_targetType);
+        public IXamlType TargetType => _targetType == null ? null : _provider.GetXamlTypeByType(_targetType);
         public IXamlType Type => _provider.GetXamlTypeByType(_type);
-        public bool IsAttachable => false;
+        public bool IsAttachable => _isAttachable;
         public bool IsDependencyProperty => _isDependencyProperty;
         public bool IsReadOnly => _isReadOnly;
         public object GetValue(object instance) => Getter != null ? Getter(instance) : throw new InvalidOperationException("GetValue");
