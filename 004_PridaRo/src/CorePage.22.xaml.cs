@@ -51,10 +51,10 @@ public sealed partial class CorePage
 		IgnoreMacOsMetadataOnExtract = false;
 
 		btnZipObfuscated.Visibility = Visibility.Collapsed;
-		MainWindow.mMnuObfuscateZip.Visibility = ArchiveObfuscation.IsZip(ActiveFile?.Path)
+		MainWindow.mMnuObfuscateZip?.Visibility = ArchiveObfuscation.IsZip(ActiveFile?.Path)
 			? Visibility.Visible : Visibility.Collapsed;
-		MainWindow.mMnuDeObfuscateTools.Visibility = Visibility.Collapsed;
-		MainWindow.mMnuRemoveMacOsMetadata.Visibility = Visibility.Collapsed;
+		MainWindow.mMnuDeObfuscateTools?.Visibility = Visibility.Collapsed;
+		MainWindow.mMnuRemoveMacOsMetadata?.Visibility = Visibility.Collapsed;
 
 		dWait = new dlgWait
 		{
@@ -133,13 +133,13 @@ public sealed partial class CorePage
 			}
 
 			btnZipObfuscated.Visibility = Visibility.Visible;
-			MainWindow.mMnuObfuscateZip.Visibility = Visibility.Collapsed;
-			MainWindow.mMnuDeObfuscateTools.Visibility = Visibility.Visible;
+			MainWindow.mMnuObfuscateZip?.Visibility = Visibility.Collapsed;
+			MainWindow.mMnuDeObfuscateTools?.Visibility = Visibility.Visible;
 			IsObfuscationActive = true;
 			CanAdd = false;
-			MainWindow.mBtnAddFile.IsEnabled = false;
+			MainWindow.mBtnAddFile?.IsEnabled = false;
 
-			if (prefs.UiShowAddBtnTipForObfuscatedZip)
+			if (prefs.UiShowAddBtnTipForObfuscatedZip && MainWindow.mBtnAddFileTip is not null)
 			{
 				MainWindow.mBtnAddFileTip.Subtitle =
 					StringUtils.GetResString("cbAddBtnObfuscatedZipTipMessage");
@@ -163,7 +163,7 @@ public sealed partial class CorePage
 		}     // AskDeobfuscation
 		else
 		{
-			MainWindow.mMnuObfuscateZip.Visibility = ArchiveObfuscation.IsZip(ActiveFile?.Path)
+			MainWindow.mMnuObfuscateZip?.Visibility = ArchiveObfuscation.IsZip(ActiveFile?.Path)
 				? Visibility.Visible : Visibility.Collapsed;
 		}
 
@@ -177,7 +177,7 @@ public sealed partial class CorePage
 			int filesCount = (int)zipFile.Count;
 			UpdateHeaderInfo(zipFile.Count);
 			HasMacOsMetadata = DetectMacOsMetadata(zipFile);
-			MainWindow.mMnuRemoveMacOsMetadata.Visibility = HasMacOsMetadata
+			MainWindow.mMnuRemoveMacOsMetadata?.Visibility = HasMacOsMetadata
 				? Visibility.Visible
 				: Visibility.Collapsed;
 
