@@ -69,8 +69,8 @@ public sealed partial class CorePage
 
 			if (dialogResult == ContentDialogResult.Primary)
 			{
-				FileOpenPicker fileOpenPicker =
-					this.mWindow.CreateOpenFilePicker();
+				FileOpenPicker fileOpenPicker = new();
+				WinRT.Interop.InitializeWithWindow.Initialize(fileOpenPicker, OwnerWindowHandle);
 				fileOpenPicker.SuggestedStartLocation =
 					PickerLocationId.Desktop;
 				fileOpenPicker.FileTypeFilter.Add(".deob");

@@ -92,7 +92,7 @@ Directory.CreateDirectory(nestedSession);
 
 // The nested tab gets its own session folder and context so it can refer back to this page and
 // parent archive; GroupKey keeps the outermost archive's path across further nesting levels.
-mWindow.DoCreateTab(
+mWindow?.DoCreateTab(
 nestedFile,
 nestedSession,
 Guid.NewGuid().ToString(),

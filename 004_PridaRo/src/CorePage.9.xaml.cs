@@ -910,11 +910,12 @@ namespace PridaRo
                 // listed.
                 if (unsafePaths.Count > 0)
                 {
-                    var unsafeMessage = mWindow.CreateMessageDialog(
+                    var unsafeMessage = new MessageDialog(
                         "This archive contains path traversal and extraction has been cancelled."
                             + Environment.NewLine
                             + string.Join(Environment.NewLine, unsafePaths.Take(5)),
                         StringUtils.GetResString("MessageDialogTitle"));
+                    WinRT.Interop.InitializeWithWindow.Initialize(unsafeMessage, OwnerWindowHandle);
                     await unsafeMessage.ShowAsync();
                     return;
                 }
@@ -922,11 +923,12 @@ namespace PridaRo
                 // listed.
                 if (destinationCollisions.Count > 0)
                 {
-                    var collisionMessage = mWindow.CreateMessageDialog(
+                    var collisionMessage = new MessageDialog(
                         "This archive contains duplicate or conflicting destination paths and extraction has been cancelled."
                             + Environment.NewLine
                             + string.Join(Environment.NewLine, destinationCollisions.Take(5)),
                         StringUtils.GetResString("MessageDialogTitle"));
+                    WinRT.Interop.InitializeWithWindow.Initialize(collisionMessage, OwnerWindowHandle);
                     await collisionMessage.ShowAsync();
                     return;
                 }
@@ -1035,12 +1037,15 @@ namespace PridaRo
 
         /// <summary>
         /// The base folder is cut off when the entry lies under it: "a/b/c.txt" with base "a" gives
-        /// "b/c.txt"; other entries keep their full relative path.
+        /// "b/c.txt"; other entries keep their full relative path. An unsafe name comes back as it is,
+        /// for the caller's safety check to list and refuse.
         /// </summary>
         private static string GetExtractionEntryPath(
             string entryPath,
             string selectedItemsBasePath)
         {
+            if (!PridaRo.Utils.ExtractionPathSafety.IsSafeRelativePath(entryPath))
+                return entryPath;
             string normalized = PridaRo.Utils.ExtractionPathSafety
                 .RelativePath(entryPath)
                 .Replace('\\', '/');

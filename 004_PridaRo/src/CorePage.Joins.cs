@@ -15,6 +15,14 @@ public sealed partial class CorePage
     private void SaveObfuscatePassword(string password) => _obfuscatePWD = password;
 
     /// <summary>
+    /// The owner of pickers and message dialogs: the MainWindow, or on a page without one (the
+    /// contents window) the window showing the page.
+    /// </summary>
+    private IntPtr OwnerWindowHandle => mWindow is null
+        ? Microsoft.UI.Win32Interop.GetWindowFromWindowId(Content.XamlRoot.ContentIslandEnvironment.AppWindowId)
+        : WinRT.Interop.WindowNative.GetWindowHandle(mWindow);
+
+    /// <summary>
     /// ShowMessage by kind. A confirmation carries Yes (primary) and No buttons, so the caller
     /// reads Primary as yes.
     /// </summary>

@@ -30,6 +30,13 @@ public class CorePageTests
     }
 
     [Fact]
+    public void An_unsafe_entry_name_reaches_the_extraction_safety_check_instead_of_throwing()
+    {
+        Assert.Equal("docs/a.txt", Call<string>("GetExtractionEntryPath", "base/docs/a.txt", "base"));
+        Assert.Equal("../evil.txt", Call<string>("GetExtractionEntryPath", "../evil.txt", "base"));
+    }
+
+    [Fact]
     public void Deleting_a_zip_entry_matches_its_name_ignoring_case_and_keeps_the_rest()
     {
         string path = Path.Combine(Directory.CreateTempSubdirectory("pr-corepage-").FullName, "a.zip");
