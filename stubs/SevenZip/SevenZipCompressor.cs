@@ -14,6 +14,8 @@ public class SevenZipCompressor : SevenZipBase
     public CompressionMode CompressionMode { get; set; } = CompressionMode.Create;
     public bool DirectoryStructure { get; set; } = true;
     public bool PreserveDirectoryRoot { get; set; }
+    /// <summary>7-Zip method switches by name ("d", "mt", "s", ...), handed on to SharpSevenZip as they are.</summary>
+    public Dictionary<string, string> CustomParameters { get; } = new();
 
     public event EventHandler<FileNameEventArgs>? FileCompressionStarted;
     public event EventHandler<ProgressEventArgs>? Compressing;
@@ -53,6 +55,8 @@ public class SevenZipCompressor : SevenZipBase
                 DirectoryStructure = DirectoryStructure,
                 PreserveDirectoryRoot = PreserveDirectoryRoot
             };
+            foreach (var parameter in CustomParameters)
+                compressor.CustomParameters[parameter.Key] = parameter.Value;
             compressor.FileCompressionStarted += (s, e) =>
             {
                 var args = new FileNameEventArgs(e.FileName, e.PercentDone);

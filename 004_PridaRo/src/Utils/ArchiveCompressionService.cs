@@ -435,6 +435,19 @@ internal sealed class ArchiveCompressionService
             DirectoryStructure = true,
             PreserveDirectoryRoot = false
         };
+        // The dialog's 7z options as 7-Zip method switches; PPMd takes its dictionary as "mem" and its
+        // word size as the model order "o", BZip2 has no word size. Unset values keep 7-Zip's defaults.
+        if (format == OutArchiveFormat.SevenZip && parcel.c7zCompressionLevel != SevenZip.CompressionLevel.None)
+        {
+            bool ppmd = parcel.c7zCompressionMethod == SevenZip.CompressionMethod.Ppmd;
+            if (!string.IsNullOrEmpty(parcel.c7zDictionarySize))
+                compressor.CustomParameters[ppmd ? "mem" : "d"] = parcel.c7zDictionarySize;
+            if (parcel.c7zWordSize > 0 && parcel.c7zCompressionMethod != SevenZip.CompressionMethod.BZip2)
+                compressor.CustomParameters[ppmd ? "o" : "fb"] = parcel.c7zWordSize.ToString();
+            if (parcel.c7zCpuThreads > 0)
+                compressor.CustomParameters["mt"] = parcel.c7zCpuThreads.ToString();
+            compressor.CustomParameters["s"] = parcel.c7zSolidBlock ? "on" : "off";
+        }
         int done = 0;
         compressor.FileCompressionStarted += (sender, e) =>
         {
