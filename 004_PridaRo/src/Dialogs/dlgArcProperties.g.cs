@@ -151,6 +151,7 @@ namespace PridaRo.Dialogs
                     break;
                 case 23:
                     this.dlgArcPropExportInfoBar = target.As<global::Microsoft.UI.Xaml.Controls.InfoBar>();
+                    this.dlgArcPropExportInfoBar.Closed += dlgArcPropExportInfoBar_Closed;
                     break;
                 case 24:
                     this.dlgArcPropGeneralOverviewTabs = target.As<global::Microsoft.UI.Xaml.Controls.TabViewItem>();

@@ -42,6 +42,7 @@ namespace PridaRo.Dialogs
                     break;
                 case 5:
                     this.cvHistory = target.As<global::Microsoft.UI.Xaml.Controls.CalendarView>();
+                    this.cvHistory.SelectedDatesChanged += cvHistory_SelectedDatesChanged;
                     break;
                 case 6:
                     this.lvHistory = target.As<global::Microsoft.UI.Xaml.Controls.ListView>();
