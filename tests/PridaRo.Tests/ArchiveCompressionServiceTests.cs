@@ -127,6 +127,15 @@ public sealed class ArchiveCompressionServiceTests : IDisposable
     }
 
     [Fact]
+    public async Task ExtensionWithoutWriter_IsRefused()
+    {
+        CompressionParcel parcel = Sources("image.wmi");
+        var error = await Assert.ThrowsAsync<InvalidOperationException>(() => Run(parcel));
+        Assert.Equal(StringUtils.GetResString("localizedMessageC0221EFF494B"), error.Message);
+        Assert.False(File.Exists(parcel.cArchivePath));
+    }
+
+    [Fact]
     public async Task CancelledZip_LeavesNoArchive()
     {
         CompressionParcel parcel = Sources("cancel.zip");

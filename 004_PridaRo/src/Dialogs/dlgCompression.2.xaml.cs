@@ -456,6 +456,13 @@ namespace PridaRo.Dialogs
                     compParcel.c7zSolidBlock = dlgCompr7zSolidCompression.IsChecked.GetValueOrDefault();
                     compParcel.c7zPreserveFileAttributes = dlgCompr7zPreserveFileAttributes.IsChecked.GetValueOrDefault();
                     compParcel.c7zResetArchiveAttribute = dlgCompr7zResetArchiveAttribute.IsChecked.GetValueOrDefault();
+                    // The "Paths" combo lists relative paths, no paths and full paths.
+                    compParcel.cZipPathStorage = dlgCompr7zDirStructure.SelectedIndex switch
+                    {
+                        1 => ComprEnums.zipPathStorage.NoPath,
+                        2 => ComprEnums.zipPathStorage.FullPath,
+                        _ => ComprEnums.zipPathStorage.Relative
+                    };
                 }
                 compParcel.cArchive = ArcFile;
                 compParcel.cArchivePath = ArcFile?.Path ?? string.Empty;

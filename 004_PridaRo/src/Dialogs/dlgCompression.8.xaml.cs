@@ -84,16 +84,14 @@ namespace PridaRo.Dialogs
         }
 
         /// <summary>
-        /// Builds the contact card from saved profile preferences, not from the dialog fields, and
-        /// writes vCard.vcf into the same session folder as the signature.
+        /// Builds the contact card from saved profile preferences, not from the dialog fields (the
+        /// picture is the signature tab's, as for zgsign.json), and writes vCard.vcf into the same
+        /// session folder as the signature.
         /// </summary>
         private async Task<StorageFile> CreateVcardStorageFileAsync()
         {
             // Await the async method to get the base64 string
-            string base64Image = await PridaRo.Utils.FileUtils.Bmp2Base64(new Microsoft.UI.Xaml.Media.Imaging.BitmapImage
-            {
-                UriSource = new Uri(prefs.UserProfilePicture)
-            });
+            string base64Image = await PridaRo.Utils.FileUtils.Bmp2Base64((Microsoft.UI.Xaml.Media.Imaging.BitmapImage)imgSignaturePic.Source);
 
             // Create ZgSign with the base64 image
             var vCard = new PridaRo.Utils.VCard();

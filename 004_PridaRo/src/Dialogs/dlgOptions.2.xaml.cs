@@ -482,14 +482,11 @@ namespace PridaRo.Dialogs
             DlgOptionsAdvBufferSizeTip.IsOpen = true;
         }
 
-        private async void dlgOptAdvClearMruFilesList_Click(object sender, RoutedEventArgs e)
+        private void dlgOptAdvClearMruFilesList_Click(object sender, RoutedEventArgs e)
         {
-            // Clears the app's list of recent archives (MruManager's mru.json), then the system list
-            // of recent files.
+            // Clears the app's list of recent archives (MruManager's mru.json).
             var mru = new MruManager("ElmeNex");
             foreach (var item in mru.GetMruItems().ToList()) mru.RemoveItem(item.Path);
-
-            StorageApplicationPermissions.MostRecentlyUsedList.Clear();
         }
 
         private void dlgOptAdvResetAllWarnings_Click(object sender, RoutedEventArgs e)

@@ -243,8 +243,10 @@ internal sealed class ArchiveCompressionService
             WriteSqx(entries);
         else if (extension is ".gz" or ".bz2" or ".xz" or ".z")
             WriteSingleStream(entries, extension);
-        else
+        else if (extension == ".7z")
             WriteSevenZip(entries);
+        else
+            throw new InvalidOperationException(StringUtils.GetResString("localizedMessageC0221EFF494B"));
     }
 
     private void WriteZip(List<SourceEntry> entries)
@@ -294,7 +296,7 @@ internal sealed class ArchiveCompressionService
                     doneBytes = CopyWithProgress(entry, zip, i, entries.Count, doneBytes, totalBytes);
                 zip.CloseEntry();
                 ui.ReportProgress(entry.EntryName, i + 1, entries.Count, doneBytes, totalBytes);
-                ResetArchiveAttribute(entry);
+                ResetArchiveAttribute(entry, parcel.cZipResetArchive);
             }
 
             ThrowIfCanceled();
@@ -332,7 +334,7 @@ internal sealed class ArchiveCompressionService
         }
         zip.CommitUpdate();
         foreach (SourceEntry entry in entries)
-            ResetArchiveAttribute(entry);
+            ResetArchiveAttribute(entry, parcel.cZipResetArchive);
     }
 
     private void WriteTar(List<SourceEntry> entries)
@@ -430,7 +432,19 @@ internal sealed class ArchiveCompressionService
         {
             ArchiveFormat = format,
             CompressionMode = File.Exists(archivePath) && new FileInfo(archivePath).Length > 0 ? CompressionMode.Append : CompressionMode.Create,
-            CompressionLevel = parcel.c7zCompressionLevel,
+            // Single-file .xz takes the level list of the other single-file streams (0..9, the top
+            // entry 10) on 7-Zip's scale.
+            CompressionLevel = format == OutArchiveFormat.XZ
+                ? (int)parcel.cZipCompressionLevel switch
+                {
+                    <= 0 => SevenZip.CompressionLevel.None,
+                    1 => SevenZip.CompressionLevel.Fast,
+                    <= 3 => SevenZip.CompressionLevel.Low,
+                    <= 5 => SevenZip.CompressionLevel.Normal,
+                    <= 7 => SevenZip.CompressionLevel.High,
+                    _ => SevenZip.CompressionLevel.Ultra
+                }
+                : parcel.c7zCompressionLevel,
             CompressionMethod = format == OutArchiveFormat.SevenZip ? parcel.c7zCompressionMethod : SevenZip.CompressionMethod.Default,
             DirectoryStructure = true,
             PreserveDirectoryRoot = false
@@ -448,10 +462,26 @@ internal sealed class ArchiveCompressionService
                 compressor.CustomParameters["mt"] = parcel.c7zCpuThreads.ToString();
             compressor.CustomParameters["s"] = parcel.c7zSolidBlock ? "on" : "off";
         }
+        if (format == OutArchiveFormat.SevenZip)
+        {
+            // "tr" stores the file attributes; the archive bits recorded by an archive conversion
+            // are put back on the sources first, as for cabinets.
+            compressor.CustomParameters["tr"] = parcel.c7zPreserveFileAttributes ? "on" : "off";
+            foreach (SourceEntry entry in entries.Where(item => !item.IsDirectory))
+            {
+                if (!parcel.c7zPreserveArchiveAttribute && parcel.c7zSourceArchiveAttributes != null
+                    && parcel.c7zSourceArchiveAttributes.TryGetValue(Path.GetFullPath(entry.SourcePath), out bool archiveBit))
+                {
+                    FileAttributes attributes = File.GetAttributes(entry.SourcePath);
+                    File.SetAttributes(entry.SourcePath, archiveBit ? attributes | FileAttributes.Archive : attributes & ~FileAttributes.Archive);
+                }
+            }
+        }
         int done = 0;
         compressor.FileCompressionStarted += (sender, e) =>
         {
             WaitIfPaused();
+            e.Cancel = ui.IsCancellationRequested;
             ui.ReportProgress(e.FileName, done++, entries.Count, 0, 0);
         };
         Dictionary<string, string> files = entries.Where(entry => !entry.IsDirectory)
@@ -462,6 +492,8 @@ internal sealed class ArchiveCompressionService
         else
             compressor.CompressFileDictionary(files, archivePath, password);
         ThrowIfCanceled();
+        foreach (SourceEntry entry in entries)
+            ResetArchiveAttribute(entry, parcel.c7zResetArchiveAttribute);
     }
 
     /// <summary>
@@ -753,9 +785,9 @@ internal sealed class ArchiveCompressionService
         return doneBytes + fileBytes;
     }
 
-    private void ResetArchiveAttribute(SourceEntry entry)
+    private void ResetArchiveAttribute(SourceEntry entry, bool reset)
     {
-        if (!parcel.cZipResetArchive || entry.IsDirectory)
+        if (!reset || entry.IsDirectory)
             return;
         FileAttributes attributes = File.GetAttributes(entry.SourcePath);
         if ((attributes & FileAttributes.Archive) != 0)

@@ -55,7 +55,7 @@ public class CompressionParcel
     public string c7zDictionarySize { get; set; }
     public long c7zWordSize { get; set; }
     public bool c7zSolidBlock { get; set; } = true;
-    public bool c7zPreserveFileAttributes { get; set; }
+    public bool c7zPreserveFileAttributes { get; set; } = true;
     public bool c7zPreserveArchiveAttribute { get; set; } = true;
     public bool c7zResetArchiveAttribute { get; set; }
     /// <summary>Source path -> whether its archive attribute was set (archive conversion).</summary>
