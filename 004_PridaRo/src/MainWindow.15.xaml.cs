@@ -308,8 +308,6 @@ private async void CoreDropTarget_Drop(object sender, DragEventArgs e)
         {
             // Only one file dropped and it is an archive
             string rndFolder = FileUtils.CreateSessionFolder(out string sName);
-            // The work panel is shown only in the single-archive case. The multi-archive path
-            // instead collapses HomePanel directly.
             ToggleShowWorkPanel(true);
             StorageFile archiveFile = (StorageFile)itemsStorage.First();
             DoCreateTab(archiveFile, rndFolder, sName, false);
@@ -332,7 +330,7 @@ private async void CoreDropTarget_Drop(object sender, DragEventArgs e)
             }
 
             if (HomePanel.Visibility == Visibility.Visible)
-                HomePanel.Visibility = Visibility.Collapsed;
+                ToggleShowWorkPanel(true);
 
             IsDropping = false;
             return;
@@ -412,6 +410,22 @@ private async void CoreDropTarget_Drop(object sender, DragEventArgs e)
                 if (dlgUpxO.DoContinue)
                     compParcel.cUpxOptions = dlgUpxO.Options;
             }
+
+            // The files go into the tab's archive (as MainWindow.11 does for a new one), then the
+            // work panel shows the page with its new contents.
+            compParcel.cSessionFolder = cPage.CurrentSession;
+            compParcel.cPageGuid = cPage.PageGuid;
+            var progressDialog = new Dialogs.dlgComprProgress
+            {
+                XamlRoot = this.Content.XamlRoot,
+                DoObfuscation = compDlg.DoObfuscation,
+                DoStrictObfuscation = compDlg.DoStrictObfuscation,
+                cParcel = compParcel
+            };
+            await progressDialog.ShowAsync();
+            ToggleShowWorkPanel(true);
+            await ShowCompressionNotification(progressDialog);
+            await cPage.ReloadCurrentArchiveContentsAsync(cPage.PathFilter);
         }
     }
 

@@ -163,6 +163,8 @@ namespace PridaRo
 
             bool smallIcons = prefs.AppearanceUseSmallTbIcons || toolbarAutoSmallIcons;
             bool showCaption = prefs.AppearanceShowToolbarCaptions && !toolbarAutoSmallIcons;
+            tbMnuSmallIcons.IsChecked = prefs.AppearanceUseSmallTbIcons;
+            tbMnuShowCaptions.IsChecked = prefs.AppearanceShowToolbarCaptions;
 
             string img = "36";
             if (smallIcons)

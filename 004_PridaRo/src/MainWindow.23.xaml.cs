@@ -214,7 +214,7 @@ namespace PridaRo
 											MainWindow.DeleteEmptyArchivePlaceholder(file.Path);
 										}
 									}
-									else if (await ConvertArchiveAsync(page.ActiveFile.Path, file.Path, targetExtension))
+									else if (await ConvertArchiveAsync(page.ActiveFile.Path, file.Path, targetExtension, await AskIsoSevenZipConversionOptionsAsync(targetExtension)))
 									{
 										ShowArchiveConversionSuccessInfoBar(page.ActiveFile.Path, file.Path);
 									}

@@ -98,19 +98,21 @@ namespace PridaRo
 
             var destinationPath = destinationFile.Path;
 
-            var convert = await ConvertArchiveWithCompressionDialogAsync(sourcePath, destinationFile, archiveType);
-
-            if (!convert)
+            // The level is asked before the working dialog opens: one ContentDialog at a time.
+            var compressionLevel = await AskIsoSevenZipConversionOptionsAsync(archiveType);
+            if (compressionLevel < 0)
                 return;
 
             var workingDialog = CreateIsoConversionWorkingDialog();
             var workingDialogShown = false;
+            Task<ContentDialogResult> workingDialogTask = null;
 
             try
             {
                 // ShowAsync is started but not awaited, so the working dialog stays up while the
-                // conversion runs. The task completes only when the dialog closes.
-                var workingDialogTask = workingDialog
+                // conversion runs; it is hidden when the conversion returns. The task completes
+                // only when the dialog closes.
+                workingDialogTask = workingDialog
                     .ShowAsync()
                     .AsTask();
                 workingDialogShown = true;
@@ -118,7 +120,9 @@ namespace PridaRo
                 var convertedArchive = await ConvertArchiveAsync(
                     sourcePath,
                     destinationPath,
-                    archiveType);
+                    archiveType,
+                    compressionLevel);
+                workingDialog.Hide();
 
                 if (!convertedArchive)
                 {
@@ -169,8 +173,8 @@ namespace PridaRo
                 // the error is shown at once.
                 if (workingDialogShown)
                 {
-                    while (workingDialog.Visibility == Visibility.Visible)
-                        await Task.Delay(100);
+                    workingDialog.Hide();
+                    await workingDialogTask;
 
                     await ShowMessageBoxNotification(
                         "archiveConversionErrorTitle",
@@ -490,8 +494,7 @@ namespace PridaRo
             if (compressionLevel < 0)
                 return false;
 
-            // The conversion runs on the thread pool so the UI stays responsive.
-            return await Task.Run(() => ConvertArchiveCore(sourcePath, destinationFile.Path, archiveType, compressionLevel));
+            return await ConvertArchiveAsync(sourcePath, destinationFile.Path, archiveType, compressionLevel);
         }
 
         private Microsoft.UI.Xaml.Controls.ContentDialog CreateIsoConversionWorkingDialog()
@@ -527,7 +530,7 @@ namespace PridaRo
             };
         }
 
-        private async Task<bool> ConvertArchiveAsync(string sourcePath, string destinationPath, string archiveType)
+        private async Task<bool> ConvertArchiveAsync(string sourcePath, string destinationPath, string archiveType, int compressionLevel)
         {
             // Each conversion gets its own GUID-named work folder inside the session folder, so
             // simultaneous conversions never share extraction paths.
@@ -538,7 +541,6 @@ namespace PridaRo
 
             try
             {
-                var compressionLevel = await AskIsoSevenZipConversionOptionsAsync(archiveType);
                 if (compressionLevel < 0)
                     return false;
 

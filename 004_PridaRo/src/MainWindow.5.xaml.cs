@@ -445,9 +445,6 @@ namespace PridaRo
             if (archives.Count == 0)
                 return false;
 
-            // Captured before the loop, because ToggleShowWorkPanel inside the loop changes which
-            // panel is visible.
-            var homePanelVisible = HomePanel.Visibility == Visibility.Visible;
             foreach (var archive in archives)
             {
                 if (archive is not Windows.Storage.StorageFile archiveFile)
@@ -461,10 +458,6 @@ namespace PridaRo
             }
 
             UpdateCloseMenuState();
-
-            if (homePanelVisible)
-                ToggleShowWorkPanel(false);
-
             return true;
         }
 
@@ -574,6 +567,7 @@ namespace PridaRo
             comparisonCommandRunning = true;
             try
             {
+                ReleaseChannel.RequireFinalFeature();
                 await ShowArchiveComparisonAsync();
             }
             catch (Exception ex)

@@ -492,12 +492,13 @@ public sealed partial class MainWindow : WindowEx
     }
 
     /// <summary>
-    /// Choosing small icons by hand turns off the automatic small-icon switch before the toolbar is
-    /// rebuilt. The layout is then redone using the container width, or the window width if there
-    /// is no container.
+    /// The toggle holds the setting. Choosing small icons by hand turns off the automatic small-icon
+    /// switch before the toolbar is rebuilt. The layout is then redone using the container width,
+    /// or the window width if there is no container.
     /// </summary>
     private void tbMnuSmallIcons_Click(object sender, RoutedEventArgs e)
     {
+        prefs.AppearanceUseSmallTbIcons = tbMnuSmallIcons.IsChecked;
         toolbarAutoSmallIcons = false;
         InitToolbar();
         UpdateToolbarLayout(tbContainer?.ActualWidth ?? base.AppWindow.Size.Width);
@@ -505,6 +506,7 @@ public sealed partial class MainWindow : WindowEx
 
     private void tbMnuShowCaptions_Click(object sender, RoutedEventArgs e)
     {
+        prefs.AppearanceShowToolbarCaptions = tbMnuShowCaptions.IsChecked;
         InitToolbar();
         UpdateToolbarLayout(tbContainer?.ActualWidth ?? base.AppWindow.Size.Width);
     }

@@ -41,33 +41,6 @@ namespace PridaRo
         private static string GetConversionSevenZipArchiveType(string sourcePath) =>
             FileUtils.IsISOType(sourcePath) ? "7z" : null;
 
-        /// <summary>
-        /// Extracts the source into a work folder and packs it again as archiveType at the chosen
-        /// level. Runs on a worker thread (MainWindow.4 calls it through Task.Run).
-        /// </summary>
-        private bool ConvertArchiveCore(string sourcePath, string destinationPath, string archiveType, int compressionLevel)
-        {
-            string workRoot = Path.Combine(FileUtils.CreateSessionFolder(out _), "conversion", Guid.NewGuid().ToString("N"));
-            try
-            {
-                if (!ExtractArchiveToFolderAsync(sourcePath, workRoot).GetAwaiter().GetResult())
-                    return false;
-                if (File.Exists(destinationPath))
-                    File.Delete(destinationPath);
-                CompressFolderWithSevenZipSharpAsync(workRoot, destinationPath, archiveType.TrimStart('.'), compressionLevel).GetAwaiter().GetResult();
-                return true;
-            }
-            finally
-            {
-                try
-                {
-                    if (Directory.Exists(workRoot))
-                        Directory.Delete(workRoot, recursive: true);
-                }
-                catch { }
-            }
-        }
-
         /// <summary>Opens infoBar with the texts of the two resource keys.</summary>
         private void ShowInfoBarNotification(InfoBar infoBar, string titleKey, string messageKey, InfoBarSeverity severity, bool isClosable = true)
         {

@@ -316,9 +316,10 @@ namespace PridaRo
                 // Let the main window paint before loading MRU / dictionaries.
                 deferredStartupTasks = RunDeferredStartupTasks();
                 // Queued after the current dispatch so the association dialog starts after this
-                // handler has yielded. The field is replaced when it runs, so anything awaiting it
-                // before then sees the already-completed initial task.
-                DispatcherQueue.TryEnqueue(() => startupAssociationDialogTask = ShowFileAssociationsDialogAsync());
+                // handler has yielded; only until it has been shown once. The field is replaced when
+                // it runs, so anything awaiting it before then sees the already-completed initial task.
+                if (!prefs.FileAssociationsDialogShown)
+                    DispatcherQueue.TryEnqueue(() => startupAssociationDialogTask = ShowFileAssociationsDialogAsync());
             }
 
             // Start net-check timer if needed

@@ -17,6 +17,8 @@ namespace PridaRo
         private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuShareArchive;
         private global::Microsoft.UI.Xaml.Controls.MenuFlyoutSubItem mnuExportFileList;
         private global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem mnuShowArcProp;
+        private global::Microsoft.UI.Xaml.Controls.ToggleMenuFlyoutItem tbMnuSmallIcons;
+        private global::Microsoft.UI.Xaml.Controls.ToggleMenuFlyoutItem tbMnuShowCaptions;
         private global::Microsoft.UI.Xaml.Controls.RadioMenuFlyoutItem mnuViewDefault;
         private global::Microsoft.UI.Xaml.Controls.RadioMenuFlyoutItem mnuViewClassic;
         private global::Microsoft.UI.Xaml.Controls.RadioMenuFlyoutItem mnuViewClassicCompact;
@@ -353,10 +355,12 @@ namespace PridaRo
                     this.tbContainer.ActualThemeChanged += Toolbar_ActualThemeChanged;
                     break;
                 case 63:
-                    target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += tbMnuSmallIcons_Click;
+                    this.tbMnuSmallIcons = target.As<global::Microsoft.UI.Xaml.Controls.ToggleMenuFlyoutItem>();
+                    this.tbMnuSmallIcons.Click += tbMnuSmallIcons_Click;
                     break;
                 case 64:
-                    target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += tbMnuShowCaptions_Click;
+                    this.tbMnuShowCaptions = target.As<global::Microsoft.UI.Xaml.Controls.ToggleMenuFlyoutItem>();
+                    this.tbMnuShowCaptions.Click += tbMnuShowCaptions_Click;
                     break;
                 case 65:
                     target.As<global::Microsoft.UI.Xaml.Controls.MenuFlyoutItem>().Click += tbMnuToolbarSettings_Click;
@@ -652,9 +656,6 @@ namespace PridaRo
                 case 156:
                     this.ibWorkPanelInfoBar = target.As<global::Microsoft.UI.Xaml.Controls.InfoBar>();
                     break;
-                case 157:
-                    target.As<global::Microsoft.UI.Xaml.Controls.Button>().Click += WorkPanelInfoBarOpenButton_Click;
-                    break;
                 case 158:
                     this.AlphaPreviewWork = target.As<global::Microsoft.UI.Xaml.Controls.TextBlock>();
                     break;
@@ -675,6 +676,9 @@ namespace PridaRo
                     break;
                 case 164:
                     this.BatteryLowTip = target.As<global::Microsoft.UI.Xaml.Controls.TeachingTip>();
+                    break;
+                case 165:
+                    target.As<global::Microsoft.UI.Xaml.Controls.HyperlinkButton>().Click += mnuCompareArchives_Click;
                     break;
             }
             _contentLoaded = true;

@@ -28,26 +28,45 @@ public class ResourceFilesTests
         var names = XDocument.Load(Path.Combine(Root, program, "Strings", "en-US", "Resources.resw"))
             .Root!.Elements("data").Select(d => (string)d.Attribute("name")!).ToHashSet(StringComparer.OrdinalIgnoreCase);
         var missing = new SortedSet<string>();
-        foreach (string file in Sources(program, "*.cs"))
+        // The code without comments and char literals, so only code and strings are scanned.
+        string[] texts = Sources(program, "*.cs").Select(f => Regex.Replace(File.ReadAllText(f),
+            @"(""(?:[^""\\\n]|\\.)*"")|'(?:[^'\\\n]|\\.)+'|//[^\n]*|/\*.*?\*/", m => m.Groups[1].Value, RegexOptions.Singleline)).ToArray();
+        // A wrapper hands one of its parameters to GetResString or to another wrapper (R, RF,
+        // ShowInfoBarNotification ...): its arguments in those places are keys too.
+        var keyArgs = new Dictionary<string, HashSet<int>> { ["GetResString"] = [0] };
+        for (int known = 0; known != keyArgs.Values.Sum(k => k.Count);)
         {
-            string text = File.ReadAllText(file);
-            foreach (Match call in Regex.Matches(text, @"\b(?:GetResString|R)\("))
+            known = keyArgs.Values.Sum(k => k.Count);
+            foreach (string text in texts)
+                foreach (Match decl in Regex.Matches(text, @"\b(\w+)\s*\(([^()]*)\)\s*(=>|\{)"))
+                {
+                    string[] parameters = decl.Groups[2].Value.Split(',')
+                        .Select(p => Regex.Match(p, @"^\s*(?:\w+\s+)*[\w.<>\[\]?]+\s+(\w+)\s*(?:=.*)?$").Groups[1].Value).ToArray();
+                    if (parameters.Contains("")) continue;
+                    int start = decl.Index + decl.Length - 1;
+                    string body = text[start..(decl.Groups[3].Value == "=>" ? text.IndexOf(';', start) : Args(text, start).End)];
+                    foreach (Match call in Regex.Matches(body, @"\b(\w+)\("))
+                    {
+                        if (!keyArgs.TryGetValue(call.Groups[1].Value, out var keys)) continue;
+                        var args = Args(body, call.Index + call.Length - 1).Items;
+                        foreach (int at in keys.Where(i => i < args.Count).Select(i => Array.IndexOf(parameters, args[i].Trim())).Where(at => at >= 0))
+                            (keyArgs.TryGetValue(decl.Groups[1].Value, out var own) ? own : keyArgs[decl.Groups[1].Value] = []).Add(at);
+                    }
+                }
+        }
+        foreach (string text in texts)
+        {
+            foreach (Match call in Regex.Matches(text, @"\b(\w+)\("))
             {
-                // The call's own arguments: up to the parenthesis that closes it.
-                int depth = 0, end = call.Index + call.Length - 1;
-                for (bool inString = false; end < text.Length; end++)
-                {
-                    char c = text[end];
-                    if (c == '"' && text[end - 1] != '\\') inString = !inString;
-                    else if (!inString && c == '(') depth++;
-                    else if (!inString && c == ')' && --depth == 0) break;
-                }
-                string args = text[call.Index..Math.Min(end, text.Length)];
-                foreach (Match literal in Regex.Matches(args, "\"([A-Za-z_][A-Za-z0-9_/]*)\""))
-                {
-                    if (!names.Contains(literal.Groups[1].Value.Replace('/', '.')))
-                        missing.Add(literal.Groups[1].Value);
-                }
+                if (!keyArgs.TryGetValue(call.Groups[1].Value, out var keys)) continue;
+                // The literals of each key argument (a ternary gives two).
+                var args = Args(text, call.Index + call.Length - 1).Items;
+                foreach (int i in keys.Where(i => i < args.Count))
+                    foreach (Match literal in Regex.Matches(args[i], "\"([A-Za-z_][A-Za-z0-9_/]*)\""))
+                    {
+                        if (!names.Contains(literal.Groups[1].Value.Replace('/', '.')))
+                            missing.Add(literal.Groups[1].Value);
+                    }
             }
         }
         foreach (string file in Sources(program, "*.xaml"))
@@ -59,6 +78,25 @@ public class ResourceFilesTests
             }
         }
         Assert.Empty(missing);
+    }
+
+    // The arguments of the bracket at open, split at its top-level commas, and where it closes.
+    private static (List<string> Items, int End) Args(string text, int open)
+    {
+        var items = new List<string>();
+        int depth = 0, start = open + 1, end = open;
+        for (bool inString = false; end < text.Length; end++)
+        {
+            char c = text[end];
+            if (inString && c == '\\') end++;
+            else if (c == '"') inString = !inString;
+            else if (inString) continue;
+            else if (c is '(' or '[' or '{') depth++;
+            else if (c is ')' or ']' or '}' && --depth == 0) break;
+            else if (c == ',' && depth == 1) { items.Add(text[start..end]); start = end + 1; }
+        }
+        items.Add(text[start..Math.Min(end, text.Length)]);
+        return (items, Math.Min(end, text.Length));
     }
 
     [Theory]
