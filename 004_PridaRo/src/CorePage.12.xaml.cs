@@ -137,7 +137,11 @@ public sealed partial class CorePage : Page
         }
 
         e.Handled = true;
-        _DoPreviewDefault();
+        // A nested archive opens in a child tab (lv1_DoubleTapped); other files in their program.
+        if (FileUtils.IsNestedArchive(entry.Filename))
+            lv1_DoubleTapped(lv1, e);
+        else
+            _DoPreviewDefault();
     }
 
     private static ArcEntry? GetEntryFromElement(object sender)
@@ -182,9 +186,9 @@ public sealed partial class CorePage : Page
 
     #region Navigation
 
-    private void bc1_RefreshRequested(object sender, EventArgs e)
+    private async void bc1_RefreshRequested(object sender, EventArgs e)
     {
-        ReadZip(false);
+        await ReloadCurrentArchiveContentsAsync(PathFilter);
     }
 
     #endregion

@@ -41,10 +41,6 @@ public sealed partial class CorePage
 		ArcEntries.Clear();
 		DirList.Clear();
 
-		// The parameter is overwritten here, so the name-map question is shown on every call
-		// whatever the caller passed, and the else branch below is never reached.
-		AskForDeobfuscation = true;
-
 		IsObfuscationActive = false;
 
 		HasMacOsMetadata = false;

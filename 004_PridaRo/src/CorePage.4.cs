@@ -433,7 +433,7 @@ namespace PridaRo
                         if (await IsTemporaryFileModifiedAsync(fPath, fileFingerprint))
                         {
                             tmpExtractedFilesModified.Add(fPath);
-                            await PromptTemporaryPreviewUpdateAsync(fPath);
+                            await SaveTemporaryFileAndUpdateArchiveAsync(fPath);
                         }
                     }
                 }
@@ -558,7 +558,7 @@ namespace PridaRo
             if (await IsTemporaryFileModifiedAsync(fPath, fileFingerprint))
             {
                 tmpExtractedFilesModified.Add(fPath);
-                await PromptTemporaryPreviewUpdateAsync(fPath);
+                await SaveTemporaryFileAndUpdateArchiveAsync(fPath);
             }
         }
 

@@ -133,7 +133,7 @@ await Task.Run(() => process.WaitForExit());
 if (await IsTemporaryFileModifiedAsync(fileToStart, previewFingerprint))
 {
 tmpExtractedFilesModified.Add(fileToStart);
-await PromptTemporaryPreviewUpdateAsync(fileToStart);
+await SaveTemporaryFileAndUpdateArchiveAsync(fileToStart);
 }
 }
 }

@@ -119,7 +119,7 @@ namespace PridaRo
                         string? tpath = PathFilter.Split(Path.DirectorySeparatorChar)[0];
                         int imgIndex = FindKeyByValue(dicWimImages, tpath);
 
-                        cPath = PathFilter.Replace(tpath, imgIndex.ToString());
+                        cPath = imgIndex + PathFilter.Substring(tpath.Length);
                     }
                     else
                         cPath = PathFilter;
@@ -555,7 +555,7 @@ namespace PridaRo
                 {
                     var wimImage = wimfile.GetImage(int.Parse(rPath));
 
-                    var subPath = cPath.Substring(rPath.Length + 1);
+                    var subPath = cPath.Substring(rPath.Length).TrimStart(Path.DirectorySeparatorChar);
                     var fSource = wimImage.GetFiles(subPath, "*", System.IO.SearchOption.TopDirectoryOnly).ToArray();
                     var totalLines = fSource.Length;
                     
@@ -589,8 +589,8 @@ namespace PridaRo
                             FileFullFileName = file,
                             FileHostOs = fInfo.FileSystem.FriendlyName,
                             IconOpacity = icop,
-                            FileNtOwner = wimImage.GetSecurity(file).Owner.Value,
-                            FileNtGroup = wimImage.GetSecurity(file).Group.Value
+                            FileNtOwner = wimImage.GetSecurity(file)?.Owner?.Value,
+                            FileNtGroup = wimImage.GetSecurity(file)?.Group?.Value
                         };
 
                         mEntries.Add(l2);

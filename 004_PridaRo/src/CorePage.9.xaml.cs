@@ -559,7 +559,7 @@ namespace PridaRo
 
                 await DispatcherQueue.EnqueueAsync(async () =>
                 {
-                    await PromptTemporaryPreviewUpdateAsync(temporaryPath);
+                    await SaveTemporaryFileAndUpdateArchiveAsync(temporaryPath);
                 }, Microsoft.UI.Dispatching.DispatcherQueuePriority.Normal);
             }
             catch (OperationCanceledException)

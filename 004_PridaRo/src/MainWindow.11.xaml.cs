@@ -152,6 +152,8 @@ namespace PridaRo
             {
                 tab1.TabItems.Add(newTab);
             }
+            // Selecting the new tab reads its archive (tab1_SelectionChanged).
+            tab1.SelectedItem = newTab;
 
             mnuShowArcProp.IsEnabled = tab1.TabItems.Count > 0;
             UpdateCloseMenuState();

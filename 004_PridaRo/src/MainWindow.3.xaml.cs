@@ -515,8 +515,14 @@ namespace PridaRo
             return;
           }
 
-          // Reloading can change what the page allows, so SFX availability is worked out again
-          // after it.
+          // A page is read the first time its tab is selected, as the comparison path does; the
+          // menus below wait for that read. Reloading can change what the page allows, so SFX
+          // availability is worked out again after it.
+          if (!cPage.ArchiveLoaded)
+          {
+            cPage.InitPage();
+            await cPage.InitialArchiveLoad;
+          }
           await cPage.ReloadArchiveContentsIfNeededAsync();
           UpdateSfxAvailability();
 

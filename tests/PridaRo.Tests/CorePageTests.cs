@@ -59,6 +59,26 @@ public class CorePageTests
         Assert.Equal(["two.txt"], check.Cast<ZipEntry>().Select(entry => entry.Name));
     }
 
+    [Fact]
+    public void Edit_in_place_writes_the_edited_copy_back_at_its_entry_path()
+    {
+        // SaveTemporaryFileAndUpdateArchiveAsync hands the tracked entry path, not the copy's file name, to the ZIP writer.
+        string dir = Directory.CreateTempSubdirectory("pr-corepage-").FullName, path = Path.Combine(dir, "a.zip");
+        using (var create = ZipFile.Create(path))
+        {
+            create.BeginUpdate();
+            create.Add(new StringDataSource("old"), "docs/a.txt");
+            create.CommitUpdate();
+        }
+        File.WriteAllText(Path.Combine(dir, "a.txt"), "new");
+
+        Call<object>("UpdateFileInZip", path, "docs/a.txt", Path.Combine(dir, "a.txt"), path);
+
+        using var check = new ZipFile(path);
+        Assert.Equal(["docs/a.txt"], check.Cast<ZipEntry>().Select(entry => entry.Name));
+        Assert.Equal("new", new StreamReader(check.GetInputStream(check.GetEntry("docs/a.txt"))).ReadToEnd());
+    }
+
     private sealed class StringDataSource(string text) : IStaticDataSource
     {
         public Stream GetSource() => new MemoryStream(System.Text.Encoding.UTF8.GetBytes(text));
