@@ -50,10 +50,17 @@ public class WimFile
         return new WimFileSystem(this, entries, number);
     }
 
+    private static bool _libraryPathSet;
+
     private SharpSevenZipExtractor Open()
     {
-        SharpSevenZipBase.SetLibraryPath(Path.Combine(AppContext.BaseDirectory, "Libs",
-            RuntimeInformation.ProcessArchitecture.ToString().ToLowerInvariant(), "7z.dll"));
+        // SharpSevenZip refuses a library path change once the library is loaded, so it is set once.
+        if (!_libraryPathSet)
+        {
+            SharpSevenZipBase.SetLibraryPath(Path.Combine(AppContext.BaseDirectory, "Libs",
+                RuntimeInformation.ProcessArchitecture.ToString().ToLowerInvariant(), "7z.dll"));
+            _libraryPathSet = true;
+        }
         _stream.Position = 0;
         return new SharpSevenZipExtractor(_stream, true, InArchiveFormat.Wim);
     }
