@@ -270,7 +270,8 @@ namespace PridaRo {
                     }
                     // ZIP and SQX return their reader's own result; the other branches return true
                     // unless they throw.
-                    return await OpenArchiveAtPathAsync(null, false);
+                    // An obfuscated ZIP (its comment's marker) asks for its .deob map when the setting says so.
+                    return await OpenArchiveAtPathAsync(null, prefs.SecurityAskForDeobfuscationFileAtReading && FileUtils.IsZipObfuscated(inFile.Path));
                 }
                 else if (IsCabType(sExt)) {
                     await ReadCabCoreAsync(inFile.Path);
