@@ -30,6 +30,24 @@ public class SfxDistributionTests
     }
 
     [Fact]
+    public void The_built_stub_leads_the_program_and_the_icon_travels_as_its_content()
+    {
+        string dir = Directory.CreateTempSubdirectory().FullName;
+        string archive = Path.Combine(dir, "a.zip"), icon = Path.Combine(dir, "app.ico"), exe = Path.Combine(dir, "a.exe");
+        File.WriteAllBytes(archive, [1, 2, 3]);
+        byte[] iconBytes = [0, 0, 1, 0, 42];
+        File.WriteAllBytes(icon, iconBytes);
+
+        SfxDistribution.Create(archive, exe, new SfxPackageOptions { IconPath = icon });
+
+        byte[] program = File.ReadAllBytes(exe), stub = File.ReadAllBytes(SfxDistribution.StubPath);
+        Assert.Equal(stub, program[..stub.Length]);
+        string rest = Encoding.UTF8.GetString(program, stub.Length, program.Length - stub.Length);
+        Assert.Contains($"\"Icon\":\"{Convert.ToBase64String(iconBytes)}\"", rest);
+        Assert.DoesNotContain(dir, rest);
+    }
+
+    [Fact]
     public void Without_the_stub_nothing_is_written()
     {
         string dir = Directory.CreateTempSubdirectory().FullName;
