@@ -39,8 +39,13 @@ public sealed partial class CorePage : Page
 /// </summary>
 async Task SaveTemporaryFileAndUpdateArchiveAsync(string temporaryPath)
 {
-    if (!CanUpdateTemporaryFilesInActiveArchive() ||
-        string.IsNullOrWhiteSpace(temporaryPath) ||
+    if (!CanUpdateTemporaryFilesInActiveArchive())
+    {
+        ShowInfoBar(PridaRo.Utils.StringUtils.GetResString("updateFilesTitle"), PridaRo.Utils.StringUtils.GetResString("updateFilesLimitedSupport"), InfoBarSeverity.Warning);
+        return;
+    }
+
+    if (string.IsNullOrWhiteSpace(temporaryPath) ||
         !File.Exists(temporaryPath) ||
         tmpExtractedFiles == null ||
         tmpExtractedArchiveEntries == null)
@@ -100,6 +105,7 @@ async Task SaveTemporaryFileAndUpdateArchiveAsync(string temporaryPath)
             // this await rather than inside the rewrite.
             await Task.Run(() => UpdateFileInActiveArchive(archiveEntryName, temporaryPath));
             await RefreshActiveArchiveAfterTemporaryUpdateAsync();
+            await SynchronizeNestedArchiveAfterMutationAsync();
             ShowTemporaryArchiveUpdateInfoBar(archiveEntryName, succeeded: true);
             // The watcher is stopped before deleting, so the delete does not raise another change
             // for a file no longer tracked.

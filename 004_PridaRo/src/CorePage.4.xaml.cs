@@ -179,7 +179,12 @@ namespace PridaRo
                 BuildSqxNavigationIndex(ActiveFile.Path);
             }
             else
+            {
+                // The other kinds (ISO, CAB, WIM, disk images ...) have no index of their own to
+                // rebuild here: the page reads the archive again.
+                await ReadArchive(ActiveFile);
                 return;
+            }
 
             BuildFolderChildrenIndex();
 
