@@ -874,7 +874,7 @@ namespace PridaRo
             };
         }
 
-        private static SevenZip.CompressionLevel GetSevenZipCompressionLevel(int compressionLevel)
+        internal static SevenZip.CompressionLevel GetSevenZipCompressionLevel(int compressionLevel)
         {
             // Levels map as 0 or below to None, 1 to Fast, 2–3 to Low, 4–5 to Normal, 6–7 to High
             // and 8 or above to Ultra. For example, 9 maps to Ultra and 3 to Low.

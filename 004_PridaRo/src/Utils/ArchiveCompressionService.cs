@@ -433,17 +433,9 @@ internal sealed class ArchiveCompressionService
             ArchiveFormat = format,
             CompressionMode = File.Exists(archivePath) && new FileInfo(archivePath).Length > 0 ? CompressionMode.Append : CompressionMode.Create,
             // Single-file .xz takes the level list of the other single-file streams (0..9, the top
-            // entry 10) on 7-Zip's scale.
+            // entry 10) on 7-Zip's scale, as the conversions map it.
             CompressionLevel = format == OutArchiveFormat.XZ
-                ? (int)parcel.cZipCompressionLevel switch
-                {
-                    <= 0 => SevenZip.CompressionLevel.None,
-                    1 => SevenZip.CompressionLevel.Fast,
-                    <= 3 => SevenZip.CompressionLevel.Low,
-                    <= 5 => SevenZip.CompressionLevel.Normal,
-                    <= 7 => SevenZip.CompressionLevel.High,
-                    _ => SevenZip.CompressionLevel.Ultra
-                }
+                ? PridaRo.MainWindow.GetSevenZipCompressionLevel((int)parcel.cZipCompressionLevel)
                 : parcel.c7zCompressionLevel,
             CompressionMethod = format == OutArchiveFormat.SevenZip ? parcel.c7zCompressionMethod : SevenZip.CompressionMethod.Default,
             DirectoryStructure = true,
