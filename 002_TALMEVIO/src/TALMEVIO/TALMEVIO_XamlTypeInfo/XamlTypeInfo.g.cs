@@ -663,11 +663,9 @@ namespace TALMEVIO.TALMEVIO_XamlTypeInfo
                 {
                     XamlUserType userTypeInfo = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Microsoft.UI.Xaml.Controls.ListView"));
                     userTypeInfo.Activator = Activate_56_TableView;
-                    userTypeInfo.AddMemberName("ItemsSource");
                     userTypeInfo.AddMemberName("RowHeight");
                     userTypeInfo.AddMemberName("AutoGenerateColumns");
                     userTypeInfo.AddMemberName("IsReadOnly");
-                    userTypeInfo.AddMemberName("SelectionMode");
                     userTypeInfo.AddMemberName("SelectionUnit");
                     userTypeInfo.AddMemberName("GridLinesVisibility");
                     userTypeInfo.AddMemberName("HeaderGridLinesVisibility");
@@ -1146,11 +1144,6 @@ namespace TALMEVIO.TALMEVIO_XamlTypeInfo
                 xamlMember.Getter = get_69_SizerBase_IsThumbVisible;
                 xamlMember.Setter = set_69_SizerBase_IsThumbVisible;
                 break;
-            case "WinUI.TableView.TableView.ItemsSource":
-                xamlMember = new XamlMember(this, "ItemsSource", "Object");
-                xamlMember.Getter = get_70_TableView_ItemsSource;
-                xamlMember.Setter = set_70_TableView_ItemsSource;
-                break;
             case "WinUI.TableView.TableView.RowHeight":
                 xamlMember = new XamlMember(this, "RowHeight", "Double");
                 xamlMember.Getter = get_71_TableView_RowHeight;
@@ -1165,11 +1158,6 @@ namespace TALMEVIO.TALMEVIO_XamlTypeInfo
                 xamlMember = new XamlMember(this, "IsReadOnly", "Boolean");
                 xamlMember.Getter = get_73_TableView_IsReadOnly;
                 xamlMember.Setter = set_73_TableView_IsReadOnly;
-                break;
-            case "WinUI.TableView.TableView.SelectionMode":
-                xamlMember = new XamlMember(this, "SelectionMode", "Microsoft.UI.Xaml.Controls.ListViewSelectionMode");
-                xamlMember.Getter = get_74_TableView_SelectionMode;
-                xamlMember.Setter = set_74_TableView_SelectionMode;
                 break;
             case "WinUI.TableView.TableView.SelectionUnit":
                 xamlMember = new XamlMember(this, "SelectionUnit", "WinUI.TableView.TableViewSelectionUnit");
