@@ -270,8 +270,12 @@ namespace PridaRo {
                     }
                     // ZIP and SQX return their reader's own result; the other branches return true
                     // unless they throw.
-                    // An obfuscated ZIP (its comment's marker) asks for its .deob map when the setting says so.
-                    return await OpenArchiveAtPathAsync(null, prefs.SecurityAskForDeobfuscationFileAtReading && FileUtils.IsZipObfuscated(inFile.Path));
+                    // An obfuscated ZIP (its comment's marker) asks for its .deob map when the setting says so;
+                    // a damaged one gets the test-and-repair offer of OpenArchiveAtPathAsync's ZipException handler.
+                    bool askForDeobfuscation;
+                    try { askForDeobfuscation = prefs.SecurityAskForDeobfuscationFileAtReading && FileUtils.IsZipObfuscated(inFile.Path); }
+                    catch (ICSharpCode.SharpZipLib.Zip.ZipException) { askForDeobfuscation = false; }
+                    return await OpenArchiveAtPathAsync(null, askForDeobfuscation);
                 }
                 else if (IsCabType(sExt)) {
                     await ReadCabCoreAsync(inFile.Path);

@@ -48,12 +48,15 @@ namespace PridaRo
             }
             else
             {
+                // Handled, so the window's work panel does not accept what the list refuses.
                 e.AcceptedOperation = Windows.ApplicationModel.DataTransfer.DataPackageOperation.None;
+                e.Handled = true;
             }
         }
 
         private async void lv1_Drop(object sender, DragEventArgs e)
         {
+            e.Handled = true;
             await AddDroppedItemsToCurrentArchive(e.DataView);
         }
 

@@ -130,14 +130,14 @@ public sealed partial class MainWindow : WindowEx
         {
             HomePanel.DragEnter += HomePanel_DragEnter;
             HomePanel.DragOver += HomePanel_DragOver;
-            HomePanel.Drop += CoreDropTarget_Drop;
+            HomePanel.Drop += HomePanel_Drop;
             HomePanel.DragLeave += HomePanel_DragLeave;
         }
         else
         {
             HomePanel.DragEnter -= HomePanel_DragEnter;
             HomePanel.DragOver -= HomePanel_DragOver;
-            HomePanel.Drop -= CoreDropTarget_Drop;
+            HomePanel.Drop -= HomePanel_Drop;
             HomePanel.DragLeave -= HomePanel_DragLeave;
         }
         txtHomeOr.Visibility = Visibility.Visible;

@@ -638,6 +638,8 @@ namespace PridaRo
                     break;
                 case 151:
                     this.WorkPanel = target.As<global::Microsoft.UI.Xaml.Controls.Grid>();
+                    this.WorkPanel.DragOver += HomePanel_DragOver;
+                    this.WorkPanel.Drop += CoreDropTarget_Drop;
                     break;
                 case 152:
                     this.pnlWorkPanelLogo = target.As<global::Microsoft.UI.Xaml.Controls.StackPanel>();
