@@ -245,8 +245,9 @@ public sealed partial class MainWindow : WindowEx
         try
         {
             // If no account picture can be had, the bundled default image is used. Every failure
-            // is swallowed so the home page still loads.
-            Microsoft.UI.Xaml.Media.Imaging.BitmapImage accountPicture = await UserUtils.GetUserSystemPicture();
+            // is swallowed so the home page still loads. While the profile uses the system picture it is
+            // cached as userpic.png, where the Options and signature vCards read it.
+            Microsoft.UI.Xaml.Media.Imaging.BitmapImage accountPicture = await UserUtils.GetUserSystemPicture(prefs.UserProfilePicture == "---SYSTEM---");
             if (accountPicture != null)
             {
                 HomeUserPic.ProfilePicture = accountPicture;

@@ -20,3 +20,27 @@ public sealed class UpxOptionsAndVCardTests
         Assert.Equal("BEGIN:VCARD\r\nVERSION:3.0\r\nN:Lovelace;Ada;;;\r\nFN:Ada Lovelace\r\nORG:Engines\\; Ltd\r\nTEL;TYPE=CELL:+1 555\r\nEND:VCARD\r\n", card);
     }
 }
+
+[Collection(ProcessWideState.Name)]
+public sealed class SignaturePictureTests
+{
+    [Fact]
+    public async Task The_picked_picture_and_the_cached_profile_picture_each_become_the_vCards_photo()
+    {
+        // The program's data folder (FileUtils.GetZGAppData) is under ApplicationData, which on Linux follows XDG_CONFIG_HOME.
+        string home = Directory.CreateTempSubdirectory("pr-userpic-").FullName, previous = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
+        try
+        {
+            File.WriteAllBytes(Path.Combine(FileUtils.GetZGAppData(), "userpic.png"), [1, 2, 3]);
+            File.WriteAllBytes(Path.Combine(FileUtils.GetZGAppData(), "user.png"), [4, 5, 6]);
+            foreach (var (name, base64) in new[] { ("userpic.png", "AQID"), ("user.png", "BAUG") })
+                Assert.Contains("PHOTO;ENCODING=b;TYPE=JPEG:" + base64 + "\r\n",
+                    new VCard().SetName("Ada").SetImage(await UserUtils.UserPicToBase64String(name)).GetVCardContent());
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", previous);
+        }
+    }
+}

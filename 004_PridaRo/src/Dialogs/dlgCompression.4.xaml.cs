@@ -683,11 +683,11 @@ namespace PridaRo.Dialogs
                 };
                 imgSignaturePic.Source = bitmapImage;
 
-                // Save as Png file
-                StorageFile pngfile = await ApplicationData.Current.LocalCacheFolder.CreateFileAsync("user.png", CreationCollisionOption.ReplaceExisting);
+                // Save as Png file, in the program's data folder beside userpic.png (the signature builders read it)
+                StorageFile pngfile = await (await StorageFolder.GetFolderFromPathAsync(FileUtils.GetZGAppData())).CreateFileAsync("user.png", CreationCollisionOption.ReplaceExisting);
 
                 // 50kb max size for digital signature
-                FileUtils.ResizeAndSavePngImage(file, pngfile, (Int32)(120 / reduceFactor));
+                await FileUtils.ResizeAndSavePngImage(file, pngfile, (Int32)(120 / reduceFactor));
                 UserPicModified = true;
                 btnSignPictureRestore.IsEnabled = true;
             }

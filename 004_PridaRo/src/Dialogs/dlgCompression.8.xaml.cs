@@ -51,8 +51,8 @@ namespace PridaRo.Dialogs
             var folder = await StorageFolder.GetFolderFromPathAsync(Session ?? GetZGTempSessionFolder());
             var file = await folder.CreateFileAsync("zgsign.json", CreationCollisionOption.ReplaceExisting);
 
-            // Await the async method to get the base64 string
-            string base64Image = await Bmp2Base64((Microsoft.UI.Xaml.Media.Imaging.BitmapImage)imgSignaturePic.Source);
+            // The picture picked in the tab (user.png), else the profile or system picture (userpic.png), as the Options export takes it
+            string base64Image = await UserUtils.UserPicToBase64String(UserPicModified ? "user.png" : "userpic.png");
 
             // Local clock time, not UTC, so the stored value carries no time zone information.
             DateTime OraDataRife = DateTime.Now;
@@ -90,8 +90,8 @@ namespace PridaRo.Dialogs
         /// </summary>
         private async Task<StorageFile> CreateVcardStorageFileAsync()
         {
-            // Await the async method to get the base64 string
-            string base64Image = await PridaRo.Utils.FileUtils.Bmp2Base64((Microsoft.UI.Xaml.Media.Imaging.BitmapImage)imgSignaturePic.Source);
+            // The picture's bytes, as for zgsign.json
+            string base64Image = await UserUtils.UserPicToBase64String(UserPicModified ? "user.png" : "userpic.png");
 
             // Create ZgSign with the base64 image
             var vCard = new PridaRo.Utils.VCard();

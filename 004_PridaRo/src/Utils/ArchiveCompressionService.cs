@@ -437,7 +437,9 @@ internal sealed class ArchiveCompressionService
             CompressionLevel = format == OutArchiveFormat.XZ
                 ? PridaRo.MainWindow.GetSevenZipCompressionLevel((int)parcel.cZipCompressionLevel)
                 : parcel.c7zCompressionLevel,
-            CompressionMethod = format == OutArchiveFormat.SevenZip ? parcel.c7zCompressionMethod : SevenZip.CompressionMethod.Default,
+            // Level None ("stored") stores: the dialog clears the method, and 7-Zip given LZMA2 at level 0 compresses.
+            CompressionMethod = format != OutArchiveFormat.SevenZip ? SevenZip.CompressionMethod.Default
+                : parcel.c7zCompressionLevel == SevenZip.CompressionLevel.None ? SevenZip.CompressionMethod.Copy : parcel.c7zCompressionMethod,
             DirectoryStructure = true,
             PreserveDirectoryRoot = false
         };

@@ -454,19 +454,20 @@ namespace PridaRo.Utils
             var iconTmb = (StorageItemThumbnail)null;
             await Task.Run(async () =>
             {
-                var diskTmb = DriveLetter + "$diskIcon";
+                // The drive's name ("C:\\") made a plain file name ("C"), in the program's temporary folder.
+                var diskTmb = string.Concat(DriveLetter.Split(Path.GetInvalidFileNameChars())) + "$diskIcon";
                 DirectoryInfo dirInfo = null;
                 FileInfo aFchr = null;
                 FileInfo dFchr = null;
                 // Take our $diskIcon
                 var storageFolder =
-                    await StorageFolder.GetFolderFromPathAsync(ApplicationData.Current.TemporaryFolder.Path);
+                    await StorageFolder.GetFolderFromPathAsync(GetZGTempFolder());
                 // ReplaceExisting leaves an empty ompicon64.bmp in place before the copy below
                 // runs.
                 var ompFile2 =
                     await storageFolder.CreateFileAsync("ompicon64.bmp", CreationCollisionOption.ReplaceExisting);
                 // Calculer le chemin du fichier téléchargé
-                var target1 = ApplicationData.Current.TemporaryFolder.Path;
+                var target1 = GetZGTempFolder();
                 // Check if folder exists
                 if (Directory.Exists(target1))
                 {
@@ -482,7 +483,7 @@ namespace PridaRo.Utils
                     }
                 }
 
-                target1 = ApplicationData.Current.TemporaryFolder.Path;
+                target1 = GetZGTempFolder();
                 if (Directory.Exists(target1))
                 {
                     // Get a DirectoryInfo class for the directory name

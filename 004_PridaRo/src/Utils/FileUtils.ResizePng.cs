@@ -9,19 +9,20 @@ namespace PridaRo.Utils;
 internal static partial class FileUtils
 {
     /// <summary>
-    /// Decodes a picture and writes it as PNG scaled down so its larger side is at most maxSide
-    /// pixels (the signature picture, dlgCompression).
+    /// Decodes a picture and writes it as PNG scaled to percent of its size (the signature picture:
+    /// dlgCompression passes 120 / its reduction factor, so the larger side stays under about 145 pixels).
     /// </summary>
-    public static async Task ResizeAndSavePngImage(StorageFile source, StorageFile target, int maxSide)
+    public static async Task ResizeAndSavePngImage(StorageFile source, StorageFile target, int percent)
     {
         using IRandomAccessStream input = await source.OpenAsync(FileAccessMode.Read);
         BitmapDecoder decoder = await BitmapDecoder.CreateAsync(input);
-        double scale = Math.Min(1.0, maxSide / (double)Math.Max(decoder.PixelWidth, decoder.PixelHeight));
+        using SoftwareBitmap bitmap = await decoder.GetSoftwareBitmapAsync(BitmapPixelFormat.Bgra8, BitmapAlphaMode.Premultiplied);
         using IRandomAccessStream output = await target.OpenAsync(FileAccessMode.ReadWrite);
         output.Size = 0;
-        BitmapEncoder encoder = await BitmapEncoder.CreateForTranscodingAsync(output, decoder);
-        encoder.BitmapTransform.ScaledWidth = (uint)Math.Max(1, Math.Round(decoder.PixelWidth * scale));
-        encoder.BitmapTransform.ScaledHeight = (uint)Math.Max(1, Math.Round(decoder.PixelHeight * scale));
+        BitmapEncoder encoder = await BitmapEncoder.CreateAsync(BitmapEncoder.PngEncoderId, output);
+        encoder.SetSoftwareBitmap(bitmap);
+        encoder.BitmapTransform.ScaledWidth = (uint)Math.Max(1, decoder.PixelWidth * percent / 100);
+        encoder.BitmapTransform.ScaledHeight = (uint)Math.Max(1, decoder.PixelHeight * percent / 100);
         encoder.BitmapTransform.InterpolationMode = BitmapInterpolationMode.Fant;
         await encoder.FlushAsync();
     }

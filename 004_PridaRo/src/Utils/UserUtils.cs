@@ -87,11 +87,12 @@ namespace PridaRo.Utils
 
 
         /// <summary>
-        /// Gets the cached user account image (PNG) as a Base64 string.
+        /// Gets the cached user account image (PNG) as a Base64 string; fileName names another
+        /// picture in the same folder (user.png, the signature picture picked in dlgCompression).
         /// </summary>
-        public static async Task<string> UserPicToBase64String()
+        public static async Task<string> UserPicToBase64String(string fileName = "userpic.png")
         {
-            string userPicPath = Path.Combine(FileUtils.GetZGAppData(), "userpic.png");
+            string userPicPath = Path.Combine(FileUtils.GetZGAppData(), fileName);
             // Reads the file written by GetUserSystemPicture with saveToCache set; if it was never
             // cached the read throws.
             byte[] bytes = File.ReadAllBytes(userPicPath);
