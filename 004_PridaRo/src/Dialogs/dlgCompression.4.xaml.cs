@@ -694,9 +694,12 @@ namespace PridaRo.Dialogs
 
 
         }
-        private void btnSignPictureRestore_Click(object sender, RoutedEventArgs e)
+        private async void btnSignPictureRestore_Click(object sender, RoutedEventArgs e)
         {
-            var bitmapImage = new BitmapImage(new Uri(prefs.UserProfilePicture));
+            // As the tab's loader: "---SYSTEM---" is no URI and stands for the system picture.
+            BitmapImage bitmapImage;
+            try { bitmapImage = new BitmapImage(new Uri(prefs.UserProfilePicture)); }
+            catch (UriFormatException) { bitmapImage = await UserUtils.GetUserSystemPicture(false); }
             imgSignaturePic.Source = bitmapImage;
             btnSignPictureRestore.IsEnabled = false;
             UserPicModified = false;
