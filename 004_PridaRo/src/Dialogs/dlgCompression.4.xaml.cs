@@ -694,13 +694,25 @@ namespace PridaRo.Dialogs
 
 
         }
+        /// <summary>The signature tab's picture: the profile picture, or the system one for "---SYSTEM---".</summary>
+        private async Task<BitmapImage> GetProfilePictureAsync()
+        {
+            BitmapImage bmp2 = new();
+            // The Uri constructor throws on a null or malformed path. When that happens, the
+            // system user picture is used instead.
+            try
+            {
+                bmp2.UriSource = new Uri(prefs.UserProfilePicture);
+            }
+            catch
+            {
+                bmp2 = await UserUtils.GetUserSystemPicture(false);
+            }
+            return bmp2;
+        }
         private async void btnSignPictureRestore_Click(object sender, RoutedEventArgs e)
         {
-            // As the tab's loader: "---SYSTEM---" is no URI and stands for the system picture.
-            BitmapImage bitmapImage;
-            try { bitmapImage = new BitmapImage(new Uri(prefs.UserProfilePicture)); }
-            catch (UriFormatException) { bitmapImage = await UserUtils.GetUserSystemPicture(false); }
-            imgSignaturePic.Source = bitmapImage;
+            imgSignaturePic.Source = await GetProfilePictureAsync();
             btnSignPictureRestore.IsEnabled = false;
             UserPicModified = false;
         }

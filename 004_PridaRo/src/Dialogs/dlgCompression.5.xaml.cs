@@ -328,18 +328,7 @@ namespace PridaRo.Dialogs
             DoObfuscation = cbObfuscation.IsChecked.Value;
             DoStrictObfuscation = cbStrictObfuscation.IsChecked.Value;
             DoExportObfuscatedFilesList = cbExportObfuscatedNemsList.IsChecked.Value;
-            BitmapImage bmp2 = new();
-            // The Uri constructor throws on a null or malformed path. When that happens, the
-            // system user picture is used instead.
-            try
-            {
-                bmp2.UriSource = new Uri(prefs.UserProfilePicture);
-            }
-            catch
-            {
-                bmp2 = await UserUtils.GetUserSystemPicture(false);
-            }
-            imgSignaturePic.Source = bmp2;
+            imgSignaturePic.Source = await GetProfilePictureAsync();
 
             var dataPackageView = Windows.ApplicationModel.DataTransfer.Clipboard.GetContent();
             abPasteReadMe.IsEnabled = dataPackageView.Contains(Windows.ApplicationModel.DataTransfer.StandardDataFormats.Text);
