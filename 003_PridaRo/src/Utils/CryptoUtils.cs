@@ -34,7 +34,7 @@ namespace PridaRo.Utils
 
             // FileMode.Open throws if the file is missing; the default share mode denies writers
             // while hashing.
-            using (FileStream stream = new System.IO.FileStream(inFile, FileMode.Open))
+            using (FileStream stream = new System.IO.FileStream(inFile, FileMode.Open, FileAccess.Read))
             {
 
                 Force.Crc32.Crc32Algorithm crc32 = new Force.Crc32.Crc32Algorithm();
