@@ -235,7 +235,7 @@ namespace PridaRo.Utils
                                     extremelyCompressedFileCount += 1;
                             }
 
-                            if (Path.GetExtension(ent.Name).Equals(".zip", StringComparison.CurrentCultureIgnoreCase))
+                            if (Path.GetExtension(ent.Name).Equals(".zip", StringComparison.OrdinalIgnoreCase))
                                 nestedZip += 1;
 
                             if (squaredFileSize.ContainsKey(stFile))
