@@ -289,11 +289,11 @@ private static uint SwapEndianness(ulong x)
 
             // Returns null when there is no connection profile with an adapter.
             if (icp?.NetworkAdapter == null) return null;
-            // SingleOrDefault throws if the adapter has more than one host name, e.g. both an IPv4
-            // and an IPv6 address.
+            // The first matching host name is taken when the adapter has more than one, e.g. both
+            // an IPv4 and an IPv6 address.
             var hostname =
                 NetworkInformation.GetHostNames()
-                    .SingleOrDefault(
+                    .FirstOrDefault(
                         hn =>
                             hn.IPInformation?.NetworkAdapter != null
                             && hn.IPInformation.NetworkAdapter.NetworkAdapterId
@@ -314,6 +314,8 @@ private static uint SwapEndianness(ulong x)
                 .Where(q => q.IPProperties.UnicastAddresses.Any(ua => ua.Address.ToString() == ipAddress))
                 .Select(q => q.PhysicalAddress)
                 .FirstOrDefault();
+
+            if (physicalAddress == null) return null;
 
             // Formats as dash-separated uppercase hex pairs, e.g. "00-1A-2B-3C-4D-5E".
             return string.Join("-", physicalAddress.GetAddressBytes().Select(b => b.ToString("X2")));
