@@ -218,7 +218,10 @@ internal sealed class SqxArchive : IDisposable
             // Size must be set to the managed struct size before the call, so the library knows
             // the layout it may write.
             SqxArcInfo info = new() { Size = (uint)Marshal.SizeOf<SqxArcInfo>() };
-            if (listFiles(archiveHandle, fileList, ref list, ref info) != Success)
+            int listResult = listFiles(archiveHandle, fileList, ref list, ref info);
+            // The filled struct is copied back so releasing the native list also frees its nodes.
+            Marshal.StructureToPtr(list, archiveList, false);
+            if (listResult != Success)
                 return Array.Empty<SqxEntry>();
 
             List<SqxEntry> entries = new();
