@@ -104,8 +104,11 @@ internal static class SqxNative
                         VolumeSize = volumeSize,
                         AutoVolumeSize = 0
                     };
-                    // The result code of the compression call is not checked.
-                    session.CompressFiles.Invoke(session.ArchiveHandle, ContinueCallback, IntPtr.Zero, fileList, ref options);
+                    // A non-success result code of the compression call is raised as an error.
+                    int result = session.CompressFiles.Invoke(session.ArchiveHandle, ContinueCallback, IntPtr.Zero, fileList, ref options);
+                    if (result != Success)
+                        throw new InvalidOperationException(string.Format(StringUtils.GetResString("sqxBridgeFailed"),
+                            StringUtils.GetResString("sqxOperationCreate"), result));
                 }
                 finally
                 {
