@@ -278,8 +278,8 @@ public sealed partial class CorePage : Page
             }
 
             // Deletion runs only after the copy step finished without an exception. A failed copy
-            // never loses the sources. If the copy returned early because of a name clash, the
-            // delete still runs.
+            // never loses the sources. A name clash in the copy step throws, so the delete does
+            // not run.
             if (moveAfterCopy)
             {
                 if (FileUtils.IsZipType(ext))
@@ -439,7 +439,7 @@ public sealed partial class CorePage : Page
                 // the same target name or a target already exists in the archive. The check runs
                 // before the rewrite so the archive is never left half-copied.
                 if (!targetNames.Add(targetPath) || zipFile.GetEntry(targetPath) != null)
-                    return;
+                    throw new IOException("An entry with the same name already exists: " + targetPath);
             }
         }
 
@@ -681,8 +681,8 @@ public sealed partial class CorePage : Page
         if (string.IsNullOrWhiteSpace(oldPath)) return;
 
         var currentName = item.Content?.ToString() ?? string.Empty;
-        // For a tree rename, the reload path is worked out up front from the current name, and
-        // RenameArchivePathFromUserAsync then uses it as given.
+        // For a tree rename, this up-front reload path is replaced by one that
+        // RenameArchivePathFromUserAsync works out from the new name.
         var reloadPath = GetReloadPathAfterRename(oldPath, BuildRenamedArchivePath(oldPath, currentName));
         await RenameArchivePathFromUserAsync(oldPath, currentName, reloadPath, reloadRenamedPath: true);
     }
@@ -697,8 +697,8 @@ public sealed partial class CorePage : Page
 
         var newPath = BuildRenamedArchivePath(oldPath, newName);
         var reloadPath = reloadRenamedPath
-            ? defaultReloadPath
-            : GetReloadPathAfterRename(oldPath, newPath);
+            ? GetReloadPathAfterRename(oldPath, newPath)
+            : defaultReloadPath;
 
         try
         {
