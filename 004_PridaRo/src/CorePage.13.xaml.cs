@@ -115,7 +115,7 @@ namespace PridaRo
                 var path = ToArchiveSlashPath(entry.Key);
                 if (targets.Contains(path) && !ignoredExistingEntries.Contains(path))
                 {
-                    return;
+                    throw new IOException($"An entry with the path '{path}' already exists in the archive.");
                 }
             }
         }
@@ -273,7 +273,7 @@ namespace PridaRo
             var node = treeContextNode ?? tv1.SelectedNode;
             var hasFolder = node != null && node.Depth > 0;
 
-            mnuTvExtract.IsEnabled   = hasFolder && CanExtract;
+            mnuTvExtract.IsEnabled   = hasFolder && CanExtract && !IsExtractionBlockedByZipBomb;
             mnuTvExtractTo.IsEnabled = mnuTvExtract.IsEnabled;
             await PopulateDirectExtractionMruAsync(mnuTvExtractToMru, mnuTvExtractTo_Click);
 
