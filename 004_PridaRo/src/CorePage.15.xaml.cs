@@ -78,7 +78,7 @@ namespace PridaRo
                 BetterBreadcrumbBar.Control.PathNode node,
                 CancellationToken cancellationToken)
             {
-                string parentPath = NormalizePath(node?.FullPath);
+                string parentPath = ResolvePath(node?.FullPath);
                 return Task.FromResult(GetChildren(parentPath));
             }
 
@@ -86,7 +86,7 @@ namespace PridaRo
                 string partialPath,
                 CancellationToken cancellationToken)
             {
-                string normalized = NormalizePath(partialPath);
+                string normalized = ResolvePath(partialPath);
                 // An empty partial path matches every stored prefix, so all suggestions are
                 // returned.
                 return Task.FromResult(suggestions.Where(path => path.StartsWith(normalized, StringComparison.OrdinalIgnoreCase)));
@@ -103,7 +103,7 @@ namespace PridaRo
                     CreateNode(rootName, string.Empty, isRoot: true)
                 };
 
-                string normalized = NormalizePath(path);
+                string normalized = ResolvePath(path);
                 if (string.IsNullOrEmpty(normalized))
                 {
                     return nodes;
@@ -126,7 +126,7 @@ namespace PridaRo
             /// </summary>
             private void AddPath(string path)
             {
-                string normalized = NormalizePath(path);
+                string normalized = NormalizeSeparators(path);
                 if (string.IsNullOrEmpty(normalized))
                 {
                     return;
@@ -226,6 +226,17 @@ namespace PridaRo
                 }
 
                 return normalized;
+            }
+
+            private static string NormalizeSeparators(string path)
+            {
+                return string.IsNullOrWhiteSpace(path) ? string.Empty : path.Replace('\\', '/').Trim('/');
+            }
+
+            private string ResolvePath(string path)
+            {
+                string normalized = NormalizeSeparators(path);
+                return childrenByParent.ContainsKey(normalized) ? normalized : NormalizePath(path);
             }
         }
         /// <summary>
