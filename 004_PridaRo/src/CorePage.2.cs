@@ -400,7 +400,7 @@ namespace PridaRo
 				HeaderContainsAny(message, ZgMailboxKeywordsHeader, "replied-all", "reply-all", "replyall");
 			var repliedToSender = HeaderContainsAny(message, ZgMailboxFlagsHeader, "answered", "replied", "\\answered", "$answered") ||
 				HeaderContainsAny(message, ZgMailboxKeywordsHeader, "answered", "replied", "\\answered", "$answered") ||
-				HeaderContainsAny(message, "Status", "R") ||
+				HeaderContainsAny(message, "X-Status", "A") ||
 				HasMozillaStatusFlag(message, 0x002) ||
 				HeaderContainsAny(message, "X-MS-LastVerbExecuted", "102", "103", "reply");
 			var forwarded = HeaderContainsAny(message, ZgMailboxFlagsHeader, "forwarded", "$forwarded") ||
