@@ -207,6 +207,7 @@ public sealed partial class CorePage
 
 			if (DirList.Count < 1)
 			{
+				tv1.RootNodes.Clear();
 				tv1.Visibility = Visibility.Collapsed;
 				splitter1.Visibility = Visibility.Collapsed;
 			}
