@@ -230,7 +230,7 @@ public sealed partial class CorePage
 			ShowDataByNode(selectedNode, IsObfuscationActive);
 			SetBreadCrumb(targetPath);
 
-			CollectZipStats();
+			_ = CollectZipStats();
 			ApplyCurrentArchiveSort();
 		}
 		catch (ZipException ex)

@@ -17,14 +17,21 @@ public sealed partial class CorePage : Page
 {
     internal async void btnShowProperties_Click(object sender, RoutedEventArgs e)
     {
-        // The finally block opens the properties dialog even if stats collection throws. The
-        // exception still propagates once the dialog closes.
+        // The finally block opens the properties dialog only when stats collection succeeds. A
+        // failure is shown as a read error so it cannot escape this async void handler.
+        var statsCollected = false;
         try
         {
-            CollectZipStats();
+            await CollectZipStats();
+            statsCollected = true;
+        }
+        catch (Exception ex)
+        {
+            await ShowArchiveReadErrorAsync(ActiveFile.Path, ex);
         }
         finally
         {
+            if (statsCollected)
             await new PridaRo.Dialogs.dlgArcProperties
             {
                 inArcStats = cArcStats,

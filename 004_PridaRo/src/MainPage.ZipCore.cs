@@ -438,7 +438,7 @@ namespace PridaRo
         /// Gathers ratio, size and extension statistics. ZIP files go through SharpZipLib;
         /// everything else goes through 7-Zip. Directories are skipped in both branches.
         /// </summary>
-        public async void CollectZipStats()
+        public async Task CollectZipStats()
         {
             // MinRatio starts at 100 and MaxRatio at 0 so the first file sets both. With no files
             // the average stays at its starting value of 50.
