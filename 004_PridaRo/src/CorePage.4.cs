@@ -544,11 +544,19 @@ namespace PridaRo
             // With UseShellExecute, Process.Start returns null when no new process was started,
             // for example when an already running application takes the file. In that case no wait
             // or change detection is possible.
-            var process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(fPath)
+            System.Diagnostics.Process process;
+            try
             {
-                FileName = fPath,
-                UseShellExecute = true
-            });
+                process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(fPath)
+                {
+                    FileName = fPath,
+                    UseShellExecute = true
+                });
+            }
+            catch (Exception)
+            {
+                process = null;
+            }
             if (process == null)
             {
                 ShowInfoBar(StringUtils.GetResString("localizedMessageF23CEC729757"), StringUtils.GetResString("localizedMessage534B622A3F72"), InfoBarSeverity.Error);
