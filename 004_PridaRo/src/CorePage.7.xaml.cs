@@ -92,7 +92,7 @@ namespace PridaRo
                         entry.IsDirectory,
                         entry.Encrypted,
                         entry.Method,
-                        string.IsNullOrEmpty(entry.Comment),
+                        !string.IsNullOrEmpty(entry.Comment),
                         entry.Comment,
                         entry.Crc.ToString("X8"),
                         zPath,
