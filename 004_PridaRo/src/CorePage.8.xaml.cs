@@ -737,10 +737,13 @@ namespace PridaRo
             for (int i = 0; i < 256; i++)
                 table[i] = [(byte)i];
 
-            int nextCode = 256;
+            // With the block-mode flag (0x80), code 256 is the clear code, so new entries start at 257.
+            bool blockMode = (flags & 0x80) != 0;
+            int nextCode = blockMode ? 257 : 256;
             int codeWidth = 9;
             ulong bitBuffer = 0;
             int bitCount = 0;
+            long groupBitsUsed = 0;
 
             int ReadCode()
             {
@@ -757,11 +760,21 @@ namespace PridaRo
                 int code = (int)(bitBuffer & ((1UL << codeWidth) - 1));
                 bitBuffer >>= codeWidth;
                 bitCount -= codeWidth;
+                groupBitsUsed += codeWidth;
                 return code;
             }
 
             void AlignCodeGroup()
             {
+                int groupBits = codeWidth * 8;
+                int rem = (int)(groupBitsUsed % groupBits);
+                if (rem != 0)
+                {
+                    int skipBytes = (groupBits - rem - bitCount) / 8;
+                    for (int i = 0; i < skipBytes; i++)
+                        inputStream.ReadByte();
+                }
+                groupBitsUsed = 0;
                 bitBuffer = 0;
                 bitCount = 0;
             }
@@ -779,6 +792,23 @@ namespace PridaRo
             int code;
             while ((code = ReadCode()) >= 0)
             {
+                if (blockMode && code == 256)
+                {
+                    AlignCodeGroup();
+                    codeWidth = 9;
+                    nextCode = 257;
+                    foreach (int key in table.Keys.Where(k => k > 256).ToList())
+                        table.Remove(key);
+
+                    code = ReadCode();
+                    if (code < 0)
+                        break;
+                    if (!table.TryGetValue(code, out previous))
+                        return false;
+                    outputStream.Write(previous, 0, previous.Length);
+                    continue;
+                }
+
                 byte[] entry;
                 if (table.TryGetValue(code, out byte[] existing))
                     entry = existing;
@@ -795,7 +825,7 @@ namespace PridaRo
                 {
                     table[nextCode++] = previous.Concat(new[] { entry[0] }).ToArray();
                     // Once nextCode passes the current width, e.g. 512 at 9 bits, the width grows
-                    // by one and buffered bits are dropped to realign on the next code group.
+                    // by one and the rest of the current code group is skipped to realign on the next one.
                     if (nextCode > (1 << codeWidth) - 1 && codeWidth < maxBits)
                     {
                         AlignCodeGroup();

@@ -83,4 +83,15 @@ public class CorePageTests
     {
         public Stream GetSource() => new MemoryStream(System.Text.Encoding.UTF8.GetBytes(text));
     }
+
+    [Fact]
+    public void Unix_compress_clear_code_resets_the_table_and_skips_the_code_group_padding()
+    {
+        // 1F 9D 90: block mode, 16-bit codes at most. Nine-bit codes 'A' 'B' 257 256 (clear), zero
+        // padding to the end of the nine-byte group, then 'C' 'D' 257; gzip -dc gives "ABABCDCD".
+        using var input = new MemoryStream(Convert.FromHexString("1F9D9041840404080000000043880404"));
+        using var output = new MemoryStream();
+        Assert.True(Call<bool>("ExtractUnixCompressStream", input, output));
+        Assert.Equal("ABABCDCD", System.Text.Encoding.ASCII.GetString(output.ToArray()));
+    }
 }
