@@ -436,9 +436,15 @@ namespace PridaRo.Dialogs
 
         private async void dlgArcPropIsoExportQr_Click(object sender, RoutedEventArgs e)
         {
-            await ExportDetailsQrAsync(
-                Path.GetFileNameWithoutExtension(ActiveFile.Name) + "-details-qr.png",
-                BuildIsoDetailsExportText());
+            try
+            {
+                await ExportDetailsQrAsync(
+                    Path.GetFileNameWithoutExtension(ActiveFile.Name) + "-details-qr.png",
+                    BuildIsoDetailsExportText());
+            }
+            catch (Exception)
+            {
+            }
         }
 
         private static void ExportIsoDetailsPdf(string outputPath, string title, string fileName, IReadOnlyList<IsoDetail> details, CompressionRatioPdfData? compressionRatios = null, IReadOnlyList<ExtEntry>? fileTypes = null, string? fileTypesHeader = null)
@@ -653,9 +659,8 @@ namespace PridaRo.Dialogs
             var tDestFile = await ArchiveService.RenameArchiveFile(aDisplayFilePath, dlgArcPropFileName.Text, Path.GetExtension(aDisplayName));
             if (tDestFile != null)
             {
-                // The current dialog is reached through the XamlRoot's content, and its contents
-                // are reloaded from the renamed path.
-                dlgArcProperties currentDialog = ((XamlRoot.Content as FrameworkElement).Parent as ContentDialog) as dlgArcProperties;
+                // The current dialog's contents are reloaded from the renamed path.
+                dlgArcProperties currentDialog = this;
                 await currentDialog.UpdateDialogContentAsync(tDestFile.Path);
 
             }
