@@ -185,6 +185,8 @@ public sealed partial class dlgArcProperties : ContentDialog
 
         // dTotSize minus the stored dAvailFreeSpace gives back the real free space. For example,
         // 500 - 380 = 120 GB.
+        if (drvList1.SelectedItem is not DrvEntry)
+            return;
         long fDrv = (drvList1.SelectedItem as DrvEntry).dTotSize - (drvList1.SelectedItem as DrvEntry).dAvailFreeSpace;
         dscFreeDiskSpace.Text = (drvList1.SelectedItem as DrvEntry).dAvailFreeSpaceFormatted;
 
