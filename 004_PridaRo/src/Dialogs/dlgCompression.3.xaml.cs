@@ -105,7 +105,7 @@ namespace PridaRo.Dialogs
                     aSizeOrig = 0,
                     aDate = "",
                     aDateOrig = DateTime.Now,
-                    aHashCode = "",
+                    aHashCode = Guid.NewGuid().ToString(),
                     aDeleteCommand = deleteCommand,
                     aOpenCommand = openCommand,
                     aCount = GetResString("localizedMessage5547ADF37863"),
@@ -198,10 +198,12 @@ namespace PridaRo.Dialogs
         {
             var stats = await Task.Run(() =>
             {
-                // Both listings use AllDirectories, so the counts cover every nested level. For
+                // Both listings recurse into subdirectories and skip inaccessible ones, so the counts
+                // cover every readable nested level. For
                 // example, a folder holding a/x.txt and b/ gives 1 file and 2 subfolders.
-                var files = Directory.GetFiles(folderPath, "*", SearchOption.AllDirectories);
-                var dirs = Directory.GetDirectories(folderPath, "*", SearchOption.AllDirectories);
+                var options = new EnumerationOptions { RecurseSubdirectories = true, IgnoreInaccessible = true, AttributesToSkip = 0 };
+                var files = Directory.GetFiles(folderPath, "*", options);
+                var dirs = Directory.GetDirectories(folderPath, "*", options);
                 // Sums the lengths as long and then casts to ulong. FileInfo.Length is never
                 // negative, so the cast keeps the value.
                 var size = (ulong)files.Sum(path => new FileInfo(path).Length);
@@ -213,8 +215,9 @@ namespace PridaRo.Dialogs
             icon.SetSource(iconStream);
 
             // If the entry was removed while the scan was running, IndexOf returns -1 and the
-            // indexer below throws.
+            // row update is skipped.
             int idx = EntryList.IndexOf(lEntry);
+            if (idx < 0) return stats.size;
             EntryList[idx].aSize = FormatSize((long)stats.size, sSuffixes, pSuffixes);
             EntryList[idx].aSizeOrig = stats.size;
             EntryList[idx].aIcon = icon;
@@ -273,15 +276,16 @@ namespace PridaRo.Dialogs
                 {
                     if (item.aHashCode == (args.Parameter as string))
                     {
-                        // Only an entry whose aStorageItem is a folder opens as a folder. Anything
-                        // else, including a null aStorageItem (folders added by path set it to
-                        // null), goes to the file branch and is cast to StorageFile.
-                        if (item.aStorageItem?.IsOfType(StorageItemTypes.Folder) == true)
+                        // An entry whose aStorageItem is a folder, or a folder entry added by path
+                        // (aStorageItem null), opens as a folder. Anything else goes to the file
+                        // branch and is cast to StorageFile.
+                        if (item.aStorageItem?.IsOfType(StorageItemTypes.Folder) == true || item.aIsFolder)
                         {
                             // Open a folder (LaunchFolderAsync takes folder launcher options)
                             var launcherOptions = new Windows.System.FolderLauncherOptions();
 
-                            await Windows.System.Launcher.LaunchFolderAsync((StorageFolder)item.aStorageItem, launcherOptions);
+                            var folder = item.aStorageItem as StorageFolder ?? await StorageFolder.GetFolderFromPathAsync(item.aFullPath);
+                            await Windows.System.Launcher.LaunchFolderAsync(folder, launcherOptions);
                         }
                         else
                         {
