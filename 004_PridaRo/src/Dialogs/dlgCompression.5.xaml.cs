@@ -155,6 +155,7 @@ namespace PridaRo.Dialogs
             url = url + "&json=true";
             using var client = NetUtils.CreateHttpClient();
             var response = await client.GetAsync(url);
+            response.EnsureSuccessStatusCode();
             string responseBody = await response.Content.ReadAsStringAsync();
             Console.WriteLine(responseBody);
             Passphrase? res = JsonConvert.DeserializeObject<Passphrase>(responseBody);
@@ -168,6 +169,8 @@ namespace PridaRo.Dialogs
         {
             // The selected index maps straight into mDictionaries because that collection is the
             // combo box's ItemsSource.
+            if (cbMopLanguage.SelectedIndex < 0)
+                return;
             MyDict sel = mDictionaries.ElementAt(cbMopLanguage.SelectedIndex);
             int words = (int)cbMopWords.Value;
             int minlength = (int)cbMopMinLength.Value;
@@ -176,8 +179,16 @@ namespace PridaRo.Dialogs
             bool addnumber = (bool)cbAddNumber.IsChecked;
             bool finalnumber = (bool)cbFinalNumber.IsChecked;
             bool fillspace = (bool)cbFillSpaces.IsChecked;
-            Tuple<string, int> newPassphrase = await GetPassphrase(sel.Code, words, minlength,
+            Tuple<string, int> newPassphrase;
+            try
+            {
+                newPassphrase = await GetPassphrase(sel.Code, words, minlength,
                                      maxlength, docaps, addnumber, finalnumber, fillspace);
+            }
+            catch (Exception)
+            {
+                return;
+            }
             grdResult.Visibility = Visibility.Visible;
             txtPassphrase.Text = newPassphrase.Item1;
             // The entropy number is formatted into a localized message template.
