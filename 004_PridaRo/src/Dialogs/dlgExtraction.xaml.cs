@@ -165,6 +165,7 @@ namespace PridaRo.Dialogs
                         dlgExtrTokensBox.AddTokenItem(stringValue);
                         cExt.Remove(stringValue);
                         dlgExtrTokensBox.Focus(FocusState.Programmatic);
+                        break;
                     }
                 }
             }
