@@ -185,8 +185,13 @@ namespace PridaRo.Dialogs
                 }
 
                 // Key is the entry name in the destination, which is the bare file name when
-                // KeepPaths is false. Value is the staged file, which always sits at the full
-                // source path.
+                // KeepPaths is false, given a copy name if another selected file already has it.
+                // Value is the staged file, which always sits at the full source path.
+                if (FileMoving.Keys.Contains(i, StringComparer.OrdinalIgnoreCase))
+                {
+                    i = CreateCopyEntryName(i, FileMoving.Keys);
+                }
+
                 FileMoving.Add(i, Path.Combine(cSession, NormalizeArchivePath(f).Replace('/', Path.DirectorySeparatorChar)));
             }
 
