@@ -474,6 +474,9 @@ namespace PridaRo.Dialogs
 
         private void dlgOptAppearanceFontSize_ValueChanged(NumberBox sender, NumberBoxValueChangedEventArgs args)
         {
+            // An empty NumberBox reports NaN; the stored size is then left as it was.
+            if (double.IsNaN(args.NewValue))
+                return;
             prefs.AppearanceFontSize = Convert.ToInt32(args.NewValue);
         }
 
