@@ -622,12 +622,16 @@ namespace PridaRo.Dialogs
             {
                 int ownerWidth = ownerRect.Right - ownerRect.Left;
                 int ownerHeight = ownerRect.Bottom - ownerRect.Top;
+                // The owner's bounds are in physical pixels, so the dialog size is scaled to match.
+                double scale = HwndExtensions.GetDpiForWindow(this.GetWindowHandle()) / 96.0;
+                int pixelWidth = (int)Math.Round(width * scale);
+                int pixelHeight = (int)Math.Round(height * scale);
                 // Centred over the owner's bounds. For example, an owner 800 wide at x=100 with a
                 // dialog 600 wide gives x = 100 + 100 = 200. A dialog wider than its owner lines
                 // up with the owner's left or top edge instead of extending past it.
-                int x = ownerRect.Left + Math.Max(0, (ownerWidth - width) / 2);
-                int y = ownerRect.Top + Math.Max(0, (ownerHeight - height) / 2);
-                AppWindow.MoveAndResize(new RectInt32(x, y, width, height));
+                int x = ownerRect.Left + Math.Max(0, (ownerWidth - pixelWidth) / 2);
+                int y = ownerRect.Top + Math.Max(0, (ownerHeight - pixelHeight) / 2);
+                AppWindow.MoveAndResize(new RectInt32(x, y, pixelWidth, pixelHeight));
                 return;
             }
 
