@@ -422,12 +422,19 @@ namespace PridaRo.Dialogs
                         break;
                     }
                     // The stream is read fully into the bitmap before it is disposed. A missing or
-                    // unreadable file throws out of this async void handler.
-                    using (var fileStream = new FileStream(customLogoPath, FileMode.Open, FileAccess.Read))
+                    // unreadable file falls back to the default logo.
+                    try
                     {
-                        BitmapImage bitmapImage = new BitmapImage();
-                        bitmapImage.SetSource(fileStream.AsRandomAccessStream());
-                        this.dlgOptLogoSample.Source = bitmapImage;
+                        using (var fileStream = new FileStream(customLogoPath, FileMode.Open, FileAccess.Read))
+                        {
+                            BitmapImage bitmapImage = new BitmapImage();
+                            bitmapImage.SetSource(fileStream.AsRandomAccessStream());
+                            this.dlgOptLogoSample.Source = bitmapImage;
+                        }
+                    }
+                    catch (Exception)
+                    {
+                        this.dlgOptLogoSample.Source = (ImageSource)Application.Current.Resources["Logo"];
                     }
                     break;
             }
