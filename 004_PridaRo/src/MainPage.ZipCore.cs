@@ -276,7 +276,7 @@ namespace PridaRo
 
         /// <summary>
         /// Opens a raw disk image by taking the first partition whose file system can be detected.
-        /// Returns silently when none is found, and any exception is swallowed.
+        /// Returns silently when none is found, and any exception is shown as an open error.
         /// </summary>
         public async void ReadIMG(string imgFile)
         {
@@ -299,13 +299,14 @@ namespace PridaRo
                 var parts = vdisk.Partitions.Partitions;
                 foreach (var p in parts)
                 {
-                    // Each partition stream is disposed when its loop iteration ends, including
-                    // the one whose file system was detected.
-                    using var ps = p.Open();
+                    // A partition stream is disposed when no file system is detected on it; the
+                    // one whose file system was detected stays open for the listing below.
+                    var ps = p.Open();
 
                     fs = TryDetectFileSystem(ps);
                     if (fs is not null)
                         break;
+                    ps.Dispose();
                 }
 
                 if (fs is null)
@@ -375,8 +376,9 @@ namespace PridaRo
 
                 SetBreadCrumb(string.Empty);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await ShowArchiveReadErrorAsync(imgFile, ex);
             }
         }
 
