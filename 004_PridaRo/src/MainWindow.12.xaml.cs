@@ -63,10 +63,11 @@ namespace PridaRo
                 if (isoParcel.QuitElmeNex) return;
             }
 
-            // A missing file or a zero-length file counts as a failed creation. Both the file and
-            // the session folder are removed.
-            if (!File.Exists(newArchive.Path) || new FileInfo(newArchive.Path).Length == 0L)
+            // An unsuccessful run, a missing file or a zero-length file counts as a failed creation.
+            // Both the file and the session folder are removed.
+            if (!progressDialog.IsCompletedSuccessfully || !File.Exists(newArchive.Path) || new FileInfo(newArchive.Path).Length == 0L)
             {
+                if (!progressDialog.IsCompletedSuccessfully) File.Delete(newArchive.Path);
                 DeleteEmptyFileIfExists(newArchive.Path);
                 DeleteDirectoryIfExists(isoParcel.SessionFolder);
                 // If the progress dialog already showed a notification, no second error is shown.
