@@ -288,15 +288,15 @@ private async void CoreDropTarget_Drop(object sender, DragEventArgs e)
     if (e.DataView.Contains(StandardDataFormats.StorageItems))
     {
         int archiveCount = 0;
-        // Items are counted by path only. A folder whose name looks like an archive counts too,
-        // and the casts below would then fail.
+        // Only files are counted, by path. A folder whose name looks like an archive is not
+        // counted, so the casts below only ever see files.
         var itemsStorage = await e.DataView.GetStorageItemsAsync();
 
         if (itemsStorage.Count > 0)
         {
             foreach (var item in itemsStorage)
             {
-                if (FileUtils.IsArchive(item.Path))
+                if (item is StorageFile && FileUtils.IsArchive(item.Path))
                     archiveCount++;
             }
         }
