@@ -101,6 +101,8 @@ namespace PridaRo
         // Gestisce il paste archivi from the clipboard
         private async void DoClipboardPaste()
         {
+            try
+            {
             var content = Clipboard.GetContent();
             if (!content.Contains(StandardDataFormats.StorageItems))
                 return;
@@ -171,6 +173,11 @@ namespace PridaRo
                         await page.AddStorageItemsToCurrentArchiveAsync(items);
                     }
                 }
+            }
+            }
+            catch (Exception ex)
+            {
+                ShowApplicationError(ex);
             }
         }
 
