@@ -109,13 +109,20 @@ public sealed partial class MainWindow : WindowEx
                     break;
                 }
                 // The image is read from a stream inside a using block, so the file handle is
-                // released once the bitmap has its source. A missing or unreadable path throws out
-                // of this method.
-                using (FileStream fileStream = new FileStream(customLogoPath, FileMode.Open, FileAccess.Read))
+                // released once the bitmap has its source. A missing or unreadable path falls back
+                // to the "Logo" resource.
+                try
                 {
-                    BitmapImage val = new BitmapImage();
-                    ((BitmapSource)val).SetSource(((Stream)fileStream).AsRandomAccessStream());
-                    HomeMainLogo.Source = (ImageSource)(object)val;
+                    using (FileStream fileStream = new FileStream(customLogoPath, FileMode.Open, FileAccess.Read))
+                    {
+                        BitmapImage val = new BitmapImage();
+                        ((BitmapSource)val).SetSource(((Stream)fileStream).AsRandomAccessStream());
+                        HomeMainLogo.Source = (ImageSource)(object)val;
+                    }
+                }
+                catch
+                {
+                    HomeMainLogo.Source = (ImageSource)Microsoft.UI.Xaml.Application.Current.Resources["Logo"];
                 }
                 break;
         }
@@ -128,6 +135,10 @@ public sealed partial class MainWindow : WindowEx
         txtDropFilesHere.Visibility = (prefs.NoDropFiles ? Visibility.Collapsed : Visibility.Visible);
         if (!prefs.NoDropFiles)
         {
+            HomePanel.DragEnter -= HomePanel_DragEnter;
+            HomePanel.DragOver -= HomePanel_DragOver;
+            HomePanel.Drop -= HomePanel_Drop;
+            HomePanel.DragLeave -= HomePanel_DragLeave;
             HomePanel.DragEnter += HomePanel_DragEnter;
             HomePanel.DragOver += HomePanel_DragOver;
             HomePanel.Drop += HomePanel_Drop;
@@ -683,9 +694,9 @@ public sealed partial class MainWindow : WindowEx
         val.SuggestedFileName = "NewArchive";
         val.SuggestedStartLocation = Windows.Storage.Pickers.PickerLocationId.PicturesLibrary;
         val.FileTypeChoices.Add(StringUtils.GetResString("TabZipPagePageName"), new List<string> { ".zip" });
-        val.FileTypeChoices.Add(StringUtils.GetResString("TabZipPagePageName"), new List<string> { ".7z" });
-        val.FileTypeChoices.Add(StringUtils.GetResString("TabZipPagePageName"), new List<string> { ".cab" });
-        val.FileTypeChoices.Add(StringUtils.GetResString("TabZipPagePageName"), new List<string> { ".tar" });
+        val.FileTypeChoices.Add(StringUtils.GetResString("TabZipPagePageName") + " (.7z)", new List<string> { ".7z" });
+        val.FileTypeChoices.Add(StringUtils.GetResString("TabZipPagePageName") + " (.cab)", new List<string> { ".cab" });
+        val.FileTypeChoices.Add(StringUtils.GetResString("TabZipPagePageName") + " (.tar)", new List<string> { ".tar" });
         IntPtr handle = WindowNative.GetWindowHandle((object)this);
         WinRT.Interop.InitializeWithWindow.Initialize((object)val, handle);
         // The picker is shown only after a one-second delay.
