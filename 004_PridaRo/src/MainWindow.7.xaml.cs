@@ -663,23 +663,16 @@ namespace PridaRo
         {
             if (item is Windows.Storage.StorageFile file)
             {
-                try
-                {                   
-                    // A file that cannot be read is skipped silently and left out of the archive.
-                    using (var stream = await file.OpenStreamForReadAsync())
-                    {
-                        var memoryStream = new MemoryStream();
-                        await stream.CopyToAsync(memoryStream);
-                        memoryStream.Position = 0;
-                        // Entry names are relative paths built from folder names; two items that
-                        // resolve to the same name make Add throw, and that exception is caught by
-                        // the same handler, so the second file is dropped.
-                        dict.Add(Path.Combine(relativePath, file.Name), memoryStream);
-                    }
-                }
-                catch
+                // A file that cannot be read stops the archive build with the read error.
+                using (var stream = await file.OpenStreamForReadAsync())
                 {
-                    return;
+                    var memoryStream = new MemoryStream();
+                    await stream.CopyToAsync(memoryStream);
+                    memoryStream.Position = 0;
+                    // Entry names are relative paths built from folder names; two items that
+                    // resolve to the same name make Add throw, and that exception is passed on
+                    // to the caller.
+                    dict.Add(Path.Combine(relativePath, file.Name), memoryStream);
                 }
             }
             else if (item is Windows.Storage.StorageFolder folder)
