@@ -35,11 +35,11 @@ namespace PridaRo.Utils
             // Even an empty or null entry list gives one file-list page, so the header and page
             // number still appear. For example, 45 entries at 22 rows per page give 3 pages.
             int fileListPageCount = Math.Max(1, (int)Math.Ceiling((data.Entries?.Count ?? 0) / (double)rowsPerPage));
-            // Folder-tree pages hold 46 rows each and appear only when there are tree rows. For
+            // Folder-tree pages hold 44 rows each and appear only when there are tree rows. For
             // example, 47 rows give 2 pages.
             int folderTreePageCount = folderTreeRows.Count == 0
                 ? 0
-                : (int)Math.Ceiling(folderTreeRows.Count / 46d);
+                : (int)Math.Ceiling(folderTreeRows.Count / 44d);
             int pageCount = fileListPageCount + folderTreePageCount;
 
             using var banner = LoadImage(data.BannerPath);
@@ -106,8 +106,8 @@ namespace PridaRo.Utils
                 top += 20;
                 DrawFolderTreeRoot(document, page, data.FolderTreeRootName, data.FolderTreeRootIconPath, 20, top);
                 top += 16;
-                int firstRow = pageIndex * 46;
-                for (int i = 0; i < 46 && firstRow + i < folderTreeRows.Count; i++)
+                int firstRow = pageIndex * 44;
+                for (int i = 0; i < 44 && firstRow + i < folderTreeRows.Count; i++)
                 {
                     DrawFolderTreeEntry(document, page, folderTreeRows[firstRow + i], data.FolderIconPath, 20, top);
                     top += 11;
@@ -404,7 +404,8 @@ namespace PridaRo.Utils
             float pageHeight = pixelHeight * 72f / dpi;
             byte[] icc = LoadSrgbProfile();
             // The invariant culture keeps the XMP date in ISO form whatever the current locale is.
-            string created = DateTime.UtcNow.ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", System.Globalization.CultureInfo.InvariantCulture);
+            DateTime createdUtc = DateTime.UtcNow;
+            string created = createdUtc.ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", System.Globalization.CultureInfo.InvariantCulture);
             string xmp = $"<?xpacket begin='\uFEFF' id='W5M0MpCehiHzreSzNTczkc9d'?>" +
                          $"<x:xmpmeta xmlns:x='adobe:ns:meta/'><rdf:RDF xmlns:rdf='http://www.w3.org/1999/02/22-rdf-syntax-ns#'>" +
                          $"<rdf:Description rdf:about='' xmlns:pdfaid='http://www.aiim.org/pdfa/ns/id/' pdfaid:part='1' pdfaid:conformance='B'/>" +
@@ -433,7 +434,7 @@ namespace PridaRo.Utils
             // object id.
             objects[catalogId - 1] = Ascii($"<< /Type /Catalog /Pages {pagesId} 0 R /Metadata {metadataId} 0 R /OutputIntents [{outputIntentId} 0 R] >>");
             objects[pagesId - 1] = Ascii($"<< /Type /Pages /Kids [{string.Join(" ", pageIds.Select(id => $"{id} 0 R"))}] /Count {pageIds.Count} >>");
-            int infoId = Add(objects, Ascii($"<< /Title {PdfString(title)} /Author (ElmeNex X) /Creator (ElmeNex X) /CreationDate (D:{DateTime.Now:yyyyMMddHHmmss}) >>"));
+            int infoId = Add(objects, Ascii($"<< /Title {PdfString(title)} /Author (ElmeNex X) /Creator (ElmeNex X) /CreationDate (D:{createdUtc.ToString("yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture)}Z) >>"));
             WritePdf(outputPath, objects, catalogId, infoId);
         }
 
