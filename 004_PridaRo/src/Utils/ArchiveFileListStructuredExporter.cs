@@ -173,7 +173,11 @@ namespace PridaRo.Utils
         /// A key with no letters or digits, or a null key, becomes "d" or "detail" so the element
         /// name is never empty.
         /// </summary>
-        private static string ToElementName(string value) => new((value ?? "detail").Where(char.IsLetterOrDigit).DefaultIfEmpty('d').ToArray());
+        private static string ToElementName(string value)
+        {
+            string name = new((value ?? "detail").Where(char.IsLetterOrDigit).DefaultIfEmpty('d').ToArray());
+            return char.IsDigit(name[0]) ? "d" + name : name;
+        }
         /// <summary>
         /// The total is at least 1 so callers can divide by it.
         /// </summary>
