@@ -92,9 +92,8 @@ internal static class ChromeBackupService
     }
 
     /// <summary>
-    /// Work runs on a thread-pool task. Any exception is caught and the temp archive is deleted, so
-    /// the returned task never faults and the caller cannot tell a failed backup from a finished
-    /// one.
+    /// Work runs on a thread-pool task. Any exception is caught, the temp archive is deleted and
+    /// the exception is rethrown, so the returned task faults when the backup fails.
     /// </summary>
     public static Task CreateBackupAsync(ChromeProfileInfo profile, string archivePath, BackupRestoreScript restoreScript, IProgress<ProfileBackupProgress>? progress = null)
     {
@@ -215,6 +214,8 @@ internal static class ChromeBackupService
                 {
                     File.Delete(tempArchive);
                 }
+
+                throw;
             }
             finally
             {
