@@ -60,7 +60,7 @@ public static class DebPackageBuilder
         foreach (string line in RemainingLines(metadata.Description))
             builder.AppendLine(" " + line);
 
-        byte[] data = Encoding.UTF8.GetBytes(builder.ToString());
+        byte[] data = Encoding.UTF8.GetBytes(builder.ToString().Replace("\r\n", "\n"));
         using var file = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None);
         using var gzip = new ICSharpCode.SharpZipLib.GZip.GZipOutputStream(file);
         using var tar = new ICSharpCode.SharpZipLib.Tar.TarOutputStream(gzip, Encoding.UTF8);
