@@ -171,6 +171,7 @@ internal static class EdgeBackupService
       {
         if (File.Exists(temporaryPath))
           File.Delete(temporaryPath);
+        throw;
       }
       finally
       {
