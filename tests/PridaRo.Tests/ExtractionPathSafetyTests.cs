@@ -23,5 +23,8 @@ public class ExtractionPathSafetyTests
         string root = Path.Combine(Path.GetTempPath(), "pr-safety-" + Guid.NewGuid().ToString("N"));
         string path = ExtractionPathSafety.Destination(root, "docs\\inner/./numbers.txt");
         Assert.Equal(Path.Combine(Path.GetFullPath(root), "docs", "inner", "numbers.txt"), path);
+        // A drive root already ends in its separator, as when extracting straight to D:\.
+        string driveRoot = Path.GetPathRoot(Path.GetFullPath(root))!;
+        Assert.Equal(Path.Combine(driveRoot, "docs", "numbers.txt"), ExtractionPathSafety.Destination(driveRoot, "docs/numbers.txt"));
     }
 }

@@ -52,7 +52,7 @@ internal static class ExtractionPathSafety
     // A result equal to the root, e.g. for an entry of only ".", is allowed; the separator test
     // keeps "C:\out2" from passing as inside "C:\out".
     if (!fullPath.Equals(fullRoot, StringComparison.OrdinalIgnoreCase) &&
-      !fullPath.StartsWith(Path.TrimEndingDirectorySeparator(fullRoot) + Path.DirectorySeparatorChar,
+      !fullPath.StartsWith(Path.EndsInDirectorySeparator(fullRoot) ? fullRoot : fullRoot + Path.DirectorySeparatorChar,
         StringComparison.OrdinalIgnoreCase))
       throw new InvalidDataException(StringUtils.GetResString("shellExtractionOutsideDestination"));
     RejectReparsePoints(fullPath);
