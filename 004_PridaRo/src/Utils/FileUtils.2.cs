@@ -87,11 +87,16 @@ internal static partial class FileUtils {
 		// moves to a long-running worker, so the returned task completes once the dialog closes.
 		var pickerTask = fp.PickSaveFileAsync();
 		Task.Factory.StartNew(() => {
-			                      var result = pickerTask.AsTask().GetAwaiter().GetResult();
-			                      // The result is null when the user cancels, so the task
-			                      // completes with null rather than failing.
-			                      var s      = result?.Path[..^0];
-			                      t.TrySetResult(s);
+			                      try {
+				                      var result = pickerTask.AsTask().GetAwaiter().GetResult();
+				                      // The result is null when the user cancels, so the task
+				                      // completes with null rather than failing.
+				                      var s      = result?.Path[..^0];
+				                      t.TrySetResult(s);
+			                      }
+			                      catch (Exception ex) {
+				                      t.TrySetException(ex);
+			                      }
 		                      }
 		                      , TaskCreationOptions.LongRunning);
 		return t.Task;
@@ -645,11 +650,11 @@ internal static partial class FileUtils {
 		try {
 			Path.GetFullPath(path);
 
-			// With allowRelativePaths set, the path must be rooted. Otherwise the root must
+			// With allowRelativePaths set, relative and rooted paths both pass. Otherwise the root must
 			// contain more than separators, so "C:\x" passes but "\x" does not. Anything
 			// GetFullPath rejects is invalid.
 			if (allowRelativePaths) {
-				isValid = Path.IsPathRooted(path);
+				isValid = true;
 			}
 			else {
 				var root = Path.GetPathRoot(path);
