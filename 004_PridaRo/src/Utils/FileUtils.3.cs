@@ -41,7 +41,7 @@ namespace PridaRo.Utils
             await Task.Run(async () =>
             {
                 var fExt = Path.GetExtension(file);
-                if (fExt == null)
+                if (string.IsNullOrEmpty(fExt))
                 {
                     dUri = null;
                 }
@@ -401,9 +401,9 @@ namespace PridaRo.Utils
             // assumes the key is present.
             ulong lFreeSize = (ulong)freespace["System.FreeSpace"];
 
-            var cUsedBytes = ulongvalue - lFreeSize;
+            var cUsedBytes = lFreeSize;
 
-            string[] ltKb = { "Bytes", "KB", "MB" };
+            string[] ltKb = { "Bytes", "KB", "MB", "GB" };
             int j;
             // Diviser pare 1024
             var cutvalue = cUsedBytes;
@@ -420,7 +420,7 @@ namespace PridaRo.Utils
                 }
             }
 
-            return $"{cutvalue}";
+            return $"{cutvalue} {ltKb[j]}";
         }
         /// <summary>
         /// Renvoi l'URI du smallIcon fichiers/répertoires. Utilisé dans le composant liste à deux colonnes.
@@ -1010,7 +1010,8 @@ namespace PridaRo.Utils
                 // Initialize the folder picker with the window handle (HWND).
                 WinRT.Interop.InitializeWithWindow.Initialize(filePicker, hWND);
                 filePicker.CommitButtonText = StringUtils.GetResString("FolderPicker_MulBtn");
-                return [await filePicker.PickSingleFolderAsync()];
+                var pickedFolder = await filePicker.PickSingleFolderAsync();
+                return pickedFolder == null ? [] : [pickedFolder];
             }
 
             return [];
