@@ -377,17 +377,24 @@ internal static partial class FileUtils
     public static int GetSevenZipFormat (Stream inStream)
     {
         // Determine the maximum signature length
-        int maxSignatureLength = 40;
+        // ISO images carry their magic at offset 32769 and tar archives at offset 257.
+        int maxSignatureLength = 32774;
 
         // Create a buffer to hold the file's signature
         byte[] fileSignature = new byte[maxSignatureLength];
 
         // Read the file's signature into the buffer
-        inStream.Read (fileSignature, 0, fileSignature.Length);
+        inStream.ReadAtLeast (fileSignature, fileSignature.Length, throwOnEndOfStream: false);
 
         // Any format without a case here, including "unknown", returns 0, the same value as "7z".
         int res = 0;
-        switch (GuessFileFormat (fileSignature))
+        string format = GuessFileFormat (fileSignature);
+        if (format == "unknown" && HasMagicAt (fileSignature, 257, "ustar"))
+            format = "tar";
+        else if (format == "unknown" && HasMagicAt (fileSignature, 32769, "CD001"))
+            format = "iso";
+
+        switch (format)
         {
             case "zip":
             case "zip-span":
@@ -457,4 +464,12 @@ internal static partial class FileUtils
     }
 
     public static bool IsLinux() => RuntimeInformation.IsOSPlatform (OSPlatform.Linux);
+
+    private static bool HasMagicAt (byte[] buffer, int offset, string magic)
+    {
+        if (buffer.Length < offset + magic.Length) return false;
+        for (int i = 0; i < magic.Length; i++)
+            if (buffer[offset + i] != (byte)magic[i]) return false;
+        return true;
+    }
 }
