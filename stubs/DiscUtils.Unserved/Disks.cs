@@ -10,11 +10,13 @@ namespace DiscUtils.Vhdx
         public Disk(Stream stream, Ownership ownership) : base("VHDX") { }
     }
 
-    public class DiskImageFile
+    public class DiskImageFile : IDisposable
     {
         public DiskImageFile(string path, FileAccess access, bool useAsync) => throw Unsupported.Kind("VHDX");
 
         public DiskImageFileInfo Information => throw Unsupported.Kind("VHDX");
+
+        public void Dispose() { }
     }
 
     public class DiskImageFileInfo

@@ -52,12 +52,14 @@ namespace DiscUtils.Btrfs
 
 namespace DiscUtils.Vmdk
 {
-    public class DiskImageFile
+    public class DiskImageFile : IDisposable
     {
         public DiskImageFile(string path, FileAccess access, bool useAsync) => throw Unsupported.Kind("VMDK");
 
         public bool CanWrite => false;
 
         public bool IsSparse => false;
+
+        public void Dispose() { }
     }
 }

@@ -64,6 +64,7 @@ namespace PridaRo.Utils
                     return;
                 }
             }
+            using var diskHandle = diskInformation;
 
             // The notice is printed only when the report describes the sibling file rather than
             // the path that was passed in; diskPath now points at that sibling for the extension
@@ -132,12 +133,14 @@ namespace PridaRo.Utils
                     Console.WriteLine($"{StringUtils.GetResString("vdPropCommonDiskChecksum").PadLeft(HeaderPaddingLeft)} {diskVhdInformation.FooterChecksum:x8}");
                     Console.WriteLine(StringUtils.GetResString("vdPropCommonDiskUniqueId").PadLeft(HeaderPaddingLeft) + " " + diskVhdInformation.UniqueId);
                     Console.WriteLine(StringUtils.GetResString("vdPropCommonDiskSavedState").PadLeft(HeaderPaddingLeft) + " " + (VhdSavedStateFlags)diskVhdInformation.SavedState);
+                    diskTempFile.Dispose();
                     break;
 
                 case ".vhdx":
 
                     // vhdx
-                    var diskVhdxInformation = new DiscUtils.Vhdx.DiskImageFile(diskPath, FileAccess.Read, false).Information;
+                    var vhdxTempFile = new DiscUtils.Vhdx.DiskImageFile(diskPath, FileAccess.Read, false);
+                    var diskVhdxInformation = vhdxTempFile.Information;
                     Console.WriteLine(StringUtils.GetResString("vdPropVhdActiveHeaderInfo"));
                     Console.WriteLine("\t├- " + StringUtils.GetResString("vdPropSignature") + "\t" + diskVhdxInformation.ActiveHeader.Signature);
                     Console.WriteLine($"\t├- {StringUtils.GetResString("vdPropGenericVersion")}\t{diskVhdxInformation.ActiveHeader.Version}");
@@ -203,6 +206,7 @@ namespace PridaRo.Utils
                         Console.WriteLine("");
                         rtCounter++;
                     }
+                    vhdxTempFile.Dispose();
                     break;
 
                 case ".vmdk":
@@ -211,6 +215,7 @@ namespace PridaRo.Utils
                     // informazioni
                     Console.WriteLine(StringUtils.GetResString("IsoPropIsWriteable").PadLeft(HeaderPaddingLeft) + " " + vmdkDisk.CanWrite);
                     Console.WriteLine(StringUtils.GetResString("vdiPropDiskTypeInfoIsSparse").PadLeft(HeaderPaddingLeft) + " " + vmdkDisk.IsSparse);
+                    vmdkDisk.Dispose();
                     break;
 
                 default:
