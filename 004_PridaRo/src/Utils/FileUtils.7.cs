@@ -261,7 +261,9 @@ static partial class FileUtils
             // The buffer size comes from the stream length, and a single ReadAsync may return
             // fewer bytes than asked for.
             byte[] buffer = new byte[NetStream.Length];
-            await NetStream.ReadAsync(buffer, 0, buffer.Length);
+            int total = 0, read;
+            while (total < buffer.Length && (read = await NetStream.ReadAsync(buffer, total, buffer.Length - total)) > 0)
+                total += read;
             return buffer;
         }
     }
@@ -269,9 +271,9 @@ static partial class FileUtils
     public static async Task<Stream> GetStreamFromImage(BitmapImage bitmapImage)
     {
         StorageFile storageFile = await StorageFile.GetFileFromApplicationUriAsync(bitmapImage.UriSource);
-        // The returned stream wraps inputStream, which the using disposes before the caller reads.
-        using (IInputStream inputStream = await storageFile.OpenSequentialReadAsync())
-            return inputStream.AsStreamForRead();
+        // The returned stream wraps inputStream; disposing it releases inputStream.
+        IInputStream inputStream = await storageFile.OpenSequentialReadAsync();
+        return inputStream.AsStreamForRead();
     }
     public static async Task<string> ConvertImageTo64(BitmapImage inBmp)
     {
@@ -411,8 +413,10 @@ static partial class FileUtils
         bool ret = false;
         String rarName, rarpName;
 
-        // Everything after the last space is replaced by the extension. A name with no space makes
-        // LastIndexOf return -1, and Substring throws.
+        // Everything after the last space is replaced by the extension. A name with no space
+        // returns false.
+        if (fileName.LastIndexOf(" ") < 0)
+            return false;
         rarName = fileName.Substring(0, fileName.LastIndexOf(" ")) + ".rar";
         rarpName = fileName.Substring(0, fileName.LastIndexOf(" ")) + ".rarp";
         // Returns true only when both the .rar and .rarp files exist next to the given file.
