@@ -22,6 +22,8 @@ public class ProfileBackupTests
             var profile = Assert.Single(FirefoxBackupService.FindProfiles());
             Assert.Equal("Test", profile.Name);
             string archive = Path.Combine(home, "backup.zip");
+            // A backup that cannot be written fails instead of finishing as if it had worked.
+            await Assert.ThrowsAsync<DirectoryNotFoundException>(() => FirefoxBackupService.CreateBackupAsync(profile, Path.Combine(home, "missing", "backup.zip"), BackupRestoreScript.None));
             await FirefoxBackupService.CreateBackupAsync(profile, archive, BackupRestoreScript.None);
             var manifest = await FirefoxBackupService.TryReadManifestAsync(archive);
             Assert.NotNull(manifest);

@@ -157,6 +157,7 @@ internal static class FirefoxBackupService {
                 if (File.Exists(temporaryArchive)) {
                     File.Delete(temporaryArchive);
                 }
+                throw;
             }
             finally {
                 if (File.Exists(temporaryArchive)) {
@@ -201,7 +202,7 @@ internal static class FirefoxBackupService {
             string folderName = Path.GetFileName(manifest.ProfileFolder);
             // ProfileFolder must be a bare folder name; values with directory parts are rejected
             // so the target stays directly under Profiles.
-            if (string.IsNullOrWhiteSpace(folderName) || folderName != manifest.ProfileFolder) {
+            if (string.IsNullOrWhiteSpace(folderName) || folderName != manifest.ProfileFolder || folderName.Trim() is "." or "..") {
                 return;
             }
             string firefoxRoot = GetFirefoxRoot();
