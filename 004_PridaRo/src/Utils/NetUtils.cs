@@ -216,8 +216,8 @@ namespace PridaRo.Utils
 		}
 
 		/// <summary>
-		/// Returns null when there is no internet profile, or when no host name, or more than one,
-		/// matches its adapter, since SingleOrDefault throws on more than one match.
+		/// Returns null when there is no internet profile, or when no host name matches its
+		/// adapter; when several match, the first one is used.
 		/// </summary>
 		public static string GetLocalIp()
 		{
@@ -226,7 +226,7 @@ namespace PridaRo.Utils
 			if (icp?.NetworkAdapter == null) return null;
 			var hostname =
 				NetworkInformation.GetHostNames()
-							  .SingleOrDefault(
+							  .FirstOrDefault(
 								  hn =>
 									hn.IPInformation?.NetworkAdapter != null
 									&& hn.IPInformation.NetworkAdapter.NetworkAdapterId
@@ -247,6 +247,7 @@ namespace PridaRo.Utils
 				.Select(a => new { PhysicalAddress = a.GetPhysicalAddress(), IPProperties = a.GetIPProperties() })
 				.FirstOrDefault(q => q.IPProperties.UnicastAddresses.Any(ua => ua.Address.ToString() == ipAddress))?.PhysicalAddress;
 
+			if (pAddress == null) return null;
 			return string.Join("-", pAddress.GetAddressBytes().Select(b => b.ToString("X2")));
 		}
 
