@@ -183,6 +183,7 @@ internal static class OperaBackupService
             catch
             {
                 if (File.Exists(tempArchivePath)) File.Delete(tempArchivePath);
+                throw;
             }
             finally
             {
