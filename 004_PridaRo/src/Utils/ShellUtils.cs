@@ -643,7 +643,7 @@ internal class ShellUtils
         if (!checkDisk)
             uFlags |= SHGFI_USEFILEATTRIBUTES;
 
-        var fileAttr = SHGFI_FILE_ATTRIBUTE_NORMAL;
+        var fileAttr = 0x10; // FILE_ATTRIBUTE_DIRECTORY
 
         var ret = SHGetFileInfo(path, (uint)fileAttr, out shfi, (uint)Marshal.SizeOf(shfi), uFlags);
 
@@ -692,7 +692,7 @@ internal class ShellUtils
         if (!checkDisk)
             uFlags |= SHGFI_USEFILEATTRIBUTES;
 
-        var fileAttr = SHGFI_FILE_ATTRIBUTE_NORMAL;
+        var fileAttr = 0x10; // FILE_ATTRIBUTE_DIRECTORY
 
         var ret = SHGetFileInfo(path, (uint)fileAttr, out shfi, (uint)Marshal.SizeOf(shfi), uFlags);
 
