@@ -90,7 +90,10 @@ internal sealed class SqxArchive : IDisposable
             // Size is set to the marshalled size of the struct, which the native side reads as the
             // struct size.
             SqxArcInfo info = new() { Size = (uint)Marshal.SizeOf<SqxArcInfo>() };
-            if (listFiles(archiveHandle, fileList, ref list, ref info) != Success)
+            int listResult = listFiles(archiveHandle, fileList, ref list, ref info);
+            // The filled copy is written back so the native release sees every listed node.
+            Marshal.StructureToPtr(list, archiveList, false);
+            if (listResult != Success)
                 return Array.Empty<SqxEntry>();
 
             List<SqxEntry> entries = new();
