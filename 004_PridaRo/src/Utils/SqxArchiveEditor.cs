@@ -162,14 +162,14 @@ namespace PridaRo.Utils
                 var renamedName = GetRenamedEntryPath(selectedName, oldPath, newPath);
                 if (!renamedNames.Add(renamedName))
                 {
-                    return;
+                    throw new IOException($"Rename target '{renamedName}' is produced more than once.");
                 }
 
                 // A target that is itself one of the selected entries is not a clash. This lets
                 // case-only renames such as "Doc" to "doc" pass.
                 if (!selectedNameSet.Contains(renamedName) && existingNames.Contains(renamedName))
                 {
-                    return;
+                    throw new IOException($"An entry named '{renamedName}' already exists in the archive.");
                 }
             }
         }
@@ -231,7 +231,7 @@ namespace PridaRo.Utils
             if (Directory.Exists(targetPath) &&
                 !sourcePath.Equals(targetPath, StringComparison.OrdinalIgnoreCase))
             {
-                return;
+                throw new IOException($"The target folder '{targetPath}' already exists.");
             }
 
             // Folders have no extension here; the GUID alone gives a unique sibling name.
