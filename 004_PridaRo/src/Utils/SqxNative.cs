@@ -122,13 +122,13 @@ namespace PridaRo.Utils
                     using var session = Session.Open(Path.GetFileName(fullArchivePath));
                     if (session is null)
                     {
-                        return;
+                        throw new InvalidOperationException(string.Format(StringUtils.GetResString("sqxBridgeNoResult"), StringUtils.GetResString("sqxOperationCreate")));
                     }
 
                     var fileList = session.InitFileList(session.ArchiveHandle);
                     if (fileList == nint.Zero)
                     {
-                        return;
+                        throw new InvalidOperationException(string.Format(StringUtils.GetResString("sqxBridgeNoResult"), StringUtils.GetResString("sqxOperationCreate")));
                     }
 
                     try
@@ -171,7 +171,11 @@ namespace PridaRo.Utils
                             AutoVolumeSize = 0
                         };
 
-                        session.CompressFiles(session.ArchiveHandle, ContinueCallback, nint.Zero, fileList, ref options);
+                        var compressResult = session.CompressFiles(session.ArchiveHandle, ContinueCallback, nint.Zero, fileList, ref options);
+                        if (compressResult != Success)
+                        {
+                            throw new InvalidOperationException(string.Format(StringUtils.GetResString("sqxBridgeFailed"), StringUtils.GetResString("sqxOperationCreate"), compressResult));
+                        }
                     }
                     finally
                     {
