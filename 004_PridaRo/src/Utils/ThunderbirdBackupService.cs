@@ -186,6 +186,7 @@ internal static class ThunderbirdBackupService
                 {
                     File.Delete(temporaryArchivePath);
                 }
+                throw;
             }
             finally
             {
@@ -253,7 +254,7 @@ internal static class ThunderbirdBackupService
             var folderName = Path.GetFileName(manifest.ProfileFolder);
             // Path.GetFileName strips any directory part, so a value that contains a separator
             // differs from its file name and is rejected.
-            if (string.IsNullOrWhiteSpace(folderName) || folderName != manifest.ProfileFolder)
+            if (string.IsNullOrWhiteSpace(folderName) || folderName != manifest.ProfileFolder || folderName == "." || folderName == "..")
             {
                 return;
             }
