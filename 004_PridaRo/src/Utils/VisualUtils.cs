@@ -57,8 +57,16 @@ namespace PridaRo.Utils
 
         public static void SetHandPointer(Window cWindow)
         {
-            // Reads CoreWindow on the passed window; the cursor applies to that window only.
-            cWindow.CoreWindow.PointerCursor = new CoreCursor(CoreCursorType.Hand, 1);
+            // Uses CoreWindow on the passed window when present, else its content; the cursor applies to that window only.
+            if (cWindow.CoreWindow != null)
+            {
+                cWindow.CoreWindow.PointerCursor = new CoreCursor(CoreCursorType.Hand, 1);
+            }
+            else if (cWindow.Content is UIElement content)
+            {
+                typeof(UIElement).GetProperty("ProtectedCursor", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?
+                    .SetValue(content, Microsoft.UI.Input.InputSystemCursor.Create(Microsoft.UI.Input.InputSystemCursorShape.Hand));
+            }
         }
 
         public static void SetNormalPointer()
