@@ -216,6 +216,7 @@ namespace PridaRo.Utils
                     {
                         File.Delete(tempPath);
                     }
+                    throw;
                 }
                 finally
                 {
@@ -238,7 +239,8 @@ namespace PridaRo.Utils
                 var folderName = Path.GetFileName(manifest.ProfileFolder);
                 // Accepts only a bare folder name, so a manifest cannot direct the restore outside
                 // the user data root.
-                if (string.IsNullOrWhiteSpace(folderName) || folderName != manifest.ProfileFolder)
+                if (string.IsNullOrWhiteSpace(folderName) || folderName != manifest.ProfileFolder ||
+                    folderName == "." || folderName == "..")
                 {
                     return;
                 }
