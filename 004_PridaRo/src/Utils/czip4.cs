@@ -385,6 +385,7 @@ namespace PridaRo.Utils
             string aMail = AuthorMail;
             using (Stream outStream = await outFile.OpenStreamForWriteAsync())
             {
+                outStream.SetLength(0);
                 var outWriter = new BinaryWriter(outStream);
                 outWriter.Seek(0, SeekOrigin.Begin);
                 outWriter.Write(System.Text.Encoding.UTF8.GetBytes("CZPX"));    //Signature
@@ -632,7 +633,7 @@ namespace PridaRo.Utils
                             try
                             { bytesRead = inStream.Read(input, 0, buffSize); }
                             catch (Exception)
-                            { }
+                            { bytesRead = 0; }
                             if (bytesRead > 0)
                             {
                                 byte[] dataDec = cipher.ProcessBytes(input, 0, bytesRead);
