@@ -463,9 +463,9 @@ public sealed partial class CorePage : Page
 		VdFileCount = 0;
 		VdDirCount = 0;
 		var volMgr = new DiscUtils.VolumeManager();
-		// The disk is opened with ReadWrite access, so a file that is read-only or locked
-		// elsewhere fails here. The failure goes to the wrapper's error dialog.
-		var disk = VirtualDisk.OpenDisk(inFile, FileAccess.ReadWrite);
+		// The disk is opened with Read access only, since browsing never writes to it. Any
+		// failure here goes to the wrapper's error dialog.
+		var disk = VirtualDisk.OpenDisk(inFile, FileAccess.Read);
 		volMgr.AddDisk(disk);
 		if (disk == null)
 		{
@@ -595,11 +595,13 @@ public sealed partial class CorePage : Page
 	public async void GetVdFiles(VirtualDisk? vDisk, List<ArcEntry> mEntries, string vPath = "\\", string vSearchPattern = "*", SearchOption vSearch = SearchOption.TopDirectoryOnly)
 	{
 		var DisposeVdisk = false;
+		try
+		{
 		if (vDisk == null)
 		{
 			// When no disk is passed, this method opens one itself and is then responsible for
 			// disposing it.
-			vDisk = VirtualDisk.OpenDisk(ActiveFile.Path, FileAccess.ReadWrite);
+			vDisk = VirtualDisk.OpenDisk(ActiveFile.Path, FileAccess.Read);
 			DisposeVdisk = true;
 		}
 		// DiscUtils paths are rooted at the separator, so "docs" becomes "\docs".
@@ -644,9 +646,17 @@ public sealed partial class CorePage : Page
 				catch { }
 			}
 		}
-		if (DisposeVdisk)
+		}
+		catch (Exception ex)
 		{
-			vDisk.Dispose();
+			await ShowArchiveReadErrorAsync(ActiveFile.Path, ex);
+		}
+		finally
+		{
+			if (DisposeVdisk)
+			{
+				vDisk?.Dispose();
+			}
 		}
 		dWait.Hide();
 		lv1.ItemsSource = mEntries;
