@@ -196,7 +196,7 @@ namespace PridaRo.Utils
                                 }
                             }
 
-                            if (Path.GetExtension(entry.Name).Equals(".zip", StringComparison.CurrentCultureIgnoreCase))
+                            if (Path.GetExtension(entry.Name).Equals(".zip", StringComparison.OrdinalIgnoreCase))
                             {
                                 NestedZip++;
                             }
