@@ -79,7 +79,7 @@ namespace PridaRo.Utils
 
         public static async Task<string> CRC32Hash(string inFile)
         {
-            using FileStream inStream = new(inFile, FileMode.Open);
+            using FileStream inStream = new(inFile, FileMode.Open, FileAccess.Read);
 
             Crc32Algorithm crc32 = new();
             byte[] hash = crc32.ComputeHash(inStream);
