@@ -241,7 +241,7 @@ internal static class ChromeBackupService
             }
 
             string folderName = Path.GetFileName(manifest.ProfileFolder);
-            if (string.IsNullOrWhiteSpace(folderName) || folderName != manifest.ProfileFolder)
+            if (string.IsNullOrWhiteSpace(folderName) || folderName != manifest.ProfileFolder || folderName == "." || folderName == "..")
             {
                 return;
             }

@@ -189,9 +189,8 @@ internal static class EdgeBackupService
         "Microsoft Edge", StringComparison.OrdinalIgnoreCase))
         return;
       string folderName = Path.GetFileName(manifest.ProfileFolder);
-      // The folder must be a bare name; anything with separators or ".." would differ from its own
-      // file name and is refused.
-      if (string.IsNullOrWhiteSpace(folderName) || folderName != manifest.ProfileFolder)
+      // The folder must be a bare name; anything with separators, "." or ".." is refused.
+      if (string.IsNullOrWhiteSpace(folderName) || folderName != manifest.ProfileFolder || folderName == "." || folderName == "..")
         return;
       string target = Path.GetFullPath(Path.Combine(GetUserDataRoot(), folderName));
       Directory.CreateDirectory(target);

@@ -200,7 +200,7 @@ internal static class OperaBackupService
             var folderName = Path.GetFileName(manifest.ProfileFolder);
             // The profile folder must be a single plain name, so a value such as "..\x" cannot
             // point outside the Opera root.
-            if (string.IsNullOrWhiteSpace(folderName) || folderName != manifest.ProfileFolder) return;
+            if (string.IsNullOrWhiteSpace(folderName) || folderName != manifest.ProfileFolder || folderName == "." || folderName == "..") return;
             var target = Path.GetFullPath(Path.Combine(GetUserDataRoot(), folderName));
             Directory.CreateDirectory(target);
             var prefix = manifest.DataPath.Trim('/').Replace('\\', '/') + "/";
