@@ -8,7 +8,7 @@ namespace PridaRo
 {
     /// <summary>
     /// Members MainWindow's pieces call and no piece declared (issue 10): the conversion helpers of
-    /// MainWindow.4 and the notifications they show.
+    /// MainWindow.Conversion and the notifications they show.
     /// </summary>
     public sealed partial class MainWindow
     {
@@ -77,14 +77,14 @@ namespace PridaRo
         }
 
         /// <summary>
-        /// Where the one-click profile backups of MainWindow.2 are written: Documents, e.g.
+        /// Where the one-click profile backups of MainWindow.ProfileBackupMenu are written: Documents, e.g.
         /// Firefox_default_20250303_1405.zip.
         /// </summary>
         private static string DefaultProfileBackupPath(string application, string profileName) =>
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments),
                 $"{application}_{MakeSafeFileName(profileName)}_{DateTime.Now:yyyyMMdd_HHmm}.zip");
 
-        /// <summary>Name of the archive the last obfuscation retitled (MainWindow.7).</summary>
+        /// <summary>Name of the archive the last obfuscation retitled (MainWindow.PostCompression).</summary>
         private string tabArchiveName;
 
         /// <summary>Writes a named step of a menu job and its data to the application log.</summary>

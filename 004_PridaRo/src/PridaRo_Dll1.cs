@@ -1,4 +1,4 @@
-// PridaRo_.Dll1: the two user32 calls MainWindow.11 makes when a tab's page loads: find the
+// PridaRo_.Dll1: the two user32 calls MainWindow.CreateTab makes when a tab's page loads: find the
 // "Archive Options" window by its title and make the page's window its owner, so it stays above it.
 using System.Runtime.InteropServices;
 using WinUIEx;

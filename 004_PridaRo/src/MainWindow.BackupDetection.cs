@@ -411,7 +411,7 @@ private async void CoreDropTarget_Drop(object sender, DragEventArgs e)
                     compParcel.cUpxOptions = dlgUpxO.Options;
             }
 
-            // The files go into the tab's archive (as MainWindow.11 does for a new one), then the
+            // The files go into the tab's archive (as MainWindow.CreateTab does for a new one), then the
             // work panel shows the page with its new contents.
             compParcel.cSessionFolder = cPage.CurrentSession;
             compParcel.cPageGuid = cPage.PageGuid;

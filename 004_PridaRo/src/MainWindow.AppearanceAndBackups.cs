@@ -950,7 +950,7 @@ namespace PridaRo
         }
 
         /// <summary>
-        /// Opens the file in a tab the way MainWindow.11's DoCreateTab does, for the callers that
+        /// Opens the file in a tab the way MainWindow.CreateTab's DoCreateTab does, for the callers that
         /// give the read-only flag and nested context as optional arguments.
         /// </summary>
         private Task<CorePage> CreateArchiveTabAsync(StorageFile aFile, string SessionFolder, string SessionGuid, bool forceReadOnly = false, NestedArchiveTabContext nestedContext = null) =>
