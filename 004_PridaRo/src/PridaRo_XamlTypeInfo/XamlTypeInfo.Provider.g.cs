@@ -1,6 +1,6 @@
 // The part of the type table the XAML compiler generates besides the tables the first commit holds
-// (XamlTypeInfo.g.cs: type names; PridaRo_XamlTypeInfo.g.cs: CreateXamlType; XamlTypeInfo.2/3.g.cs:
-// activators; PridaRo_XamlTypeInfo.2/3.g.cs: member getters/setters): the provider App hands to the
+// (XamlTypeInfo.g.cs: type names; PridaRo_XamlTypeInfo.g.cs: CreateXamlType; XamlTypeInfo.Activators/StaticInitializers.g.cs:
+// activators; PridaRo_XamlTypeInfo.PrefsMembers/DialogMembers.g.cs: member getters/setters): the provider App hands to the
 // XAML parser, the lookups and caches, the collection adders the table names, and the type/member
 // classes. Members are read from the numbered get_/set_ methods where the table holds them, else by
 // reflection on the property.
