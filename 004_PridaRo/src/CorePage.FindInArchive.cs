@@ -4,7 +4,7 @@ using PridaRo.Models;
 
 namespace PridaRo;
 
-// The breadcrumb's search opens the find window over this page's entries (issue 8).
+// The breadcrumb's search opens the find window over this page's entries.
 public sealed partial class CorePage
 {
     /// <summary>

@@ -2,7 +2,7 @@ using PridaRo.Dialogs;
 
 namespace PridaRo;
 
-// The WIM tools' "view manifest" (issue 8): the image's XML description shown in dlgWimManifestView.
+// The WIM tools' "view manifest": the image's XML description shown in dlgWimManifestView.
 public sealed partial class CorePage
 {
     private async Task ShowMLEDialog(string xml)

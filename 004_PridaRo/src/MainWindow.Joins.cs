@@ -7,7 +7,7 @@ using PridaRo.Utils;
 namespace PridaRo
 {
     /// <summary>
-    /// Members MainWindow's pieces call and no piece declared (issue 10): the conversion helpers of
+    /// Members MainWindow's pieces call and no piece declared: the conversion helpers of
     /// MainWindow.Conversion and the notifications they show.
     /// </summary>
     public sealed partial class MainWindow

@@ -1,6 +1,6 @@
 namespace PridaRo;
 
-// Called by the options window when the user taps their picture (issue 8).
+// Called by the options window when the user taps their picture.
 public sealed partial class MainWindow
 {
     /// <summary>

@@ -2,7 +2,7 @@ using Windows.Storage.Pickers;
 
 namespace PridaRo.Utils;
 
-// FileUtils members the dialogs call (issue 8).
+// FileUtils members the dialogs call.
 internal static partial class FileUtils
 {
     /// <summary>
