@@ -133,7 +133,7 @@ namespace PridaRo
             cPage.CanExtract = true;
             cPage.Loaded += (sender, e) =>
             {
-                PridaRo_.Dll1.SetPropWndOwner(PridaRo_.Dll1.FindWindow(null, R("arcOptDlgTitle")), cPage);
+                PropertiesWindowOwner.SetPropWndOwner(PropertiesWindowOwner.FindWindow(null, R("arcOptDlgTitle")), cPage);
             };
 
             newTab.Content = cPage;
