@@ -115,9 +115,9 @@ public sealed partial class MainWindow : WindowEx
                 {
                     using (FileStream fileStream = new FileStream(customLogoPath, FileMode.Open, FileAccess.Read))
                     {
-                        BitmapImage val = new BitmapImage();
-                        ((BitmapSource)val).SetSource(((Stream)fileStream).AsRandomAccessStream());
-                        HomeMainLogo.Source = (ImageSource)(object)val;
+                        BitmapImage logoBitmap = new BitmapImage();
+                        logoBitmap.SetSource(fileStream.AsRandomAccessStream());
+                        HomeMainLogo.Source = logoBitmap;
                     }
                 }
                 catch
@@ -178,13 +178,13 @@ public sealed partial class MainWindow : WindowEx
             HomeCustomMessagePanel.Visibility = Visibility.Visible;
             HomeCustomMessageTitle.Text = prefs.CustomHomeMessageTitle;
             HomeCustomMessageBody.Blocks.Clear();
-            Microsoft.UI.Xaml.Documents.Paragraph val2 = new Microsoft.UI.Xaml.Documents.Paragraph();
+            Microsoft.UI.Xaml.Documents.Paragraph messageParagraph = new Microsoft.UI.Xaml.Documents.Paragraph();
             Microsoft.UI.Xaml.Documents.Run inline = new Microsoft.UI.Xaml.Documents.Run
             {
                 Text = prefs.CustomHomeMessage
             };
-            val2.Inlines.Add((Microsoft.UI.Xaml.Documents.Inline)inline);
-            HomeCustomMessageBody.Blocks.Add((Microsoft.UI.Xaml.Documents.Block)(object)val2);
+            messageParagraph.Inlines.Add(inline);
+            HomeCustomMessageBody.Blocks.Add(messageParagraph);
         }
         else
         {
@@ -271,8 +271,8 @@ public sealed partial class MainWindow : WindowEx
         }
         try
         {
-            BitmapImage val = new BitmapImage(new System.Uri("ms-appx:///UserDefault.png"));
-            HomeUserPic.ProfilePicture = (ImageSource)(object)val;
+            BitmapImage defaultPicture = new BitmapImage(new System.Uri("ms-appx:///UserDefault.png"));
+            HomeUserPic.ProfilePicture = defaultPicture;
             ((XamlCompositionBrushBase)HomeUserPic.Background).Opacity = 1.0;
         }
         catch
@@ -341,7 +341,7 @@ public sealed partial class MainWindow : WindowEx
                     Content = ((ContentControl)list[i]).Content,
                     Tag = i
                 };
-                ((ItemsControl)cbHomeActionSelector).Items.Insert(homePrimaryActionItems.Count, (object)comboBoxItem);
+                cbHomeActionSelector.Items.Insert(homePrimaryActionItems.Count, comboBoxItem);
                 homePrimaryActionItems.Add(comboBoxItem);
             }
         }
@@ -349,7 +349,7 @@ public sealed partial class MainWindow : WindowEx
         // A disabled, unfocusable one-pixel divider separates the copied actions from the
         // selector's own items. It is tracked in the same list, so RemoveHomePrimaryActionItems
         // removes it too.
-        ComboBoxItem comboBoxItem2 = new ComboBoxItem
+        ComboBoxItem dividerItem = new ComboBoxItem
         {
             IsEnabled = false,
             IsTabStop = false,
@@ -360,8 +360,8 @@ public sealed partial class MainWindow : WindowEx
                 Background = (Brush)Microsoft.UI.Xaml.Application.Current.Resources["DividerStrokeColorDefaultBrush"]
             }
         };
-        ((ItemsControl)cbHomeActionSelector).Items.Insert(homePrimaryActionItems.Count, (object)comboBoxItem2);
-        homePrimaryActionItems.Add(comboBoxItem2);
+        cbHomeActionSelector.Items.Insert(homePrimaryActionItems.Count, dividerItem);
+        homePrimaryActionItems.Add(dividerItem);
     }
 
     /// <summary>
@@ -385,7 +385,7 @@ public sealed partial class MainWindow : WindowEx
 
         foreach (ComboBoxItem homePrimaryActionItem in homePrimaryActionItems)
         {
-            ((ItemsControl)cbHomeActionSelector).Items.Remove((object)homePrimaryActionItem);
+            cbHomeActionSelector.Items.Remove(homePrimaryActionItem);
         }
 
         homePrimaryActionItems.Clear();
@@ -414,26 +414,26 @@ public sealed partial class MainWindow : WindowEx
             homeMruExpandedSize = new Windows.Foundation.Size(HomeMruPanel.ActualWidth, HomeMruPanel.ActualHeight);
         }
 
-        Windows.Foundation.Point point = HomeMainLogo.TransformToVisual(HomePanel).TransformPoint(default(Windows.Foundation.Point));
-        Windows.Foundation.Point point2 = HomeActionsList.TransformToVisual(HomePanel).TransformPoint(default(Windows.Foundation.Point));
-        Windows.Foundation.Point point3 = HomeMruPanel.TransformToVisual(HomePanel).TransformPoint(default(Windows.Foundation.Point));
+        Windows.Foundation.Point logoPosition = HomeMainLogo.TransformToVisual(HomePanel).TransformPoint(default(Windows.Foundation.Point));
+        Windows.Foundation.Point actionsPosition = HomeActionsList.TransformToVisual(HomePanel).TransformPoint(default(Windows.Foundation.Point));
+        Windows.Foundation.Point mruPosition = HomeMruPanel.TransformToVisual(HomePanel).TransformPoint(default(Windows.Foundation.Point));
         // Overlap with the action list uses an 8-pixel margin. For example, a logo at X 500 and
         // 300 wide collides once the panel is narrower than 808 plus the action list's full width,
         // provided the logo's top is above the list's bottom plus 8.
-        bool flag = point.X + HomeMainLogo.ActualWidth + 8.0 > HomePanel.ActualWidth - homeActionsExpandedSize.Width && point.Y < point2.Y + homeActionsExpandedSize.Height + 8.0;
+        bool logoOverlapsActions = logoPosition.X + HomeMainLogo.ActualWidth + 8.0 > HomePanel.ActualWidth - homeActionsExpandedSize.Width && logoPosition.Y < actionsPosition.Y + homeActionsExpandedSize.Height + 8.0;
         // The recent-archives panel only counts when it is shown (prefs.ShowHomeLastAchives).
-        bool flag2 = HomeMruPanel.Visibility == Visibility.Visible && point.X < point3.X + homeMruExpandedSize.Width + 8.0 && point.Y < point3.Y + homeMruExpandedSize.Height + 8.0;
+        bool logoOverlapsMru = HomeMruPanel.Visibility == Visibility.Visible && logoPosition.X < mruPosition.X + homeMruExpandedSize.Width + 8.0 && logoPosition.Y < mruPosition.Y + homeMruExpandedSize.Height + 8.0;
         // A hidden logo can never cause the compact layout.
-        bool flag3 = HomeMainLogo.Visibility == Visibility.Visible && (flag || flag2);
+        bool useCompactLists = HomeMainLogo.Visibility == Visibility.Visible && (logoOverlapsActions || logoOverlapsMru);
         // Changing visibility below triggers another layout pass. Returning when nothing changed
         // keeps that pass from looping.
-        if (flag3 == homeListsCompact)
+        if (useCompactLists == homeListsCompact)
         {
             return;
         }
 
-        homeListsCompact = flag3;
-        if (flag3)
+        homeListsCompact = useCompactLists;
+        if (useCompactLists)
         {
             InitHomeActionSelector();
         }
@@ -442,18 +442,18 @@ public sealed partial class MainWindow : WindowEx
             RemoveHomePrimaryActionItems();
         }
 
-        HomePrimaryActions.Visibility = (flag3 ? Visibility.Collapsed : Visibility.Visible);
-        txtHomeOr.Visibility = (flag3 ? Visibility.Collapsed : Visibility.Visible);
-        lvHomeMru.Visibility = (flag3 ? Visibility.Collapsed : Visibility.Visible);
-        cbHomeMru.Visibility = (flag3 ? Visibility.Visible : Visibility.Collapsed);
+        HomePrimaryActions.Visibility = (useCompactLists ? Visibility.Collapsed : Visibility.Visible);
+        txtHomeOr.Visibility = (useCompactLists ? Visibility.Collapsed : Visibility.Visible);
+        lvHomeMru.Visibility = (useCompactLists ? Visibility.Collapsed : Visibility.Visible);
+        cbHomeMru.Visibility = (useCompactLists ? Visibility.Visible : Visibility.Collapsed);
         // In compact mode the selector is always shown, because it is the only way left to reach
         // the hidden hyperlink actions.
-        cbHomeActionSelector.Visibility = (flag3 || prefs.ShowQuickActions ? Visibility.Visible : Visibility.Collapsed);
+        cbHomeActionSelector.Visibility = (useCompactLists || prefs.ShowQuickActions ? Visibility.Visible : Visibility.Collapsed);
     }
 
     private void cbHomeActionSelector_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
-        if (!(cbHomeActionSelector.SelectedItem is ComboBoxItem comboBoxItem) || !(((FrameworkElement)comboBoxItem).Tag is int num))
+        if (!(cbHomeActionSelector.SelectedItem is ComboBoxItem comboBoxItem) || !(comboBoxItem.Tag is int actionIndex))
         {
             return;
         }
@@ -464,7 +464,7 @@ public sealed partial class MainWindow : WindowEx
         // Each number is the Tag set in InitHomeActionSelector, which is the index of the
         // HyperlinkButton among HomePrimaryActions' children. Index 2 is never added to the
         // selector, so case 2 is only reached if an item with that Tag comes from somewhere else.
-        switch (num)
+        switch (actionIndex)
         {
             case 0:
                 DoNewArchive();
@@ -568,7 +568,7 @@ public sealed partial class MainWindow : WindowEx
         UpdateToolbarButtonVisual(sender as Microsoft.UI.Xaml.Controls.Control, btnAddImage);
         if (mnuActionsAdd != null)
         {
-            ((Microsoft.UI.Xaml.Controls.Control)(object)mnuActionsAdd).IsEnabled = ((Microsoft.UI.Xaml.Controls.Control)(object)btnAddFiles).IsEnabled;
+            mnuActionsAdd.IsEnabled = btnAddFiles.IsEnabled;
         }
     }
 
@@ -581,11 +581,11 @@ public sealed partial class MainWindow : WindowEx
         UpdateToolbarButtonVisual(sender as Microsoft.UI.Xaml.Controls.Control, btnExtractImage);
         if (mnuActionsExtract != null)
         {
-            ((Microsoft.UI.Xaml.Controls.Control)(object)mnuActionsExtract).IsEnabled = btnExtract.IsEnabled;
+            mnuActionsExtract.IsEnabled = btnExtract.IsEnabled;
         }
         if (mnuActionsExtractTo != null)
         {
-            ((Microsoft.UI.Xaml.Controls.Control)(object)mnuActionsExtractTo).IsEnabled = btnExtract.IsEnabled;
+            mnuActionsExtractTo.IsEnabled = btnExtract.IsEnabled;
         }
         UpdateSfxAvailability();
     }
@@ -608,12 +608,12 @@ public sealed partial class MainWindow : WindowEx
             return;
         }
 
-        ((UIElement)image).Opacity = ((button.IsEnabled) ? 1.0 : 0.4);
-        ((DependencyObject)(object)button).DispatcherQueue.TryEnqueue(Microsoft.UI.Dispatching.DispatcherQueuePriority.Low, delegate
+        image.Opacity = ((button.IsEnabled) ? 1.0 : 0.4);
+        button.DispatcherQueue.TryEnqueue(Microsoft.UI.Dispatching.DispatcherQueuePriority.Low, delegate
         {
             if (!isWindowCloseCleanupRunning && !allowWindowClose)
             {
-                ((UIElement)image).Opacity = ((button.IsEnabled) ? 1.0 : 0.4);
+                image.Opacity = ((button.IsEnabled) ? 1.0 : 0.4);
                 if (prefs != null)
                 {
                     ToolbarAppearance.Apply(prefs.AppearanceToolbarAcrylic, button);
@@ -690,31 +690,31 @@ public sealed partial class MainWindow : WindowEx
     /// </summary>
     public async void DoCreateArchive(IReadOnlyList<IStorageItem>? storageItems = null)
     {
-        Windows.Storage.Pickers.FileSavePicker val = new Windows.Storage.Pickers.FileSavePicker();
-        val.SuggestedFileName = "NewArchive";
-        val.SuggestedStartLocation = Windows.Storage.Pickers.PickerLocationId.PicturesLibrary;
-        val.FileTypeChoices.Add(StringUtils.GetResString("TabZipPagePageName"), new List<string> { ".zip" });
-        val.FileTypeChoices.Add(StringUtils.GetResString("TabZipPagePageName") + " (.7z)", new List<string> { ".7z" });
-        val.FileTypeChoices.Add(StringUtils.GetResString("TabZipPagePageName") + " (.cab)", new List<string> { ".cab" });
-        val.FileTypeChoices.Add(StringUtils.GetResString("TabZipPagePageName") + " (.tar)", new List<string> { ".tar" });
-        IntPtr handle = WindowNative.GetWindowHandle((object)this);
-        WinRT.Interop.InitializeWithWindow.Initialize((object)val, handle);
+        Windows.Storage.Pickers.FileSavePicker savePicker = new Windows.Storage.Pickers.FileSavePicker();
+        savePicker.SuggestedFileName = "NewArchive";
+        savePicker.SuggestedStartLocation = Windows.Storage.Pickers.PickerLocationId.PicturesLibrary;
+        savePicker.FileTypeChoices.Add(StringUtils.GetResString("TabZipPagePageName"), new List<string> { ".zip" });
+        savePicker.FileTypeChoices.Add(StringUtils.GetResString("TabZipPagePageName") + " (.7z)", new List<string> { ".7z" });
+        savePicker.FileTypeChoices.Add(StringUtils.GetResString("TabZipPagePageName") + " (.cab)", new List<string> { ".cab" });
+        savePicker.FileTypeChoices.Add(StringUtils.GetResString("TabZipPagePageName") + " (.tar)", new List<string> { ".tar" });
+        IntPtr handle = WindowNative.GetWindowHandle(this);
+        WinRT.Interop.InitializeWithWindow.Initialize(savePicker, handle);
         // The picker is shown only after a one-second delay.
         await System.Threading.Tasks.Task.Delay(1000);
-        StorageFile val2 = null;
+        StorageFile archiveFile = null;
         try
         {
-            val2 = await val.PickSaveFileAsync();
-            if (val2 != null)
+            archiveFile = await savePicker.PickSaveFileAsync();
+            if (archiveFile != null)
             {
-                string text = val2.Path;
+                string archivePath = archiveFile.Path;
                 if (storageItems != null)
                 {
-                    string text2 = Path.GetExtension(text).ToLowerInvariant();
+                    string extension = Path.GetExtension(archivePath).ToLowerInvariant();
                     // ISO images go through a separate builder and never open a tab.
-                    if (text2 == ".iso")
+                    if (extension == ".iso")
                     {
-                        await DoCreateIsoArchive(val2, storageItems);
+                        await DoCreateIsoArchive(archiveFile, storageItems);
                         return;
                     }
                     ToggleShowWorkPanel(true);
@@ -722,7 +722,7 @@ public sealed partial class MainWindow : WindowEx
                     // which writes 7z, cab, tar or zip after the file's extension; the tab opens after.
                     CompressionParcel parcel = new CompressionParcel
                     {
-                        cArchive = val2,
+                        cArchive = archiveFile,
                         cFiles = storageItems.OfType<StorageFile>().ToList(),
                         cFolders = storageItems.OfType<StorageFolder>().ToList()
                     };
@@ -731,39 +731,39 @@ public sealed partial class MainWindow : WindowEx
                     dlgComprProgress progressDialog = new dlgComprProgress { XamlRoot = Content.XamlRoot, cParcel = parcel };
                     await progressDialog.ShowAsync();
                     await ShowCompressionNotification(progressDialog);
-                    CorePage zipPage = await DoCreateTab(val2, parcel.cSessionFolder, parcel.cPageGuid);
-                    ((FrameworkElement)zipPage).RequestedTheme = ((FrameworkElement)Content).RequestedTheme;
-                    ((Page)zipPage).Visibility = Visibility.Visible;
+                    CorePage zipPage = await DoCreateTab(archiveFile, parcel.cSessionFolder, parcel.cPageGuid);
+                    zipPage.RequestedTheme = ((FrameworkElement)Content).RequestedTheme;
+                    zipPage.Visibility = Visibility.Visible;
                     GetCurrentCorePage();
                     tab1.SelectedItem = zipPage.myTabItem;
                 }
                 else
                 {
                     ToggleShowWorkPanel(true);
-                    string sessionFolder2 = FileUtils.CreateSessionFolder(out string pageGuid2);
-                    CorePage zipPage2 = await DoCreateTab(val2, sessionFolder2, pageGuid2);
-                    ((FrameworkElement)zipPage2).RequestedTheme = ((FrameworkElement)Content).RequestedTheme;
-                    ((Page)zipPage2).Visibility = Visibility.Visible;
+                    string sessionFolder = FileUtils.CreateSessionFolder(out string pageGuid);
+                    CorePage zipPage = await DoCreateTab(archiveFile, sessionFolder, pageGuid);
+                    zipPage.RequestedTheme = ((FrameworkElement)Content).RequestedTheme;
+                    zipPage.Visibility = Visibility.Visible;
                     GetCurrentCorePage();
-                    tab1.SelectedItem = zipPage2.myTabItem;
-                    zipPage2.mWindow = this;
+                    tab1.SelectedItem = zipPage.myTabItem;
+                    zipPage.mWindow = this;
                 }
             }
         }
         catch
         {
-            DeleteEmptyFileIfExists(val2?.Path);
+            DeleteEmptyFileIfExists(archiveFile?.Path);
             ToggleShowWorkPanel(true);
-            string sessionFolder3 = FileUtils.CreateSessionFolder(out string pageGuid3);
-            CorePage zipPage3 = await DoCreateTab(val2, sessionFolder3, pageGuid3);
-            ((FrameworkElement)zipPage3).RequestedTheme = ((FrameworkElement)Content).RequestedTheme;
-            ((Page)zipPage3).Visibility = Visibility.Visible;
+            string sessionFolder = FileUtils.CreateSessionFolder(out string pageGuid);
+            CorePage zipPage = await DoCreateTab(archiveFile, sessionFolder, pageGuid);
+            zipPage.RequestedTheme = ((FrameworkElement)Content).RequestedTheme;
+            zipPage.Visibility = Visibility.Visible;
             GetCurrentCorePage();
-            tab1.SelectedItem = zipPage3.myTabItem;
-            ((FrameworkElement)this.Content).InvalidateMeasure();
-            ((FrameworkElement)this.Content).UpdateLayout();
-            zipPage3.mWindow = this;
-            ((FrameworkElement)this.Content).UpdateLayout();
+            tab1.SelectedItem = zipPage.myTabItem;
+            this.Content.InvalidateMeasure();
+            this.Content.UpdateLayout();
+            zipPage.mWindow = this;
+            this.Content.UpdateLayout();
         }
     }
 
@@ -858,23 +858,23 @@ public sealed partial class MainWindow : WindowEx
 
     public async void btnNewArchive_Click(object sender, RoutedEventArgs e)
     {
-        Windows.Storage.Pickers.FileSavePicker val = new Windows.Storage.Pickers.FileSavePicker();
-        val.SuggestedFileName = "NewArchive";
-        val.SuggestedStartLocation = Windows.Storage.Pickers.PickerLocationId.DocumentsLibrary;
-        val.FileTypeChoices.Add(StringUtils.GetResString("TabZipPagePageName"), new List<string> { ".zip" });
-        IntPtr handle = WindowNative.GetWindowHandle((object)this);
-        WinRT.Interop.InitializeWithWindow.Initialize((object)val, handle);
+        Windows.Storage.Pickers.FileSavePicker savePicker = new Windows.Storage.Pickers.FileSavePicker();
+        savePicker.SuggestedFileName = "NewArchive";
+        savePicker.SuggestedStartLocation = Windows.Storage.Pickers.PickerLocationId.DocumentsLibrary;
+        savePicker.FileTypeChoices.Add(StringUtils.GetResString("TabZipPagePageName"), new List<string> { ".zip" });
+        IntPtr handle = WindowNative.GetWindowHandle(this);
+        WinRT.Interop.InitializeWithWindow.Initialize(savePicker, handle);
         await System.Threading.Tasks.Task.Delay(1000);
         try
         {
-            StorageFile val2 = await val.PickSaveFileAsync();
-            if (val2 != null)
+            StorageFile archiveFile = await savePicker.PickSaveFileAsync();
+            if (archiveFile != null)
             {
                 ToggleShowWorkPanel(true);
                 string sessionFolder = FileUtils.CreateSessionFolder(out string pageGuid);
-                CorePage zipPage = await DoCreateTab(val2, sessionFolder, pageGuid);
-                ((FrameworkElement)zipPage).RequestedTheme = ((FrameworkElement)Content).RequestedTheme;
-                ((Page)zipPage).Visibility = Visibility.Visible;
+                CorePage zipPage = await DoCreateTab(archiveFile, sessionFolder, pageGuid);
+                zipPage.RequestedTheme = ((FrameworkElement)Content).RequestedTheme;
+                zipPage.Visibility = Visibility.Visible;
                 GetCurrentCorePage();
                 tab1.SelectedItem = zipPage.myTabItem;
                 zipPage.mWindow = this;
@@ -893,7 +893,7 @@ public sealed partial class MainWindow : WindowEx
     {
         // Adding is refused while the current archive is flagged as a possible zip bomb or does
         // not allow adding.
-        CorePage corePage = GetCurrentCorePage((TabViewItem)(object)tab1.SelectedItem);
+        CorePage corePage = GetCurrentCorePage((TabViewItem)tab1.SelectedItem);
         if (corePage == null || corePage.IsExtractionBlockedByZipBomb || !corePage.CanAdd)
         {
             return;
@@ -918,7 +918,7 @@ public sealed partial class MainWindow : WindowEx
 
         try
         {
-            Window appWindow = (Window)(object)((App)Microsoft.UI.Xaml.Application.Current)?.m_window;
+            Window appWindow = ((App)Microsoft.UI.Xaml.Application.Current)?.m_window;
             if (appWindow != null)
             {
                 dialog.XamlRoot = appWindow.Content.XamlRoot;
