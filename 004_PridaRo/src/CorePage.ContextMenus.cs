@@ -53,11 +53,11 @@ namespace PridaRo
 
             // An empty or null szpsw opens the archive without a password, so plain archives are
             // not opened with an empty password.
-            using (var libe = string.IsNullOrEmpty(szpsw)
+            using (var extractor = string.IsNullOrEmpty(szpsw)
                         ? new SevenZipExtractor(ActiveFile.Path)
                         : new SevenZipExtractor(ActiveFile.Path, szpsw))
             {
-                foreach (var arch_file in libe.ArchiveFileData)
+                foreach (var arch_file in extractor.ArchiveFileData)
                 {
                     // Indexes are read in one pass and the extractor is disposed before
                     // ModifyArchive runs, so the file is no longer held open when the archive is

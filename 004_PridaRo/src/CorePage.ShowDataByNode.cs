@@ -135,15 +135,15 @@ namespace PridaRo
             // Disc chooser...
             if (cNode != null && cNode == rootNode && IsWimMode)
             {
-                string mcode = StringUtils.GetResString("txtDiscTemplateDescription/Text");
+                string description = StringUtils.GetResString("txtDiscTemplateDescription/Text");
                 foreach (var zNode in cNode.Children.Where(zNode => zNode.Depth == cNode.Depth + 1))
                 {
-                    BitmapImage iccx = new();
+                    BitmapImage discIcon = new();
                     ShellUtils.GetFolderIconStream(FileUtils.GetZGTempFolder());
 
-                    iccx.UriSource = new Uri("ms-appx:///Assets/png/disc-32.png");
+                    discIcon.UriSource = new Uri("ms-appx:///Assets/png/disc-32.png");
 
-                    var l = new ArcEntry(iccx, zNode.Content.ToString()!, string.Empty, 0, string.Empty, 0, string.Empty, 0, String.Empty, DateTime.Now, string.Empty, "N", mcode, true, false, "Empty", false, "", "", "", "", 1.0f);
+                    var l = new ArcEntry(discIcon, zNode.Content.ToString()!, string.Empty, 0, string.Empty, 0, string.Empty, 0, String.Empty, DateTime.Now, string.Empty, "N", description, true, false, "Empty", false, "", "", "", "", 1.0f);
                     entries.Add(l);
                 }
             }
@@ -153,13 +153,13 @@ namespace PridaRo
             }
             else if (cNode != null && cNode.HasChildren)
             {
-                string mcode = StringUtils.GetResString("txtFolderTemplateDescription/Text");
+                string description = StringUtils.GetResString("txtFolderTemplateDescription/Text");
                 // Only the immediate children (Depth + 1) become folder rows with attribute "D".
                 // They are added before any file rows, so folders always list first.
                 foreach (var zNode in cNode.Children.Where(zNode => zNode.Depth == cNode.Depth + 1))
                 {
                     string? vPath = CombineArchivePath(cPath, zNode.Content?.ToString());
-                    var l = new ArcEntry(folderIcon, zNode.Content.ToString()!, string.Empty, 0, string.Empty, 0, string.Empty, 0, String.Empty, DateTime.Now, string.Empty, "D", mcode, true, false, "Empty", false, "", "", vPath, "", 1.0f);
+                    var l = new ArcEntry(folderIcon, zNode.Content.ToString()!, string.Empty, 0, string.Empty, 0, string.Empty, 0, String.Empty, DateTime.Now, string.Empty, "D", description, true, false, "Empty", false, "", "", vPath, "", 1.0f);
                     entries.Add(l);
                 }
             }
@@ -365,18 +365,18 @@ namespace PridaRo
                         {
                             var filePath = GetSevenZipEntryDisplayPath(file);
                             double fileratio = FileUtils.GetRatio(file.PackedSize, file.Size);
-                            var iicon = GetCachedFileIcon(filePath);
+                            var icon = GetCachedFileIcon(filePath);
 
-                            float icop = 1.0f;
+                            float iconOpacity = 1.0f;
                             string fileAttr = FileUtils.FileAttrsToString2((int)file.Attributes, 0);
 
                             // Hidden entries are drawn at half opacity.
                             if (fileAttr.Contains("H", StringComparison.CurrentCultureIgnoreCase))
-                                icop = 0.5f;
+                                iconOpacity = 0.5f;
 
                             // This is a root folder...
                             var l = new ArcEntry(
-                                                    iicon,
+                                                    icon,
                                                     Path.GetFileName(filePath),
                                                     Path.GetDirectoryName(filePath),
                                                     FileUtils.UlongToLong(file.PackedSize),
@@ -397,7 +397,7 @@ namespace PridaRo
                                                     file.Crc.ToString("X8"),
                                                     filePath,
                                                     string.Empty,
-                                                    icop
+                                                    iconOpacity
                                                );
                             entries.Add(l);
                         } // foreach...
@@ -431,16 +431,16 @@ namespace PridaRo
 
                             double fileratio = FileUtils.GetRatio(file.PackedSize, file.Size);
                             // Assign opacity to file...
-                            var ia = GetCachedFileIcon(j);
+                            var icon = GetCachedFileIcon(j);
 
-                            float icop = 1.0f;
+                            float iconOpacity = 1.0f;
                             string fileAttr = FileUtils.FileAttrsToString2((int)file.Attributes, 0);
 
                             if (fileAttr.Contains("H", StringComparison.CurrentCultureIgnoreCase))
-                                icop = 0.5f;
+                                iconOpacity = 0.5f;
 
                             var l = new ArcEntry(
-                                                    ia,
+                                                    icon,
                                                     Path.GetFileName(j),
                                                     Path.GetDirectoryName(j),
                                                     FileUtils.UlongToLong(file.PackedSize),
@@ -461,7 +461,7 @@ namespace PridaRo
                                                     file.Crc.ToString("X8"),
                                                     j,
                                                     string.Empty,
-                                                    icop
+                                                    iconOpacity
                                                );
 
                             entries.Add(l);
@@ -565,7 +565,7 @@ namespace PridaRo
                     {
                         var icon = GetCachedFileIcon(file.TrimStart('\\'));
 
-                        float icop = 1.0f;
+                        float iconOpacity = 1.0f;
 
                         wimImage.GetFileStandardInformation(file);
                         var fInfo = wimImage.GetFileInfo(file);
@@ -588,7 +588,7 @@ namespace PridaRo
                             FileType = GetCachedFileType(file),
                             FileFullFileName = file,
                             FileHostOs = fInfo.FileSystem.FriendlyName,
-                            IconOpacity = icop,
+                            IconOpacity = iconOpacity,
                             FileNtOwner = wimImage.GetSecurity(file)?.Owner?.Value,
                             FileNtGroup = wimImage.GetSecurity(file)?.Group?.Value
                         };
@@ -642,19 +642,19 @@ namespace PridaRo
                         var exUFILESIZE = entry.Size;
                         double exFILERATIO = FileUtils.GetRatio(entry.CompressedSize, entry.Size);
 
-                        var ia = GetCachedFileIcon(j);
+                        var icon = GetCachedFileIcon(j);
 
-                        float icop = 1.0f;
+                        float iconOpacity = 1.0f;
                         string exFILEHOSTOS = FileUtils.FileGetHostSystem(entry.HostSystem);
                         string exFILEATTR = FileUtils.FileAttrsToString2(entry.ExternalFileAttributes, entry.HostSystem);
 
                         // A hidden attribute halves the icon opacity, the same rule used for 7-Zip
                         // rows.
                         if (exFILEATTR.Contains("H", StringComparison.CurrentCultureIgnoreCase))
-                            icop = 0.5f;
+                            iconOpacity = 0.5f;
 
                         var l = new ArcEntry(
-                                                ia,
+                                                icon,
                                                 exFILENAME,
                                                 Path.GetDirectoryName(j),
                                                 exCFILESIZE,
@@ -675,7 +675,7 @@ namespace PridaRo
                                                 entry.Crc.ToString("X8"),
                                                 j,
                                                 exFILEHOSTOS,
-                                                icop
+                                                iconOpacity
                                            );
 
                         mEntries.Add(l);

@@ -155,11 +155,11 @@ namespace PridaRo
                 {
                     try
                     {
-                        LzwInputStream jux = new LzwInputStream(inputStream);
+                        LzwInputStream lzwInput = new LzwInputStream(inputStream);
                         // The input stream is left open so the fallback decoder can rewind and
                         // reread it if LZW decoding fails.
-                        jux.IsStreamOwner = false;
-                        using (LzwInputStream lzwStream = jux)
+                        lzwInput.IsStreamOwner = false;
+                        using (LzwInputStream lzwStream = lzwInput)
                         {
                             await lzwStream.CopyToAsync(outputStream);
                         }

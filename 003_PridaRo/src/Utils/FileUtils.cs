@@ -502,12 +502,12 @@ namespace PridaRo.Utils
                 {
                     OperationEnvironment.SecurityAttention(fName);
                 }
-                var algialert = new dlgZipBombAlert();
-                algialert.XamlRoot = xlRoot;
-                algialert.score = score;
-                algialert.msgReport = resultPrev;
-                algialert.msgDecision = detEnd;
-                await ShowAlert(algialert);
+                var alertDialog = new dlgZipBombAlert();
+                alertDialog.XamlRoot = xlRoot;
+                alertDialog.score = score;
+                alertDialog.msgReport = resultPrev;
+                alertDialog.msgDecision = detEnd;
+                await ShowAlert(alertDialog);
             }
 
             return !extractionMustBeBlocked;

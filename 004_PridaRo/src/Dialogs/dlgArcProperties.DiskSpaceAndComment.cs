@@ -150,9 +150,9 @@ public sealed partial class dlgArcProperties : ContentDialog
                 {
                     // Directories are skipped. The extension must match exactly, and string.Equals
                     // is ordinal, so ".TXT" and ".txt" count as different types.
-                    List<ArcEntry> Ents = new List<ArcEntry>(inArcStats.EntryList.Where(x => (Path.GetExtension(x.Filename).Equals(lItem.fExt) && !x.IsDirectory)));
-                    inFiles += Ents.Count();
-                    foreach (var itm in Ents)
+                    List<ArcEntry> matchingEntries = new List<ArcEntry>(inArcStats.EntryList.Where(x => (Path.GetExtension(x.Filename).Equals(lItem.fExt) && !x.IsDirectory)));
+                    inFiles += matchingEntries.Count();
+                    foreach (var itm in matchingEntries)
                     {
                         oSize += itm.FileOrigSize;
                     }

@@ -124,15 +124,15 @@ namespace PridaRo.Dialogs
 
             // -- Contents Text
             var sb = new System.Text.StringBuilder();
-            string strAups = string.Empty;
+            string fileCountUnit = string.Empty;
             string strDirs = string.Empty;
             string strConts = string.Empty;
 
             // Counts of 0 or 1 take the singular word; only counts above 1 take the plural.
             if (inArcStats.ArcEntriesCount > 1)
-                strAups = StringUtils.GetResString("commonFilePlural");
+                fileCountUnit = StringUtils.GetResString("commonFilePlural");
             else
-                strAups = StringUtils.GetResString("commonFileSingular");
+                fileCountUnit = StringUtils.GetResString("commonFileSingular");
 
             if (inArcStats.DirEntriesCount > 1)
                 strDirs = StringUtils.GetResString("commonFolderPlural");
@@ -143,7 +143,7 @@ namespace PridaRo.Dialogs
             // The resource format string receives the file count, the file word, the folder count
             // and the folder word, in that order.
             sb.AppendFormat(strConts,
-                inArcStats.ArcEntriesCount.ToString(), strAups,
+                inArcStats.ArcEntriesCount.ToString(), fileCountUnit,
                 inArcStats.DirEntriesCount.ToString(), strDirs
                 );
 

@@ -200,13 +200,13 @@ namespace PridaRo.Utils
                 var dAttr = System.Convert.ToString(attributes, 2).PadLeft(32, '0');
 
                 // Extraire les 16 bits des droits UNIX dans `external_attributes`
-                var uxccdr = attributes >> 16;
+                var unixMode = attributes >> 16;
 
                 // Convertir les 3 derniers chiffres octaux en `rwx`
-                var uxperm = uxccdr & 0xFFFF;
+                var unixPermissions = unixMode & 0xFFFF;
                 // The octal string has no leading zeros, so the type test relies on its length: 6
                 // digits for a regular file and 5 for a directory.
-                var permissions = System.Convert.ToString(uxperm, 8); // Convertir en octal
+                var permissions = System.Convert.ToString(unixPermissions, 8); // Convertir en octal
 
                 // Vérifier le type de fichier
                 if (permissions.Length == 6 && permissions.StartsWith("10"))
@@ -457,43 +457,43 @@ namespace PridaRo.Utils
                 // The drive's name ("C:\\") made a plain file name ("C"), in the program's temporary folder.
                 var diskTmb = string.Concat(DriveLetter.Split(Path.GetInvalidFileNameChars())) + "$diskIcon";
                 DirectoryInfo dirInfo = null;
-                FileInfo aFchr = null;
-                FileInfo dFchr = null;
+                FileInfo cachedIconFile = null;
+                FileInfo diskIconFile = null;
                 // Take our $diskIcon
                 var storageFolder =
                     await StorageFolder.GetFolderFromPathAsync(GetZGTempFolder());
                 // ReplaceExisting leaves an empty ompicon64.bmp in place before the copy below
                 // runs.
-                var ompFile2 =
+                var iconFile =
                     await storageFolder.CreateFileAsync("ompicon64.bmp", CreationCollisionOption.ReplaceExisting);
                 // Calculer le chemin du fichier téléchargé
-                var target1 = GetZGTempFolder();
+                var tempFolder = GetZGTempFolder();
                 // Check if folder exists
-                if (Directory.Exists(target1))
+                if (Directory.Exists(tempFolder))
                 {
                     // Get a DirectoryInfo class for the directory name
-                    dirInfo = new DirectoryInfo(target1);
+                    dirInfo = new DirectoryInfo(tempFolder);
                     if (dirInfo.Exists)
                     {
                         // Get the FileInfo object
-                        aFchr = dirInfo.GetFiles("ompicon64.bmp")
-                            .FirstOrDefault(a => a.FullName.EndsWith(Path.Combine(target1, "ompicon64.bmp")));
-                        if (aFchr != null)
-                            aFchr.CopyTo(Path.Combine(dirInfo.FullName, diskTmb), true);
+                        cachedIconFile = dirInfo.GetFiles("ompicon64.bmp")
+                            .FirstOrDefault(a => a.FullName.EndsWith(Path.Combine(tempFolder, "ompicon64.bmp")));
+                        if (cachedIconFile != null)
+                            cachedIconFile.CopyTo(Path.Combine(dirInfo.FullName, diskTmb), true);
                     }
                 }
 
-                target1 = GetZGTempFolder();
-                if (Directory.Exists(target1))
+                tempFolder = GetZGTempFolder();
+                if (Directory.Exists(tempFolder))
                 {
                     // Get a DirectoryInfo class for the directory name
-                    dirInfo = new DirectoryInfo(target1);
+                    dirInfo = new DirectoryInfo(tempFolder);
                     if (dirInfo.Exists)
                     {
                         // Get the FileInfo object
-                        dFchr = dirInfo.GetFiles(diskTmb)
-                            .FirstOrDefault(a => a.FullName.EndsWith(Path.Combine(target1, diskTmb)));
-                        iconTmb = await (await StorageFile.GetFileFromPathAsync(dFchr.FullName)).GetThumbnailAsync(ThumbnailMode.SingleItem);
+                        diskIconFile = dirInfo.GetFiles(diskTmb)
+                            .FirstOrDefault(a => a.FullName.EndsWith(Path.Combine(tempFolder, diskTmb)));
+                        iconTmb = await (await StorageFile.GetFileFromPathAsync(diskIconFile.FullName)).GetThumbnailAsync(ThumbnailMode.SingleItem);
                     }
                 }
             });

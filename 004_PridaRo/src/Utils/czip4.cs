@@ -134,9 +134,9 @@ namespace PridaRo.Utils
         }
         public static async Task<Tuple<string, int, DateTime>> cz4InitArcNameAsync()
         {
-            Tuple<int, DateTime> guid = await GetNetworkTimeAsync();
-            int idserv = guid.Item1;
-            DateTime tstamp = (DateTime)guid.Item2;
+            Tuple<int, DateTime> networkTime = await GetNetworkTimeAsync();
+            int idserv = networkTime.Item1;
+            DateTime tstamp = networkTime.Item2;
             return new Tuple<string, int, DateTime>("czipx_" + tstamp.ToString("yyyyMMdd_HHmmss"), idserv, tstamp);
         }
         public static async Task<bool> cz4IsCzipArc(StorageFile FileName)
