@@ -433,7 +433,7 @@ namespace PridaRo
                         PackedSizeBytes = entry.CompressedSize,
                         Ratio = $"{FileUtils.GetRatio(entry.CompressedSize, entry.Size)}%",
                         Crc32 = entry.Crc.ToString("X8"),
-                        Attributes = FileAttrsToString2(entry.ExternalFileAttributes, entry.HostSystem),
+                        Attributes = ZipFileAttrsToString(entry.ExternalFileAttributes, entry.HostSystem),
                         Method = entry.CompressionMethod.ToString(),
                         HostOs = FileGetHostSystem(entry.HostSystem),
                         FileType = GetCachedFileType(fullName),
@@ -467,7 +467,7 @@ namespace PridaRo
                         PackedSize = FileUtils.FormatSize(entry.Length, sSuffixes, pSuffixes),
                         PackedSizeBytes = entry.Length,
                         Ratio = "0%",
-                        Attributes = FileAttrsToString2((int)entry.Attributes, 0),
+                        Attributes = ZipFileAttrsToString((int)entry.Attributes, 0),
                         Method = "MSZIP",
                         HostOs = "Windows",
                         FileType = GetCachedFileType(archivePath)
@@ -506,7 +506,7 @@ namespace PridaRo
                         PackedSizeBytes = packed,
                         Ratio = $"{FileUtils.GetRatio(entry.PackedSize, entry.Size)}%",
                         Crc32 = entry.Crc.ToString("X8"),
-                        Attributes = FileAttrsToString2((int)entry.Attributes, 0),
+                        Attributes = ZipFileAttrsToString((int)entry.Attributes, 0),
                         Method = entry.Method,
                         FileType = GetCachedFileType(fullName),
                         Comment = entry.Comment

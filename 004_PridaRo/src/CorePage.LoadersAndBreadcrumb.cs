@@ -69,7 +69,7 @@ namespace PridaRo
 
                     string includedDirectory = "";
 
-                    var attrbts = FileUtils.FileAttrsToString2((int)entry.Attributes, 0);
+                    var attrbts = FileUtils.ZipFileAttrsToString((int)entry.Attributes, 0);
                     // Entries whose attribute string contains "H" are drawn at half opacity (0.5)
                     // so hidden items stand out from the rest.
                     if (attrbts.Contains("H", StringComparison.CurrentCultureIgnoreCase))
@@ -142,7 +142,7 @@ namespace PridaRo
 
                     float fDim = 1.0F;
 
-                    var attrbts = FileUtils.FileAttrsToString2((int)entry.Attributes, 0);
+                    var attrbts = FileUtils.ZipFileAttrsToString((int)entry.Attributes, 0);
                     if (attrbts.Contains("H", StringComparison.CurrentCultureIgnoreCase))
                         fDim = (float)0.5;
 

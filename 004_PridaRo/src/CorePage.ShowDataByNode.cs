@@ -368,7 +368,7 @@ namespace PridaRo
                             var icon = GetCachedFileIcon(filePath);
 
                             float iconOpacity = 1.0f;
-                            string fileAttr = FileUtils.FileAttrsToString2((int)file.Attributes, 0);
+                            string fileAttr = FileUtils.ZipFileAttrsToString((int)file.Attributes, 0);
 
                             // Hidden entries are drawn at half opacity.
                             if (fileAttr.Contains("H", StringComparison.CurrentCultureIgnoreCase))
@@ -434,7 +434,7 @@ namespace PridaRo
                             var icon = GetCachedFileIcon(j);
 
                             float iconOpacity = 1.0f;
-                            string fileAttr = FileUtils.FileAttrsToString2((int)file.Attributes, 0);
+                            string fileAttr = FileUtils.ZipFileAttrsToString((int)file.Attributes, 0);
 
                             if (fileAttr.Contains("H", StringComparison.CurrentCultureIgnoreCase))
                                 iconOpacity = 0.5f;
@@ -503,7 +503,7 @@ namespace PridaRo
         /// Only updates expansion state and PathFilter for the node; it fills no list. A non-root
         /// path always ends with a separator, so "a/b" becomes "a\b\".
         /// </summary>
-        private async void ShowDataByNode2(TreeViewNode? cNode)
+        private async void ApplyNodePathFilter(TreeViewNode? cNode)
         {
             lv1.ItemsSource = null;
             string cPath = string.Empty;
@@ -646,7 +646,7 @@ namespace PridaRo
 
                         float iconOpacity = 1.0f;
                         string exFILEHOSTOS = FileUtils.FileGetHostSystem(entry.HostSystem);
-                        string exFILEATTR = FileUtils.FileAttrsToString2(entry.ExternalFileAttributes, entry.HostSystem);
+                        string exFILEATTR = FileUtils.ZipFileAttrsToString(entry.ExternalFileAttributes, entry.HostSystem);
 
                         // A hidden attribute halves the icon opacity, the same rule used for 7-Zip
                         // rows.

@@ -248,7 +248,7 @@ namespace PridaRo
             });
         }
 
-        private async void btnTest_Click_1(object sender, RoutedEventArgs e)
+        private async void btnTest_Click(object sender, RoutedEventArgs e)
         {
             CorePage page = GetCurrentCorePage(tab1.SelectedItem as TabViewItem);
             string archivePath = page?.ActiveFile?.Path;

@@ -119,7 +119,7 @@ public sealed partial class dlgArcProperties : ContentDialog
         }
     }
 
-    private void dscExtList_SelectionChanged_1(object sender, SelectionChangedEventArgs e)
+    private void dscExtList_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
         CalcDiskSpace();
     }

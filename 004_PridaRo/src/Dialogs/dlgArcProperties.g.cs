@@ -282,7 +282,7 @@ namespace PridaRo.Dialogs
                     break;
                 case 63:
                     this.dscExtList = target.As<global::Microsoft.UI.Xaml.Controls.ListView>();
-                    this.dscExtList.SelectionChanged += dscExtList_SelectionChanged_1;
+                    this.dscExtList.SelectionChanged += dscExtList_SelectionChanged;
                     break;
                 case 64:
                     this.dscBorderStatus3 = target.As<global::Microsoft.UI.Xaml.Controls.Border>();

@@ -748,7 +748,7 @@ namespace PridaRo.Dialogs
                     dlgOptUserExportVcf = (Button)target;
                     // The handler is used under this name as it stands, and renaming it means
                     // changing this subscription too.
-                    dlgOptUserExportVcf.Click += dlgOptUserExportVcf_Click_1;
+                    dlgOptUserExportVcf.Click += dlgOptUserExportVcf_Click;
                     break;
                 case 185:
                     dlgOptUserClearDetails = (Button)target;

@@ -86,7 +86,7 @@ namespace PridaRo.Dialogs
             dlgOptUserVCardInfoBtnTip.IsOpen = true;
         }
 
-        private async void dlgOptUserExportVcf_Click_1(object sender, Microsoft.UI.Xaml.RoutedEventArgs e)
+        private async void dlgOptUserExportVcf_Click(object sender, Microsoft.UI.Xaml.RoutedEventArgs e)
         {
             // Create vCard object
             string mPicturePath = await UserUtils.UserPicToBase64String();

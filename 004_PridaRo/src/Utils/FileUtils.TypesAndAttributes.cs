@@ -165,7 +165,7 @@ namespace PridaRo.Utils
         /// Formats zip external attributes by host system: 0 is FAT/DOS style from the low bits,
         /// and 3 is Unix mode from the high 16 bits. Any other host returns "".
         /// </summary>
-        public static string FileAttrsToString2(int attributes, int zHost)
+        public static string ZipFileAttrsToString(int attributes, int zHost)
         {
             if (zHost == 0)
             {
@@ -241,7 +241,7 @@ namespace PridaRo.Utils
         /// Masks to the low 16 bits, so a Unix mode stored in the upper word never sets these
         /// letters. Letters come out in the order A H R S T O E.
         /// </summary>
-        public static string FileAttrsToString3(int fAttrs)
+        public static string DosFileAttrsToString(int fAttrs)
         {
             var mAttributes = string.Empty;
             var l_attr = fAttrs & 0xFFFF;

@@ -8,10 +8,9 @@ namespace PridaRo.Utils;
 internal static partial class FileUtils
 {
     /// <summary>
-    /// Despite the name, returns the free space of the drive or folder at disk as text in readable
-    /// units, not a temporary path.
+    /// Returns the free space of the drive or folder at disk as text in readable units.
     /// </summary>
-    public static async Task<string> GetTempPathWinUI3(string disk)
+    public static async Task<string> GetFreeSpaceWinUI3(string disk)
     {
         // Both unit tables must list the same units in the same order, bytes first, because
         // FormatSize picks from them by the same index.
