@@ -220,7 +220,7 @@ namespace PridaRo
             // The caption buttons follow the title bar's own theme: white on dark, black on light.
             // Inactive buttons use alpha 128 of that colour, hover 24 and press 40, over a
             // transparent background.
-            var foreground = ((FrameworkElement)CustomTitleBar).ActualTheme == ElementTheme.Dark
+            var foreground = CustomTitleBar.ActualTheme == ElementTheme.Dark
                 ? Colors.White
                 : Colors.Black;
             var titleBar = m_appWindow.TitleBar;
