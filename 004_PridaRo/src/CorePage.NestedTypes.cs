@@ -214,12 +214,7 @@ namespace PridaRo
             /// </summary>
             private static string NormalizePath(string path)
             {
-                if (string.IsNullOrWhiteSpace(path))
-                {
-                    return string.Empty;
-                }
-
-                string normalized = path.Replace('\\', '/').Trim('/');
+                string normalized = NormalizeSeparators(path);
                 if (normalized.StartsWith("Home/", StringComparison.OrdinalIgnoreCase))
                 {
                     normalized = normalized.Substring("Home/".Length);
