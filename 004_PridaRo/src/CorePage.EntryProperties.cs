@@ -17,31 +17,26 @@ public sealed partial class CorePage : Page
 {
     internal async void btnShowProperties_Click(object sender, RoutedEventArgs e)
     {
-        // The finally block opens the properties dialog only when stats collection succeeds. A
-        // failure is shown as a read error so it cannot escape this async void handler.
-        var statsCollected = false;
+        // The properties dialog opens only when stats collection succeeds. A failure is shown as
+        // a read error so it cannot escape this async void handler.
         try
         {
             await CollectZipStats();
-            statsCollected = true;
         }
         catch (Exception ex)
         {
             await ShowArchiveReadErrorAsync(ActiveFile.Path, ex);
+            return;
         }
-        finally
+        await new PridaRo.Dialogs.dlgArcProperties
         {
-            if (statsCollected)
-            await new PridaRo.Dialogs.dlgArcProperties
-            {
-                inArcStats = cArcStats,
-                aDisplayFilePath = ActiveFile.Path,
-                aDisplayName = Path.GetFileName(ActiveFile.Name),
-                dlgStartPage = 0,
-                ActiveFile = ActiveFile,
-                XamlRoot = this.Content.XamlRoot
-            }.ShowAsync();
-        }
+            inArcStats = cArcStats,
+            aDisplayFilePath = ActiveFile.Path,
+            aDisplayName = Path.GetFileName(ActiveFile.Name),
+            dlgStartPage = 0,
+            ActiveFile = ActiveFile,
+            XamlRoot = this.Content.XamlRoot
+        }.ShowAsync();
     }
 
     private async Task ShowSelectedEntryPropertiesAsync()
