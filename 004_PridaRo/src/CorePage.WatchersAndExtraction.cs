@@ -166,17 +166,20 @@ namespace PridaRo
                         {
                             try
                             {
-                                // A fresh entry carries over only name, time, attributes and text
-                                // flag; size, CRC and compression are worked out again by the
-                                // output stream, so a wrong header value in the damaged entry is
-                                // not copied.
+                                // A fresh entry carries over only name, time, attributes, text
+                                // flag and AES strength; size, CRC and compression are worked out
+                                // again by the output stream, so a wrong header value in the
+                                // damaged entry is not copied. An encrypted entry is encrypted
+                                // again with the stored password.
                                 var ne = new ZipEntry(e.Name)
                                 {
                                     DateTime = e.DateTime,
                                     ExternalFileAttributes = e.ExternalFileAttributes,
                                     HostSystem = e.HostSystem,
-                                    IsUnicodeText = e.IsUnicodeText
+                                    IsUnicodeText = e.IsUnicodeText,
+                                    AESKeySize = e.AESKeySize
                                 };
+                                zout.Password = e.IsCrypted ? szpsw : null;
 
                                 if (e.IsDirectory)
                                 {

@@ -79,6 +79,27 @@ public class CorePageTests
         Assert.Equal("new", new StreamReader(check.GetInputStream(check.GetEntry("docs/a.txt"))).ReadToEnd());
     }
 
+    [Fact]
+    public void Repairing_a_password_protected_zip_keeps_its_entries_encrypted()
+    {
+        string dir = Directory.CreateTempSubdirectory("pr-corepage-").FullName, path = Path.Combine(dir, "a.zip");
+        using (var create = ZipFile.Create(path))
+        {
+            create.Password = "secret";
+            create.BeginUpdate();
+            create.Add(new StringDataSource("hidden"), "a.txt");
+            create.CommitUpdate();
+        }
+        var page = (CorePage)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(CorePage));
+        page.szpsw = "secret";   // the password the page holds for the open archive
+
+        typeof(CorePage).GetMethod("RepairZipArchive", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(page, [path]);
+
+        using var check = new ZipFile(path) { Password = "secret" };
+        Assert.True(check.GetEntry("a.txt").IsCrypted);
+        Assert.Equal("hidden", new StreamReader(check.GetInputStream(check.GetEntry("a.txt"))).ReadToEnd());
+    }
+
     private sealed class StringDataSource(string text) : IStaticDataSource
     {
         public Stream GetSource() => new MemoryStream(System.Text.Encoding.UTF8.GetBytes(text));
