@@ -867,11 +867,11 @@ namespace PridaRo
                 foreach (var item in ArcEntries)
                 {
                     bool selectedByFolder = cExtrMode == cpExtractionMode.cExModeFolder
-                        || ShouldExtractArchiveEntry(item.FileFullFileName, cFolderPath);
+                        && ShouldExtractArchiveEntry(item.FileFullFileName, cFolderPath);
                     bool selectedByRequestedPath = ShouldExtractRequestedEntry(
                         item.FileFullFileName,
                         cFolderPath,
-                        null);
+                        cExtrMode == cpExtractionMode.cExModeSelected ? GetSelectedArchivePaths(lv1.SelectedItems.OfType<PridaRo.Models.ArcEntry>()) : null);
                     // macOS metadata is skipped (the page lists only the top-level archive's
                     // entries).
                     if (IgnoreMacOsMetadataOnExtract
