@@ -571,12 +571,13 @@ namespace PridaRo
         }
 
         /// <summary>
-        /// The archive entry name is taken from the temp file's name only. Archives that are not
-        /// ZIP or SQX get a warning and no prompt.
+        /// The archive entry name is the one recorded when the temp file was extracted, else the
+        /// temp file's name. Archives that are not ZIP or SQX get a warning and no prompt.
         /// </summary>
         private async Task PromptTemporaryPreviewUpdateAsync(string temporaryPath)
         {
-            string archiveEntryName = Path.GetFileName(temporaryPath);
+            string archiveEntryName = tmpExtractedArchiveEntries != null && tmpExtractedArchiveEntries.TryGetValue(temporaryPath, out string trackedEntryName)
+                ? trackedEntryName : Path.GetFileName(temporaryPath);
             if (!CanUpdateTemporaryFilesInActiveArchive())
             {
                 ShowInfoBar(StringUtils.GetResString("updateFilesTitle"), StringUtils.GetResString("updateFilesLimitedSupport"), InfoBarSeverity.Warning);
