@@ -49,20 +49,52 @@ public class LinuxPackageTests
     public void Rpm_has_the_lead_headers_and_a_gzip_cpio_payload()
     {
         string dir = Directory.CreateTempSubdirectory("pr-rpm-").FullName, rpm = Path.Combine(dir, "hello.rpm");
-        RpmPackageBuilder.Build(rpm, Metadata(), Entries(dir), (_, _, _) => { }, () => false);
+        var metadata = Metadata();
+        metadata.Release = "10";                // the strings before the build time then end off a 4-byte boundary
+        RpmPackageBuilder.Build(rpm, metadata, Entries(dir), (_, _, _) => { }, () => false);
 
         byte[] bytes = File.ReadAllBytes(rpm);
         Assert.Equal(new byte[] { 0xED, 0xAB, 0xEE, 0xDB }, bytes[..4]);
         int offset = 96;
+        var signature = Tags(bytes, offset);
         offset = SkipHeader(bytes, offset);
         offset = (offset + 7) / 8 * 8;          // the signature is padded to 8 bytes
+        int headerStart = offset;
+        Assert.Equal(0, Tags(bytes, headerStart)[1006].Offset % 4);   // int32 data is aligned
         offset = SkipHeader(bytes, offset);
         using var payload = new GZipInputStream(new MemoryStream(bytes, offset, bytes.Length - offset));
-        string cpio = Encoding.UTF8.GetString(ReadAll(payload));
+        byte[] cpioBytes = ReadAll(payload);
+        string cpio = Encoding.UTF8.GetString(cpioBytes);
         Assert.StartsWith("070701", cpio);
         Assert.Contains("usr/share/hello/readme.txt\0", cpio);
         Assert.Contains("hello archive\n", cpio);
         Assert.Contains("TRAILER!!!", cpio);
+        Assert.Equal(bytes.Length - headerStart, signature[1000].Value);   // main header and payload
+        Assert.Equal(cpioBytes.Length, signature[1007].Value);             // the uncompressed payload
+
+        // newc records: each name and each file's data padded to 4 bytes from the archive start
+        var records = new List<(string Name, string Data)>();
+        for (int at = 0; records.LastOrDefault().Name != "TRAILER!!!";)
+        {
+            Assert.Equal("070701", cpio.Substring(at, 6));
+            int fileSize = Convert.ToInt32(cpio.Substring(at + 54, 8), 16), nameSize = Convert.ToInt32(cpio.Substring(at + 94, 8), 16);
+            string name = cpio.Substring(at + 110, nameSize - 1);
+            at = (at + 110 + nameSize + 3) / 4 * 4;
+            records.Add((name, cpio.Substring(at, fileSize)));
+            at = (at + fileSize + 3) / 4 * 4;
+        }
+        Assert.Equal([("usr/share/hello/", ""), ("usr/share/hello/readme.txt", "hello archive\n"), ("TRAILER!!!", "")], records);
+    }
+
+    // An rpm header's index: tag -> (offset into its data store, the int32 found there)
+    private static Dictionary<int, (int Offset, int Value)> Tags(byte[] bytes, int offset)
+    {
+        static int Int32(byte[] bytes, int at) => System.Buffers.Binary.BinaryPrimitives.ReadInt32BigEndian(bytes.AsSpan(at));
+        int count = Int32(bytes, offset + 8), store = offset + 16 + count * 16;
+        var tags = new Dictionary<int, (int Offset, int Value)>();
+        for (int entry = offset + 16; entry < store; entry += 16)
+            tags[Int32(bytes, entry)] = (Int32(bytes, entry + 8), Int32(bytes, store + Int32(bytes, entry + 8)));
+        return tags;
     }
 
     private static int SkipHeader(byte[] bytes, int offset)

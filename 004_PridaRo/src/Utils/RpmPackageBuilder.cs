@@ -24,12 +24,6 @@ public static class RpmPackageBuilder
             WritePayload(payload, entries, progress, isCanceled);
             if (isCanceled()) return;
             byte[] payloadBytes = File.ReadAllBytes(payload);
-            // The signature header holds two size tags, both set to the compressed payload length.
-            var signature = BuildHeader(new[]
-            {
-                HeaderValue.Int32(1000, payloadBytes.Length),
-                HeaderValue.Int32(1007, payloadBytes.Length)
-            }, signature: true);
             var header = BuildHeader(new[]
             {
                 HeaderValue.String(1000, metadata.PackageName),
@@ -49,6 +43,13 @@ public static class RpmPackageBuilder
                 HeaderValue.String(1125, "gzip"),
                 HeaderValue.String(1126, "9")
             }, signature: false);
+            // The signature header holds two size tags: the main header plus the compressed
+            // payload, and the uncompressed payload, which gzip keeps in its last four bytes.
+            var signature = BuildHeader(new[]
+            {
+                HeaderValue.Int32(1000, header.Length + payloadBytes.Length),
+                HeaderValue.Int32(1007, BitConverter.ToInt32(payloadBytes, payloadBytes.Length - 4))
+            }, signature: true);
 
             using var output = new FileStream(outputPath, FileMode.Create, FileAccess.Write, FileShare.None);
             WriteLead(output, metadata);
@@ -93,14 +94,15 @@ public static class RpmPackageBuilder
         int mode = (item.IsDirectory ? 0x4000 : 0x8000) | item.Mode;
         WriteCpioHeader(output, inode, mode, 0, 0, 1, mtime, item.IsDirectory ? 0 : item.Size, nameBytes.Length);
         output.Write(nameBytes, 0, nameBytes.Length);
-        // In newc cpio, the header plus name and the file data are each padded to 4 bytes. This
-        // relies on the gzip stream's Position counting uncompressed bytes.
-        Pad(output, 4);
+        // In newc cpio, the 110-byte header plus name and the file data are each padded to 4
+        // bytes. The gzip stream's Position counts compressed bytes, so the padding follows the
+        // lengths written.
+        PadCpio(output, 110 + nameBytes.Length);
         if (!item.IsDirectory)
         {
             using var source = File.OpenRead(item.SourcePath);
             source.CopyTo(output);
-            Pad(output, 4);
+            PadCpio(output, source.Length);
         }
     }
 
@@ -109,7 +111,7 @@ public static class RpmPackageBuilder
         byte[] name = Encoding.ASCII.GetBytes("TRAILER!!!\0");
         WriteCpioHeader(output, inode, 0, 0, 0, 1, 0, 0, name.Length);
         output.Write(name, 0, name.Length);
-        Pad(output, 4);
+        PadCpio(output, 110 + name.Length);
     }
 
     private static void WriteCpioHeader(Stream output, int inode, int mode, int uid, int gid, int nlink,
@@ -159,6 +161,8 @@ public static class RpmPackageBuilder
         using var store = new MemoryStream();
         foreach (var value in sorted)
         {
+            // Int32 data starts on a 4-byte boundary of the store.
+            if (value.Type == TypeInt32) Align(store, 4);
             value.Offset = (int)store.Position;
             value.WriteStore(store);
         }
@@ -198,6 +202,8 @@ public static class RpmPackageBuilder
     }
 
     private static void Align(Stream stream, int boundary) => Pad(stream, boundary);
+
+    private static void PadCpio(Stream stream, long written) => stream.Write(new byte[(4 - written % 4) % 4]);
 
     private sealed class HeaderValue
     {
