@@ -427,9 +427,9 @@ namespace PridaRo
                 if (existingPaths.Count == 0)
                     return;
 
-                // A single path is always passed to StorageFile, so a single dragged folder takes
-                // this branch too and goes to the catch if it cannot be opened as a file.
-                if (existingPaths.Count == 1)
+                // A single file is passed as a StorageFile; a single folder goes through the list
+                // below as a StorageFolder.
+                if (existingPaths.Count == 1 && File.Exists(existingPaths[0]))
                 {
                     var storageFile = await Windows.Storage.StorageFile
                         .GetFileFromPathAsync(existingPaths[0])
