@@ -765,7 +765,7 @@ namespace PridaRo.Dialogs
                 .Append("BEGIN:VCARD\r\n")
                 .Append("VERSION:2.1\r\n")
                 .Append("N;CHARSET=ISO-8859-1:")
-                .Append(signEmail.Text)
+                .Append(signName.Text)
                 .Append("\r\n")
                 .Append("TITLE:")
                 .Append(prefs.UserProfileTitle)
