@@ -510,12 +510,13 @@ namespace PridaRo;
     private static IArchive OpenTarArchive(string archivePath)
     {
         string fileName = Path.GetFileName(archivePath);
-        Stream source = File.OpenRead(archivePath);
-        Stream tarStream = source;
+        Stream source = null;
+        Stream tarStream = null;
         FileStream seekableTempStream = null;
 
         try
         {
+            tarStream = source = File.OpenRead(archivePath);
             if (fileName.EndsWith(".tar.gz", StringComparison.OrdinalIgnoreCase) || fileName.EndsWith(".tgz", StringComparison.OrdinalIgnoreCase))
             {
                 tarStream = new SharpCompress.Compressors.Deflate.GZipStream(source, SharpCompress.Compressors.CompressionMode.Decompress);
@@ -561,7 +562,7 @@ namespace PridaRo;
                 source = null;
             }
 
-            var result = SharpCompress.Archives.ArchiveFactory.Open(tarStream, new SharpCompress.Readers.ReaderOptions());
+            var result = SharpCompress.Archives.ArchiveFactory.Open(tarStream, new SharpCompress.Readers.ReaderOptions { LeaveStreamOpen = false });
             // After a successful open the archive owns the stream, so nothing here may dispose
             // source later.
             source = null;

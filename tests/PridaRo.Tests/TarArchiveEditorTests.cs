@@ -31,4 +31,17 @@ public class TarArchiveEditorTests
         using var reader = new StreamReader(opened.Entries.Single(entry => entry.Key!.EndsWith("readme.txt")).OpenEntryStream());
         Assert.Equal("changed\n", reader.ReadToEnd());
     }
+
+    [Fact]
+    public void Opening_gives_null_for_a_missing_file_and_the_disposed_archive_releases_its_file()
+    {
+        string dir = Directory.CreateTempSubdirectory("pr-tar-").FullName, archive = Path.Combine(dir, "sample.tar");
+        Assert.Null(TarArchiveEditor.OpenTarArchive(Path.Combine(dir, "missing.tar")));
+        using (var xz = new SharpCompress.Compressors.Xz.XZStream(File.OpenRead(Path.Combine("data", "sample.tar.xz"))))
+        using (var tar = File.Create(archive))
+            xz.CopyTo(tar);
+
+        Assert.Equal(3, Names(archive).Length);
+        using var exclusive = new FileStream(archive, FileMode.Open, FileAccess.ReadWrite, FileShare.None);   // throws while a handle is left open
+    }
 }

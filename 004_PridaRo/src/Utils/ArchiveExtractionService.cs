@@ -1129,12 +1129,13 @@ namespace PridaRo.Utils
         private static IArchive OpenTarArchive(string archivePath)
         {
             var fileName = Path.GetFileName(archivePath);
-            Stream fileStream = File.OpenRead(archivePath);
-            Stream tarStream = fileStream;
+            Stream fileStream = null;
+            Stream tarStream = null;
             FileStream seekableTarFile = null;
 
             try
             {
+                tarStream = fileStream = File.OpenRead(archivePath);
                 if (fileName.EndsWith(".tar.gz", StringComparison.OrdinalIgnoreCase)
                     || fileName.EndsWith(".tgz", StringComparison.OrdinalIgnoreCase))
                 {
@@ -1192,7 +1193,7 @@ namespace PridaRo.Utils
 
                 // Once the archive is opened, it holds the stream. Clearing fileStream keeps the
                 // catch path from closing a stream that the returned archive still reads.
-                var archive = ArchiveFactory.OpenArchive(tarStream, new ReaderOptions());
+                var archive = ArchiveFactory.OpenArchive(tarStream, new ReaderOptions { LeaveStreamOpen = false });
                 fileStream = null;
                 return archive;
             }

@@ -57,12 +57,13 @@ namespace PridaRo.Utils
         public static IArchive OpenTarArchive(string archivePath)
         {
             string fileName = Path.GetFileName(archivePath);
-            Stream archiveStream = File.OpenRead(archivePath);
-            Stream tarStream = archiveStream;
+            Stream archiveStream = null;
+            Stream tarStream = null;
             FileStream tempTarStream = null;
 
             try
             {
+                tarStream = archiveStream = File.OpenRead(archivePath);
                 if (fileName.EndsWith(".tar.gz", StringComparison.OrdinalIgnoreCase)
                     || fileName.EndsWith(".tgz", StringComparison.OrdinalIgnoreCase))
                 {
@@ -110,7 +111,7 @@ namespace PridaRo.Utils
                     archiveStream = null;
                 }
 
-                IArchive result = ArchiveFactory.Open(tarStream, new ReaderOptions());
+                IArchive result = ArchiveFactory.Open(tarStream, new ReaderOptions { LeaveStreamOpen = false });
                 // Ownership has passed to the returned archive, so the catch block must not close
                 // the file.
                 archiveStream = null;
@@ -228,7 +229,7 @@ namespace PridaRo.Utils
                         // using, which lets the file be complete before it is compressed.
                         tar.IsStreamOwner = false;
 
-                        using (IArchive sourceArchive = ArchiveFactory.Open(File.OpenRead(sourceTarPath), new ReaderOptions()))
+                        using (IArchive sourceArchive = ArchiveFactory.Open(File.OpenRead(sourceTarPath), new ReaderOptions { LeaveStreamOpen = false }))
                         {
                             foreach (IArchiveEntry entry in sourceArchive.Entries)
                             {
