@@ -70,8 +70,9 @@ internal static class SqxNative
                 // Any existing archive is removed so the result holds only the current files.
                 File.Delete(path);
                 using var session = Session.Open(Path.GetFileName(path));
-                // A missing library or failed init returns silently without an archive.
-                if (session == null) return;
+                // A missing library or failed init is an error: the old archive is already gone.
+                if (session == null)
+                    throw new InvalidOperationException(string.Format(StringUtils.GetResString("sqxBridgeNoResult"), StringUtils.GetResString("sqxOperationCreate")));
                 IntPtr fileList = session.InitFileList.Invoke(session.ArchiveHandle);
                 if (fileList == IntPtr.Zero) return;
                 try
