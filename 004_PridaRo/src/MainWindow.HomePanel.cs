@@ -750,9 +750,10 @@ public sealed partial class MainWindow : WindowEx
                 }
             }
         }
-        catch
+        catch (Exception ex)
         {
             DeleteEmptyFileIfExists(archiveFile?.Path);
+            await ShowMessageBoxError(ex);
             ToggleShowWorkPanel(true);
             string sessionFolder = FileUtils.CreateSessionFolder(out string pageGuid);
             CorePage zipPage = await DoCreateTab(archiveFile, sessionFolder, pageGuid);
