@@ -136,6 +136,8 @@ public sealed partial class CorePage
                 // The clash check runs before anything is deleted. A conflict therefore aborts
                 // while the archive is still intact.
                 EnsureTarTargetsDoNotExist(files.Keys.Concat(directories.Keys), selectedOldPaths);
+                // The archive is closed before its file is rewritten below.
+                archive.Dispose();
                 // The old entries are removed before the renamed ones are added. Otherwise, names
                 // that differ only in case could clash with entries that are still present.
                 TarArchiveEditor.DeleteEntries(ActiveFile.Path, [normalizedOldPath]);
