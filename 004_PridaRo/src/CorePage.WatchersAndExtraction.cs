@@ -864,6 +864,10 @@ namespace PridaRo
                         System.OperatingSystem.IsWindows()
                             ? System.StringComparer.OrdinalIgnoreCase
                             : System.StringComparer.Ordinal);
+                // In selected mode the selection is read once for the whole list.
+                var selectedArchivePaths = cExtrMode == cpExtractionMode.cExModeSelected
+                    ? GetSelectedArchivePaths(lv1.SelectedItems.OfType<PridaRo.Models.ArcEntry>())
+                    : null;
                 foreach (var item in ArcEntries)
                 {
                     bool selectedByFolder = cExtrMode == cpExtractionMode.cExModeFolder
@@ -871,7 +875,7 @@ namespace PridaRo
                     bool selectedByRequestedPath = ShouldExtractRequestedEntry(
                         item.FileFullFileName,
                         cFolderPath,
-                        cExtrMode == cpExtractionMode.cExModeSelected ? GetSelectedArchivePaths(lv1.SelectedItems.OfType<PridaRo.Models.ArcEntry>()) : null);
+                        selectedArchivePaths);
                     // macOS metadata is skipped (the page lists only the top-level archive's
                     // entries).
                     if (IgnoreMacOsMetadataOnExtract
